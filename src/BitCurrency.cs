@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Default currency; CompareTo sorts ponies paid with it first.
+/// </summary>
+public class BitCurrency : PocketPonyPurchaseCurrency
+{
+}

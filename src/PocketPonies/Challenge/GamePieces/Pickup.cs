@@ -1,0 +1,9 @@
+namespace PocketPonies.Challenge.GamePieces
+{
+    /// <summary>
+    /// Non-generic form that uses PickupData.
+    /// </summary>
+    public class Pickup : Pickup<PickupData>
+    {
+    }
+}

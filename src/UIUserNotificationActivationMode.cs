@@ -1,0 +1,4 @@
+/// <summary>
+/// Registers custom notification mode.
+/// </summary>
+public enum UIUserNotificationActivationMode { UIUserNotificationActivationModeForeground = 0, UIUserNotificationActivationModeBackground = 1 }
