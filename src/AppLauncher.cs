@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's start: the object of the first scene. It brings up what the game needs and launches
+/// the flow on its first view (the main menu for a new game, else the map).
+/// </summary>
+public class AppLauncher : MonoBehaviour
+{
+  private const string FLOW_PATH = "XML/Flow";
+  private const string NEW_GAME_VIEW = "MAIN_MENU";
+  private const string SAVED_GAME_VIEW = "MAP";
+
+  /// <summary>
+  /// Whether this start is the player's first (no saved game).
+  /// </summary>
+  public static bool IsNewGame { get; private set; } = true;
+
+  private void Start()
+  {
+    FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);
+  }
+}

@@ -1,0 +1,27 @@
+/// <summary>
+/// A plain class with one instance, made on first use; Initialize runs once, right after it is made.
+/// </summary>
+public abstract class Singleton<T> where T : Singleton<T>, new()
+{
+  private static T m_Instance;
+
+  public static T Instance
+  {
+    get
+    {
+      if (m_Instance == null)
+      {
+        m_Instance = new T();
+        m_Instance.Initialize();
+      }
+
+      return m_Instance;
+    }
+  }
+
+  public static bool IsInstanceNull { get { return m_Instance == null; } }
+
+  protected virtual void Initialize()
+  {
+  }
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TelraTia.BelnoTra.Views.Dialogs
+{
+  /// <summary>
+  /// The DIALOG_PROMPT popup: shows a DialogBuilder's texts; a button shows only when it has a text.
+  /// Its buttons raise the builder's callbacks, and closing it raises Closed.
+  /// </summary>
+  public class DialogPromptView : PopupView
+  {
+    [SerializeField]
+    private TextMesh m_TitleText;
+    [SerializeField]
+    private TextMesh m_MessageText;
+    [SerializeField]
+    private GameObject m_ConfirmButton;
+    [SerializeField]
+    private GameObject m_CancelButton;
+
+    private DialogBuilder m_Builder;
+
+    public override void OnViewLoaded(Dictionary<string, object> parameters)
+    {
+      base.OnViewLoaded(parameters);
+
+      object builder;
+      m_Builder = parameters.TryGetValue(DialogBuilder.PARAMETER_DIALOG_BUILDER, out builder) ? builder as DialogBuilder : new DialogBuilder();
+
+      SetText(m_TitleText, m_Builder.TitleText);
+      SetText(m_MessageText, m_Builder.MessageText);
+      SetButton(m_ConfirmButton, m_Builder.ConfirmButtonText);
+      SetButton(m_CancelButton, m_Builder.CancelButtonText);
+    }
+
+    public override void CloseView(Dictionary<string, object> parameters)
+    {
+      m_Builder.Close();
+      base.CloseView(parameters);
+    }
+
+    /// <summary>
+    /// The confirm button's handler.
+    /// </summary>
+    public void OnConfirmButton()
+    {
+      m_Builder.Confirm();
+    }
+
+    /// <summary>
+    /// The cancel button's handler.
+    /// </summary>
+    public void OnCancelButton()
+    {
+      m_Builder.Cancel();
+    }
+
+    private static void SetText(TextMesh textMesh, string text)
+    {
+      if (textMesh != null)
+      {
+        textMesh.text = text ?? string.Empty;
+      }
+    }
+
+    private static void SetButton(GameObject button, string text)
+    {
+      if (button != null)
+      {
+        button.SetActive(!string.IsNullOrEmpty(text));
+        SetText(button.GetComponentInChildren<TextMesh>(), text);
+      }
+    }
+  }
+}

@@ -1,0 +1,168 @@
+// Stand-in for UnityEngine.GameObject (Unity engine), written from the game's calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+  public sealed partial class GameObject : Object
+  {
+    internal static readonly List<GameObject> AllObjects = new List<GameObject>();
+
+    internal readonly List<Component> m_Components = new List<Component>();
+    internal bool m_DontDestroyOnLoad;
+    internal SceneManagement.Scene m_Scene;
+    bool m_ActiveSelf = true;
+    readonly Transform m_Transform;
+
+    public GameObject() : this("New Game Object") { }
+    public GameObject(string name) : this(name, new Type[0]) { }
+    public GameObject(string name, params Type[] components)
+    {
+      this.name = name;
+      m_Scene = SceneManagement.SceneManager.GetActiveScene();
+      AllObjects.Add(this);
+      m_Transform = new Transform();
+      m_Transform.Attach(this);
+      m_Components.Add(m_Transform);
+      foreach (Type t in components) AddComponent(t);
+    }
+
+    public GameObject gameObject { get { return this; } }
+    public Transform transform { get { return m_Transform; } }
+    public int layer { get; set; }
+    public string tag { get; set; } = "Untagged";
+    public bool activeSelf { get { return m_ActiveSelf; } }
+    public bool activeInHierarchy
+    {
+      get { return m_ActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
+    }
+    public bool isStatic { get; set; }
+    public SceneManagement.Scene scene { get { return m_Scene; } }
+    public bool CompareTag(string t) { return tag == t; }
+
+    public void SetActive(bool value)
+    {
+      if (m_ActiveSelf == value) return;
+      bool wasActive = activeInHierarchy;
+      m_ActiveSelf = value;
+      bool isActive = activeInHierarchy;
+      if (wasActive != isActive) EngineLoop.ActiveChanged(this, isActive);
+    }
+
+    internal void SetActiveRaw(bool value) { m_ActiveSelf = value; }
+
+    #region Components
+    public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+    public Component AddComponent(Type type)
+    {
+      foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+        foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+          if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+      Component c = (Component)Activator.CreateInstance(type, true);
+      c.Attach(this);
+      m_Components.Add(c);
+      EngineLoop.Serializer.FillEmptyCollections(c);
+      EngineLoop.ComponentAdded(c);
+      return c;
+    }
+
+    public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+    public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != null); }
+    public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => c.GetType().Name == type && c != null); }
+    public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+    public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+    public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c) && c != null).ToArray(); }
+    public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+    public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+    public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+    public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+    public Component GetComponentInChildren(Type type, bool includeInactive) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
+    public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+    public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+    public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+    public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+    {
+      List<Component> found = new List<Component>();
+      CollectInChildren(type, includeInactive, found);
+      return found.ToArray();
+    }
+    void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+    {
+      if (!includeInactive && !activeInHierarchy) return;
+      found.AddRange(GetComponents(type));
+      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.CollectInChildren(type, includeInactive, found);
+    }
+
+    public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+    public T GetComponentInParent<T>(bool includeInactive) { return GetComponentInParent<T>(); }
+    public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, true).FirstOrDefault(); }
+    public T[] GetComponentsInParent<T>(bool includeInactive = false) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
+    public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+    {
+      List<Component> found = new List<Component>();
+      for (Transform t = m_Transform; t != null; t = t.parent)
+        if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
+      return found.ToArray();
+    }
+    #endregion
+
+    #region Messages
+    public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+    public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+    public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+    public void SendMessage(string methodName, object value, SendMessageOptions options)
+    {
+      bool received = false;
+      foreach (Component c in m_Components.ToArray())
+        if (c is MonoBehaviour mb && mb != null) received |= EngineLoop.Messages.Invoke(mb, methodName, value, true);
+      if (!received && options == SendMessageOptions.RequireReceiver)
+        Debug.LogError("SendMessage " + methodName + " has no receiver!");
+    }
+    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+    {
+      for (Transform t = m_Transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+    }
+    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+    {
+      SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
+    }
+    #endregion
+
+    #region Find
+    public static GameObject Find(string name)
+    {
+      if (name.Contains("/"))
+      {
+        string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+        GameObject root = AllObjects.FirstOrDefault(g => g != null && g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy);
+        Transform t = root == null ? null : root.transform.Find(parts[1]);
+        return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+      }
+      return AllObjects.FirstOrDefault(g => g != null && g.name == name && g.activeInHierarchy);
+    }
+    public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+    public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+    public static GameObject[] FindGameObjectsWithTag(string tag)
+    {
+      return AllObjects.Where(g => g != null && g.activeInHierarchy && g.tag == tag).ToArray();
+    }
+    #endregion
+
+    internal override void DestroyNow()
+    {
+      if (m_Destroyed) return;
+      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.DestroyNow();
+      bool wasActive = activeInHierarchy;
+      foreach (Component c in m_Components.ToArray()) EngineLoop.ComponentDestroyed(c, wasActive);
+      foreach (Component c in m_Components) c.m_Destroyed = true;
+      if (m_Transform.parent != null) m_Transform.SetParent(null);
+      m_Destroyed = true;
+      AllObjects.Remove(this);
+    }
+  }
+
+  public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}
