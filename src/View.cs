@@ -49,6 +49,11 @@ public class View : SubjectObserver
   public virtual void OnViewLoaded(Dictionary<string, object> parameters)
   {
     m_Parameters = parameters ?? new Dictionary<string, object>();
+
+    foreach (ViewComponent component in GetComponentsInChildren<ViewComponent>())
+    {
+      component.OnViewLoaded(m_Parameters);
+    }
   }
 
   public virtual void OpenView(Dictionary<string, object> parameters)

@@ -1,10 +1,15 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A part of a view that runs its own opening and closing sequences when its view does.
+/// A part of a view, told when its view is loaded and when it opens and closes.
 /// </summary>
 public class ViewComponent : MonoBehaviour
 {
+  public virtual void OnViewLoaded(Dictionary<string, object> parameters)
+  {
+  }
+
   public virtual void StartOpeningSequence()
   {
   }

@@ -41,7 +41,7 @@ public static class Program
           EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
           break;
         case "objects":
-          foreach (GameObject go in Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+          foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
             PrintObject(go, 0);
           break;
         case "back":

@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's sprite: a quad whose material shows one sprite of an atlas, by name.
+/// </summary>
+[RequireComponent(typeof(MeshRenderer))]
+public class AlriLix : MonoBehaviour
+{
+  [SerializeField]
+  private string m_SpriteName;
+
+  private MeshRenderer m_MeshRenderer;
+
+  public string SpriteName { get { return m_SpriteName; } }
+
+  public MeshRenderer MeshRenderer
+  {
+    get
+    {
+      if (m_MeshRenderer == null)
+      {
+        m_MeshRenderer = GetComponent<MeshRenderer>();
+      }
+      return m_MeshRenderer;
+    }
+  }
+
+  /// <summary>
+  /// The sprite's tint, held by its material.
+  /// </summary>
+  public Color color
+  {
+    get { return MeshRenderer.material.color; }
+    set { MeshRenderer.material.color = value; }
+  }
+
+  public void SwitchSprite(string spriteName)
+  {
+    m_SpriteName = spriteName;
+  }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+
+/// <summary>
+/// The game's strings by key, from Resources/Localization/English; a key with no string reads as itself.
+/// </summary>
+public class LocalizationManager : SingletonComponent<LocalizationManager>
+{
+  private const string STRINGS_PATH = "Localization/English";
+
+  private Dictionary<string, string> m_Strings = new Dictionary<string, string>();
+
+  protected override void Initialize()
+  {
+    base.Initialize();
+
+    TextAsset strings = Resources.Load<TextAsset>(STRINGS_PATH);
+    if (strings != null)
+    {
+      m_Strings = JsonConvert.DeserializeObject<Dictionary<string, string>>(strings.text);
+    }
+  }
+
+  public string GetLocalizedString(string key)
+  {
+    string text;
+    return key != null && m_Strings.TryGetValue(key, out text) ? text : key;
+  }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Playables;
+
+/// <summary>
+/// Plays a timeline (the PlayableDirector) and drives its timeline events each frame; calls the done
+/// callback once the timeline reaches its end.
+/// </summary>
+public class TimelineAnimationStarter : MonoBehaviour
+{
+  [SerializeField]
+  private PlayableDirector m_Director;
+
+  [SerializeField]
+  private List<TimelineBaseEvent> m_TimelineEvents = new List<TimelineBaseEvent>();
+
+  private Action m_OnDone;
+  private bool m_IsPlaying;
+
+  public void Play(Action onDone)
+  {
+    m_OnDone = onDone;
+    m_IsPlaying = true;
+
+    foreach (TimelineBaseEvent timelineEvent in m_TimelineEvents)
+    {
+      timelineEvent.OnTimelineStarted();
+    }
+
+    m_Director.time = 0;
+    m_Director.Play();
+  }
+
+  private void Update()
+  {
+    if (!m_IsPlaying)
+    {
+      return;
+    }
+
+    foreach (TimelineBaseEvent timelineEvent in m_TimelineEvents)
+    {
+      timelineEvent.OnTimelineUpdated((float)m_Director.time);
+    }
+
+    if (m_Director.time >= m_Director.duration)
+    {
+      m_IsPlaying = false;
+
+      if (m_OnDone != null)
+      {
+        Action onDone = m_OnDone;
+        m_OnDone = null;
+        onDone();
+      }
+    }
+  }
+}

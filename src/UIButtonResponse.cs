@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when a button fires.
+/// </summary>
+public delegate void UIButtonResponse();
