@@ -9,6 +9,8 @@ public class AppLauncher : MonoBehaviour
   private const string FLOW_PATH = "XML/Flow";
   private const string NEW_GAME_VIEW = "MAIN_MENU";
   private const string SAVED_GAME_VIEW = "MAP";
+  private const string LOADING_SCREEN_PREFAB_PATH = "Prefabs/Flow/LoadingScreen";
+  private const string OVERLAY_PREFAB_PATH = "Prefabs/Flow/Overlay";
 
   /// <summary>
   /// Whether this start is the player's first (no saved game).
@@ -17,6 +19,8 @@ public class AppLauncher : MonoBehaviour
 
   private void Start()
   {
+    FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();
+    FlowManager.Instance.OverlayPrefab = Resources.Load<GameObject>(OVERLAY_PREFAB_PATH);
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);
   }
 }

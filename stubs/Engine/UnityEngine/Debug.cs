@@ -13,7 +13,7 @@ namespace UnityEngine
     static void Write(LogType type, object message, string stackTrace = "")
     {
       string text = message == null ? "Null" : message.ToString();
-      Console.Error.WriteLine("[" + type + "] " + text.Replace("\n", " | "));
+      Console.Error.WriteLine("[" + type + "] " + text.Replace("\n", " | ") + (stackTrace.Length > 0 ? " | " + stackTrace.Trim().Replace("\n", " | ") : ""));
       Application.RaiseLog(text, stackTrace, type);
     }
 

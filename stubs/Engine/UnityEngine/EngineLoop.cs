@@ -12,6 +12,10 @@ namespace UnityEngine
   {
     static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
     internal static bool s_EndOfFrame;
+    static readonly List<Action> s_NextFrame = new List<Action>();
+
+    /// <summary>Work an AsyncOperation does at the start of the next frame (scene loads and unloads).</summary>
+    internal static void AtNextFrame(Action work) { s_NextFrame.Add(work); }
     static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
 
     /// <summary>Runs <paramref name="count"/> frames.</summary>
@@ -22,6 +26,9 @@ namespace UnityEngine
     {
       Time.Advance();
       Input.BeginFrame();
+      Action[] due = s_NextFrame.ToArray();
+      s_NextFrame.Clear();
+      foreach (Action work in due) work();
       MonoBehaviour[] live = s_Behaviours.ToArray();
       foreach (MonoBehaviour mb in live)
         if (mb != null && mb.isActiveAndEnabled && !mb.m_Started) CallStart(mb);
@@ -50,6 +57,7 @@ namespace UnityEngine
     {
       foreach (GameObject go in GameObject.AllObjects.ToArray()) if (go != null && go.transform.parent == null) go.DestroyNow();
       s_DestroyQueue.Clear();
+      s_NextFrame.Clear();
       s_Behaviours.Clear();
       SceneManagement.SceneManager.ResetScenes();
     }

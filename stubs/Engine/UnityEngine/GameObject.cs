@@ -11,6 +11,8 @@ namespace UnityEngine
 
     internal readonly List<Component> m_Components = new List<Component>();
     internal bool m_DontDestroyOnLoad;
+    /// <summary>A prefab asset: not in any scene, never active; its copies are.</summary>
+    internal bool m_IsAsset;
     internal SceneManagement.Scene m_Scene;
     bool m_ActiveSelf = true;
     readonly Transform m_Transform;
@@ -35,7 +37,7 @@ namespace UnityEngine
     public bool activeSelf { get { return m_ActiveSelf; } }
     public bool activeInHierarchy
     {
-      get { return m_ActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
+      get { return m_ActiveSelf && !m_Destroyed && !m_IsAsset && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
     }
     public bool isStatic { get; set; }
     public SceneManagement.Scene scene { get { return m_Scene; } }

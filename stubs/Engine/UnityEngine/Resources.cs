@@ -13,7 +13,7 @@ namespace UnityEngine
     /// <summary>Where the Resources folder is: beside the game assembly.</summary>
     public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-    static string FindFile(string path, params string[] extensions)
+    internal static string FindFile(string path, params string[] extensions)
     {
       foreach (string ext in extensions)
       {
@@ -37,6 +37,7 @@ namespace UnityEngine
         so.name = Path.GetFileName(path);
         return so;
       }
+      if (type == typeof(GameObject)) return Prefabs.Load(path);
       if (type == typeof(Object) || type == typeof(TextAsset))
       {
         string file = FindFile(path, TEXT_EXTENSIONS);

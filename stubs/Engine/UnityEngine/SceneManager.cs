@@ -69,8 +69,7 @@ namespace UnityEngine.SceneManagement
     public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
     {
       AsyncOperation op = new AsyncOperation();
-      Load(sceneName, mode);
-      op.Complete();
+      EngineLoop.AtNextFrame(() => { Load(sceneName, mode); op.Complete(); });
       return op;
     }
 
@@ -82,8 +81,7 @@ namespace UnityEngine.SceneManagement
       foreach (GameObject go in scene.GetRootGameObjects()) Object.Destroy(go);
       s_Scenes.Remove(scene.m_Handle);
       if (s_Active == scene.m_Handle) s_Active = s_Scenes.Keys.FirstOrDefault();
-      sceneUnloaded?.Invoke(scene);
-      op.Complete();
+      EngineLoop.AtNextFrame(() => { sceneUnloaded?.Invoke(scene); op.Complete(); });
       return op;
     }
 

@@ -1,0 +1,49 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// What a scene would have wired: serialized fields set by name, and frames run until a condition holds.
+/// </summary>
+public static class Wiring
+{
+  const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+  public static T Set<T>(this T target, string field, object value)
+  {
+    for (Type t = target.GetType(); t != null; t = t.BaseType)
+    {
+      FieldInfo f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+      if (f != null) { f.SetValue(target, value); return target; }
+    }
+    throw new MissingFieldException(target.GetType().Name, field);
+  }
+
+  public static object Get(this object target, string field)
+  {
+    for (Type t = target.GetType(); t != null; t = t.BaseType)
+    {
+      FieldInfo f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+      if (f != null) return f.GetValue(target);
+    }
+    throw new MissingFieldException(target.GetType().Name, field);
+  }
+
+  /// <summary>An instance of a (possibly private) nested serializable type, with its fields set.</summary>
+  public static object Make(Type owner, string nestedType, params object[] fieldValues)
+  {
+    object item = Activator.CreateInstance(owner.GetNestedType(nestedType, BindingFlags.NonPublic | BindingFlags.Public), true);
+    for (int i = 0; i < fieldValues.Length; i += 2) item.Set((string)fieldValues[i], fieldValues[i + 1]);
+    return item;
+  }
+
+  public static void AddTo(this object target, string listField, object item) { ((IList)target.Get(listField)).Add(item); }
+
+  /// <summary>Runs frames until the condition holds (at most the given number).</summary>
+  public static bool RunUntil(Func<bool> condition, int maxFrames = 300)
+  {
+    for (int i = 0; i < maxFrames && !condition(); i++) EngineLoop.RunFrame();
+    return condition();
+  }
+}
