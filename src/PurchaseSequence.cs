@@ -175,7 +175,7 @@ public class PurchaseSequence : MonoBehaviour
             particlesAbsorbedCount++;
             // Every system steers toward the same position, and its first-wave and completion
             // callbacks share the counters above.
-            m_SteeredParticles[i].Initialize(m_SteerTargetTransform.position, false, OnFirstWave, onComplete: OnParticleAbsorbed);
+            m_SteeredParticles[i].Initialize(m_SteerTargetTransform.position, false, OnFirstWave, onAbsorbComplete: OnParticleAbsorbed);
             m_SteeredParticles[i].Emit(m_PurchaseObject.transform.position, m_ParticlesToEmit, false);
         }
     }

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The locations of the map.
+/// </summary>
+public class eLocationId : TypeSafeEnum
+{
+    public static readonly eLocationId NONE = new eLocationId();
+    public static readonly eLocationId HALLWAY_1 = new eLocationId();
+
+    /// <summary> Every location, NONE left out. </summary>
+    public static readonly List<eLocationId> ALL = new List<eLocationId>
+    {
+        HALLWAY_1
+    };
+
+    public static implicit operator eLocationId(string value)
+    {
+        return CastedImplicitOperator<eLocationId>(value);
+    }
+
+    public static implicit operator string(eLocationId typeSafeEnum)
+    {
+        return typeSafeEnum.Value;
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Pony rarities; each is named like the eMysteryBoxType of the box it comes from.
+/// </summary>
+public class ePocketPonyRarity : TypeSafeEnum
+{
+    public static readonly ePocketPonyRarity NONE = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity COMMON = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity RARE = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity ULTRA_RARE = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity LEGENDARY = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity RAINBOW = new ePocketPonyRarity();
+    public static readonly ePocketPonyRarity WINTER = new ePocketPonyRarity();
+
+    /// <summary> The standing rarities, commonest first. </summary>
+    public static readonly List<ePocketPonyRarity> PRIORITY_ORDER = new List<ePocketPonyRarity>
+    {
+        COMMON,
+        RARE,
+        ULTRA_RARE,
+        LEGENDARY,
+        RAINBOW
+    };
+
+    /// <summary> Rarities of themed events. </summary>
+    public static readonly List<ePocketPonyRarity> THEMED_RARITIES = new List<ePocketPonyRarity>
+    {
+        WINTER
+    };
+
+    public static implicit operator ePocketPonyRarity(string value)
+    {
+        return CastedImplicitOperator<ePocketPonyRarity>(value);
+    }
+
+    public static implicit operator string(ePocketPonyRarity typeSafeEnum)
+    {
+        return typeSafeEnum.Value;
+    }
+}

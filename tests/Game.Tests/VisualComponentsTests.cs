@@ -1,0 +1,249 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using PocketPonies.Utilities;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 03: the animation and layout components on their GameObjects (fields set as a scene would,
+/// frames pumped), and the pure utilities.
+/// </summary>
+public class VisualComponentsTests : GameTest
+{
+  static void Set(object target, string field, object value)
+  {
+    target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+  }
+
+  static object New(Type owner, string nested, params object[] fields)
+  {
+    object item = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(owner.GetNestedType(nested, BindingFlags.NonPublic | BindingFlags.Public));
+    for (int i = 0; i < fields.Length; i += 2) Set(item, (string)fields[i], fields[i + 1]);
+    return item;
+  }
+
+  static void Add(object target, string listField, object item)
+  {
+    ((IList)target.GetType().GetField(listField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).Add(item);
+  }
+
+  static Camera MainCamera(float aspect)
+  {
+    Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
+    camera.aspect = aspect;
+    CameraManager.Instance.MainCamera = camera;
+    return camera;
+  }
+
+  [Fact]
+  public void CurrencyFormatterShortensToUnits()
+  {
+    Assert.Equal("99999", CurrencyFormatter.GetPriceString(99999));
+    Assert.Equal("150k", CurrencyFormatter.GetPriceString(150000));
+    Assert.Equal("1.9M", CurrencyFormatter.GetPriceString(1999999));
+    Assert.Equal("1M", CurrencyFormatter.GetPriceString(1050000));
+    Assert.Equal("1.2M", CurrencyFormatter.GetPriceString(1200000));
+    Assert.Equal("999M", CurrencyFormatter.GetPriceString(1500000000));
+    Assert.Equal("0", CurrencyFormatter.GetPriceString(-5));
+  }
+
+  [Fact]
+  public void TransformBounceWaitsThenMovesThroughWaypointsAndReportsOnce()
+  {
+    GameObject item = new GameObject("Item");
+    TransformBounce bounce = new GameObject("Bounce").AddComponent<TransformBounce>();
+    bounce.ItemToMove = item;
+    Add(bounce, "m_BounceValues", New(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 0, 0), "Easing", InterpolateValue.EaseType.Linear));
+    Add(bounce, "m_BounceValues", New(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 5, 0), "Easing", InterpolateValue.EaseType.Linear));
+    List<string> calls = new List<string>();
+
+    bounce.StartBounce(0.2f, () => calls.Add("done"), () => calls.Add("start"));
+    Frames(3);
+    Assert.Empty(calls);
+    Frames(12);
+    Assert.Equal(new[] { "start" }, calls);
+    Assert.InRange(item.transform.localPosition.x, 1f, 9.9f);
+    PauseManager.Instance.Pause();
+    Vector3 paused = item.transform.localPosition;
+    Frames(30);
+    Assert.Equal(paused, item.transform.localPosition);
+    PauseManager.Instance.Resume();
+    Frames(30);
+    Assert.Equal(new[] { "start", "done" }, calls);
+    Assert.Equal(new Vector3(10, 5, 0), item.transform.localPosition);
+    Assert.Equal(1f, bounce.TotalTime, 3);
+  }
+
+  [Fact]
+  public void AlignToRendererPlacesAtTheAnchorOfTheBoundsOnStart()
+  {
+    MeshRenderer reference = new GameObject("Reference").AddComponent<MeshRenderer>();
+    reference.bounds = new Bounds(new Vector3(1, 1, 0), new Vector3(4, 2, 2));
+    GameObject go = new GameObject("Aligned");
+    go.SetActive(false);
+    AlignToRenderer align = go.AddComponent<AlignToRenderer>();
+    Set(align, "m_AlignOnStart", true);
+    Set(align, "m_Reference", reference);
+    Set(align, "m_Anchor", Enum.Parse(typeof(AlignToRenderer).GetNestedType("ePosition", BindingFlags.NonPublic), "UPPER_RIGHT"));
+    Set(align, "m_HardOffset", new Vector3(1, 0, 0));
+    go.SetActive(true);
+    Frames(1);
+    Assert.Equal(new Vector3(4, 2, 0), go.transform.position);
+
+    go.transform.localScale = new Vector3(2, 2, 2);
+    align.SetHardOffset(new Vector3(0, 1, 0));
+    Assert.Equal(new Vector3(3, 4, 0), go.transform.position);
+  }
+
+  [Fact]
+  public void AspectComponentsPickTheLargestRatioNotAboveTheCamera()
+  {
+    MainCamera(0.7f);
+    GameObject target = new GameObject("Target");
+    GameObject host = new GameObject("Host");
+    host.SetActive(false);
+    PositionByAspectRatio byPosition = host.AddComponent<PositionByAspectRatio>();
+    foreach (int[] r in new[] { new[] { 1, 2, 1 }, new[] { 2, 3, 2 }, new[] { 3, 4, 3 } })
+    {
+      object list = New(typeof(PositionByAspectRatio), "AspectRatioList", "AspectRatio", new Vector2Int(r[0], r[1]), "ObjectPositions", Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(PositionByAspectRatio).GetNestedType("GameObjectPosition", BindingFlags.NonPublic))));
+      ((IList)list.GetType().GetField("ObjectPositions").GetValue(list)).Add(New(typeof(PositionByAspectRatio), "GameObjectPosition", "ObjectToScale", target, "Position", new Vector3(r[2], 0, 0)));
+      Add(byPosition, "m_AspectRatioLists", list);
+    }
+    host.SetActive(true);
+    Assert.Equal(new Vector3(2, 0, 0), target.transform.localPosition);
+
+    // Narrower than every entry: the smallest.
+    MainCamera(0.4f);
+    UnityEngine.Object.Instantiate(host);
+    Assert.Equal(new Vector3(1, 0, 0), target.transform.localPosition);
+
+    ScaleByDeviceAspect.ScreenAspectData[] data = new ScaleByDeviceAspect.ScreenAspectData[2];
+    for (int i = 0; i < 2; i++)
+    {
+      object boxed = data[i];
+      Set(boxed, "m_AspectRatio", i == 0 ? new Vector2(16, 9) : new Vector2(2, 1));
+      Set(boxed, "m_ScaleRatio", i == 0 ? 1f : 0.8f);
+      data[i] = (ScaleByDeviceAspect.ScreenAspectData)boxed;
+    }
+    MainCamera(2.19f);
+    Assert.Equal(0.8f, ScaleByDeviceAspect.GetScaleRatio(data));
+    MainCamera(1.5f);
+    Assert.Equal(1f, ScaleByDeviceAspect.GetScaleRatio(data));
+    GameObject scaled = new GameObject("Scaled");
+    scaled.SetActive(false);
+    Set(scaled.AddComponent<ScaleByDeviceAspect>(), "m_AspectDatas", data);
+    MainCamera(2.19f);
+    scaled.SetActive(true);
+    Frames(1);
+    Assert.Equal(new Vector3(0.8f, 0.8f, 1f), scaled.transform.localScale);
+  }
+
+  [Fact]
+  public void MaskedShineSweepsAfterTheDelaySparklesAndReportsDone()
+  {
+    MaskedShineEffect shine = new GameObject("Shine").AddComponent<MaskedShineEffect>();
+    ParticleSystem sparkle = new GameObject("Sparkle").AddComponent<ParticleSystem>();
+    ParticleSystem.MainModule sparkleMain = sparkle.main;
+    sparkleMain.playOnAwake = false;
+    Set(shine, "m_Sparkle", sparkle);
+    Set(shine, "m_StartPos", new Vector3(-3, 0, 0));
+    Set(shine, "m_EndPos", new Vector3(3, 0, 0));
+    shine.Initialize(false, false, 0f, false, true);
+    int done = 0;
+
+    shine.Play(true, 0.1f, () => done++);
+    Frames(2);
+    Assert.Equal(-3f, shine.transform.localPosition.x);
+    Frames(17);
+    Assert.InRange(shine.transform.localPosition.x, -2.9f, 0.9f);
+    Assert.False(sparkle.isPlaying);
+    Frames(14);
+    Assert.True(sparkle.isPlaying);
+    Assert.Equal(1, done);
+    Assert.Equal(3f, shine.transform.localPosition.x);
+    Frames(60);
+    Assert.Equal(1, done);
+  }
+
+  [Fact]
+  public void SteeredParticlesReachTheTargetAndReportEachAbsorbedThenAll()
+  {
+    SteeredParticles steered = new GameObject("Steered").AddComponent<SteeredParticles>();
+    ParticleSystem system = steered.GetComponent<ParticleSystem>();
+    ParticleSystem.MainModule main = system.main;
+    main.playOnAwake = false;
+    main.startLifetime = 1f;
+    ParticleSystem.EmissionModule emission = system.emission;
+    emission.enabled = false;
+    List<string> calls = new List<string>();
+    steered.Initialize(new Vector3(5, 5, 0), false, p => calls.Add("first"), p => calls.Add("one"), p => calls.Add("all"));
+
+    steered.Emit(Vector3.zero, 3);
+    Assert.True(steered.IsPlayingEffect);
+    Frames(25);
+    Assert.Equal(3, system.GetParticles(new ParticleSystem.Particle[3]));
+    Assert.Empty(calls);
+    Frames(10);
+    Assert.Equal(new[] { "first", "one", "one", "one", "all" }, calls);
+    Assert.False(steered.IsPlayingEffect);
+  }
+
+  [Fact]
+  public void SimulatedStereoDelaysTheOddChannelByOneBuffer()
+  {
+    SimulatedStereoAudio stereo = new GameObject("Audio").AddComponent<SimulatedStereoAudio>();
+    MethodInfo read = typeof(SimulatedStereoAudio).GetMethod("OnAudioFilterRead", BindingFlags.Instance | BindingFlags.NonPublic);
+    float[] first = { 1, 2, 3, 4 };
+    float[] second = { 5, 6, 7, 8 };
+    read.Invoke(stereo, new object[] { first, 2 });
+    read.Invoke(stereo, new object[] { second, 2 });
+    Assert.Equal(new float[] { 1, 2, 3, 4 }, first);
+    Assert.Equal(new float[] { 5, 2, 7, 4 }, second);
+  }
+
+  [Fact]
+  public void InterpolationRatioEasesBetweenItsEndPoints()
+  {
+    Assert.Equal(2f, InterpolationAnimation.GetInterpolationRatio(2, 10, 0, InterpolationAnimation.EaseInOutType.Quad));
+    Assert.Equal(6f, InterpolationAnimation.GetInterpolationRatio(2, 10, 0.5f, InterpolationAnimation.EaseInOutType.Quad), 4);
+    Assert.Equal(10f, InterpolationAnimation.GetInterpolationRatio(2, 10, 1.5f, InterpolationAnimation.EaseInOutType.Quad), 4);
+    Assert.Equal(2.25f, InterpolationAnimation.GetInterpolationRatio(2, 10, 0.125f, InterpolationAnimation.EaseInOutType.Quad), 4);
+  }
+
+  [Fact]
+  public void TransformUtilitiesFindByName()
+  {
+    Transform root = new GameObject("Root").transform;
+    Transform a = new GameObject("Mane_child").transform;
+    Transform b = new GameObject(" Tail ").transform;
+    Transform c = new GameObject("tail_child").transform;
+    a.parent = root; b.parent = a; c.parent = root;
+
+    List<Transform> children = new List<Transform>();
+    TransformUtilities.FindChildByName(root, ref children, "ail");
+    Assert.Equal(new[] { c }, children);
+
+    Transform found = null;
+    TransformUtilities.FindTransformContainingName("Tail", root, ref found, true);
+    Assert.Same(b, found);
+    TransformUtilities.FindTransformContainingName("tail", root, ref found, false, true);
+    Assert.Same(c, found);
+
+    List<Transform> all = null;
+    TransformUtilities.FindAllTransformsContainingName("Nothing", root, ref all);
+    Assert.Null(all);
+    TransformUtilities.FindAllTransformsContainingName("TAIL", root, ref all, false, true);
+    Assert.Equal(new[] { b, c }, all);
+  }
+
+  [Fact]
+  public void TypeSafeEnumCastsToItsOneInstanceAndRefusesUnknownNames()
+  {
+    Assert.Same(ePocketPonyId.RARITY, (ePocketPonyId)"RARITY");
+    Assert.Equal("RBW_RARITY", (string)ePocketPonyId.RBW_RARITY);
+    Assert.DoesNotContain(ePocketPonyId.NONE, ePocketPonyId.ALL);
+    Assert.Throws<InvalidCastException>(() => (ePocketPonyId)"NOBODY");
+  }
+}
