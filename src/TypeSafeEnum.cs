@@ -1,64 +1,85 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 
 /// <summary>
-/// A string-valued enum: each value is a public static readonly field of the derived class, and
-/// its Value is the field's name. Instances are equal and hash by Value; a cast from a string
-/// gives the one instance held by the field of that name, and an unknown name throws
+/// An enum of canonical instances: each is a static readonly field of its class, and its Value is the
+/// field's name. A string casts to the one instance of that name; an unknown name throws
 /// InvalidCastException.
 /// </summary>
-[Serializable]
 public abstract class TypeSafeEnum
 {
-    private string m_Value;
+  private static readonly Dictionary<Type, Dictionary<string, TypeSafeEnum>> s_ByName = new Dictionary<Type, Dictionary<string, TypeSafeEnum>>();
 
-    /// <summary>
-    /// The name of the static field holding this instance, found on first use (so it also works
-    /// while the derived class is still initializing its later fields).
-    /// </summary>
-    public string Value
+  private string m_Value;
+
+  /// <summary>
+  /// The name of the field that holds this instance (read when first asked, so it works from the
+  /// class's own static initialisers).
+  /// </summary>
+  public string Value
+  {
+    get
     {
-        get
+      if (m_Value == null)
+      {
+        foreach (KeyValuePair<string, TypeSafeEnum> pair in Instances(GetType()))
         {
-            if (m_Value == null)
-            {
-                foreach (FieldInfo staticField in GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
-                {
-                    if (ReferenceEquals(staticField.GetValue(null), this))
-                    {
-                        m_Value = staticField.Name;
-                        break;
-                    }
-                }
-            }
-            return m_Value;
+          if (ReferenceEquals(pair.Value, this))
+          {
+            m_Value = pair.Key;
+          }
         }
+      }
+      return m_Value;
     }
+  }
 
-    protected static T CastedImplicitOperator<T>(string value) where T : TypeSafeEnum
+  public override string ToString()
+  {
+    return Value;
+  }
+
+  protected static T CastedImplicitOperator<T>(string value) where T : TypeSafeEnum
+  {
+    TypeSafeEnum instance;
+    if (value == null || !Instances(typeof(T)).TryGetValue(value, out instance))
     {
-        FieldInfo field = value == null ? null : typeof(T).GetField(value, BindingFlags.Public | BindingFlags.Static);
-        T result = field != null ? field.GetValue(null) as T : null;
-        if (result == null)
+      throw new InvalidCastException("'" + value + "' is not a " + typeof(T).Name);
+    }
+    return (T)instance;
+  }
+
+  /// <summary>
+  /// The instances of a type by name; built once the type's fields are all set.
+  /// </summary>
+  private static Dictionary<string, TypeSafeEnum> Instances(Type type)
+  {
+    Dictionary<string, TypeSafeEnum> instances;
+    if (!s_ByName.TryGetValue(type, out instances))
+    {
+      instances = new Dictionary<string, TypeSafeEnum>();
+      bool complete = true;
+      foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+      {
+        if (field.IsInitOnly && type.IsAssignableFrom(field.FieldType))
         {
-            throw new InvalidCastException(string.Format("\"{0}\" is not a {1}", value, typeof(T).Name));
+          TypeSafeEnum instance = field.GetValue(null) as TypeSafeEnum;
+          if (instance == null)
+          {
+            complete = false;
+          }
+          else
+          {
+            instances[field.Name] = instance;
+          }
         }
-        return result;
+      }
+      if (complete)
+      {
+        s_ByName[type] = instances;
+      }
     }
-
-    public override string ToString()
-    {
-        return Value;
-    }
-
-    public override bool Equals(object obj)
-    {
-        TypeSafeEnum other = obj as TypeSafeEnum;
-        return other != null && other.GetType() == GetType() && other.Value == Value;
-    }
-
-    public override int GetHashCode()
-    {
-        return Value == null ? 0 : Value.GetHashCode();
-    }
+    return instances;
+  }
 }

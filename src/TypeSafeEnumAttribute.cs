@@ -2,11 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Marks a string field as holding a value of the given TypeSafeEnum type (for the inspector).
+/// Shows a string field in the editor as a choice among a TypeSafeEnum's values.
 /// </summary>
 public class TypeSafeEnumAttribute : PropertyAttribute
 {
-    public TypeSafeEnumAttribute(Type enumType)
-    {
-    }
+  public readonly Type EnumType;
+
+  public TypeSafeEnumAttribute(Type enumType)
+  {
+    EnumType = enumType;
+  }
 }

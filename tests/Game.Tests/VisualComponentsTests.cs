@@ -29,12 +29,9 @@ public class VisualComponentsTests : GameTest
     ((IList)target.GetType().GetField(listField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).Add(item);
   }
 
-  static Camera MainCamera(float aspect)
+  static void MainCamera(float aspect)
   {
-    Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
-    camera.aspect = aspect;
-    CameraManager.Instance.MainCamera = camera;
-    return camera;
+    CameraManager.Instance.MainCamera.aspect = aspect;
   }
 
   [Fact]
