@@ -57,7 +57,7 @@ public class FaintedFtuxController : MonoBehaviour
 
         // Revive effects stay paused for the tutorial; nothing here resumes them.
         ReviveEffectController.IsPaused = true;
-        SingletonComponent<HintManager>.Instance.PlayCircleHint(CIRCLE_HINT_ID, m_FtuxPony.ReviveButton.transform.position, CIRCLE_HINT_RADIUS, onCompleted: OnCirleOutDone, mask: "GUI", onStarted: OnCircleInDone);
+        SingletonComponent<HintManager>.Instance.PlayCircleHint(CIRCLE_HINT_ID, m_FtuxPony.ReviveButton.transform.position, CIRCLE_HINT_RADIUS, onHintDone: OnCirleOutDone, layer: "GUI", onFirstCircleClosed: OnCircleInDone);
         // Touches stay off while the circle closes in and come back in OnCircleInDone.
         SingletonComponent<TouchManager>.Instance.IsHandlingTouches = false;
     }

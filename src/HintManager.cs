@@ -291,7 +291,7 @@ public class HintManager : SingletonComponent<HintManager>
     /// <param name="onFirstCircleClosed">Action to execute when first circle 
     /// is complete and closed (in the case where a second circle will be shown)
     ///</param>
-    public void PlayCircleHint(string ID, Vector3 originPosition, float targetRadius, float delayTime, System.Action onHintDone = null, string layer = GUI_LAYER, System.Action onFirstCircleClosed = null)
+    public void PlayCircleHint(string ID, Vector3 originPosition, float targetRadius, float delayTime = 0.0f, System.Action onHintDone = null, string layer = GUI_LAYER, System.Action onFirstCircleClosed = null)
     {
         CircleHint hint = GetHint(typeof(CircleHint)) as CircleHint;
         if (null != hint)

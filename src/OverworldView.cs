@@ -687,7 +687,7 @@ public class OverworldView : SavedView
 
         // The hint is drawn on the GUI layer at the chosen anchor, so it stays clear of the world
         // layers.
-        HintManager.Instance.PlayTapHoldHint(HINT_ID, location, 0, 1f, null, m_Layer: "GUI");
+        HintManager.Instance.PlayTapHoldHint(HINT_ID, location, 0, 1f, null, layer: "GUI");
     }
 
     private void OnCharactersReloaded()
@@ -829,7 +829,7 @@ public class OverworldView : SavedView
             // event runs, and only once. The flag is set when the hint starts.
             if (!payoffDefinition.HighestRewardEarned && !SaveManager.Instance.HasSeenDiscordReplayFTUX && DiscordEventProgression.Instance.IsEventStarted)
             {
-                HintManager.Instance.PlayCircleHint(DISCORD_REPLAY_FTUX_HINT, GetDiscordHintLocation(), HINT_RADIUS, closeCallBack: OnReplayFTUXCircleOut, layer: "Default", callback: PlayReplayFTUXCircleHint);
+                HintManager.Instance.PlayCircleHint(DISCORD_REPLAY_FTUX_HINT, GetDiscordHintLocation(), HINT_RADIUS, onHintDone: OnReplayFTUXCircleOut, layer: "Default", onFirstCircleClosed: PlayReplayFTUXCircleHint);
                 return true;
             }
         }
@@ -843,7 +843,7 @@ public class OverworldView : SavedView
         // outside the Hallway1 FTUX.
         if (!SaveManager.Instance.HasSeenDiscordNavIcon && DiscordEventProgression.Instance.IsEventStarted && SaveManager.Instance.HasSeenPostGrindFTUX && !SaveManager.Instance.Hallway1FTUX)
         {
-            HintManager.Instance.PlayCircleHint(DISCORD_NAV_FTUX_HINT, GetDiscordHintLocation(), HINT_RADIUS, closeCallBack: OnNavFTUXCircleOut, layer: "Default", callback: PlayNavFTUXCircleHint);
+            HintManager.Instance.PlayCircleHint(DISCORD_NAV_FTUX_HINT, GetDiscordHintLocation(), HINT_RADIUS, onHintDone: OnNavFTUXCircleOut, layer: "Default", onFirstCircleClosed: PlayNavFTUXCircleHint);
             return true;
         }
         return false;

@@ -283,7 +283,7 @@ public class ReviveConfirmationPopupView : PopupView
     // Both controllers are unsubscribed because either one may have been the source of the grant.
     SingletonComponent<TopHUDController>.Instance.GemUIController.OnTallyComplete -= new Action(this.OnCurrencyGiven);
     SingletonComponent<TopHUDController>.Instance.BitUIController.OnTallyComplete -= new Action(this.OnCurrencyGiven);
-    SingletonComponent<HintManager>.Instance.PlayRippleHint("RevivePopupHint", this.m_ActiveButton.transform.position, 0, 0.0f, (Action<IHintEvent>) null, "GUI", 0.0f);
+    SingletonComponent<HintManager>.Instance.PlayRippleHint("RevivePopupHint", this.m_ActiveButton.transform.position, 0, 0.0f, (Action) null, "GUI", 0.0f);
   }
 
   private void OnCircleInDone()

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// F18: the atlas lookups of TorriDex, validation messages, notifications and the debug button.
+/// </summary>
+public class SmallPartsTests : GameTest
+{
+  const string ATLAS = @"{ ""m_AtlasName"": ""Ponies"", ""m_Sprites"": [""Apple"", ""Pear""],
+    ""m_Resolutions"": [
+      { ""m_Scale"": 2, ""m_SpriteDataList"": { ""m_Values"": [ { ""name"": ""Pear"" }, { ""name"": ""Apple"" } ] } },
+      { ""m_Scale"": 0, ""m_SpriteDataList"": { ""m_Values"": [ { ""name"": ""Apple"" }, { ""name"": ""Pear"" } ] } } ] }";
+
+  [Fact]
+  public void AtlasFindsSpritesByIndexInTheResolutionForTheScreen()
+  {
+    TorriDex atlas = new GameObject("Atlas").AddComponent<TorriDex>();
+    JsonUtility.FromJsonOverwrite(ATLAS, atlas);
+    Assert.Equal(2, atlas.SpriteCount);
+    Assert.Equal("Pear", atlas.GetSpriteDataByIndex(1).name);
+    Assert.Equal("Apple", atlas.GetSpriteDataByIndex(0, 0).name);
+    // At screen scale 1 only the last resolution (scale 0) fits.
+    Assert.Equal(1, atlas.GetCurrentResolutionIndex());
+    Assert.Equal("Apple", atlas.SpriteDataList[0].name);
+    Assert.Throws<KeyNotFoundException>(() => atlas.Resolutions[0].SpriteDataList["Plum"]);
+  }
+
+  [Fact]
+  public void ValidationMergeAppendsInOrderAndIgnoresNull()
+  {
+    ValidationInfo info = new ValidationInfo();
+    info.AddError("first");
+    ValidationInfo other = new ValidationInfo();
+    other.AddError("second");
+    other.AddWarning("warn");
+    other.AddLogMessage("log");
+    info.Merge(other);
+    info.Merge(null);
+    Assert.Equal(new[] { "first", "second" }, info.ErrorMessages);
+    Assert.Equal(new[] { "warn" }, info.WarningMessages);
+    Assert.Equal(new[] { "log" }, info.LogMessages);
+    info.Clear();
+    Assert.Empty(info.ErrorMessages);
+  }
+
+  [Fact]
+  public void NotificationsAreEqualOnlyWithTheSameArgumentArray()
+  {
+    object[] args = { 1 };
+    Assert.Equal(new sNotification("KEY", args), new sNotification("KEY", args));
+    Assert.NotEqual(new sNotification("KEY", 1), new sNotification("KEY", 1));
+  }
+
+  [Fact]
+  public void DebugButtonHidesItselfOnWake()
+  {
+    DevDebugButton button = new GameObject("Debug").AddComponent<DevDebugButton>();
+    Assert.False(button.gameObject.activeSelf);
+  }
+}
