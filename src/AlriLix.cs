@@ -11,6 +11,16 @@ public class AlriLix : MonoBehaviour
 
   private MeshRenderer m_MeshRenderer;
 
+  /// <summary>
+  /// The screen height the art was made for, at scale 1.
+  /// </summary>
+  private const float REFERENCE_SCREEN_HEIGHT = 1920.0f;
+
+  /// <summary>
+  /// The screen's size against the art's; atlases (TorriDex) pick their resolution by it.
+  /// </summary>
+  public static float ScreenScale { get { return Screen.height / REFERENCE_SCREEN_HEIGHT; } }
+
   public string SpriteName { get { return m_SpriteName; } }
 
   public MeshRenderer MeshRenderer
