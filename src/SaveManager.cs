@@ -856,6 +856,7 @@ public class SaveManager : MonoBehaviour
     private static ISaveFile LoadFile()
     {
         SignedSaveFile signedSaveFile = LoadSignedSaveFile();
+        AttemptFileFormatUpgrade(LoadEncryptedSaveFile(), signedSaveFile);
 
         return signedSaveFile;
     }
@@ -935,7 +936,7 @@ public class SaveManager : MonoBehaviour
     private const string                          HAS_SEEN_DISCORD_CHALLENGE_ICON_FTUX           = "HAS_SEEN_DISCORD_CHALLENGE_ICON_FTUX";
     private const string                          HAS_SEEN_DISCORD_NAV_ICON_FTUX                 = "HAS_SEEN_DISCORD_NAV_ICON_FTUX";
     private const string                          HAS_SEEN_DISCORD_ENEMY_TALLY_FTUX              = "HAS_SEEN_DISCORD_ENEMY_TALLY_FTUX";
-    private const string                          HAS_SEEN_DISCORD_TIMER_FTUX                    = "HAS_SEEN_DISCORD_ENEMY_TALLY_FTUX";
+    private const string                          HAS_SEEN_DISCORD_TIMER_FTUX                    = "HAS_SEEN_DISCORD_TIMER_FTUX";
     private const string                          HAS_SEEN_WHEEL_SPINNER                         = "HAS_SEEN_WHEEL_SPINNER";
     private const string                          HAS_SEEN_DISCORD_REPLAY_FTUX                   = "HAS_SEEN_DISCORD_REPLAY_FTUX";
     private const string                          FIRST_TIME_DIORAMA_COMPLETE                    = "FIRST_TIME_DIORAMA_COMPLETE";
@@ -1501,7 +1502,7 @@ public class SaveManager : MonoBehaviour
             if (m_HasSeenDiscordTimerFTUX != value)
             {
                 m_HasSeenDiscordTimerFTUX = value;
-                Save(HAS_SEEN_DISCORD_ENEMY_TALLY_FTUX, m_HasSeenDiscordTimerFTUX);
+                Save(HAS_SEEN_DISCORD_TIMER_FTUX, m_HasSeenDiscordTimerFTUX);
             }
         }
     }
@@ -1757,7 +1758,7 @@ public class SaveManager : MonoBehaviour
         // Drops empty entries, so an empty stored string adds nothing.
         saveList.RemoveAll(string.IsNullOrEmpty);
 
-        // Entries are appended to whatever the list already holds.
+        m_StatFTUXVOList.Clear();
         for (int i = 0; i < saveList.Count; ++i)
         {
             m_StatFTUXVOList.Add(saveList[i]);
@@ -2125,6 +2126,7 @@ public class SaveManager : MonoBehaviour
         saveList = SaveUtilities.StringToList(stringList);
         saveList.RemoveAll(string.IsNullOrEmpty);
 
+        m_EnemyFTUXList.Clear();
         for (int i = 0; i < saveList.Count; ++i)
         {
             m_EnemyFTUXList.Add(saveList[i]);

@@ -1,0 +1,143 @@
+using System;
+
+/// <summary>
+/// The pony ids. A saved id is read back with a string cast, which gives NONE's instance for "NONE".
+/// </summary>
+[Serializable]
+public class ePocketPonyId : TypeSafeEnum
+{
+    public static readonly ePocketPonyId NONE = new ePocketPonyId();
+
+    public static readonly ePocketPonyId ANGEL_BUNNY = new ePocketPonyId();
+    public static readonly ePocketPonyId APPLEJACK = new ePocketPonyId();
+    public static readonly ePocketPonyId APPLE_BLOOM = new ePocketPonyId();
+    public static readonly ePocketPonyId BIG_MC_INTOSH = new ePocketPonyId();
+    public static readonly ePocketPonyId BOULDER = new ePocketPonyId();
+    public static readonly ePocketPonyId CHEERILEE = new ePocketPonyId();
+    public static readonly ePocketPonyId DERPY_HOOVES = new ePocketPonyId();
+    public static readonly ePocketPonyId D_J_PON3 = new ePocketPonyId();
+    public static readonly ePocketPonyId FILI_SECOND = new ePocketPonyId();
+    public static readonly ePocketPonyId FLURRY_HEART = new ePocketPonyId();
+    public static readonly ePocketPonyId FLUTTERSHY = new ePocketPonyId();
+    public static readonly ePocketPonyId GABBY = new ePocketPonyId();
+    public static readonly ePocketPonyId GALLUS = new ePocketPonyId();
+    public static readonly ePocketPonyId GILDA = new ePocketPonyId();
+    public static readonly ePocketPonyId GRANNY_SMITH = new ePocketPonyId();
+    public static readonly ePocketPonyId GUMMY = new ePocketPonyId();
+    public static readonly ePocketPonyId HUM_DRUM = new ePocketPonyId();
+    public static readonly ePocketPonyId MASKED_MATTER_HORN = new ePocketPonyId();
+    public static readonly ePocketPonyId MAUD_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId MISTRESS_MAREVELOUS = new ePocketPonyId();
+    public static readonly ePocketPonyId OCELLUS = new ePocketPonyId();
+    public static readonly ePocketPonyId OPALESCENCE = new ePocketPonyId();
+    public static readonly ePocketPonyId OWLOWISCIOUS = new ePocketPonyId();
+    public static readonly ePocketPonyId PINKIE_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId PRINCESS_CADENCE = new ePocketPonyId();
+    public static readonly ePocketPonyId PRINCESS_CELESTIA = new ePocketPonyId();
+    public static readonly ePocketPonyId PRINCESS_LUNA = new ePocketPonyId();
+    public static readonly ePocketPonyId RADIANCE = new ePocketPonyId();
+    public static readonly ePocketPonyId RAINBOW_DASH = new ePocketPonyId();
+    public static readonly ePocketPonyId RARITY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_ANGEL_BUNNY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_APPLEJACK = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_APPLE_BLOOM = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_BIG_MC_INTOSH = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_BOULDER = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_CHEERILEE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_DERPY_HOOVES = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_D_J_PON3 = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_FILI_SECOND = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_FLURRY_HEART = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_FLUTTERSHY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_GABBY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_GALLUS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_GILDA = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_GRANNY_SMITH = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_GUMMY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_HUM_DRUM = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_MASKED_MATTER_HORN = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_MAUD_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_MISTRESS_MAREVELOUS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_OCELLUS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_OPALESCENCE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_OWLOWISCIOUS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_PINKIE_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_PRINCESS_CADENCE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_PRINCESS_CELESTIA = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_PRINCESS_LUNA = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RADIANCE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RAINBOW_DASH = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RARITY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_APPLEJACK = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_FLUTTERSHY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_PINKIE_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_RAINBOW_DASH = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_RARITY = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_SPIKE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_RETRO_TWILIGHT_SPARKLE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SADDLE_RAGER = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SANDBAR = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SCOOTALOO = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SHINING_ARMOR = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SILVERSTREAM = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SMOLDER = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SPIKE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SPITFIRE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_STARLIGHT_GLIMMER = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SUNBURST = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SUNSET_SHIMMER = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SWEETIE_BELLE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_SWEETIE_DROPS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_TANK = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_THORAX = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_TRIXIE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_TWILIGHT_SPARKLE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_WINTER_APPLE_BLOOM = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_WINTER_MUFFINS = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_WINTER_SCOOTALOO = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_WINTER_SWEETIE_BELLE = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_YONA = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_ZAPP = new ePocketPonyId();
+    public static readonly ePocketPonyId RBW_ZECORA = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_APPLEJACK = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_FLUTTERSHY = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_PINKIE_PIE = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_RAINBOW_DASH = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_RARITY = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_SPIKE = new ePocketPonyId();
+    public static readonly ePocketPonyId RETRO_TWILIGHT_SPARKLE = new ePocketPonyId();
+    public static readonly ePocketPonyId SADDLE_RAGER = new ePocketPonyId();
+    public static readonly ePocketPonyId SANDBAR = new ePocketPonyId();
+    public static readonly ePocketPonyId SCOOTALOO = new ePocketPonyId();
+    public static readonly ePocketPonyId SHINING_ARMOR = new ePocketPonyId();
+    public static readonly ePocketPonyId SILVERSTREAM = new ePocketPonyId();
+    public static readonly ePocketPonyId SMOLDER = new ePocketPonyId();
+    public static readonly ePocketPonyId SPIKE = new ePocketPonyId();
+    public static readonly ePocketPonyId SPITFIRE = new ePocketPonyId();
+    public static readonly ePocketPonyId STARLIGHT_GLIMMER = new ePocketPonyId();
+    public static readonly ePocketPonyId SUNBURST = new ePocketPonyId();
+    public static readonly ePocketPonyId SUNSET_SHIMMER = new ePocketPonyId();
+    public static readonly ePocketPonyId SWEETIE_BELLE = new ePocketPonyId();
+    public static readonly ePocketPonyId SWEETIE_DROPS = new ePocketPonyId();
+    public static readonly ePocketPonyId TANK = new ePocketPonyId();
+    public static readonly ePocketPonyId THORAX = new ePocketPonyId();
+    public static readonly ePocketPonyId TRIXIE = new ePocketPonyId();
+    public static readonly ePocketPonyId TWILIGHT_SPARKLE = new ePocketPonyId();
+    public static readonly ePocketPonyId WINTER_APPLE_BLOOM = new ePocketPonyId();
+    public static readonly ePocketPonyId WINTER_MUFFINS = new ePocketPonyId();
+    public static readonly ePocketPonyId WINTER_SCOOTALOO = new ePocketPonyId();
+    public static readonly ePocketPonyId WINTER_SWEETIE_BELLE = new ePocketPonyId();
+    public static readonly ePocketPonyId YONA = new ePocketPonyId();
+    public static readonly ePocketPonyId ZAPP = new ePocketPonyId();
+    public static readonly ePocketPonyId ZECORA = new ePocketPonyId();
+
+    public static implicit operator ePocketPonyId(string value)
+    {
+        return CastedImplicitOperator<ePocketPonyId>(value);
+    }
+
+    public static implicit operator string(ePocketPonyId typeSafeEnum)
+    {
+        return typeSafeEnum.Value;
+    }
+}
