@@ -1,87 +1,85 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 /// <summary>
-/// An enum whose values are the public static readonly fields of the derived class; each value's
-/// name is its field name. A string cast returns the one canonical instance of that name and an
-/// unknown name throws InvalidCastException.
+/// An enum of canonical instances: each is a static readonly field of its class, and its Value is the
+/// field's name. A string casts to the one instance of that name; an unknown name throws
+/// InvalidCastException.
 /// </summary>
-[Serializable]
 public abstract class TypeSafeEnum
 {
-    #region FIELDS
+  private static readonly Dictionary<Type, Dictionary<string, TypeSafeEnum>> s_ByName = new Dictionary<Type, Dictionary<string, TypeSafeEnum>>();
 
-    private static readonly Dictionary<Type, Dictionary<string, TypeSafeEnum>> m_ValuesByType = new Dictionary<Type, Dictionary<string, TypeSafeEnum>>();
+  private string m_Value;
 
-    private string m_Value;
-
-    #endregion
-
-    #region PROPERTIES
-
-    public string Value
+  /// <summary>
+  /// The name of the field that holds this instance (read when first asked, so it works from the
+  /// class's own static initialisers).
+  /// </summary>
+  public string Value
+  {
+    get
     {
-        get
+      if (m_Value == null)
+      {
+        foreach (KeyValuePair<string, TypeSafeEnum> pair in Instances(GetType()))
         {
-            if (m_Value == null)
-            {
-                GetValues(GetType());
-            }
-            return m_Value;
+          if (ReferenceEquals(pair.Value, this))
+          {
+            m_Value = pair.Key;
+          }
         }
+      }
+      return m_Value;
     }
+  }
 
-    #endregion
+  public override string ToString()
+  {
+    return Value;
+  }
 
-    #region FUNCTIONS
-
-    public override string ToString()
+  protected static T CastedImplicitOperator<T>(string value) where T : TypeSafeEnum
+  {
+    TypeSafeEnum instance;
+    if (value == null || !Instances(typeof(T)).TryGetValue(value, out instance))
     {
-        return Value;
+      throw new InvalidCastException("'" + value + "' is not a " + typeof(T).Name);
     }
+    return (T)instance;
+  }
 
-    protected static T CastedImplicitOperator<T>(string value) where T : TypeSafeEnum
+  /// <summary>
+  /// The instances of a type by name; built once the type's fields are all set.
+  /// </summary>
+  private static Dictionary<string, TypeSafeEnum> Instances(Type type)
+  {
+    Dictionary<string, TypeSafeEnum> instances;
+    if (!s_ByName.TryGetValue(type, out instances))
     {
-        TypeSafeEnum result;
-        if (value == null || !GetValues(typeof(T)).TryGetValue(value, out result))
+      instances = new Dictionary<string, TypeSafeEnum>();
+      bool complete = true;
+      foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+      {
+        if (field.IsInitOnly && type.IsAssignableFrom(field.FieldType))
         {
-            throw new InvalidCastException(string.Format("{0} has no value named '{1}'", typeof(T).Name, value));
+          TypeSafeEnum instance = field.GetValue(null) as TypeSafeEnum;
+          if (instance == null)
+          {
+            complete = false;
+          }
+          else
+          {
+            instances[field.Name] = instance;
+          }
         }
-        return (T)result;
+      }
+      if (complete)
+      {
+        s_ByName[type] = instances;
+      }
     }
-
-    /// <summary>
-    /// Names every instance held in a public static field of the type (and of its base enums) after
-    /// that field, once.
-    /// </summary>
-    private static Dictionary<string, TypeSafeEnum> GetValues(Type type)
-    {
-        lock (m_ValuesByType)
-        {
-            Dictionary<string, TypeSafeEnum> values;
-            if (!m_ValuesByType.TryGetValue(type, out values))
-            {
-                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
-                values = new Dictionary<string, TypeSafeEnum>();
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy))
-                {
-                    TypeSafeEnum instance = field.FieldType.IsAssignableFrom(type) ? field.GetValue(null) as TypeSafeEnum : null;
-                    if (instance != null && !values.ContainsKey(field.Name))
-                    {
-                        if (instance.m_Value == null)
-                        {
-                            instance.m_Value = field.Name;
-                        }
-                        values.Add(field.Name, instance);
-                    }
-                }
-                m_ValuesByType.Add(type, values);
-            }
-            return values;
-        }
-    }
-
-    #endregion
+    return instances;
+  }
 }

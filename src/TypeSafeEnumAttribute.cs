@@ -2,16 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Marks a string field as holding a value of the given TypeSafeEnum type, so an inspector can offer
-/// that enum's names.
+/// Shows a string field in the editor as a choice among a TypeSafeEnum's values.
 /// </summary>
-[AttributeUsage(AttributeTargets.Field)]
 public class TypeSafeEnumAttribute : PropertyAttribute
 {
-    public Type EnumType { get; private set; }
+  public readonly Type EnumType;
 
-    public TypeSafeEnumAttribute(Type enumType)
-    {
-        EnumType = enumType;
-    }
+  public TypeSafeEnumAttribute(Type enumType)
+  {
+    EnumType = enumType;
+  }
 }
