@@ -17,6 +17,9 @@ public class AppLauncher : MonoBehaviour
 
   private void Start()
   {
+    // SaveManager.Instance loads the save data; its initial-launch flag stays set until the
+    // detected-progression popup has been shown.
+    IsNewGame = SaveManager.Instance.IsInitialLaunch;
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);
   }
 }

@@ -3,3 +3,5 @@ namespace TelraTia.StoryEditor { }
 namespace TelraTia.BelnoTra.Views { }
 namespace TelraTia.BelnoTra.Views.Dialogs.Legacy_BelnoTra_Integration { }
 namespace TelraTia.BelnoTra.Views.Transitions.Loading { }
+namespace PocketPonies.Data { }
+namespace UnityEngine.Analytics { }
