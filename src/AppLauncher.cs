@@ -19,6 +19,9 @@ public class AppLauncher : MonoBehaviour
 
   private void Start()
   {
+    // SaveManager.Instance loads the save data; its initial-launch flag stays set until the
+    // detected-progression popup has been shown.
+    IsNewGame = SaveManager.Instance.IsInitialLaunch;
     FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();
     FlowManager.Instance.OverlayPrefab = Resources.Load<GameObject>(OVERLAY_PREFAB_PATH);
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);
