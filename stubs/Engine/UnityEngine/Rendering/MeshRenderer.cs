@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine.MeshRenderer (Unity engine), written from the game's calls: a Renderer whose own bounds
-// are those of its MeshFilter's mesh; no pictures.
+// are those of its TextMesh's text, else of its MeshFilter's mesh; no pictures.
 namespace UnityEngine
 {
   public class MeshRenderer : Renderer
   {
     internal override bool ShapeBounds(out Bounds local)
     {
+      TextMesh text = gameObject == null ? null : GetComponent<TextMesh>();
+      if (text != null) { local = text.LocalBounds(); return true; }
       Mesh mesh = gameObject == null ? null : GetComponent<MeshFilter>()?.sharedMesh;
       local = mesh != null ? mesh.bounds : default(Bounds);
       return mesh != null;
