@@ -20,6 +20,7 @@ namespace PocketPonies.Utilities
             NORMALS,
             BLEND_OP,
             GRADIENT,
+            SPRITE_ANIM,
         }
 
         #endregion
