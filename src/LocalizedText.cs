@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A text mesh showing the localized string of a key.
+/// A text mesh showing the localized string of a key, in m_TextColor; a key with no string shows
+/// m_DefaultText.
 /// </summary>
 [RequireComponent(typeof(TextMesh))]
 public class LocalizedText : MonoBehaviour
@@ -9,7 +10,14 @@ public class LocalizedText : MonoBehaviour
   [SerializeField]
   protected string m_Key;
 
+  [Multiline]
+  public string m_DefaultText = string.Empty;
+
+  public Color m_TextColor = Color.white;
+
   protected TextMesh m_TextMesh;
+
+  private float m_DefaultCharacterSize;
 
   public string CurrentText { get { return TextMesh.text; } }
 
@@ -20,8 +28,21 @@ public class LocalizedText : MonoBehaviour
       if (m_TextMesh == null)
       {
         m_TextMesh = GetComponent<TextMesh>();
+        m_DefaultCharacterSize = m_TextMesh.characterSize;
       }
       return m_TextMesh;
+    }
+  }
+
+  /// <summary>
+  /// The TextMesh's character size when the text was first used.
+  /// </summary>
+  public float DefaultCharacterSize
+  {
+    get
+    {
+      // The TextMesh property takes the size on first use.
+      return TextMesh != null ? m_DefaultCharacterSize : 0f;
     }
   }
 
@@ -37,11 +58,31 @@ public class LocalizedText : MonoBehaviour
 
   public virtual void RefreshText()
   {
-    UpdateText(LocalizationManager.Instance.GetLocalizedString(m_Key));
+    string localizedString = LocalizationManager.Instance.GetLocalizedString(m_Key);
+    // A missing entry, or one that comes back as the key itself, falls back to m_DefaultText.
+    UpdateText(string.IsNullOrEmpty(localizedString) || localizedString == m_Key ? m_DefaultText : localizedString);
+  }
+
+  public void ForceRefresh()
+  {
+    RefreshText();
   }
 
   public virtual void UpdateText(string text)
   {
     TextMesh.text = text;
+    TextMesh.color = m_TextColor;
+  }
+
+  /// <summary>
+  /// The colour is kept for every later text; refresh shows it on the current text now.
+  /// </summary>
+  public void SetTextColor(Color color, bool refresh)
+  {
+    m_TextColor = color;
+    if (refresh)
+    {
+      UpdateText(CurrentText);
+    }
   }
 }
