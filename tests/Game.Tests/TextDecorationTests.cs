@@ -15,7 +15,7 @@ public class TextDecorationTests : GameTest
       FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
       if (f != null) { f.SetValue(target, value); return; }
     }
-    throw new MissingFieldException(field);
+    throw new System.MissingFieldException(field);
   }
 
   [Fact]
@@ -42,6 +42,35 @@ public class TextDecorationTests : GameTest
     Assert.Equal(Color.red, shadow.color);
     Assert.Equal("ab", shadow.text);
     Assert.Equal(1f, shadow.characterSize, 4);
+  }
+
+  [Fact]
+  public void LocalizedShadowFollowsTheKeyTextAndSize()
+  {
+    GameObject go = new GameObject("Name");
+    TextMesh text = go.AddComponent<TextMesh>();
+    LocalizedTextShadow label = go.AddComponent<LocalizedTextShadow>();
+    TextMesh shadow = new GameObject("Shadow").AddComponent<TextMesh>();
+    shadow.transform.SetParent(go.transform, false);
+    Set(label, "m_ShadowText", shadow);
+    Set(label, "m_Offset", new Vector3(0.1f, -0.1f, 0f));
+    label.m_DefaultText = "Pony";
+
+    label.SetKey("CONFIRM_BUTTON_MSG");
+    Assert.Equal("OK", shadow.text);
+    label.SetKey("NO_SUCH_KEY");
+    Assert.Equal("Pony", text.text);
+    Assert.Equal("Pony", shadow.text);
+
+    label.SetShadowColor(Color.black);
+    label.SetTextColor(Color.red, true);
+    Assert.Equal(Color.red, text.color);
+    Assert.Equal(Color.black, shadow.color);
+
+    text.characterSize = 2f;
+    label.RefreshText();
+    Assert.Equal(2f, shadow.characterSize);
+    Assert.Equal(new Vector3(0.2f, -0.2f, 0f), shadow.transform.localPosition);
   }
 
   [Fact]
