@@ -14,4 +14,12 @@ public class MinMaxFloat
     Min = min;
     Max = max;
   }
+
+  /// <summary>
+  /// A random value from Min to Max, both included.
+  /// </summary>
+  public float GetRandomValue()
+  {
+    return UnityEngine.Random.Range(Min, Max);
+  }
 }

@@ -9,6 +9,10 @@ public class MinMaxInt
   public int Min;
   public int Max;
 
+  public MinMaxInt()
+  {
+  }
+
   public MinMaxInt(int min, int max)
   {
     Min = min;
