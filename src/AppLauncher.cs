@@ -11,6 +11,7 @@ public class AppLauncher : MonoBehaviour
   private const string SAVED_GAME_VIEW = "MAP";
   private const string LOADING_SCREEN_PREFAB_PATH = "Prefabs/Flow/LoadingScreen";
   private const string OVERLAY_PREFAB_PATH = "Prefabs/Flow/Overlay";
+  private const string TOP_HUD_PREFAB_PATH = "Prefabs/HUD/TopHUD";
 
   /// <summary>
   /// Whether this start is the player's first (no saved game).
@@ -24,6 +25,8 @@ public class AppLauncher : MonoBehaviour
     IsNewGame = SaveManager.Instance.IsInitialLaunch;
     FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();
     FlowManager.Instance.OverlayPrefab = Resources.Load<GameObject>(OVERLAY_PREFAB_PATH);
+    // The top bar and its currency counters live through every scene.
+    Instantiate(Resources.Load<GameObject>(TOP_HUD_PREFAB_PATH));
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);
   }
 }

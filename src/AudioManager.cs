@@ -34,6 +34,18 @@ public class AudioManager : SingletonComponent<AudioManager>
   }
 
   /// <summary>
+  /// A sound effect by its clip name (loaded from Resources); with stopPrevious it cuts the one playing.
+  /// </summary>
+  public void PlaySFX(string clipName, bool stopPrevious = false)
+  {
+    if (stopPrevious)
+    {
+      m_SFXSource.Stop();
+    }
+    PlaySFX(Resources.Load<AudioClip>(clipName));
+  }
+
+  /// <summary>
   /// A sound of the interface; with stopPrevious it cuts the one playing.
   /// </summary>
   public void PlayUISFX(AudioClip clip, bool stopPrevious)

@@ -182,7 +182,7 @@ public class CurrencyUIController : MonoBehaviour {
         Vector3 spawnPosition = position;
         if (adjustPosition)
         {
-            spawnPosition = OverworldUtilities.MainCameraToGUICameraWorldSpace(position);
+            spawnPosition = position.MainCameraToGUICameraWorldSpace();
         }
 
         // One unit in front of the counter, so the particles draw over it.

@@ -7,6 +7,19 @@ using UnityEngine;
 /// </summary>
 public class CustomTelemetryEvents : SingletonComponent<CustomTelemetryEvents>
 {
+  private const string SAVE_KEY_SOFT_IAP_COUNT = "SoftIAPCount";
+
+  /// <summary>
+  /// Counts one more purchase made with in-game currency (kept across runs) and reports the total as
+  /// a user property.
+  /// </summary>
+  public void IncreaseSoftIAPCount()
+  {
+    int count = SaveManager.Instance.Load(SAVE_KEY_SOFT_IAP_COUNT, 0) + 1;
+    SaveManager.Instance.Save(SAVE_KEY_SOFT_IAP_COUNT, count);
+    EllaRix.SetUserProperty(SAVE_KEY_SOFT_IAP_COUNT, count.ToString());
+  }
+
   /// <summary>
   /// Logs how long into the session an upsell was shown.
   /// </summary>

@@ -5,3 +5,4 @@ namespace TelraTia.BelnoTra.Views.Dialogs.Legacy_BelnoTra_Integration { }
 namespace TelraTia.BelnoTra.Views.Transitions.Loading { }
 namespace PocketPonies.Data { }
 namespace UnityEngine.Analytics { }
+namespace PocketPonies.UI { }

@@ -755,7 +755,7 @@ namespace PocketPonies.Challenge.CallForBackup
             {
                 // Panels whose cost is -1 or 0 are not meant to reach this handler. The cost is
                 // whatever was stored on the panel at setup.
-                GemCurrencyManager.SpendFunds(PocketPonyCurrencyManager.eCurrencyLocation.CallForBackup.ToString(), backupPanel.ReviveCost);
+                GemCurrencyManager.SpendFunds(PocketPonyCurrencyManager.eCurrencyLocation.CallForBackup.ToString(), backupPanel.ReviveCost, 1);
             }
 
             this.CloseSuccess();

@@ -1,0 +1,6 @@
+/// <summary>
+/// Bottles of the HP boost.
+/// </summary>
+public class BoostHPCurrency : BoostCurrency
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Bottles of the POWER boost.
+/// </summary>
+public class BoostPowerCurrency : BoostCurrency
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Bottles of the PROJECTILE boost.
+/// </summary>
+public class BoostProjectileCurrency : BoostCurrency
+{
+}
