@@ -22,6 +22,8 @@ public class AppLauncher : MonoBehaviour
     // SaveManager.Instance loads the save data; its initial-launch flag stays set until the
     // detected-progression popup has been shown.
     IsNewGame = SaveManager.Instance.IsInitialLaunch;
+    // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
+    Singleton<AvatarProgression>.PrewarmInstance();
     FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();
     FlowManager.Instance.OverlayPrefab = Resources.Load<GameObject>(OVERLAY_PREFAB_PATH);
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);

@@ -25,6 +25,11 @@ public static class Debudge
     Debug.LogWarning(Tagged(tag, string.Format(format, args)));
   }
 
+  public static void LogError(string message)
+  {
+    Debug.LogError(message);
+  }
+
   public static void LogError(string tag, string message)
   {
     Debug.LogError(Tagged(tag, message));

@@ -165,7 +165,7 @@ public class PocketPonyData : ISerializable, IComparable<PocketPonyData>
         {
             if (m_Cost < other.m_Cost)
                 return -1;
-            else if (m_Cost == other.Cost)
+            else if (m_Cost == other.m_Cost)
                 return 0;
             else
                 return 1;

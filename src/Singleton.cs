@@ -21,7 +21,23 @@ public abstract class Singleton<T> where T : Singleton<T>, new()
 
   public static bool IsInstanceNull { get { return m_Instance == null; } }
 
+  /// <summary>
+  /// Makes the instance now rather than on first use.
+  /// </summary>
+  public static void PrewarmInstance()
+  {
+    T instance = Instance;
+  }
+
   protected virtual void Initialize()
   {
+  }
+
+  /// <summary>
+  /// Drops the instance; the next Instance makes and initializes a new one.
+  /// </summary>
+  public virtual void Clear()
+  {
+    m_Instance = null;
   }
 }

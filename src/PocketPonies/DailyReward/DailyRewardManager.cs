@@ -177,7 +177,7 @@ namespace PocketPonies.DailyReward
             // Save all the Reward Box states.
             SaveManager.Instance.Save(SAVE_KEY_CALENDER_PROGRESS_DATA, progressData);
             // Save active Calender Index.
-            SaveManager.Instance.Save(SAVE_KEY_CURRENT_CALENDAR_INDEX, m_CalenderDataProgress.m_CalenderIndex);
+            SaveManager.Instance.Save(SAVE_KEY_CURRENT_CALENDAR_INDEX, (int)m_CalenderDataProgress.m_CalenderIndex);
             // Save last claimed time.
             SaveManager.Instance.Save(SAVE_KEY_LAST_REWARD_TIME, DailyCooldownTimer.Instance.LastClaimTime.ToString());
         }

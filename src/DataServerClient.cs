@@ -1,0 +1,21 @@
+using TelraTia.JsonUtilities;
+using UnityEngine;
+
+/// <summary>
+/// The remote data server client. There is no data server here: a config asked for is the bundled
+/// file, and no later reply comes.
+/// </summary>
+public class DataServerClient : Singleton<DataServerClient>
+{
+    public delegate void DataServerCallback(DataServerRequest request);
+
+    /// <summary>
+    /// The file for key, read from the bundled configs; the callback would carry a server reply.
+    /// </summary>
+    public JSONFile GetJSONFileForKey(string key, DataServerCallback callback)
+    {
+        JSONFile jsonFile = ScriptableObject.CreateInstance<JSONFile>();
+        jsonFile.Initialize(JSONFile.DefaultPathWithKey(key));
+        return jsonFile;
+    }
+}

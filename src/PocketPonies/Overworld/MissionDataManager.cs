@@ -1,0 +1,37 @@
+using System.Collections;
+using System.Collections.Generic;
+using TelraTia.JsonUtilities;
+using UnityEngine;
+
+namespace PocketPonies.Overworld
+{
+    /// <summary>
+    /// The missions of the map, read from Configs/MissionData (a "MISSIONS" list).
+    /// </summary>
+    public class MissionDataManager : Singleton<MissionDataManager>
+    {
+        private const string JSON_FILE_NAME = "MissionData";
+        private const string JSON_KEY_MISSIONS = "MISSIONS";
+
+        private readonly List<MissionData> m_MissionDatas = new List<MissionData>();
+
+        public IList<MissionData> MissionDatas { get { return m_MissionDatas.AsReadOnly(); } }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            JSONFile jsonFile = ScriptableObject.CreateInstance<JSONFile>();
+            jsonFile.Initialize(JSONFile.DefaultPathWithKey(JSON_FILE_NAME, true));
+            ArrayList missions = jsonFile.GetObjectValue(JSON_KEY_MISSIONS) as ArrayList;
+            if (missions != null)
+            {
+                foreach (Hashtable mission in missions)
+                {
+                    m_MissionDatas.Add(new MissionData(mission));
+                }
+            }
+            Object.Destroy(jsonFile);
+        }
+    }
+}

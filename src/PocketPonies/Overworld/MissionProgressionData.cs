@@ -1,0 +1,23 @@
+namespace PocketPonies.Overworld
+{
+    /// <summary>
+    /// The player's progress in one mission, kept in the save data.
+    /// </summary>
+    public class MissionProgressionData
+    {
+        private const string SAVE_KEY_COMPLETED_FORMAT = "{0}_IsCompleted";
+
+        private readonly string m_MissionId;
+
+        public MissionProgressionData(string missionId)
+        {
+            m_MissionId = missionId;
+        }
+
+        public bool IsCompleted
+        {
+            get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), false); }
+            set { SaveManager.Instance.Save(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), value); }
+        }
+    }
+}
