@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A full-screen wipe: Show covers the screen and Hide uncovers it, over a time, then calls back.
+/// A full-screen wipe: Hide covers the screen and Show uncovers it, over a time, then calls back.
 /// The wipe's progress (0 uncovered, 1 covered) is the material's "_Progress".
 /// </summary>
 [RequireComponent(typeof(MeshRenderer))]
@@ -33,7 +33,7 @@ public class ScreenWipe : MonoBehaviour
     m_Timer.m_OnUpdate = UpdateWipe;
     m_Timer.m_OnDone = () =>
     {
-      m_Renderer.enabled = m_State == eWipeTransitionState.Show;
+      m_Renderer.enabled = m_State == eWipeTransitionState.Hide;
       if (onDone != null)
       {
         onDone();
@@ -44,7 +44,7 @@ public class ScreenWipe : MonoBehaviour
 
   private void UpdateWipe()
   {
-    float progress = m_State == eWipeTransitionState.Show ? m_Timer.Ratio : 1f - m_Timer.Ratio;
+    float progress = m_State == eWipeTransitionState.Hide ? m_Timer.Ratio : 1f - m_Timer.Ratio;
     m_Renderer.material.SetFloat(PROGRESS_PROPERTY, progress);
   }
 
