@@ -10,11 +10,6 @@ using Xunit;
 /// </summary>
 public class BenchmarkTests : GameTest
 {
-  static void SetField(object target, string name, object value)
-  {
-    target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-  }
-
   [Fact]
   public void SavedScoreSetsQualityAndFrameRateThenLoadsTheDownloader()
   {
@@ -32,9 +27,9 @@ public class BenchmarkTests : GameTest
   {
     GameObject root = new GameObject("Benchmark");
     Benchmark benchmark = root.AddComponent<Benchmark>();
-    SetField(benchmark, "m_Camera", root.AddComponent<Camera>());
+    Wiring.Set(benchmark, "m_Camera", root.AddComponent<Camera>());
     BenchmarkActivation highOnly = new GameObject("HighOnly").AddComponent<BenchmarkActivation>();
-    SetField(highOnly, "m_Qualities", new List<Benchmark.eBenchmarkQuality> { Benchmark.eBenchmarkQuality.HIGH });
+    Wiring.Set(highOnly, "m_Qualities", new List<Benchmark.eBenchmarkQuality> { Benchmark.eBenchmarkQuality.HIGH });
     Frames(3);
     Assert.Equal(1501, PlayerPrefs.GetInt("BENCHMARK_SCORE_02"));
     Assert.Equal(Benchmark.eBenchmarkQuality.HIGH, Benchmark.Quality);

@@ -9,8 +9,6 @@ using Xunit;
 /// </summary>
 public class ColourButtonTests : GameTest
 {
-  static void Set(object target, string field, object value) { TextDecorationTests.Set(target, field, value); }
-
   static AlriLix Sprite(string name)
   {
     AlriLix sprite = new GameObject(name).AddComponent<AlriLix>();
@@ -26,13 +24,13 @@ public class ColourButtonTests : GameTest
     TwoSpriteUIButton button = new GameObject("Button").AddComponent<TwoSpriteUIButton>();
     button.m_Sprite = Sprite("Main");
     AlriLix second = Sprite("Second");
-    Set(button, "m_SecondarySprite", second);
-    Set(button, "m_SpriteDownName", "btn_down");
-    Set(button, "m_ButtonUpName", "icon_up");
-    Set(button, "m_ButtonDownName", "icon_down");
-    Set(button, "m_ButtonDisableName", "icon_off");
-    Set(button, "m_UseAction", true);
-    Set(button, "m_ActionKey", "GO_TO_UPSELL_POPUP");
+    Wiring.Set(button, "m_SecondarySprite", second);
+    Wiring.Set(button, "m_SpriteDownName", "btn_down");
+    Wiring.Set(button, "m_ButtonUpName", "icon_up");
+    Wiring.Set(button, "m_ButtonDownName", "icon_down");
+    Wiring.Set(button, "m_ButtonDisableName", "icon_off");
+    Wiring.Set(button, "m_UseAction", true);
+    Wiring.Set(button, "m_ActionKey", "GO_TO_UPSELL_POPUP");
 
     Assert.True(button.OnButtonDown());
     Assert.Equal("btn_down", button.m_Sprite.SpriteName);
@@ -107,9 +105,9 @@ public class ColourButtonTests : GameTest
     Renderer overlay = Sprite("Overlay").MeshRenderer;
     GameObject anchor = new GameObject("VFX");
     Renderer vfx = anchor.AddComponent<MeshRenderer>();
-    Set(effect, "m_OverlayCamera", camera);
-    Set(effect, "m_OverlayRenderer", overlay);
-    Set(effect, "m_VFXTargetAnchors", new List<GameObject> { anchor });
+    Wiring.Set(effect, "m_OverlayCamera", camera);
+    Wiring.Set(effect, "m_OverlayRenderer", overlay);
+    Wiring.Set(effect, "m_VFXTargetAnchors", new List<GameObject> { anchor });
     Renderer hidden = new GameObject("PonyHidden").AddComponent<MeshRenderer>();
     Renderer shown = new GameObject("PonyShown").AddComponent<MeshRenderer>();
     hidden.enabled = false;

@@ -8,16 +8,6 @@ using Xunit;
 /// </summary>
 public class TextDecorationTests : GameTest
 {
-  internal static void Set(object target, string field, object value)
-  {
-    for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-    {
-      FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-      if (f != null) { f.SetValue(target, value); return; }
-    }
-    throw new System.MissingFieldException(field);
-  }
-
   [Fact]
   public void BoundedShadowCopiesTheFittedTextAndItsColour()
   {
@@ -25,7 +15,7 @@ public class TextDecorationTests : GameTest
     go.AddComponent<TextMesh>().characterSize = 1f;
     BoundedTextShadow label = go.AddComponent<BoundedTextShadow>();
     go.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-    Set(label, "m_Offset", new Vector3(0.1f, -0.1f, 0f));
+    Wiring.Set(label, "m_Offset", new Vector3(0.1f, -0.1f, 0f));
 
     label.UpdateText("abcdefgh");
     Frames(1);
@@ -52,8 +42,8 @@ public class TextDecorationTests : GameTest
     LocalizedTextShadow label = go.AddComponent<LocalizedTextShadow>();
     TextMesh shadow = new GameObject("Shadow").AddComponent<TextMesh>();
     shadow.transform.SetParent(go.transform, false);
-    Set(label, "m_ShadowText", shadow);
-    Set(label, "m_Offset", new Vector3(0.1f, -0.1f, 0f));
+    Wiring.Set(label, "m_ShadowText", shadow);
+    Wiring.Set(label, "m_Offset", new Vector3(0.1f, -0.1f, 0f));
     label.m_DefaultText = "Pony";
 
     label.SetKey("CONFIRM_BUTTON_MSG");

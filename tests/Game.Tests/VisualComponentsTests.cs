@@ -12,23 +12,6 @@ using Xunit;
 /// </summary>
 public class VisualComponentsTests : GameTest
 {
-  static void Set(object target, string field, object value)
-  {
-    target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-  }
-
-  static object New(Type owner, string nested, params object[] fields)
-  {
-    object item = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(owner.GetNestedType(nested, BindingFlags.NonPublic | BindingFlags.Public));
-    for (int i = 0; i < fields.Length; i += 2) Set(item, (string)fields[i], fields[i + 1]);
-    return item;
-  }
-
-  static void Add(object target, string listField, object item)
-  {
-    ((IList)target.GetType().GetField(listField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).Add(item);
-  }
-
   static void MainCamera(float aspect)
   {
     CameraManager.Instance.MainCamera.aspect = aspect;
@@ -52,8 +35,8 @@ public class VisualComponentsTests : GameTest
     GameObject item = new GameObject("Item");
     TransformBounce bounce = new GameObject("Bounce").AddComponent<TransformBounce>();
     bounce.ItemToMove = item;
-    Add(bounce, "m_BounceValues", New(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 0, 0), "Easing", InterpolateValue.EaseType.Linear));
-    Add(bounce, "m_BounceValues", New(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 5, 0), "Easing", InterpolateValue.EaseType.Linear));
+    Wiring.AddTo(bounce, "m_BounceValues", Wiring.Make(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 0, 0), "Easing", InterpolateValue.EaseType.Linear));
+    Wiring.AddTo(bounce, "m_BounceValues", Wiring.Make(typeof(TransformBounce), "BounceValue", "TimeToBounce", 0.5f, "Position", new Vector3(10, 5, 0), "Easing", InterpolateValue.EaseType.Linear));
     List<string> calls = new List<string>();
 
     bounce.StartBounce(0.2f, () => calls.Add("done"), () => calls.Add("start"));
@@ -81,10 +64,10 @@ public class VisualComponentsTests : GameTest
     GameObject go = new GameObject("Aligned");
     go.SetActive(false);
     AlignToRenderer align = go.AddComponent<AlignToRenderer>();
-    Set(align, "m_AlignOnStart", true);
-    Set(align, "m_Reference", reference);
-    Set(align, "m_Anchor", Enum.Parse(typeof(AlignToRenderer).GetNestedType("ePosition", BindingFlags.NonPublic), "UPPER_RIGHT"));
-    Set(align, "m_HardOffset", new Vector3(1, 0, 0));
+    Wiring.Set(align, "m_AlignOnStart", true);
+    Wiring.Set(align, "m_Reference", reference);
+    Wiring.Set(align, "m_Anchor", Enum.Parse(typeof(AlignToRenderer).GetNestedType("ePosition", BindingFlags.NonPublic), "UPPER_RIGHT"));
+    Wiring.Set(align, "m_HardOffset", new Vector3(1, 0, 0));
     go.SetActive(true);
     Frames(1);
     Assert.Equal(new Vector3(4, 2, 0), go.transform.position);
@@ -104,9 +87,9 @@ public class VisualComponentsTests : GameTest
     PositionByAspectRatio byPosition = host.AddComponent<PositionByAspectRatio>();
     foreach (int[] r in new[] { new[] { 1, 2, 1 }, new[] { 2, 3, 2 }, new[] { 3, 4, 3 } })
     {
-      object list = New(typeof(PositionByAspectRatio), "AspectRatioList", "AspectRatio", new Vector2Int(r[0], r[1]), "ObjectPositions", Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(PositionByAspectRatio).GetNestedType("GameObjectPosition", BindingFlags.NonPublic))));
-      ((IList)list.GetType().GetField("ObjectPositions").GetValue(list)).Add(New(typeof(PositionByAspectRatio), "GameObjectPosition", "ObjectToScale", target, "Position", new Vector3(r[2], 0, 0)));
-      Add(byPosition, "m_AspectRatioLists", list);
+      object list = Wiring.Make(typeof(PositionByAspectRatio), "AspectRatioList", "AspectRatio", new Vector2Int(r[0], r[1]), "ObjectPositions", Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(PositionByAspectRatio).GetNestedType("GameObjectPosition", BindingFlags.NonPublic))));
+      ((IList)list.GetType().GetField("ObjectPositions").GetValue(list)).Add(Wiring.Make(typeof(PositionByAspectRatio), "GameObjectPosition", "ObjectToScale", target, "Position", new Vector3(r[2], 0, 0)));
+      Wiring.AddTo(byPosition, "m_AspectRatioLists", list);
     }
     host.SetActive(true);
     Assert.Equal(new Vector3(2, 0, 0), target.transform.localPosition);
@@ -120,8 +103,8 @@ public class VisualComponentsTests : GameTest
     for (int i = 0; i < 2; i++)
     {
       object boxed = data[i];
-      Set(boxed, "m_AspectRatio", i == 0 ? new Vector2(16, 9) : new Vector2(2, 1));
-      Set(boxed, "m_ScaleRatio", i == 0 ? 1f : 0.8f);
+      Wiring.Set(boxed, "m_AspectRatio", i == 0 ? new Vector2(16, 9) : new Vector2(2, 1));
+      Wiring.Set(boxed, "m_ScaleRatio", i == 0 ? 1f : 0.8f);
       data[i] = (ScaleByDeviceAspect.ScreenAspectData)boxed;
     }
     MainCamera(2.19f);
@@ -130,7 +113,7 @@ public class VisualComponentsTests : GameTest
     Assert.Equal(1f, ScaleByDeviceAspect.GetScaleRatio(data));
     GameObject scaled = new GameObject("Scaled");
     scaled.SetActive(false);
-    Set(scaled.AddComponent<ScaleByDeviceAspect>(), "m_AspectDatas", data);
+    Wiring.Set(scaled.AddComponent<ScaleByDeviceAspect>(), "m_AspectDatas", data);
     MainCamera(2.19f);
     scaled.SetActive(true);
     Frames(1);
@@ -144,9 +127,9 @@ public class VisualComponentsTests : GameTest
     ParticleSystem sparkle = new GameObject("Sparkle").AddComponent<ParticleSystem>();
     ParticleSystem.MainModule sparkleMain = sparkle.main;
     sparkleMain.playOnAwake = false;
-    Set(shine, "m_Sparkle", sparkle);
-    Set(shine, "m_StartPos", new Vector3(-3, 0, 0));
-    Set(shine, "m_EndPos", new Vector3(3, 0, 0));
+    Wiring.Set(shine, "m_Sparkle", sparkle);
+    Wiring.Set(shine, "m_StartPos", new Vector3(-3, 0, 0));
+    Wiring.Set(shine, "m_EndPos", new Vector3(3, 0, 0));
     shine.Initialize(false, false, 0f, false, true);
     int done = 0;
 

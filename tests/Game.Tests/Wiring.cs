@@ -33,7 +33,9 @@ public static class Wiring
   /// <summary>An instance of a (possibly private) nested serializable type, with its fields set.</summary>
   public static object Make(Type owner, string nestedType, params object[] fieldValues)
   {
-    object item = Activator.CreateInstance(owner.GetNestedType(nestedType, BindingFlags.NonPublic | BindingFlags.Public), true);
+    Type type = owner.GetNestedType(nestedType, BindingFlags.NonPublic | BindingFlags.Public);
+    object item = type.GetConstructor(FIELDS, null, Type.EmptyTypes, null) != null || type.IsValueType
+      ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
     for (int i = 0; i < fieldValues.Length; i += 2) item.Set((string)fieldValues[i], fieldValues[i + 1]);
     return item;
   }
