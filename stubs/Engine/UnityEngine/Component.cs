@@ -17,8 +17,6 @@ namespace UnityEngine
 
     public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
     public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-    public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-    public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
     public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
     public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
     public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
@@ -31,16 +29,12 @@ namespace UnityEngine
     public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
     public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
     public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-    public T GetComponentInParent<T>(bool includeInactive) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
     public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-    public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
     public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
     public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
     public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
     public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(methodName, value, options); }
-    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
 
     /// <summary>Destroying a component removes it from its object.</summary>
     internal override void DestroyNow()

@@ -12,7 +12,6 @@ namespace UnityEngine
   {
     internal readonly MonoBehaviour m_Owner;
     internal readonly IEnumerator m_Routine;
-    internal string m_MethodName;
     object m_Waiting;
     float m_WaitUntil;
     internal bool m_Done;

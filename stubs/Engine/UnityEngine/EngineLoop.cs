@@ -1,5 +1,5 @@
 // The engine stand-in's player loop: what Unity does each frame for the scripts (Awake/OnEnable/Start,
-// Update, coroutines, Invoke, LateUpdate, end of frame, Destroy). The Player and the tests drive it.
+// Update, coroutines, LateUpdate, end of frame, Destroy). The Player and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace UnityEngine
     /// <summary>Runs <paramref name="count"/> frames.</summary>
     public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
 
-    /// <summary>One frame: Start for new scripts, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+    /// <summary>One frame: Start for new scripts, Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
     public static void RunFrame()
     {
       Time.Advance();
@@ -34,7 +34,6 @@ namespace UnityEngine
         if (mb != null && mb.isActiveAndEnabled && !mb.m_Started) CallStart(mb);
       foreach (MonoBehaviour mb in live)
         if (mb != null && mb.isActiveAndEnabled && mb.m_Started) Messages.Invoke(mb, "Update", null, false);
-      foreach (MonoBehaviour mb in live) RunInvocations(mb);
       StepCoroutines(live, false);
       ComponentTicker.Tick();
       foreach (MonoBehaviour mb in live)
@@ -76,19 +75,6 @@ namespace UnityEngine
         if (mb == null || !mb.gameObject.activeInHierarchy) continue;
         foreach (Coroutine c in mb.m_Coroutines.ToArray())
           if (!c.m_Done && c.m_LastStep < Time.frameCount * 2 + (endOfFrame ? 1 : 0) && !c.IsWaiting(endOfFrame)) c.Step();
-      }
-    }
-
-    static void RunInvocations(MonoBehaviour mb)
-    {
-      if (mb == null || !mb.isActiveAndEnabled) return;
-      foreach (MonoBehaviour.Invocation i in mb.m_Invocations.ToArray())
-      {
-        if (i.m_Time > Time.time) continue;
-        if (i.m_Repeat < 0f) mb.m_Invocations.Remove(i);
-        else i.m_Time += Mathf.Max(i.m_Repeat, Time.deltaTime);
-        Messages.Invoke(mb, i.m_Method, null, false);
-        if (mb == null) return;
       }
     }
 
@@ -153,7 +139,6 @@ namespace UnityEngine
       if (wasActive && mb.enabled && mb.m_Awoken) Messages.Invoke(mb, "OnDisable", null, false);
       if (mb.m_Awoken) Messages.Invoke(mb, "OnDestroy", null, false);
       mb.StopAllCoroutines();
-      mb.CancelInvoke();
       s_Behaviours.Remove(mb);
     }
     #endregion

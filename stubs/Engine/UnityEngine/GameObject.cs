@@ -39,7 +39,6 @@ namespace UnityEngine
     {
       get { return m_ActiveSelf && !m_Destroyed && !m_IsAsset && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
     }
-    public bool isStatic { get; set; }
     public SceneManagement.Scene scene { get { return m_Scene; } }
     public bool CompareTag(string t) { return tag == t; }
 
@@ -71,8 +70,6 @@ namespace UnityEngine
 
     public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
     public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != null); }
-    public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => c.GetType().Name == type && c != null); }
-    public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
     public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
     public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c) && c != null).ToArray(); }
     public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
@@ -98,9 +95,7 @@ namespace UnityEngine
     }
 
     public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-    public T GetComponentInParent<T>(bool includeInactive) { return GetComponentInParent<T>(); }
     public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, true).FirstOrDefault(); }
-    public T[] GetComponentsInParent<T>(bool includeInactive = false) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
     public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
     {
       List<Component> found = new List<Component>();
@@ -122,15 +117,6 @@ namespace UnityEngine
       if (!received && options == SendMessageOptions.RequireReceiver)
         Debug.LogError("SendMessage " + methodName + " has no receiver!");
     }
-    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-    {
-      for (Transform t = m_Transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-    }
-    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-    {
-      SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
-    }
     #endregion
 
     #region Find
@@ -144,12 +130,6 @@ namespace UnityEngine
         return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
       }
       return AllObjects.FirstOrDefault(g => g != null && g.name == name && g.activeInHierarchy);
-    }
-    public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-    public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-    public static GameObject[] FindGameObjectsWithTag(string tag)
-    {
-      return AllObjects.Where(g => g != null && g.activeInHierarchy && g.tag == tag).ToArray();
     }
     #endregion
 

@@ -13,7 +13,6 @@ namespace UnityEngine
     string m_Name = "";
 
     public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
-    public HideFlags hideFlags { get; set; }
     public int GetInstanceID() { return m_InstanceId; }
     public override int GetHashCode() { return m_InstanceId; }
     public override bool Equals(object other) { return other is Object o ? this == o : other == null && m_Destroyed; }
@@ -116,7 +115,4 @@ namespace UnityEngine
       return typed;
     }
   }
-
-  [Flags]
-  public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }
