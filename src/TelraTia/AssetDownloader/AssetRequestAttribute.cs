@@ -4,10 +4,10 @@ using UnityEngine.Scripting;
 namespace TelraTia.AssetDownloader
 {
     /// <summary>
-    /// Marks a method as a handler for asset requests; Preserve keeps it from being stripped when
+    /// Marks a request class as the handler for the given file extensions; Preserve keeps it from being stripped when
     /// it is only found by reflection.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method, Inherited = false, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
     [Preserve]
     public class AssetRequestAttribute : Attribute
     {

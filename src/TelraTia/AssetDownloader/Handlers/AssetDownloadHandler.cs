@@ -121,9 +121,9 @@ namespace TelraTia.AssetDownloader.Handlers
 
 				string relativePath = GetRelativePath(m_WorkingPath);
 				
-				// A partial file whose path is not in the local manifest is deleted if its entry
-				// is still marked as downloading, and no resume is attempted.
-				if (!Manifest.ManifestManager.LocalManifest.Contains(relativePath))
+				// A partial file whose local manifest entry is still marked as downloading is
+				// deleted, and no resume is attempted; any other partial file is resumed.
+				if (Manifest.ManifestManager.LocalManifest.Contains(relativePath) && Manifest.ManifestManager.LocalManifest[relativePath].Downloading)
 				{
 					Manifest.LocalManifestData localManifestData = Manifest.ManifestManager.LocalManifest[relativePath];
 
@@ -181,7 +181,7 @@ namespace TelraTia.AssetDownloader.Handlers
 		{
 			if (m_BytesReceived == 0)
 			{
-				return 0f;
+				return m_IsComplete ? DownloadProgress.MAX : DownloadProgress.MIN;
 			}
 
 			// m_ContentLength covers only the remaining range on a resumed request, so previously

@@ -392,7 +392,7 @@ namespace TelraTia.AssetDownloader.Requests
             // This waits for the manifest to initialize, because ServerManifest is read
             // immediately afterwards.
             yield return ManifestManager.WaitForInitialization;
-            var hashInManifest = ManifestManager.ServerManifest.GetHash(relativePath);
+            var hashInManifest = ManifestManager.ServerManifest?.GetHash(relativePath);
             m_ServerHash = hashInManifest;
         }
 
@@ -530,6 +530,9 @@ namespace TelraTia.AssetDownloader.Requests
                                 didErrorOccur = true;
                                 break;
                         }
+
+                        if (didErrorOccur)
+                            break;
 
                         // The timeout has two triggers. The first is no progress increase for
                         // TimeoutDuration seconds, since only UpdateDownloadProgress moves
@@ -670,12 +673,12 @@ namespace TelraTia.AssetDownloader.Requests
                 return false;
 
             // A download counts as successful only if progress is about 1, there is no error, and
-            // the code is 200 or 0. A 206 resume response does not qualify, so on that path
-            // OnSuccess is not called and OnComplete still runs.
+            // the code is 200, 206 (a resumed download) or 0.
             var downloadIndicator = Mathf.Approximately(request.downloadProgress, 1);
             var didReachHost = false;
             didReachHost |= request.responseCode == ResponseCodes.CACHED;
             didReachHost |= request.responseCode == ResponseCodes.HTTP_OK;
+            didReachHost |= request.responseCode == ResponseCodes.PARTIAL_CONTENT;
 
             var didSucceed = true;
             didSucceed &= !request.HasError();

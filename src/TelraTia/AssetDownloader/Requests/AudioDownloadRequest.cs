@@ -1,5 +1,5 @@
 using TelraTia.AssetDownloader.AssetBundles;
-using TelraTia.AssetDownloader.FileIO.Files;
+using static TelraTia.AssetDownloader.FileIO.Files;
 using UnityEngine;
 
 namespace TelraTia.AssetDownloader.Requests

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TelraTia.AssetDownloader.FileIO.Files;
+using static TelraTia.AssetDownloader.FileIO.Files;
 
 namespace TelraTia.AssetDownloader.Requests
 {
@@ -76,7 +76,7 @@ namespace TelraTia.AssetDownloader.Requests
         private void LoadTextureFromDisk()
         {
             string localPath = GetPersistentUri();
-            string localStreamingPath = GetStreamingUri();
+            string localStreamingPath = RelativePath;
 
             // A persistent file takes priority. An invalid persistent file is deleted and
             // streaming assets are not tried on that call.
