@@ -1,47 +1,42 @@
 using UnityEngine;
 
 /// <summary>
-/// Tagged debug logging: each line starts with its tag.
+/// The game's tagged log: each line is "[tag] message" on Unity's log.
 /// </summary>
 public static class Debudge
 {
-	public static void Log(string tag, string message)
-	{
-		Debug.Log(Format(tag, message));
-	}
+  public static void Log(string tag, string message)
+  {
+    Debug.Log(Tagged(tag, message));
+  }
 
-	public static void LogFormat(string tag, string format, params object[] parameters)
-	{
-		Log(tag, string.Format(format, parameters));
-	}
+  public static void LogFormat(string tag, string format, params object[] args)
+  {
+    Debug.Log(Tagged(tag, string.Format(format, args)));
+  }
 
-	public static void LogWarning(string tag, string message)
-	{
-		Debug.LogWarning(Format(tag, message));
-	}
+  public static void LogWarning(string tag, string message)
+  {
+    Debug.LogWarning(Tagged(tag, message));
+  }
 
-	public static void LogWarningFormat(string tag, string format, params object[] parameters)
-	{
-		LogWarning(tag, string.Format(format, parameters));
-	}
+  public static void LogWarningFormat(string tag, string format, params object[] args)
+  {
+    Debug.LogWarning(Tagged(tag, string.Format(format, args)));
+  }
 
-	public static void LogError(string message)
-	{
-		Debug.LogError(message);
-	}
+  public static void LogError(string tag, string message)
+  {
+    Debug.LogError(Tagged(tag, message));
+  }
 
-	public static void LogError(string tag, string message)
-	{
-		Debug.LogError(Format(tag, message));
-	}
+  public static void LogErrorFormat(string tag, string format, params object[] args)
+  {
+    Debug.LogError(Tagged(tag, string.Format(format, args)));
+  }
 
-	public static void LogErrorFormat(string tag, string format, params object[] parameters)
-	{
-		LogError(tag, string.Format(format, parameters));
-	}
-
-	private static string Format(string tag, string message)
-	{
-		return string.Format("[{0}] {1}", tag, message);
-	}
+  private static string Tagged(string tag, string message)
+  {
+    return "[" + tag + "] " + message;
+  }
 }
