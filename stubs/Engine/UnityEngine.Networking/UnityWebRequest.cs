@@ -106,7 +106,7 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>Hands what the transfer has received to the handler, on the calling (main) thread.</summary>
-    void Pump()
+    internal void Pump()
     {
       while (!m_Cancel.IsCancellationRequested && m_Pending.TryDequeue(out Action step)) step();
     }
@@ -116,5 +116,6 @@ namespace UnityEngine.Networking
   {
     internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
     public UnityWebRequest webRequest { get; }
+    public new bool isDone { get { webRequest.Pump(); return base.isDone; } }
   }
 }

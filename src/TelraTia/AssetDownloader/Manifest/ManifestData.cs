@@ -133,7 +133,9 @@ namespace TelraTia.AssetDownloader.Manifest
 
 					if (ht.ContainsKey(propertyName) && objValue != null)
 					{
-						properties[i].SetValue(data, objValue, null);
+						// .NET hides a base class's private setter from the derived type's
+						// PropertyInfo, so the setter is taken from the declaring type.
+						properties[i].DeclaringType.GetProperty(properties[i].Name).SetValue(data, objValue, null);
 					}
 				}
 			}

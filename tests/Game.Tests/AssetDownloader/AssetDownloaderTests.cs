@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using TelraTia.AssetDownloader;
+using TelraTia.AssetDownloader.FileIO;
+using TelraTia.AssetDownloader.Manifest;
+using TelraTia.AssetDownloader.Requests;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The downloader against a file server on 127.0.0.1 (GAME_REMOTE_ORIGIN gives its port).
+/// </summary>
+public class AssetDownloaderTests : GameTest
+{
+  readonly Dictionary<string, byte[]> m_Served = new Dictionary<string, byte[]>();
+  readonly HttpListener m_Listener = new HttpListener();
+
+  public AssetDownloaderTests()
+  {
+    int port = FreePort();
+    m_Listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+    m_Listener.Start();
+    m_Listener.BeginGetContext(Serve, null);
+    Environment.SetEnvironmentVariable("GAME_REMOTE_ORIGIN", $"http://127.0.0.1:{port}");
+  }
+
+  static int FreePort()
+  {
+    var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+    l.Start();
+    int port = ((IPEndPoint)l.LocalEndpoint).Port;
+    l.Stop();
+    return port;
+  }
+
+  static string Md5(byte[] data) { return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant(); }
+
+  void Serve(IAsyncResult result)
+  {
+    if (!m_Listener.IsListening) return;
+    HttpListenerContext context = m_Listener.EndGetContext(result);
+    m_Listener.BeginGetContext(Serve, null);
+    string path = context.Request.Url.AbsolutePath.Substring($"/{Application.version}/dev/".Length);
+    if (!m_Served.TryGetValue(path, out byte[] body)) { context.Response.StatusCode = 404; context.Response.Close(); return; }
+    context.Response.AddHeader("ETag", "\"" + Md5(body) + "\"");
+    string range = context.Request.Headers["Range"];
+    if (range != null)
+    {
+      body = body.Skip(int.Parse(range.Substring(6).TrimEnd('-'))).ToArray();
+      context.Response.StatusCode = 206;
+    }
+    context.Response.ContentLength64 = body.Length;
+    if (context.Request.HttpMethod != "HEAD") context.Response.OutputStream.Write(body, 0, body.Length);
+    context.Response.Close();
+  }
+
+  void ServeWithManifest(string path, byte[] content, string hash = null)
+  {
+    m_Served[path] = content;
+    m_Served["Manifest.json"] = Encoding.UTF8.GetBytes($"{{\"{path}\": {{\"hash\": \"{hash ?? Md5(content)}\", \"date\": \"2020-01-01\"}}}}");
+    ManifestManager.InitializeManifest();
+    RunUntil(() => !ManifestManager.IsInitializing);
+  }
+
+  static void RunUntil(Func<bool> done)
+  {
+    DateTime end = DateTime.Now.AddSeconds(10);
+    while (!done() && DateTime.Now < end) { Frames(1); System.Threading.Thread.Sleep(2); }
+  }
+
+  static AssetDownloadRequest Download(string path)
+  {
+    AssetDownloadRequest request = AssetDownloadRequest.CreateRequest(path).StartDownload();
+    RunUntil(() => !request.keepWaiting);
+    return request;
+  }
+
+  public override void Dispose()
+  {
+    m_Listener.Stop();
+    Environment.SetEnvironmentVariable("GAME_REMOTE_ORIGIN", null);
+    base.Dispose();
+  }
+
+  [Fact]
+  public void A3_a_file_downloads_verifies_and_lands_with_local_json_updated()
+  {
+    byte[] content = Encoding.UTF8.GetBytes("{\"ponies\": 3}");
+    ServeWithManifest("Data/ponies.json", content);
+
+    AssetDownloadRequest request = Download("Data/ponies.json");
+
+    Assert.True(request.IsComplete);
+    Assert.Equal(content, Files.PersistentAssets.ReadAllBytes("Data/ponies.json"));
+    Assert.Contains("Data/ponies.json", File.ReadAllText(Files.PersistentAssets.RelativeToAbsolutePath("Local.json")));
+    Assert.False(File.Exists(Files.PersistentAssets.RelativeToAbsolutePath("Temp/Data/ponies.json")));
+  }
+
+  [Fact]
+  public void A3_a_partial_download_resumes_from_its_temp_file()
+  {
+    byte[] content = Encoding.UTF8.GetBytes("0123456789abcdefghij");
+    ServeWithManifest("Data/resume.json", content);
+    string temp = Files.PersistentAssets.RelativeToAbsolutePath("Temp/Data/resume.json");
+    Directory.CreateDirectory(Path.GetDirectoryName(temp));
+    File.WriteAllBytes(temp, content.Take(8).ToArray());
+
+    Assert.True(Download("Data/resume.json").IsComplete);
+    Assert.Equal(content, Files.PersistentAssets.ReadAllBytes("Data/resume.json"));
+  }
+
+  [Fact]
+  public void A3_a_local_copy_with_the_wrong_hash_is_downloaded_again()
+  {
+    byte[] content = Encoding.UTF8.GetBytes("new");
+    ServeWithManifest("Data/stale.json", content);
+    string local = Files.PersistentAssets.RelativeToAbsolutePath("Data/stale.json");
+    Directory.CreateDirectory(Path.GetDirectoryName(local));
+    File.WriteAllText(local, "old");
+
+    Assert.True(Download("Data/stale.json").IsComplete);
+    Assert.Equal("new", File.ReadAllText(local));
+  }
+
+  [Fact]
+  public void A3_a_missing_file_and_no_server_fail_with_their_reasons()
+  {
+    ServeWithManifest("Data/there.json", new byte[] { 1 });
+    Assert.Equal(eFailReason.INVALID_RESPONSE, Download("Data/missing.json").FailReason);
+
+    m_Listener.Stop();
+    // With no answer the response code is 0 and progress never reaches 1: the request times out.
+    AssetDownloadRequest request = AssetDownloadRequest.CreateRequest("Data/there.json");
+    request.TimeoutDuration = 1;
+    request.StartDownload();
+    RunUntil(() => !request.keepWaiting);
+    Assert.Equal(eFailReason.TIME_OUT, request.FailReason);
+    Assert.False(Files.PersistentAssets.Exists("Data/there.json"));
+  }
+
+  [Fact]
+  public void A4_a_texture_request_reads_the_downloaded_image()
+  {
+    byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAYAAAC56t6BAAAAEklEQVR4nGNgYGD4z8DAwMAAAAkIAQHL0vH6AAAAAElFTkSuQmCC");
+    ServeWithManifest("Art/pony.png", png);
+
+    var request = (TextureDownloadRequest)Download("Art/pony.png");
+
+    Texture2D texture = request.GetRequestContents();
+    Assert.Equal(2, texture.width);
+    Assert.Equal(3, texture.height);
+  }
+
+  [Fact]
+  public void A8_urls_carry_version_and_platform_bundle_folder()
+  {
+    Assert.Equal($"https://127.0.0.1/{Application.version}/dev/Data/a.json", AssetLocator.GetRemoteUri("Data/a.json"));
+    Assert.Equal("Bundles/Android/zone.unity3d", AssetDownloadRequest.CreateRequest("zone.unity3d").RelativePath);
+    Assert.IsType<TextDownloadRequest>(AssetDownloadRequest.CreateRequest("x.json"));
+  }
+
+  [Fact]
+  public void A9_file_hashes_are_lowercase_hex_and_empty_for_a_missing_file()
+  {
+    string file = Path.Combine(DataDir, "hash.txt");
+    File.WriteAllText(file, "abc");
+    Assert.Equal("900150983cd24fb0d6963f7d28e17f72", CryptographyHelper.MD5(file));
+    Assert.Equal(string.Empty, CryptographyHelper.SHA256(Path.Combine(DataDir, "none")));
+  }
+}
