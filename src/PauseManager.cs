@@ -4,4 +4,14 @@
 public class PauseManager : SingletonComponent<PauseManager>
 {
   public bool IsPaused { get; private set; }
+
+  public void Pause()
+  {
+    IsPaused = true;
+  }
+
+  public void Resume()
+  {
+    IsPaused = false;
+  }
 }
