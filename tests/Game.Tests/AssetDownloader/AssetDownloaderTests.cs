@@ -157,6 +157,20 @@ public class AssetDownloaderTests : GameTest
   }
 
   [Fact]
+  public void A7_a_downloaded_bundle_is_loaded_once_and_found_by_an_async_load()
+  {
+    ServeWithManifest("Bundles/Android/zone.unity3d", new byte[] { 7, 7 });
+
+    var request = (BundleDownloadRequest)Download("zone.unity3d");
+
+    AssetBundle bundle = request.GetRequestContents();
+    Assert.NotNull(bundle);
+    var load = new AsyncBundleLoadRequest(request.RelativePath);
+    Assert.False(load.keepWaiting);
+    Assert.Same(bundle, load.Get());
+  }
+
+  [Fact]
   public void A8_urls_carry_version_and_platform_bundle_folder()
   {
     Assert.Equal($"https://127.0.0.1/{Application.version}/dev/Data/a.json", AssetLocator.GetRemoteUri("Data/a.json"));
