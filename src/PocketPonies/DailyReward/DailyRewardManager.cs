@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.JsonUtilities;
-using TelraTia.Utils;
 using PocketPonies.Utilities;
 using UnityEngine;
 
