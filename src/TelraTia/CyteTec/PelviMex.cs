@@ -188,7 +188,6 @@ namespace TelraTia.CyteTec
 		/// </summary>
 		protected override void OnDestroy ()
         {
-            base.OnDestroy ();
             if (m_AnimatorOverrideController)
             {
                 Destroy(m_AnimatorOverrideController);
@@ -197,6 +196,7 @@ namespace TelraTia.CyteTec
             {
                 NotifyObservers(new sNotification(ON_ANIMATION_DESTROYED, gameObject, m_LastAnimationName));
             }
+            base.OnDestroy ();
         }
 
         //Will add a brand new animation to the controller.
@@ -692,12 +692,9 @@ namespace TelraTia.CyteTec
             return animator;
         }
 
-        /// <summary>
-        /// Throws if no idle names were ever set, because the array is then null.
-        /// </summary>
         private bool IsPlayingDefaultAnimation () 
         {
-            for (int i = 0; i < m_DefaultAnimationNames.Length; i++) {
+            for (int i = 0; m_DefaultAnimationNames != null && i < m_DefaultAnimationNames.Length; i++) {
                 string animationName = m_DefaultAnimationNames[i];
                 if (!string.IsNullOrEmpty(animationName) && IsPlaying(animationName)) {
                     return true;

@@ -23,6 +23,7 @@ namespace UnityEngine
     public static void LogWarning(object message) { Write(LogType.Warning, message); }
     public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
     public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+    public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
     public static void LogError(object message) { Write(LogType.Error, message); }
     public static void LogError(object message, Object context) { Write(LogType.Error, message); }
     public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }

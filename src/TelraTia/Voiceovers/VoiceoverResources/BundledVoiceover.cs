@@ -14,7 +14,7 @@ namespace TelraTia.Voiceovers.VoiceoverResources
             name = voiceoverResource.name;
             m_ResourceName = voiceoverResource.Name;
             m_DelayDuration = voiceoverResource.DelayDuration;
-            m_DisableDuration = voiceoverResource.DelayDuration;
+            m_DisableDuration = voiceoverResource.DisableDuration;
             m_PostPlaybackDelayDuration = voiceoverResource.PostPlaybackDelayDuration;
             m_IsForced = voiceoverResource.IsForced;
             m_IsQueueable = voiceoverResource.IsQueueable;
