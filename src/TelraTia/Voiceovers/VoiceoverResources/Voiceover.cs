@@ -3,8 +3,8 @@ using UnityEngine;
 namespace TelraTia.Voiceovers.VoiceoverResources
 {
     /// <summary>
-    /// A voice-over resource with its clip: its own clip, a localised one, and the clip name that
-    /// subclasses use to find it elsewhere.
+    /// A voice-over resource with its clip: its own clip, a localised one, and the name of the clip
+    /// for finding it elsewhere.
     /// </summary>
     public class Voiceover : VoiceoverResource
     {
@@ -33,11 +33,16 @@ namespace TelraTia.Voiceovers.VoiceoverResources
 
         #region Methods
         /// <summary>
-        /// A localised voice-over plays its localised clip when it has one; otherwise its own clip.
+        /// The voice-over's own clip. The clip name, by which subclasses look the clip up elsewhere,
+        /// is the object's name unless one was set.
         /// </summary>
         protected virtual AudioClip GetAudioClip()
         {
-            return m_IsLocalized && m_LocalizedAudioClip != null ? m_LocalizedAudioClip : m_AudioClip;
+            if (string.IsNullOrEmpty(m_AudioClipName))
+            {
+                m_AudioClipName = name;
+            }
+            return m_AudioClip;
         }
         #endregion
     }
