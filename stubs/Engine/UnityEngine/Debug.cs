@@ -13,7 +13,7 @@ namespace UnityEngine
     static void Write(LogType type, object message, string stackTrace = "")
     {
       string text = message == null ? "Null" : message.ToString();
-      Console.Error.WriteLine("[" + type + "] " + text.Replace("\n", " | "));
+      Console.Error.WriteLine("[" + type + "] " + text.Replace("\n", " | ") + (stackTrace.Length > 0 ? " | " + stackTrace.Trim().Replace("\n", " | ") : ""));
       Application.RaiseLog(text, stackTrace, type);
     }
 
@@ -23,7 +23,7 @@ namespace UnityEngine
     public static void LogWarning(object message) { Write(LogType.Warning, message); }
     public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
     public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-    public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+    public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarningFormat(format, args); }
     public static void LogError(object message) { Write(LogType.Error, message); }
     public static void LogError(object message, Object context) { Write(LogType.Error, message); }
     public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's sprite: a quad whose material shows one sprite of an atlas, by name.
+/// </summary>
+[RequireComponent(typeof(MeshRenderer))]
+public class AlriLix : MonoBehaviour
+{
+  [SerializeField]
+  private string m_SpriteName;
+
+  private MeshRenderer m_MeshRenderer;
+
+  /// <summary>
+  /// The screen height the art was made for, at scale 1.
+  /// </summary>
+  private const float REFERENCE_SCREEN_HEIGHT = 1920.0f;
+
+  /// <summary>
+  /// The screen's size against the art's; atlases (TorriDex) pick their resolution by it.
+  /// </summary>
+  public static float ScreenScale { get { return Screen.height / REFERENCE_SCREEN_HEIGHT; } }
+
+  public string SpriteName { get { return m_SpriteName; } }
+
+  public MeshRenderer MeshRenderer
+  {
+    get
+    {
+      if (m_MeshRenderer == null)
+      {
+        m_MeshRenderer = GetComponent<MeshRenderer>();
+      }
+      return m_MeshRenderer;
+    }
+  }
+
+  /// <summary>
+  /// The sprite's tint, held by its material.
+  /// </summary>
+  public Color color
+  {
+    get { return MeshRenderer.material.color; }
+    set { MeshRenderer.material.color = value; }
+  }
+
+  public void SwitchSprite(string spriteName)
+  {
+    m_SpriteName = spriteName;
+  }
+}
