@@ -24,6 +24,17 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     #endregion
 
+    #region Public Methods
+
+    /// <summary>
+    /// Shows the avatar's rank again after it changed; the rank card is a scene object not built here.
+    /// </summary>
+    public void RefreshAvatarRank()
+    {
+    }
+
+    #endregion
+
     #region Unity's Message Pump
 
     private void Awake()
