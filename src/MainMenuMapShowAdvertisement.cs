@@ -1,4 +1,4 @@
-using Landano.Advertisements;
+using Budge.Advertisements;
 using System.Collections.Generic;
 
 /*

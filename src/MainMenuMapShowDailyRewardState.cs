@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PocketPonies.Utilities;
 
 /*
  * The first time daily reward popup state.

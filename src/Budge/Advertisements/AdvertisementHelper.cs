@@ -7,6 +7,20 @@ namespace Budge.Advertisements
   /// </summary>
   public static class AdvertisementHelper
   {
+    /// <summary>
+    /// Raised when an interstitial request ends (here at once: no advertisement is shown).
+    /// </summary>
+    public static event System.Action OnAdResult;
+
+    public static void ShowInterstitial(string location, float delay = 0f, string extra = null)
+    {
+      Debug.Log("Interstitial requested at " + location + " (no advertisements here)");
+      if (OnAdResult != null)
+      {
+        OnAdResult();
+      }
+    }
+
     public static bool CanShowAdvertisement(string location)
     {
       return false;

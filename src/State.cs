@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// A state of a Context: begun and ended by its context, updated each frame while current; it sets
+/// m_IsDone when the context may move on to GetNextStateId.
+/// </summary>
+public class State : MonoBehaviour
+{
+  #region Protected_Attributes
+  protected Context m_CurrentContext;
+  protected bool m_IsDone;
+  #endregion
+
+  #region Public_Properties
+  public string StateId { get; set; }
+
+  public bool IsDone { get { return m_IsDone; } }
+  #endregion
+
+  #region Public_Methods
+  public virtual void AssignContext(Context context)
+  {
+    m_CurrentContext = context;
+  }
+
+  public virtual void OnBegin()
+  {
+    m_IsDone = false;
+  }
+
+  public virtual void OnEnd()
+  {
+  }
+
+  public virtual void UpdateState()
+  {
+  }
+
+  public virtual string GetNextStateId()
+  {
+    return null;
+  }
+  #endregion
+}
