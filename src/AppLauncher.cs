@@ -1,3 +1,4 @@
+using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,8 @@ public class AppLauncher : MonoBehaviour
     IsNewGame = SaveManager.Instance.IsInitialLaunch;
     // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
     Singleton<AvatarProgression>.PrewarmInstance();
+    // Syncs the downloaded assets with the server's manifest (the disk copies when it does not answer).
+    ManifestManager.InitializeManifest();
     FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();
     FlowManager.Instance.OverlayPrefab = Resources.Load<GameObject>(OVERLAY_PREFAB_PATH);
     FlowManager.Instance.Launch(FLOW_PATH, IsNewGame ? NEW_GAME_VIEW : SAVED_GAME_VIEW);

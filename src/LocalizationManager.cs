@@ -8,6 +8,7 @@ using UnityEngine;
 public class LocalizationManager : SingletonComponent<LocalizationManager>
 {
   private const string STRINGS_PATH = "Localization/English";
+  private const string LANGUAGE_CODE = "en";
 
   private Dictionary<string, string> m_Strings = new Dictionary<string, string>();
 
@@ -20,6 +21,14 @@ public class LocalizationManager : SingletonComponent<LocalizationManager>
     {
       m_Strings = JsonConvert.DeserializeObject<Dictionary<string, string>>(strings.text);
     }
+  }
+
+  /// <summary>
+  /// The code of the language the strings are in.
+  /// </summary>
+  public string Language
+  {
+    get { return LANGUAGE_CODE; }
   }
 
   public string GetLocalizedString(string key)

@@ -98,7 +98,8 @@ namespace TelraTia.AssetDownloader
 		}
 
 		/// <summary>
-		/// Cancels every request; with deleteFiles their partial downloads are removed too.
+		/// Cancels every request still unfinished (aborting a finished one would fail it and delete
+		/// its file); with deleteFiles their partial downloads are removed too.
 		/// </summary>
 		public void AbortAllRequests(bool deleteFiles)
 		{
@@ -107,7 +108,7 @@ namespace TelraTia.AssetDownloader
 			m_BulkRequests.Clear();
 			foreach (IAssetRequest request in requests)
 			{
-				if (request.AbortRequest(this) && deleteFiles && !string.IsNullOrEmpty(request.RelativePath))
+				if (!request.IsComplete && request.AbortRequest(this) && deleteFiles && !string.IsNullOrEmpty(request.RelativePath))
 				{
 					Files.PersistentAssets.Delete(System.IO.Path.Combine(TEMP_DIRECTORY, request.RelativePath));
 				}

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using TelraTia.AssetDownloader;
 using TelraTia.AssetDownloader.FileIO;
@@ -17,47 +15,10 @@ using Xunit;
 /// </summary>
 public class AssetDownloaderTests : GameTest
 {
-  readonly Dictionary<string, byte[]> m_Served = new Dictionary<string, byte[]>();
-  readonly HttpListener m_Listener = new HttpListener();
+  readonly AssetServer m_Server = new AssetServer();
+  Dictionary<string, byte[]> m_Served { get { return m_Server.Served; } }
 
-  public AssetDownloaderTests()
-  {
-    int port = FreePort();
-    m_Listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-    m_Listener.Start();
-    m_Listener.BeginGetContext(Serve, null);
-    Environment.SetEnvironmentVariable("GAME_REMOTE_ORIGIN", $"http://127.0.0.1:{port}");
-  }
-
-  static int FreePort()
-  {
-    var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-    l.Start();
-    int port = ((IPEndPoint)l.LocalEndpoint).Port;
-    l.Stop();
-    return port;
-  }
-
-  static string Md5(byte[] data) { return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant(); }
-
-  void Serve(IAsyncResult result)
-  {
-    if (!m_Listener.IsListening) return;
-    HttpListenerContext context = m_Listener.EndGetContext(result);
-    m_Listener.BeginGetContext(Serve, null);
-    string path = context.Request.Url.AbsolutePath.Substring($"/{Application.version}/dev/".Length);
-    if (!m_Served.TryGetValue(path, out byte[] body)) { context.Response.StatusCode = 404; context.Response.Close(); return; }
-    context.Response.AddHeader("ETag", "\"" + Md5(body) + "\"");
-    string range = context.Request.Headers["Range"];
-    if (range != null)
-    {
-      body = body.Skip(int.Parse(range.Substring(6).TrimEnd('-'))).ToArray();
-      context.Response.StatusCode = 206;
-    }
-    context.Response.ContentLength64 = body.Length;
-    if (context.Request.HttpMethod != "HEAD") context.Response.OutputStream.Write(body, 0, body.Length);
-    context.Response.Close();
-  }
+  static string Md5(byte[] data) { return AssetServer.Md5(data); }
 
   void ServeWithManifest(string path, byte[] content, string hash = null)
   {
@@ -67,11 +28,7 @@ public class AssetDownloaderTests : GameTest
     RunUntil(() => !ManifestManager.IsInitializing);
   }
 
-  static void RunUntil(Func<bool> done)
-  {
-    DateTime end = DateTime.Now.AddSeconds(10);
-    while (!done() && DateTime.Now < end) { Frames(1); System.Threading.Thread.Sleep(2); }
-  }
+  static void RunUntil(Func<bool> done) { AssetServer.RunUntil(done); }
 
   static AssetDownloadRequest Download(string path)
   {
@@ -82,8 +39,7 @@ public class AssetDownloaderTests : GameTest
 
   public override void Dispose()
   {
-    m_Listener.Stop();
-    Environment.SetEnvironmentVariable("GAME_REMOTE_ORIGIN", null);
+    m_Server.Dispose();
     base.Dispose();
   }
 
@@ -133,7 +89,7 @@ public class AssetDownloaderTests : GameTest
     ServeWithManifest("Data/there.json", new byte[] { 1 });
     Assert.Equal(eFailReason.INVALID_RESPONSE, Download("Data/missing.json").FailReason);
 
-    m_Listener.Stop();
+    m_Server.Stop();
     // With no answer the response code is 0 and progress never reaches 1: the request times out.
     AssetDownloadRequest request = AssetDownloadRequest.CreateRequest("Data/there.json");
     request.TimeoutDuration = 1;

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using TelraTia.AssetDownloader.FileIO;
+using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
 namespace TelraTia.AssetDownloader.AssetBundles
@@ -10,6 +12,14 @@ namespace TelraTia.AssetDownloader.AssetBundles
 	public static class AssetBundleCollection
 	{
 		private static readonly Dictionary<string, LoadedBundle> m_LoadedBundles = new Dictionary<string, LoadedBundle>();
+
+		/// <summary>
+		/// The bundles the local manifest lists as on disk.
+		/// </summary>
+		public static IList<string> DownloadedBundles
+		{
+			get { return ManifestManager.LocalManifest.Where(path => AssetLocator.IsBundle(path) && ManifestManager.LocalManifest[path].Exists).ToList(); }
+		}
 
 		public static void Add(string relativePath, AssetBundle bundle)
 		{
@@ -39,6 +49,16 @@ namespace TelraTia.AssetDownloader.AssetBundles
 				loadedBundle = GetLoadedBundle(relativePath);
 			}
 			return loadedBundle != null ? loadedBundle.Bundle : null;
+		}
+
+		public static void Unload(string relativePath, bool unloadAllLoadedObjects)
+		{
+			LoadedBundle loadedBundle = GetLoadedBundle(relativePath);
+			if (loadedBundle != null)
+			{
+				loadedBundle.Bundle.Unload(unloadAllLoadedObjects);
+				m_LoadedBundles.Remove(relativePath);
+			}
 		}
 	}
 }

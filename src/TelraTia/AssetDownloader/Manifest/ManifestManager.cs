@@ -258,15 +258,12 @@ namespace TelraTia.AssetDownloader.Manifest
 			// flag, calling this again reloads both manifests.
 			if (!m_IsInitializing)
 			{
-				InitializeServerManifest();
-				// The local manifest is loaded right after the server check is started, not after
-				// it finishes; with no internet the server manifest is already loaded when this
-				// line runs.
-				InitializeLocalDiskManifest();
-				// Set after the server step starts, so a synchronous LoadManifest inside it has
-				// already set this false; the line then sets it back to true while IsInitialized
-				// is also true.
+				// Set before the server step starts, so a synchronous LoadManifest inside it (no
+				// internet) clears it; the local manifest is loaded first, so it is there when
+				// LoadManifest marks the manifests initialized.
 				m_IsInitializing = true;
+				InitializeLocalDiskManifest();
+				InitializeServerManifest();
 				InitializeDebugWindow();
 			}
 		}
@@ -349,9 +346,9 @@ namespace TelraTia.AssetDownloader.Manifest
 					LocalManifestData localData = m_LocalManifest[path];
 
 					// A file is outdated if it is neither on disk nor downloading, or if its hash
-					// differs from the server's. A path missing from the server manifest gives
-					// null serverData.
-					if ((!localData.Exists && !localData.Downloading) || !localData.Hash.Equals(serverData.Hash))
+					// differs from the server's. A path missing from the server manifest cannot be
+					// downloaded, so it is not listed.
+					if (serverData != null && ((!localData.Exists && !localData.Downloading) || !localData.Hash.Equals(serverData.Hash)))
 					{
 						outdatedFiles.Add(path);
 					}
@@ -453,6 +450,12 @@ namespace TelraTia.AssetDownloader.Manifest
 			{
 				LogManifestIssue(eManifestErrors.SERVER_MANIFEST_MISSING);
 				Log(MANIFEST_SERVER_MISSING);
+			}
+
+			// With the server answering, the files the local manifest has out of date are fetched.
+			if (!localOnly)
+			{
+				UpdateAllOutdated();
 			}
 		}
 

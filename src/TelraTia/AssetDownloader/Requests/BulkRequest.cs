@@ -257,7 +257,7 @@ namespace TelraTia.AssetDownloader.Requests
 
 		/// <summary>
 		/// State is reset before starting, so a resend redoes every child. Cached entries were
-		/// counted at enqueue time, and that count is cleared here too.
+		/// counted at enqueue time; that count is cleared here and each entry is counted again below.
 		/// </summary>
 		protected override IEnumerator Send()
 		{
@@ -286,8 +286,8 @@ namespace TelraTia.AssetDownloader.Requests
 					m_ActiveRequest.IsChild = true;
 				}
 
-				// A child that is already complete is not counted again, but it still raises the
-				// child-succeeded event below.
+				// A child that is already complete is not downloaded again, but it is counted and
+				// raises the child-succeeded event below.
 				if (!m_ActiveRequest.IsComplete)
 				{
 					m_ActiveRequest.OnProgressUpdated += OnRequestProgressUpdated;
@@ -295,19 +295,19 @@ namespace TelraTia.AssetDownloader.Requests
 
 					yield return m_ActiveRequest.StartDownload();
 
-					// With abort off, a failed child falls through, is counted as completed and is
-					// reported as succeeded.
+					// With abort off, a failed child falls through and is counted as completed,
+					// but it is not reported as succeeded.
 					if (m_ActiveRequest.Failed && m_AbortOnFail)
 					{
 						m_FailReason = m_ActiveRequest.FailReason;
 						m_IsDownloading = false;
 						break;
 					}
-
-					m_RequestsCompleted++;
 				}
 
-				if (m_ChildRequestSucceeded != null)
+				m_RequestsCompleted++;
+
+				if (m_ChildRequestSucceeded != null && !m_ActiveRequest.Failed)
 				{
 					m_ChildRequestSucceeded((AssetDownloadRequest)m_ActiveRequest);
 				}

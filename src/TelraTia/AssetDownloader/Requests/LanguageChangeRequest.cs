@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using TelraTia.AssetDownloader.AssetBundles;
-using TelraTia.AssetDownloader.FileIO.Files;
+using static TelraTia.AssetDownloader.FileIO.Files;
 
 namespace TelraTia.AssetDownloader.Requests
 {
@@ -93,6 +93,7 @@ namespace TelraTia.AssetDownloader.Requests
             // complete callbacks still fire.
             if( IsComplete )
             {
+                m_HasStarted = true;
                 OnSuccess();
                 OnComplete();
             }
@@ -101,13 +102,16 @@ namespace TelraTia.AssetDownloader.Requests
                 int contentSize = 0;
                 // Sizes from requests that fail are not counted, so the size check can
                 // underestimate what is needed.
-                yield return RequestContentLength( ( success, size ) =>
+                foreach( string relativePath in this )
                 {
-                    if( success )
+                    yield return RequestFactory.CreateRequest( relativePath ).RequestContentLength( ( success, size ) =>
                     {
-                        contentSize += size;
-                    }
-                } );
+                        if( success )
+                        {
+                            contentSize += size;
+                        }
+                    } );
+                }
 
                 // From here the value is never negative, so the wait loop below exits right away.
                 m_SizeInMegabytes = Utils.ConvertBytesToMegabytes( contentSize );

@@ -1,5 +1,5 @@
 using System.IO;
-using TelraTia.AssetDownloader.FileIO.Files;
+using static TelraTia.AssetDownloader.FileIO.Files;
 
 namespace TelraTia.AssetDownloader.Requests
 {
@@ -53,9 +53,10 @@ namespace TelraTia.AssetDownloader.Requests
 
         protected override void OnSuccess()
         {
-            // Reads both the new and the current manifest before anything is changed on disk.
-            m_NewManifest = ManifestEntry.LoadFromDisk( RelativePath + NEW_MANIFEST_PERSISTENT_POSTFIX );
+            // Reads both the new and the current manifest before anything is changed on disk. A
+            // cache hit downloads no "__NEW" file: the current manifest is then the new one.
             m_CurrentManifest = ManifestEntry.LoadFromDisk( RelativePath );
+            m_NewManifest = ManifestEntry.LoadFromDisk( RelativePath + NEW_MANIFEST_PERSISTENT_POSTFIX ) ?? m_CurrentManifest;
 
             if( m_NewManifest == null )
             {
