@@ -26,7 +26,18 @@ public class UIButton : MonoBehaviour
   [SerializeField]
   private string m_SpriteDisableName;
 
+  [SerializeField]
+  private bool m_SwallowsTouches;
+
   public event UIButtonResponse ButtonFiredResponse;
+
+  /// <summary>
+  /// Whether a touch on the button is kept from what lies under it.
+  /// </summary>
+  public void SetSwallowsTouches(bool swallowsTouches)
+  {
+    m_SwallowsTouches = swallowsTouches;
+  }
 
   public virtual void SetEnabled(bool isEnabled)
   {

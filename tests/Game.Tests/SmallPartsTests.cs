@@ -58,4 +58,28 @@ public class SmallPartsTests : GameTest
     DevDebugButton button = new GameObject("Debug").AddComponent<DevDebugButton>();
     Assert.False(button.gameObject.activeSelf);
   }
+
+  [Fact]
+  public void FtuxBubbleShowsItsTextOnStartAndItsSkipButtonCallsBackThenHides()
+  {
+    VisualFtuxBubble bubble = new GameObject("Bubble").AddComponent<VisualFtuxBubble>();
+    BoundedText text = new GameObject("Text").AddComponent<BoundedText>();
+    UIButton skip = new GameObject("Skip").AddComponent<UIButton>();
+    bubble.Set("m_BoundedText", text).Set("m_SkipButton", skip);
+    int fired = 0;
+    bubble.Initialize(() => fired++);
+
+    bubble.SetText("Tap the pony!");
+    Assert.Equal("", text.GetComponent<TextMesh>().text);
+    Assert.False(skip.gameObject.activeSelf);
+    bubble.StartText(false);
+    Assert.Equal("Tap the pony!", text.GetComponent<TextMesh>().text);
+    Assert.True(skip.gameObject.activeSelf);
+
+    skip.OnButtonFire();
+    Assert.Equal(1, fired);
+    Assert.False(skip.gameObject.activeSelf);
+    bubble.StartText(true);
+    Assert.False(skip.gameObject.activeSelf);
+  }
 }
