@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using PocketPonies.Challenge;
 using PocketPonies.Challenge.GamePieces;
+using PocketPonies.Overworld;
 using TelraTia.JsonUtilities;
 using UnityEngine;
 using Xunit;
@@ -102,5 +104,24 @@ public class ChallengeDataTests : GameTest
     for (int i = 0; i < 60; i++) Assert.Same(draws[i], eElementId.GetRandom());
     Assert.Equal(6, new HashSet<eElementId>(draws).Count);
     Assert.True(draws.TrueForAll(e => eElementId.PRIORITY_ORDER.Contains(e)));
+  }
+
+  [Fact] // the challenge a mission panel makes: a slot for each chosen pony (NONE: empty); a swap keeps the chosen pony first
+  public void ChallengeSlotsFollowTheSelection()
+  {
+    MissionDataManager.Instance.Clear();
+    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_2"), new List<string>(), new List<string>());
+    Assert.Equal("MISSION_2", challenge.MissionId);
+    Assert.Empty(challenge.PonySlots);
+    challenge.SelectedPonies = new List<string> { ePocketPonyId.APPLEJACK, ePocketPonyId.NONE };
+    PonySlot slot = challenge.PonySlots[0];
+    slot.SwapPony(ePocketPonyId.FLUTTERSHY);
+    Assert.Equal((string)ePocketPonyId.APPLEJACK, slot.OriginalPony);
+    Assert.Equal(new List<string> { ePocketPonyId.APPLEJACK, ePocketPonyId.FLUTTERSHY }, slot.PonyIds);
+    Assert.Equal((string)ePocketPonyId.NONE, challenge.PonySlots[1].OriginalPony);
+    Assert.Equal((string)ePocketPonyId.NONE, new PonySlot().OriginalPony);
+    challenge.SelectedPonies = new List<string> { ePocketPonyId.GABBY };
+    Assert.Equal(new List<string> { ePocketPonyId.GABBY }, challenge.PonySlots[0].PonyIds);
   }
 }

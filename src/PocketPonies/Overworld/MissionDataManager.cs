@@ -17,6 +17,14 @@ namespace PocketPonies.Overworld
 
         public IList<MissionData> MissionDatas { get { return m_MissionDatas.AsReadOnly(); } }
 
+        /// <summary>
+        /// The mission with that id, or null.
+        /// </summary>
+        public MissionData GetMissionData(string missionId)
+        {
+            return m_MissionDatas.Find(mission => mission.MissionId == missionId);
+        }
+
         protected override void Initialize()
         {
             base.Initialize();
