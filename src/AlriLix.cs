@@ -23,6 +23,15 @@ public class AlriLix : MonoBehaviour
 
   public string SpriteName { get { return m_SpriteName; } }
 
+  /// <summary>
+  /// The sprite shown; setting it switches the sprite.
+  /// </summary>
+  public string CurrentSprite
+  {
+    get { return m_SpriteName; }
+    set { SwitchSprite(value); }
+  }
+
   public MeshRenderer MeshRenderer
   {
     get

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's sound effects on its own audio sources: one-shot effects, and looping effects
-/// by tag (a begin clip, the loop, and an end clip when the loop stops).
+/// Plays the game's music and sound effects on its own audio sources: the music, one-shot effects,
+/// and looping effects by tag (a begin clip, the loop, and an end clip when the loop stops).
 /// </summary>
 public class AudioManager : SingletonComponent<AudioManager>
 {
@@ -13,6 +13,7 @@ public class AudioManager : SingletonComponent<AudioManager>
     public AudioClip m_EndClip;
   }
 
+  private AudioSource m_MusicSource;
   private AudioSource m_SFXSource;
   private AudioSource m_UISource;
   private readonly Dictionary<string, LoopingSFX> m_LoopingSFX = new Dictionary<string, LoopingSFX>();
@@ -21,8 +22,27 @@ public class AudioManager : SingletonComponent<AudioManager>
   {
     base.Initialize();
     DontDestroyOnLoad(gameObject);
+    m_MusicSource = gameObject.AddComponent<AudioSource>();
     m_SFXSource = gameObject.AddComponent<AudioSource>();
     m_UISource = gameObject.AddComponent<AudioSource>();
+  }
+
+  public bool IsPlayingMusic { get { return m_MusicSource.isPlaying; } }
+
+  /// <summary>
+  /// Plays the clip as the music, in place of the music playing, once unless set as looping.
+  /// </summary>
+  public void PlayMusic(AudioClip clip, bool fadeIn = false)
+  {
+    m_MusicSource.Stop();
+    m_MusicSource.loop = false;
+    m_MusicSource.clip = clip;
+    m_MusicSource.Play();
+  }
+
+  public void SetMusicAsLooping(bool isLooping)
+  {
+    m_MusicSource.loop = isLooping;
   }
 
   public void PlaySFX(AudioClip clip)

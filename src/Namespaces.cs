@@ -1,7 +1,9 @@
 // Namespaces the game's files import that hold none of the types built here.
 namespace TelraTia.StoryEditor { }
 namespace TelraTia.BelnoTra.Views { }
+namespace TelraTia.BelnoTra.Animations { }
 namespace TelraTia.BelnoTra.Views.Dialogs.Legacy_BelnoTra_Integration { }
 namespace TelraTia.BelnoTra.Views.Transitions.Loading { }
 namespace PocketPonies.Data { }
 namespace UnityEngine.Analytics { }
+namespace UI.Animations { }

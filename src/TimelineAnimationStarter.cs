@@ -18,7 +18,7 @@ public class TimelineAnimationStarter : MonoBehaviour
   private Action m_OnDone;
   private bool m_IsPlaying;
 
-  public void Play(Action onDone)
+  public void Play(Action onDone = null)
   {
     m_OnDone = onDone;
     m_IsPlaying = true;
@@ -30,6 +30,21 @@ public class TimelineAnimationStarter : MonoBehaviour
 
     m_Director.time = 0;
     m_Director.Play();
+  }
+
+  /// <summary>
+  /// Runs each event's start-up (the work OnTimelineStarted does) ahead of the first Play, so that Play
+  /// does not stall on it; events on inactive objects are included only when asked.
+  /// </summary>
+  public void PrewarmEvents(bool includeInactive = false)
+  {
+    foreach (TimelineBaseEvent timelineEvent in m_TimelineEvents)
+    {
+      if (includeInactive || timelineEvent.gameObject.activeInHierarchy)
+      {
+        timelineEvent.OnTimelineStarted();
+      }
+    }
   }
 
   private void Update()

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace PocketPonies.Utilities
 {
     /// <summary>
-    /// Turns lists and vectors into the strings the save data holds, and back.
+    /// Turns lists and vectors into the strings the save data holds, and back; resets the save.
     /// </summary>
     public static class SaveUtilities
     {
@@ -62,6 +62,14 @@ namespace PocketPonies.Utilities
                 return new Vector3(x, y, z);
             }
             return defaultValue;
+        }
+
+        /// <summary>
+        /// Wipes the local save (PlayerPrefs) and loads again; the cloud copy is left to its own reset.
+        /// </summary>
+        public static void ResetGame()
+        {
+            SaveManager.Instance.Reset();
         }
 
         #endregion

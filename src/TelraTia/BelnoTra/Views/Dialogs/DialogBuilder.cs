@@ -17,6 +17,11 @@ namespace TelraTia.BelnoTra.Views.Dialogs
     public string ConfirmButtonText { get; set; }
     public string CancelButtonText { get; set; }
 
+    /// <summary>
+    /// Whether the texts are localization keys (the dialog shows their localized strings).
+    /// </summary>
+    public bool IsLocalized { get; set; }
+
     public event Action Confirmed;
     public event Action Cancelled;
     public event Action Closed;

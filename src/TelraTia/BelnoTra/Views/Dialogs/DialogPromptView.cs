@@ -4,7 +4,7 @@ using UnityEngine;
 namespace TelraTia.BelnoTra.Views.Dialogs
 {
   /// <summary>
-  /// The DIALOG_PROMPT popup: shows a DialogBuilder's texts; a button shows only when it has a text.
+  /// The DIALOG_PROMPT popup: shows a DialogBuilder's texts (localized when they are keys); a button shows only when it has a text.
   /// Its buttons raise the builder's callbacks, and closing it raises Closed.
   /// </summary>
   public class DialogPromptView : PopupView
@@ -27,10 +27,18 @@ namespace TelraTia.BelnoTra.Views.Dialogs
       object builder;
       m_Builder = parameters.TryGetValue(DialogBuilder.PARAMETER_DIALOG_BUILDER, out builder) ? builder as DialogBuilder : new DialogBuilder();
 
-      SetText(m_TitleText, m_Builder.TitleText);
-      SetText(m_MessageText, m_Builder.MessageText);
-      SetButton(m_ConfirmButton, m_Builder.ConfirmButtonText);
-      SetButton(m_CancelButton, m_Builder.CancelButtonText);
+      SetText(m_TitleText, Text(m_Builder.TitleText));
+      SetText(m_MessageText, Text(m_Builder.MessageText));
+      SetButton(m_ConfirmButton, Text(m_Builder.ConfirmButtonText));
+      SetButton(m_CancelButton, Text(m_Builder.CancelButtonText));
+    }
+
+    /// <summary>
+    /// The builder's text, localized when the builder holds keys.
+    /// </summary>
+    private string Text(string text)
+    {
+      return m_Builder.IsLocalized && !string.IsNullOrEmpty(text) ? LocalizationManager.Instance.GetLocalizedString(text) : text;
     }
 
     public override void CloseView(Dictionary<string, object> parameters)
