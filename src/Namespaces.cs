@@ -7,3 +7,4 @@ namespace TelraTia.BelnoTra.Views.Transitions.Loading { }
 namespace PocketPonies.Data { }
 namespace UnityEngine.Analytics { }
 namespace UI.Animations { }
+namespace PocketPonies.UI { }
