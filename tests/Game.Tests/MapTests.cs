@@ -1,38 +1,270 @@
+using System.Collections.Generic;
+using PocketPonies.Discord;
+using PocketPonies.Overworld;
+using TelraTia.GUIControl;
+using TelraTia.Voiceovers.VoiceoverResources;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+/// <summary>The first screens: the main menu's character select and the map's arrival states and camera.</summary>
 public class MapTests : GameTest
 {
-  [Fact]
-  public void Map_runs_its_arrival_states_to_the_end_state()
+  static FlowManager Flow { get { return FlowManager.Instance; } }
+  static string Top { get { return Flow.CurrentView == null ? null : Flow.CurrentView.Key; } }
+
+  readonly List<string> m_Heard = new List<string>();
+
+  public MapTests()
   {
-    MainMenuMapState end = null;
-    System.Action<Scene, LoadSceneMode> wire = (scene, mode) =>
+    SaveManager.m_Loaded = false;
+    SceneManager.sceneLoaded += Wire;
+    GameEvents.Register(GameEvent.OnCharacterSelectViewOpened, this);
+    GameEvents.Register(GameEvent.OnCharacterSelected, this);
+  }
+
+  public override void Dispose()
+  {
+    SceneManager.sceneLoaded -= Wire;
+    GameEvents.Unregister(GameEvent.OnCharacterSelectViewOpened, this);
+    GameEvents.Unregister(GameEvent.OnCharacterSelected, this);
+    GameEvents.Unregister(GameEvent.OnDiscordChallengeFTUXVOFinished, this);
+    if (!Singleton<AvatarProgression>.IsInstanceNull) AvatarProgression.Instance.Clear();
+    if (!Singleton<DiscordEventProgression>.IsInstanceNull) DiscordEventProgression.Instance.Clear();
+    base.Dispose();
+  }
+
+  void OnCharacterSelectViewOpened(object sender, object[] args) { m_Heard.Add("OPENED"); }
+  void OnCharacterSelected(object sender, object[] args) { m_Heard.Add((string)args[0]); }
+  /// <summary>The voice-over handler's part: it keeps the callback for the end of the line.</summary>
+  void OnDiscordChallengeFTUXVOFinished(object sender, object[] args) { m_LineDone = (System.Action<VoiceoverResource>)args[0]; }
+  System.Action<VoiceoverResource> m_LineDone;
+
+  [Fact] // F1: a new game starts on the main menu, opened; a saved game starts on the map
+  public void Start_shows_the_main_menu_for_a_new_game_and_the_map_for_a_saved_one()
+  {
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => m_Heard.Contains("OPENED") && !Flow.IsBusy));
+    Assert.IsType<MainMenuView>(Flow.CurrentView);
+    Assert.Equal("MAIN_MENU", Top);
+
+    SaveManager.Instance.IsInitialLaunch = false;
+    PlayerPrefs.Save();
+    EngineLoop.Reset();
+    PlayerPrefs.Reload();
+    SaveManager.m_Loaded = false;
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
+    Assert.IsType<MapView>(Flow.CurrentView);
+  }
+
+  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it
+  public void Choosing_a_character_then_play_goes_to_the_character_confirmation()
+  {
+    Flow.Launch("XML/Flow", "MAIN_MENU", false);
+    Assert.True(Wiring.RunUntil(() => m_Heard.Contains("OPENED") && !Flow.IsBusy));
+    MainMenuView menu = (MainMenuView)Flow.CurrentView;
+    CharacterSelectScrollerController select = menu.GetComponentInChildren<CharacterSelectScrollerController>();
+    UIButton play = (UIButton)menu.Get("m_PlayButton");
+
+    play.OnButtonFire();
+    Frames(2);
+    Assert.Equal("MAIN_MENU", Top);
+
+    Object.FindObjectOfType<ChooseYourPonyToggle>().OnButtonFire();
+    Assert.Equal("YONA", select.SelectedCharacter);
+    Assert.False(TouchManager.Instance.IsHandlingTouches);
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
+    Assert.Equal("Yona_Animations(Clone)", ((Transform)select.Get("m_CharacterAnchor")).GetChild(0).name);
+
+    play.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => SceneManager.GetSceneByName("OverworldView").isLoaded));
+    Assert.Equal("GO_TO_CHARACTER_CONFIRMATION", Flow.LastUsedActionKey);
+    Assert.Equal(new[] { "OPENED", "YONA", "STOP" }, m_Heard);
+  }
+
+  [Fact] // F11: the map's states run in order; a state that opens a popup ends when the map regains focus
+  public void Map_runs_its_arrival_states_in_order_through_a_popup()
+  {
+    AvatarProgression.Instance.AddToRankProgression();
+    Flow.Launch("XML/Flow", MapView.NAME, false);
+    MainMenuMapContext context = null;
+    List<string> order = new List<string>();
+    System.Func<bool> ended = () =>
     {
-      if (scene.name != "MapView") return;
-      GameObject view = scene.GetRootGameObjects()[0];
-      GameObject map = new GameObject("Map");
-      map.transform.SetParent(view.transform);
-      MapCameraScrollController controller = map.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map.AddComponent<MeshRenderer>());
-      GameObject states = new GameObject("States");
-      states.transform.SetParent(view.transform);
-      MainMenuMapContext context = states.AddComponent<MainMenuMapContext>().Set("m_StartStateId", "SHOW_DETECTED_PROGRESSION_STATE");
-      AddState<MainMenuMapShowDetectedProgressionPopupState>(states, "SHOW_DETECTED_PROGRESSION_STATE", "SHOW_DAILY_REWARD_STATE");
-      AddState<MainMenuMapShowDailyRewardState>(states, "SHOW_DAILY_REWARD_STATE", "SHOW_FINAL_PAYOFF_STATE");
-      AddState<MainMenuMapShowFinalPayoffState>(states, "SHOW_FINAL_PAYOFF_STATE", "SHOW_ADVERTISEMENT_STATE");
-      AddState<MainMenuMapShowAdvertisement>(states, "SHOW_ADVERTISEMENT_STATE", "END_STATE");
-      end = AddState<MainMenuMapEndState>(states, "END_STATE", null);
-      view.GetComponent<MapView>().Set("m_MapContext", context).Set("m_MapController", controller);
+      context = context ?? Object.FindObjectOfType<MainMenuMapContext>();
+      State state = context == null ? null : (State)context.Get("m_CurrentState");
+      if (state != null && (order.Count == 0 || order[order.Count - 1] != state.StateId)) order.Add(state.StateId);
+      return state is MainMenuMapEndState;
     };
-    SceneManager.sceneLoaded += wire;
-    try
+
+    Assert.True(Wiring.RunUntil(() => Top == "DETECTED_PROGRESSION_POPUP" && !Flow.IsBusy));
+    Frames(10);
+    Assert.False(ended());
+    Flow.TriggerAction("CLOSE");
+    Assert.True(Wiring.RunUntil(ended, 60));
+    Assert.Equal(MapView.NAME, Top);
+    Assert.Equal(new[] { "SHOW_DETECTED_PROGRESSION_STATE", "SHOW_DAILY_REWARD_STATE", "SHOW_FINAL_PAYOFF_STATE",
+      "SHOW_DISCORD_CHALLENGE_ICON_FTUX_STATE", "SHOW_NEW_LOCATION_REVEAL_STATE", "SHOW_ADVERTISEMENT_STATE", "END_STATE" }, order);
+  }
+
+  [Fact] // F11: after the map tour, each unlocked location not yet revealed plays its reveal once, in map order
+  public void Location_reveal_state_reveals_the_unlocked_locations_once()
+  {
+    SaveManager.Instance.IsMapFTUXComplete = true;
+    SaveManager.Instance.UnlockedMapLocation = 1;
+    AvatarProgression.Instance.AddToRankProgression();
+    GameObject states = new GameObject("States");
+    MainMenuMapContext context = states.AddComponent<MainMenuMapContext>();
+    MainMenuMapShowNewLocationRevealState reveal = AddState<MainMenuMapShowNewLocationRevealState>(states, "SHOW_NEW_LOCATION_REVEAL_STATE", null);
+    for (int order = 0; order < 3; order++)
     {
-      FlowManager.Instance.Launch("XML/Flow", MapView.NAME, false);
-      Assert.True(Wiring.RunUntil(() => end != null && end.Equals(end.GetComponentInParent<MainMenuMapContext>().Get("m_CurrentState")), 60));
-      Assert.Equal(MapView.NAME, FlowManager.Instance.CurrentView.Key);
+      GameObject location = new GameObject("Location" + order);
+      reveal.AddTo("m_MapLocations", location.AddComponent<MainMenuMapLocation>().Set("m_MapOrder", order)
+        .Set("m_RequiredCompletedLevels", order).Set("m_RevealTimeline", Timeline(location, "Reveal")));
     }
-    finally { SceneManager.sceneLoaded -= wire; }
+
+    context.SetCurrentState("SHOW_NEW_LOCATION_REVEAL_STATE");
+    Assert.False(TouchManager.Instance.IsHandlingTouches);
+    Assert.True(Wiring.RunUntil(() => reveal.IsDone, 10));
+    Assert.Equal(2, SaveManager.Instance.UnlockedMapLocation);
+    Assert.False(((List<MainMenuMapLocation>)reveal.Get("m_MapLocations"))[1].TryStartReveal(null));
+  }
+
+  [Fact] // F11: during the Discord event the map circles the challenge icon while Discord says his line, once
+  public void Discord_challenge_icon_state_circles_the_icon_while_discord_speaks()
+  {
+    DiscordEventProgression.Instance.Set("m_IsEventStarted", true);
+    SaveManager.Instance.Hallway1FTUX = false;
+    var hints = (Dictionary<System.Type, List<Hint>>)HintManager.Instance.Get("m_Hints");
+    hints[typeof(CircleHint)] = new List<Hint> { new GameObject("Circle").AddComponent<CircleHint>() };
+    GameEvents.Register(GameEvent.OnDiscordChallengeFTUXVOFinished, this);
+    MapCameraScrollController camera = Map();
+    GameObject states = new GameObject("States");
+    MainMenuMapContext context = states.AddComponent<MainMenuMapContext>();
+    context.Initialize(new Dictionary<string, object> { { "DISCORD_CHALLENGE_ACTIVE", Vector3.zero }, { MainMenuMapContext.MAP_CONTROLLER_KEY, camera } });
+    State icon = AddState<MainMenuMapShowDiscordChallengeIconFTUXState>(states, "SHOW_DISCORD_CHALLENGE_ICON_FTUX_STATE", null);
+
+    context.SetCurrentState("SHOW_DISCORD_CHALLENGE_ICON_FTUX_STATE");
+    Assert.True(Wiring.RunUntil(() => m_LineDone != null, 90));
+    Assert.True(SaveManager.Instance.HasSeenDiscordChallengeIcon);
+    Assert.True(VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>().gameObject.activeSelf);
+    Frames(30);
+    Assert.False(icon.IsDone);
+    m_LineDone(null);
+    Assert.False(VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>(true).gameObject.activeSelf);
+    Assert.True(Wiring.RunUntil(() => icon.IsDone, 90));
+
+    icon.OnBegin();
+    Assert.True(icon.IsDone);
+  }
+
+  [Fact] // F12: drags move the camera against the finger inside the map's bounds; a release glides on and stops; auto-scroll ends on the clamped target
+  public void Map_camera_drags_within_bounds_glides_on_and_auto_scrolls()
+  {
+    MapCameraScrollController camera = Map().Set("m_ScrollSpeed", 3f).Set("m_ScrollVelocityDampeningFactor", 0.01f);
+    Transform view = CameraManager.Instance.MainCamera.transform;
+    float half = 10f - CameraManager.Instance.MainCamera.aspect * 5f;
+
+    camera.OnTouchBegan(Touch(0.5f));
+    camera.OnTouchMoved(Touch(0.4f));
+    Assert.True(view.position.x > 0f);
+    Assert.Equal(0f, view.position.y);
+    Frames(1);
+    camera.OnTouchMoved(Touch(0.3f));
+    float released = view.position.x;
+    Frames(1);
+    camera.OnTouchEnded(Touch(0.2f));
+    Frames(10);
+    float glided = view.position.x;
+    Assert.True(glided > released && glided < half);
+    Frames(5);
+    Assert.Equal(glided, view.position.x);
+
+    camera.OnTouchBegan(Touch(0.5f));
+    camera.OnTouchMoved(Touch(-10f));
+    Assert.Equal(half, view.position.x, 3);
+
+    bool arrived = false;
+    camera.AutoScrollTo(new Vector3(-100f, 50f, 0f), () => arrived = true);
+    Assert.True(Wiring.RunUntil(() => arrived, 10));
+    Assert.Equal(-half, view.position.x, 3);
+  }
+
+  /// <summary>A map 20 units wide and 10 high (the camera's view is 10 high) with its camera.</summary>
+  static MapCameraScrollController Map()
+  {
+    MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
+    map.bounds = new Bounds(Vector3.zero, new Vector3(20f, 10f, 0f));
+    MapCameraScrollController camera = map.gameObject.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map);
+    camera.Initialize();
+    return camera;
+  }
+
+  /// <summary>A touch at a fraction of the screen's width, halfway up.</summary>
+  static TouchEvent Touch(float x) { return new TouchEvent { position = new Vector2(x * Screen.width, Screen.height / 2f) }; }
+
+  /// <summary>What the scenes would hold, wired as the scene files would.</summary>
+  static void Wire(Scene scene, LoadSceneMode mode)
+  {
+    GameObject view = scene.GetRootGameObjects()[0];
+    if (scene.name == "MainMenuView") WireMainMenu(view);
+    if (scene.name == "MapView") WireMap(view);
+  }
+
+  static void WireMainMenu(GameObject view)
+  {
+    GameObject character = Child(view, "Character");
+    MainMenuCharacterTransition transition = Child(view, "Transition").AddComponent<MainMenuCharacterTransition>()
+      .Set("m_CharacterController", character.AddComponent<MainMenuCharacter>().Set("m_CharacterFlipper", character.AddComponent<Flipper>()))
+      .Set("m_CharacterName", Child(view, "Name")).Set("m_OnScreenAnchor", Child(view, "On").transform)
+      .Set("m_OffScreenAnchorStart", Child(view, "OffStart").transform).Set("m_OffScreenAnchorEnd", Child(view, "OffEnd").transform);
+    GameObject buttons = Child(view, "Buttons"), title = Child(view, "Title");
+    MeshRenderer glow = Child(view, "Glow").AddComponent<MeshRenderer>();
+    glow.sharedMaterial = new Material(Shader.Find("Standard"));
+    title.SetActive(false);
+    TextOutline outline = title.AddComponent<TextOutline>().Set("m_OutlineCamera", Child(title, "OutlineCamera").AddComponent<Camera>());
+    title.SetActive(true);
+    CharacterSelectScrollerController select = Child(view, "CharacterSelect").AddComponent<CharacterSelectScrollerController>()
+      .Set("m_SelectedAsset", Child(view, "Selected").transform).Set("m_CharacterAnchor", Child(character, "Anchor").transform)
+      .Set("m_NameLabel", Child(view, "NameLabel").AddComponent<LocalizedText>()).Set("m_CharacterTransition", transition)
+      .Set("m_Glow", glow).Set("m_PlayButtonBounce", Child(view, "PlayBounce").AddComponent<BouncyScale>())
+      .Set("m_PlayButtonRevealTimeline", Timeline(view, "PlayReveal"))
+      .Set("m_IphonesCharacterButtons", Child(view, "NarrowButtons")).Set("m_OtherResolutionsCharacterButtons", buttons);
+    Child(buttons, "Yona").AddComponent<ChooseYourPonyToggle>().Set("m_Character", (string)eOverworldPlayerId.YONA).AddTo("m_Listeners", select);
+    view.GetComponent<MainMenuView>().Set("m_CharacterSelectController", select).Set("m_PlayButton", Child(view, "Play").AddComponent<UIButton>())
+      .Set("m_Title", outline).Set("m_PlayButtonShine", Child(view, "Shine").AddComponent<RenderTextureMask>())
+      .Set("m_IntroTimeline", Timeline(view, "Intro"));
+  }
+
+  static void WireMap(GameObject view)
+  {
+    GameObject map = Child(view, "Map");
+    MapCameraScrollController controller = map.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map.AddComponent<MeshRenderer>());
+    GameObject states = Child(view, "States");
+    MainMenuMapContext context = states.AddComponent<MainMenuMapContext>().Set("m_StartStateId", "SHOW_DETECTED_PROGRESSION_STATE");
+    AddState<MainMenuMapShowDetectedProgressionPopupState>(states, "SHOW_DETECTED_PROGRESSION_STATE", "SHOW_DAILY_REWARD_STATE");
+    AddState<MainMenuMapShowDailyRewardState>(states, "SHOW_DAILY_REWARD_STATE", "SHOW_FINAL_PAYOFF_STATE");
+    AddState<MainMenuMapShowFinalPayoffState>(states, "SHOW_FINAL_PAYOFF_STATE", "SHOW_DISCORD_CHALLENGE_ICON_FTUX_STATE");
+    AddState<MainMenuMapShowDiscordChallengeIconFTUXState>(states, "SHOW_DISCORD_CHALLENGE_ICON_FTUX_STATE", "SHOW_NEW_LOCATION_REVEAL_STATE");
+    AddState<MainMenuMapShowNewLocationRevealState>(states, "SHOW_NEW_LOCATION_REVEAL_STATE", "SHOW_ADVERTISEMENT_STATE");
+    AddState<MainMenuMapShowAdvertisement>(states, "SHOW_ADVERTISEMENT_STATE", "END_STATE");
+    AddState<MainMenuMapEndState>(states, "END_STATE", null);
+    view.GetComponent<MapView>().Set("m_MapContext", context).Set("m_MapController", controller);
+  }
+
+  static GameObject Child(GameObject parent, string name)
+  {
+    GameObject child = new GameObject(name);
+    child.transform.SetParent(parent.transform);
+    return child;
+  }
+
+  static TimelineAnimationStarter Timeline(GameObject parent, string name)
+  {
+    GameObject timeline = Child(parent, name);
+    return timeline.AddComponent<TimelineAnimationStarter>().Set("m_Director", timeline.AddComponent<PlayableDirector>());
   }
 
   static T AddState<T>(GameObject states, string id, string next) where T : MainMenuMapState

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources (Unity engine): text data from Resources/<path>.{xml,json,txt,bytes}
-// beside the game assembly; a ScriptableObject from <path>.json; art as a blank placeholder; prefabs absent.
+// beside the game assembly; a ScriptableObject from <path>.json; art as a blank placeholder; prefabs from <path>.json
+// (Prefabs); an async load is done at the next frame.
 using System;
 using System.IO;
 using System.Linq;
@@ -70,10 +71,11 @@ namespace UnityEngine
 
     public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
     public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+    /// <summary>Done at the next frame, as Unity's (never within the frame it is asked in).</summary>
     public static ResourceRequest LoadAsync(string path, Type type)
     {
-      ResourceRequest request = new ResourceRequest { asset = Load(path, type) };
-      request.Complete();
+      ResourceRequest request = new ResourceRequest();
+      EngineLoop.AtNextFrame(() => { request.asset = Load(path, type); request.Complete(); });
       return request;
     }
 
