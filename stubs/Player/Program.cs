@@ -22,43 +22,58 @@ public static class Program
     {
       string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
       if (words.Length == 0) continue;
-      switch (words[0])
+      if (words[0] == "quit")
       {
-        case "frames":
-          EngineLoop.RunFrames(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1);
-          break;
-        case "action":
-          Dictionary<string, object> parameters = words.Skip(2).Select(w => w.Split(new[] { '=' }, 2))
-            .ToDictionary(kv => kv[0], kv => (object)(kv.Length > 1 ? kv[1] : ""));
-          Console.WriteLine("triggered: " + FlowManager.Instance.TriggerAction(words[1], parameters.Count > 0 ? parameters : null));
-          EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
-          break;
-        case "send":
-          GameObject target = GameObject.Find(words[1]);
-          if (target == null) Console.WriteLine("no object " + words[1]);
-          else if (words.Length > 3) target.SendMessage(words[2], words[3]);
-          else target.SendMessage(words[2]);
-          EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
-          break;
-        case "objects":
-          foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
-            PrintObject(go, 0);
-          break;
-        case "back":
-          Input.Press(KeyCode.Escape);
-          EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
-          break;
-        case "quit":
-          Quit();
-          return 0;
-        default:
-          Console.WriteLine("unknown command " + words[0]);
-          break;
+        Quit();
+        return 0;
+      }
+      try
+      {
+        Run(words);
+      }
+      catch (Exception e)
+      {
+        // The game's code threw while handling the command: logged as Unity logs it, and the player goes on.
+        Debug.LogException(e);
       }
       PrintTop();
     }
     Quit();
     return 0;
+  }
+
+  static void Run(string[] words)
+  {
+    switch (words[0])
+    {
+      case "frames":
+        EngineLoop.RunFrames(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1);
+        break;
+      case "action":
+        Dictionary<string, object> parameters = words.Skip(2).Select(w => w.Split(new[] { '=' }, 2))
+          .ToDictionary(kv => kv[0], kv => (object)(kv.Length > 1 ? kv[1] : ""));
+        Console.WriteLine("triggered: " + FlowManager.Instance.TriggerAction(words[1], parameters.Count > 0 ? parameters : null));
+        EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
+        break;
+      case "send":
+        GameObject target = GameObject.Find(words[1]);
+        if (target == null) Console.WriteLine("no object " + words[1]);
+        else if (words.Length > 3) target.SendMessage(words[2], words[3]);
+        else target.SendMessage(words[2]);
+        EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
+        break;
+      case "objects":
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+          PrintObject(go, 0);
+        break;
+      case "back":
+        Input.Press(KeyCode.Escape);
+        EngineLoop.RunFrames(FRAMES_AFTER_COMMAND);
+        break;
+      default:
+        Console.WriteLine("unknown command " + words[0]);
+        break;
+    }
   }
 
   static void PrintObject(GameObject go, int depth)
