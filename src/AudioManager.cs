@@ -30,12 +30,12 @@ public class AudioManager : SingletonComponent<AudioManager>
   public bool IsPlayingMusic { get { return m_MusicSource.isPlaying; } }
 
   /// <summary>
-  /// Plays the clip as the music, in place of the music playing, once unless set as looping.
+  /// Plays the clip as the music, in place of the music playing.
   /// </summary>
-  public void PlayMusic(AudioClip clip, bool fadeIn = false)
+  public void PlayMusic(AudioClip clip, bool isLooping = false)
   {
     m_MusicSource.Stop();
-    m_MusicSource.loop = false;
+    m_MusicSource.loop = isLooping;
     m_MusicSource.clip = clip;
     m_MusicSource.Play();
   }
