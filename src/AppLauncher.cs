@@ -1,3 +1,4 @@
+using PocketPonies.Overworld;
 using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
@@ -15,15 +16,15 @@ public class AppLauncher : MonoBehaviour
   private const string TOP_HUD_PREFAB_PATH = "Prefabs/HUD/TopHUD";
 
   /// <summary>
-  /// Whether this start is the player's first (no saved game).
+  /// Whether there is no saved game: no character has been chosen (the save data, cloud included, has none).
   /// </summary>
   public static bool IsNewGame { get; private set; } = true;
 
   private void Start()
   {
-    // SaveManager.Instance loads the save data; its initial-launch flag stays set until the
-    // detected-progression popup has been shown.
-    IsNewGame = SaveManager.Instance.IsInitialLaunch;
+    // SaveManager.Instance loads the save data. The initial-launch flag is not the test: on a new install
+    // it stays set while restored progress is offered by the map's detected-progression popup.
+    IsNewGame = SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, eOverworldPlayerId.NONE) == eOverworldPlayerId.NONE;
     // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
     Singleton<AvatarProgression>.PrewarmInstance();
     // Syncs the downloaded assets with the server's manifest (the disk copies when it does not answer).

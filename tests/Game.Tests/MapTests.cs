@@ -49,7 +49,7 @@ public class MapTests : GameTest
     Assert.IsType<MainMenuView>(Flow.CurrentView);
     Assert.Equal("MAIN_MENU", Top);
 
-    SaveManager.Instance.IsInitialLaunch = false;
+    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
     PlayerPrefs.Save();
     EngineLoop.Reset();
     PlayerPrefs.Reload();

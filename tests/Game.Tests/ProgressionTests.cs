@@ -47,7 +47,6 @@ public class ProgressionTests : GameTest
     avatar.Position = new Vector3(1, 2, 3);
     Assert.True(avatar.AddQuestItem(eQuestItem.NONE));
     Assert.False(avatar.AddQuestItem(eQuestItem.NONE));
-    SaveManager.Instance.IsInitialLaunch = false;
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_3").IsCompleted = true;
     Restart();

@@ -32,7 +32,7 @@ public class SaveManagerTests : GameTest
     Frames(2);
     Assert.True(AppLauncher.IsNewGame);
     Assert.True(SaveManager.m_Loaded);
-    SaveManager.Instance.IsInitialLaunch = false;
+    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
     Restart();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Frames(2);
