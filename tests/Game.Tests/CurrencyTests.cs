@@ -8,7 +8,6 @@ using Loc = PocketPonyCurrencyManager.eCurrencyLocation;
 
 public class CurrencyTests : GameTest
 {
-  public CurrencyTests() { SaveManager.m_Loaded = false; }
 
   static void StartGame()
   {
@@ -16,16 +15,8 @@ public class CurrencyTests : GameTest
     Frames(2);
   }
 
-  /// <summary>The app quits (flush as the Player does) and starts again on the same data folder.</summary>
-  static void Restart()
-  {
-    EngineLoop.SendToAll("OnApplicationQuit");
-    PlayerPrefs.Save();
-    EngineLoop.Reset();
-    PlayerPrefs.Reload();
-    SaveManager.m_Loaded = false;
-    StartGame();
-  }
+  /// <summary>The app quits and starts again on the same data folder.</summary>
+  static void RestartGame() { Restart(); StartGame(); }
 
   static string Shown(CurrencyUIController counter) { return counter.transform.Find("Display").GetComponent<TextMesh>().text; }
 
@@ -43,7 +34,7 @@ public class CurrencyTests : GameTest
     Assert.Equal(0, GemCurrencyManager.GetFundsAmount());
     Assert.Equal("1", TelraTia.Telemetry.EllaRix.UserProperties["SoftIAPCount"]);
     BitCurrencyManager.GiveFunds(Loc.DioramaReward, 40);
-    Restart();
+    RestartGame();
     Assert.Equal(40, BitCurrencyManager.GetFundsAmount());
     Assert.Equal("40", Shown(TopHUDController.Instance.BitUIController));
   }

@@ -1,13 +1,15 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty world with its own data folder, and runs frames as the Player does.
-/// The game's state is static (singletons), so the tests run one at a time.
+/// Each test starts from an empty world with its own data folder and no game singletons, and runs
+/// frames as the Player does. The game's state is static (singletons), so the tests run one at a time.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -20,9 +22,30 @@ public abstract class GameTest : IDisposable
     Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
     Application.ResetDataPath();
     PlayerPrefs.Reload();
+    ForgetSingletons();
   }
 
   protected static void Frames(int count) { EngineLoop.RunFrames(count); }
+
+  /// <summary>The app quits (flushing as the Player does) and its process ends: a new start finds only the saved data.</summary>
+  protected static void Restart(Action whileStopped = null)
+  {
+    EngineLoop.SendToAll("OnApplicationQuit");
+    whileStopped?.Invoke();
+    PlayerPrefs.Save();
+    EngineLoop.Reset();
+    PlayerPrefs.Reload();
+    ForgetSingletons();
+  }
+
+  /// <summary>Drops the plain singletons (Singleton&lt;T&gt;), the game event listeners and SaveManager's loaded flag, as a new process would have them.</summary>
+  static void ForgetSingletons()
+  {
+    SaveManager.m_Loaded = false;
+    ((System.Collections.IDictionary)typeof(GameEvents).GetField("s_Listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+    foreach (Type type in typeof(AppLauncher).Assembly.GetTypes().Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>)))
+      type.BaseType.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+  }
 
   public virtual void Dispose()
   {

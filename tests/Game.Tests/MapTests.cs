@@ -18,7 +18,6 @@ public class MapTests : GameTest
 
   public MapTests()
   {
-    SaveManager.m_Loaded = false;
     SceneManager.sceneLoaded += Wire;
     GameEvents.Register(GameEvent.OnCharacterSelectViewOpened, this);
     GameEvents.Register(GameEvent.OnCharacterSelected, this);
@@ -50,10 +49,7 @@ public class MapTests : GameTest
     Assert.Equal("MAIN_MENU", Top);
 
     SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
-    PlayerPrefs.Save();
-    EngineLoop.Reset();
-    PlayerPrefs.Reload();
-    SaveManager.m_Loaded = false;
+    Restart();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
     Assert.IsType<MapView>(Flow.CurrentView);

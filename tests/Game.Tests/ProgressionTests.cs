@@ -10,28 +10,9 @@ public class ProgressionTests : GameTest
 {
   static readonly DateTime T0 = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Local);
 
-  public ProgressionTests() { SaveManager.m_Loaded = false; ClearManagers(); TimeUtilities.CurrentTime = T0; }
+  public ProgressionTests() { TimeUtilities.CurrentTime = T0; }
 
-  public override void Dispose() { ClearManagers(); typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); base.Dispose(); }
-
-  static void ClearManagers()
-  {
-    if (!Singleton<AvatarProgression>.IsInstanceNull) AvatarProgression.Instance.Clear();
-    if (!Singleton<LimitedTimeOfferManager>.IsInstanceNull) LimitedTimeOfferManager.Instance.Clear();
-    if (!Singleton<DailyRewardManager>.IsInstanceNull) DailyRewardManager.Instance.Clear();
-    if (!Singleton<MissionProgressionManager>.IsInstanceNull) MissionProgressionManager.Instance.Clear();
-  }
-
-  /// <summary>The app quits and starts again on the same data folder; the managers load anew.</summary>
-  static void Restart()
-  {
-    EngineLoop.SendToAll("OnApplicationQuit");
-    PlayerPrefs.Save();
-    EngineLoop.Reset();
-    PlayerPrefs.Reload();
-    SaveManager.m_Loaded = false;
-    ClearManagers();
-  }
+  public override void Dispose() { typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); base.Dispose(); }
 
   static void Launch() { new GameObject("AppLauncher").AddComponent<AppLauncher>(); Frames(2); }
 

@@ -11,19 +11,9 @@ public class SaveManagerTests : GameTest
 {
   string SignedFile { get { return Path.Combine(AndroidFileStorage.InternalFilesPath, "SaveManager", "appSaveFile.ssf"); } }
 
-  public SaveManagerTests() { SaveManager.m_Loaded = false; }
 
-  /// <summary>The app quits (flush as the Player does) and starts again on the same data folder.</summary>
-  static SaveManager Restart(Action whileStopped = null)
-  {
-    EngineLoop.SendToAll("OnApplicationQuit");
-    whileStopped?.Invoke();
-    PlayerPrefs.Save();
-    EngineLoop.Reset();
-    PlayerPrefs.Reload();
-    SaveManager.m_Loaded = false;
-    return SaveManager.Instance;
-  }
+  /// <summary>The app quits and starts again on the same data folder.</summary>
+  static SaveManager RestartSave(Action whileStopped = null) { Restart(whileStopped); return SaveManager.Instance; }
 
   [Fact] // S2: the start loads the save data and sets IsNewGame from it
   public void StartLoadsSaveDataAndSetsNewGame()
@@ -33,7 +23,7 @@ public class SaveManagerTests : GameTest
     Assert.True(AppLauncher.IsNewGame);
     Assert.True(SaveManager.m_Loaded);
     SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
-    Restart();
+    RestartSave();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Frames(2);
     Assert.False(AppLauncher.IsNewGame);
@@ -48,7 +38,7 @@ public class SaveManagerTests : GameTest
     save.Save("Secure", "gold");
     Assert.Equal(0f, save.Load("Plain", 0f));
     Assert.Equal("", save.Load("Plain", ""));
-    save = Restart();
+    save = RestartSave();
     save.AddEncryptedKey("Secure");
     Assert.Equal(7, save.Load("Plain", 0));
     Assert.Equal("gold", save.Load("Secure", ""));
@@ -63,7 +53,7 @@ public class SaveManagerTests : GameTest
     SaveManager save = SaveManager.Instance;
     save.AddEncryptedKey("Secure");
     save.Save("Secure", 5);
-    save = Restart(() => File.WriteAllText(SignedFile, File.ReadAllText(SignedFile).Replace(":5", ":9")));
+    save = RestartSave(() => File.WriteAllText(SignedFile, File.ReadAllText(SignedFile).Replace(":5", ":9")));
     Assert.Contains(EllaRix.Events, e => e.Name == "SaveManager" && e.Parameters["Type"] == "INVALID_SIGNATURE");
     save.AddEncryptedKey("Secure");
     Assert.Equal(0, save.Load("Secure", 0));
@@ -99,7 +89,7 @@ public class SaveManagerTests : GameTest
     save.SaveDoorReveal("HALLWAY_1_TO_CLASSROOM_1", true);
     save.CompleteNewGamepieceFTUX("BAT");
     save.CompletedNewStatVOFTUX("HP");
-    save = Restart();
+    save = RestartSave();
     Assert.True(save.HasSeenDiscordTimerFTUX);
     Assert.False(save.HasSeenDiscordEnemyTally);
     Assert.Equal(3, save.UnlockedMapLocation);
@@ -112,7 +102,7 @@ public class SaveManagerTests : GameTest
     save.ResetFTUX();
     save.ResetChallengeFTUX();
     save.ResetDoorRevealStates();
-    save = Restart();
+    save = RestartSave();
     Assert.False(save.HasSeenDiscordTimerFTUX);
     Assert.Equal(0, save.UnlockedMapLocation);
     Assert.False(save.HasCompletedDoorReveal("HALLWAY_1_TO_CLASSROOM_1"));
@@ -127,7 +117,7 @@ public class SaveManagerTests : GameTest
     save.SavePonyUpsell("RARITY", "NONE", 4, end, 0, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp);
     ePocketPonyId current = ePocketPonyId.NONE, last = ePocketPonyId.RARITY;
     int grind = 0, banner = 0; DateTime endTime = default(DateTime); UpsellUtilities.eLocation where = UpsellUtilities.eLocation.None;
-    Restart().LoadPonyUpsell(ref current, ref last, ref grind, ref endTime, ref banner, ref where);
+    RestartSave().LoadPonyUpsell(ref current, ref last, ref grind, ref endTime, ref banner, ref where);
     Assert.Same(ePocketPonyId.RARITY, current);
     Assert.Same(ePocketPonyId.NONE, last);
     Assert.Equal((4, end, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp), (grind, endTime, where));
@@ -149,7 +139,7 @@ public class SaveManagerTests : GameTest
     cloud.Save("MapLocationReveal", 5);
     cloud.Sync();
     PlayerPrefs.SetInt("MapLocationReveal", 1);
-    save = Restart();
+    save = RestartSave();
     Assert.Equal(5, save.UnlockedMapLocation);
     Assert.Equal(5, PlayerPrefs.GetInt("MapLocationReveal"));
   }
