@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using TelraTia.PackDefinitionModule;
+
 /// <summary>
 /// A store pack definition; the names of the pony packs sold in the store.
 /// </summary>
@@ -6,4 +9,21 @@ public class PackDefinitionData
     public const string STARTER_PACK = "STARTER_PACK";
     public const string BOOSTER_PACK = "BOOSTER_PACK";
     public const string MASTER_PACK = "MASTER_PACK";
+
+    /// <summary>
+    /// Adds the ponies a pack unlocks: a character pack of one pony is named after it, else the
+    /// pony ids among the pack's items.
+    /// </summary>
+    public static void GetPonyPackContents(string packName, ref List<ePocketPonyId> ponies)
+    {
+        Pack pack = Singleton<PackDefinition>.Instance.GetPack(packName);
+        List<string> items = pack != null ? pack.Items : new List<string> { packName };
+        foreach (ePocketPonyId ponyId in ePocketPonyId.ALL)
+        {
+            if (items.Contains(ponyId))
+            {
+                ponies.Add(ponyId);
+            }
+        }
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using TelraTia.Extensions;
+using TelraTia.JsonUtilities;
 
 /// <summary>
 /// Per-pony stats, element, rarity, price and currency, ordered by currency and then cost.

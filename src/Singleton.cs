@@ -34,6 +34,19 @@ public abstract class Singleton<T> where T : Singleton<T>, new()
   }
 
   /// <summary>
+  /// Destroys an object the singleton made (its JSON files), as Unity's Object.Destroy.
+  /// </summary>
+  protected static void Destroy(UnityEngine.Object obj)
+  {
+    UnityEngine.Object.Destroy(obj);
+  }
+
+  protected static void DestroyImmediate(UnityEngine.Object obj)
+  {
+    UnityEngine.Object.DestroyImmediate(obj);
+  }
+
+  /// <summary>
   /// Drops the instance; the next Instance makes and initializes a new one.
   /// </summary>
   public virtual void Clear()

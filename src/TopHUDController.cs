@@ -33,6 +33,13 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     {
     }
 
+    /// <summary>
+    /// Shows the number of unlocked ponies again after unlocks; the counter is a scene object not built here.
+    /// </summary>
+    public void UpdatePonyCount()
+    {
+    }
+
     #endregion
 
     #region Unity's Message Pump

@@ -256,6 +256,41 @@ public class ePocketPonyId : TypeSafeEnum
         ZECORA
     };
 
+    private const string RAINBOW_PREFIX = "RBW_";
+
+    /// <summary> The rainbow forms (RBW_ names). </summary>
+    public static readonly List<ePocketPonyId> ALL_RAINBOW = ALL.FindAll(x => x.Value.StartsWith(RAINBOW_PREFIX));
+
+    /// <summary> Every pony that is not a rainbow form. </summary>
+    public static readonly List<ePocketPonyId> ALL_CLASSIC = ALL.FindAll(x => !x.Value.StartsWith(RAINBOW_PREFIX));
+
+    /// <summary> The ponies of the dioramas shown (eSaddlebagDiorama.DioramaOrderList), in that order; set by Initialize. </summary>
+    public static readonly List<ePocketPonyId> ALL_AVAILABLE = new List<ePocketPonyId>();
+
+    /// <summary> Ponies never offered in an upsell; the game names none. </summary>
+    public static readonly List<ePocketPonyId> UpsellExclusionList = new List<ePocketPonyId>();
+
+    /// <summary>
+    /// Rebuilds ALL_AVAILABLE from the diorama order, once eSaddlebagDiorama has settled it.
+    /// </summary>
+    public static void Initialize()
+    {
+        ALL_AVAILABLE.Clear();
+        foreach (eSaddlebagDiorama diorama in eSaddlebagDiorama.DioramaOrderList)
+        {
+            ALL_AVAILABLE.AddRange((List<ePocketPonyId>)eSaddlebagDiorama.DIORAMA_CONTENT[diorama]);
+        }
+    }
+
+    /// <summary>
+    /// The id of the classic form of a pony (a rainbow form loses its RBW_ prefix).
+    /// </summary>
+    public static string StrippedPonyId(ePocketPonyId ponyId)
+    {
+        string id = ponyId;
+        return id.StartsWith(RAINBOW_PREFIX) ? id.Substring(RAINBOW_PREFIX.Length) : id;
+    }
+
     public static implicit operator ePocketPonyId(string value)
     {
         return CastedImplicitOperator<ePocketPonyId>(value);

@@ -29,6 +29,26 @@ public class ePocketPonyRarity : TypeSafeEnum
         WINTER
     };
 
+    /// <summary> Every rarity, NONE left out. </summary>
+    public static readonly List<ePocketPonyRarity> ALL = new List<ePocketPonyRarity>
+    {
+        COMMON,
+        RARE,
+        ULTRA_RARE,
+        LEGENDARY,
+        RAINBOW,
+        WINTER
+    };
+
+    /// <summary>
+    /// The standing rarity a pony levels and is capped as: a themed rarity has no rows of its own in
+    /// the levelling table and counts as RARE; the others stand for themselves.
+    /// </summary>
+    public static ePocketPonyRarity GetRarityEquivalency(ePocketPonyRarity rarity)
+    {
+        return THEMED_RARITIES.Contains(rarity) ? RARE : rarity;
+    }
+
     public static implicit operator ePocketPonyRarity(string value)
     {
         return CastedImplicitOperator<ePocketPonyRarity>(value);

@@ -58,4 +58,16 @@ public class SmallPartsTests : GameTest
     DevDebugButton button = new GameObject("Debug").AddComponent<DevDebugButton>();
     Assert.False(button.gameObject.activeSelf);
   }
+
+  [Fact] // V20: the type scan lists the concrete currencies by short name, the abstract ones left out
+  public void TypeScanFindsConcreteCurrencies()
+  {
+    string[] names = null;
+    Dictionary<string, string> assemblyNames = null;
+    PocketPonies.Utilities.EditorUtilities.ObtainTypeList<TelraTia.VirtualCurrencies.ICurrency>(ref names, ref assemblyNames);
+    Assert.Contains("BitCurrency", names);
+    Assert.Contains("BoostHPCurrency", names);
+    Assert.DoesNotContain("BoostCurrency", names);
+    Assert.Equal(typeof(GemCurrency), System.Type.GetType(assemblyNames["GemCurrency"]));
+  }
 }

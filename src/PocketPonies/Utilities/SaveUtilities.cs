@@ -18,7 +18,7 @@ namespace PocketPonies.Utilities
 
         #region FUNCTIONS
 
-        public static string ListToString(List<string> list)
+        public static string ListToString<T>(List<T> list)
         {
             return string.Join(LIST_SEPARATOR.ToString(), list);
         }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.Extensions;
+using TelraTia.JsonUtilities;
 using PocketPonies.Utilities;
 
 namespace PocketPonies.MysteryBoxes.Probabilities

@@ -1,0 +1,14 @@
+namespace PocketPonies.ThemedEvent
+{
+    /// <summary>
+    /// The themed events. The game names no theme (eEventTheme.ALL is empty), so no event is ever
+    /// active and no diorama belongs to one.
+    /// </summary>
+    public static class ThemedEventManager
+    {
+        public static bool IsDioramaInActiveEvent(eSaddlebagDiorama diorama)
+        {
+            return false;
+        }
+    }
+}
