@@ -1,3 +1,4 @@
+using PocketPonies.Utilities;
 using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
@@ -24,6 +25,11 @@ public class AppLauncher : MonoBehaviour
     // SaveManager.Instance loads the save data; its initial-launch flag stays set until the
     // detected-progression popup has been shown.
     IsNewGame = SaveManager.Instance.IsInitialLaunch;
+    // The diorama order settles the ponies on show before anything groups them; then the store's
+    // purchases unlock ponies, and the lock state loads (a purchased pack counts as unlocked).
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializeStoreCallbacks();
+    StoreUtilities.InitializePonyLockState();
     // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
     Singleton<AvatarProgression>.PrewarmInstance();
     // Syncs the downloaded assets with the server's manifest (the disk copies when it does not answer).

@@ -25,6 +25,7 @@ namespace PocketPonies.Utilities {
         /// </summary>
         private const string IS_PONY_UNBOXED = "{0}_IsUnboxed";
         private const string FTUX_PONIES = "FTUX";
+        private const string IS_DIORAMA_REWARDED = "{0}_IsDioramaRewarded";
 
         // Values
         private static Dictionary<ePocketPonyId, bool> m_PonyUnlockedState = new Dictionary<ePocketPonyId, bool>(); // ePocketPonyId, Is Unlocked
@@ -325,9 +326,11 @@ namespace PocketPonies.Utilities {
         }
 
         private static void CheckDioramaCompletion(eSaddlebagDiorama diorama) {
-            // Runs on every unlock whose diorama reports completed, so the rewards below follow
-            // from that completion check.
-            if (Singleton<PocketPonyDataManager>.Instance.IsDioramaCompleted(diorama)) {
+            // Runs on every unlock, but only the first completion of a diorama is rewarded (saved),
+            // so a restore or a re-unlock grants nothing again.
+            string rewardedKey = string.Format(IS_DIORAMA_REWARDED, diorama);
+            if (Singleton<PocketPonyDataManager>.Instance.IsDioramaCompleted(diorama) && !SaveManager.Instance.Load(rewardedKey, false)) {
+                SaveManager.Instance.Save(rewardedKey, true);
                 // Level up all ponies for completing the diorama.
                 Singleton<PocketPonyLevellingManager>.Instance.GiveCompletedDioramaPonyRewards(diorama);
 
