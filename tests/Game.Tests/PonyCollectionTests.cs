@@ -32,10 +32,10 @@ public class PonyCollectionTests : GameTest
 
   static void Launch() { new GameObject("AppLauncher").AddComponent<AppLauncher>(); Frames(2); }
 
-  /// <summary>The app quits and starts again on the same data folder (a saved game).</summary>
+  /// <summary>The app quits and starts again on the same data folder (a saved game: a character is chosen).</summary>
   static void Restart()
   {
-    SaveManager.Instance.IsInitialLaunch = false;
+    AvatarProgression.Instance.PlayerId = PocketPonies.Overworld.eOverworldPlayerId.YONA;
     EngineLoop.SendToAll("OnApplicationQuit");
     PlayerPrefs.Save();
     EngineLoop.Reset();
