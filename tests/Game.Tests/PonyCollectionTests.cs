@@ -17,31 +17,15 @@ public class PonyCollectionTests : GameTest
 {
   static readonly string[] COMMONS = { "FLUTTERSHY", "PINKIE_PIE", "SCOOTALOO", "SWEETIE_BELLE", "APPLE_BLOOM", "GABBY" };
 
-  public PonyCollectionTests() { SaveManager.m_Loaded = false; ClearManagers(); }
-
-  public override void Dispose() { ClearManagers(); ConfigurationManager.Instance.Initialize(); base.Dispose(); }
-
-  static void ClearManagers()
-  {
-    if (!Singleton<PocketPonyDataManager>.IsInstanceNull) PocketPonyDataManager.Instance.Clear();
-    if (!Singleton<PocketPonyLevellingManager>.IsInstanceNull) PocketPonyLevellingManager.Instance.Clear();
-    if (!Singleton<PocketPonyProgressionManager>.IsInstanceNull) PocketPonyProgressionManager.Instance.Clear();
-    if (!Singleton<MysteryBoxProbabilityManager>.IsInstanceNull) MysteryBoxProbabilityManager.Instance.Clear();
-    if (!Singleton<AvatarProgression>.IsInstanceNull) AvatarProgression.Instance.Clear();
-  }
+  public override void Dispose() { ConfigurationManager.Instance.Initialize(); base.Dispose(); }
 
   static void Launch() { new GameObject("AppLauncher").AddComponent<AppLauncher>(); Frames(2); }
 
   /// <summary>The app quits and starts again on the same data folder (a saved game: a character is chosen).</summary>
-  static void Restart()
+  static void Relaunch()
   {
     AvatarProgression.Instance.PlayerId = PocketPonies.Overworld.eOverworldPlayerId.YONA;
-    EngineLoop.SendToAll("OnApplicationQuit");
-    PlayerPrefs.Save();
-    EngineLoop.Reset();
-    PlayerPrefs.Reload();
-    SaveManager.m_Loaded = false;
-    ClearManagers();
+    Restart();
     Launch();
   }
 
@@ -130,7 +114,7 @@ public class PonyCollectionTests : GameTest
     Assert.True(Levels.LevelUpPocketPony(ePocketPonyId.FLUTTERSHY, true));
     Assert.False(Levels.LevelUpPocketPony(ePocketPonyId.FLUTTERSHY, true));
     Assert.Equal((5, 700), (Progress("FLUTTERSHY").Level, Progress("FLUTTERSHY").TotalExp));
-    Restart();
+    Relaunch();
     Assert.Equal((5, 700), (Progress("FLUTTERSHY").Level, Progress("FLUTTERSHY").TotalExp));
     Assert.True(Levels.IsPonyMaxLevel(ePocketPonyId.FLUTTERSHY));
   }
@@ -142,13 +126,13 @@ public class PonyCollectionTests : GameTest
     Assert.True(Boxes.IsCollectionInFTUX);
     string first = Draw(eMysteryBoxType.COMMON);
     Assert.NotEqual(first, Draw(eMysteryBoxType.COMMON));
-    Restart();
+    Relaunch();
     Assert.Equal(first, Draw(eMysteryBoxType.COMMON));
     Boxes.OnRewardGiven(eMysteryBoxType.COMMON);
     Assert.True(Boxes.IsCollectionInFTUX);
     Draw(eMysteryBoxType.COMMON);
     Assert.False(Boxes.IsCollectionInFTUX);
-    Restart();
+    Relaunch();
     Assert.True(Boxes.IsCollectionInFTUX); // one saved attempt: still in FTUX
   }
 
@@ -196,11 +180,11 @@ public class PonyCollectionTests : GameTest
     StoreUtilities.UnlockPony(ePocketPonyId.PINKIE_PIE, isPurchased: true);
     Assert.True(StoreUtilities.IsPonyUnlocked(ePocketPonyId.FLUTTERSHY));
     Assert.False(StoreUtilities.IsPonyUnlocked(ePocketPonyId.PINKIE_PIE));
-    Restart();
+    Relaunch();
     Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY }, StoreUtilities.GetUnlockedPonies());
     LeaveFtux();
     Assert.True(StoreUtilities.IsPonyUnlocked(ePocketPonyId.PINKIE_PIE));
-    Restart();
+    Relaunch();
     Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE }, StoreUtilities.GetUnlockedPonies());
   }
 
@@ -221,7 +205,7 @@ public class PonyCollectionTests : GameTest
     Assert.Equal((2, 6), (Progress("SCOOTALOO").Level, Progress("RBW_SCOOTALOO").Level));
     Assert.True(Progress("SCOOTALOO").EarnsDoubleXP && !Progress("SCOOTALOO").IsFatigued);
     StoreUtilities.LockPony(ePocketPonyId.SCOOTALOO);
-    Restart();
+    Relaunch();
     Frames(1);
     Assert.True(Store.Instance.GetProduct("STARTER_PACK").IsPurchased);
     Assert.True(StoreUtilities.IsPonyUnlocked(ePocketPonyId.SCOOTALOO)); // restored
@@ -251,7 +235,7 @@ public class PonyCollectionTests : GameTest
     eSaddlebagDiorama.SaveDioramaRevealed(eSaddlebagDiorama.PETS, false);
     Assert.Equal(eSaddlebagDiorama.PETS, eSaddlebagDiorama.GetUnrevealedDiorama());
     eSaddlebagDiorama.SaveDioramaRevealed(eSaddlebagDiorama.PETS);
-    Restart();
+    Relaunch();
     Assert.Equal(eSaddlebagDiorama.RETRO_PONIES, eSaddlebagDiorama.GetUnrevealedDiorama());
   }
 }
