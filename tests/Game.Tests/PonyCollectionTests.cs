@@ -172,20 +172,23 @@ public class PonyCollectionTests : GameTest
     Assert.Null(Boxes.GetDuplicateRewards(eMysteryBoxType.LEGENDARY, ePocketPonyId.RARITY));
   }
 
-  [Fact] // E4: unlocks in FTUX count through its list, purchased ponies only after it; the lock state is saved
+  [Fact] // E4: a new game ignores saved flags, a saved game loads them; in FTUX only its own list counts, saved too
   public void UnlocksPersist()
   {
+    SaveManager.Instance.Save("RARITY_IsUnboxed", true); // left by an earlier game
     Launch();
-    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
-    StoreUtilities.UnlockPony(ePocketPonyId.PINKIE_PIE, isPurchased: true);
-    Assert.True(StoreUtilities.IsPonyUnlocked(ePocketPonyId.FLUTTERSHY));
-    Assert.False(StoreUtilities.IsPonyUnlocked(ePocketPonyId.PINKIE_PIE));
-    Relaunch();
-    Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY }, StoreUtilities.GetUnlockedPonies());
     LeaveFtux();
-    Assert.True(StoreUtilities.IsPonyUnlocked(ePocketPonyId.PINKIE_PIE));
+    Assert.False(StoreUtilities.IsPonyUnlocked(ePocketPonyId.RARITY));
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
     Relaunch();
-    Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE }, StoreUtilities.GetUnlockedPonies());
+    Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.RARITY }, StoreUtilities.GetUnlockedPonies());
+    Boxes.Reset(); // back in FTUX
+    StoreUtilities.UnlockPony(ePocketPonyId.APPLEJACK);
+    StoreUtilities.UnlockPony(ePocketPonyId.PINKIE_PIE, isPurchased: true);
+    Relaunch();
+    Assert.Equal(new[] { ePocketPonyId.APPLEJACK }, StoreUtilities.GetUnlockedPonies());
+    LeaveFtux();
+    Assert.Equal(4, StoreUtilities.GetUnlockedPonies().Count);
   }
 
   [Fact] // E4: nothing is paid unless a test pays; a paid pack unlocks its ponies and completes their diorama once, a restore grants nothing again
