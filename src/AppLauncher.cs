@@ -1,4 +1,5 @@
 using PocketPonies.Overworld;
+using PocketPonies.Utilities;
 using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
@@ -25,6 +26,11 @@ public class AppLauncher : MonoBehaviour
     // SaveManager.Instance loads the save data. The initial-launch flag is not the test: on a new install
     // it stays set while restored progress is offered by the map's detected-progression popup.
     IsNewGame = SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, eOverworldPlayerId.NONE) == eOverworldPlayerId.NONE;
+    // The diorama order settles the ponies on show before anything groups them; then the store's
+    // purchases unlock ponies, and the lock state loads (a purchased pack counts as unlocked).
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializeStoreCallbacks();
+    StoreUtilities.InitializePonyLockState();
     // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
     Singleton<AvatarProgression>.PrewarmInstance();
     // Syncs the downloaded assets with the server's manifest (the disk copies when it does not answer).

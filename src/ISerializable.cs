@@ -1,11 +1,11 @@
 using System.Collections;
 
 /// <summary>
-/// An object that writes itself to a Hashtable (the game's JSON form) and reads itself back.
+/// Data that saves itself to a Hashtable (written as JSON) and reads itself back, given the version
+/// it was written with.
 /// </summary>
 public interface ISerializable
 {
-    Hashtable Serialize();
-
-    void Deserialize(Hashtable serializedObject, int serializationVersion);
+  Hashtable Serialize();
+  void Deserialize(Hashtable serializedObject, int serializationVersion);
 }
