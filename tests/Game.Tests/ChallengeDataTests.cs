@@ -10,9 +10,12 @@ using Xunit;
 
 public class ChallengeDataTests : GameTest
 {
-  public ChallengeDataTests() { SaveManager.m_Loaded = false; GamePieceManager.Instance.Clear(); }
-
-  public override void Dispose() { GamePieceManager.Instance.Clear(); base.Dispose(); }
+  static List<string> Draw(int count)
+  {
+    List<string> ids = new List<string>();
+    for (int i = 0; i < count; i++) ids.Add(PickupProbabilityManager.Instance.GetNextPickup().Id);
+    return ids;
+  }
 
   /// <summary>What the data server's callback hands a manager when fresher data arrives.</summary>
   static void ServerReply(object manager, string json, bool error = false)
@@ -70,6 +73,47 @@ public class ChallengeDataTests : GameTest
     Assert.Equal(2, pieces.GamePieceIds.Count);
   }
 
+  [Fact] // C2: each draw reseeds from the saved attempt count and saves the next, so a restart carries the sequence on
+  public void PickupDrawsFollowTheSavedAttempt()
+  {
+    GameSeed.SetUniqueId("player");
+    List<string> first = Draw(12);
+    Assert.Equal(12, SaveManager.Instance.Load("PickupProbabilityAttemptCount", 0));
+    Restart();
+    first.AddRange(Draw(12));
+    PickupProbabilityManager.Instance.Reset();
+    Assert.Equal(first, Draw(24));
+    // The draw for attempt n is the slot of Random.Range(0, 12) seeded for n.
+    Random.InitState(GameSeed.GetSeed(3));
+    int slot = Random.Range(0, 12);
+    Assert.Equal(slot < 6 ? "Bits" : slot < 9 ? "XPOrb" : slot < 11 ? "Boost" : "Gems", first[3]);
+    int seed = GameSeed.GetSeed(3);
+    Assert.NotEqual(seed, GameSeed.GetSeed(4));
+    GameSeed.SetUniqueId("another player");
+    Assert.NotEqual(seed, GameSeed.GetSeed(3));
+  }
+
+  [Fact] // weights become back-to-back slots: a zero weight is never drawn, the last slot is; a server reply is laid out again
+  public void PickupWeightSlots()
+  {
+    GameSeed.SetUniqueId("player");
+    List<PickupProbabilityManager.PickupInfo> infos = (List<PickupProbabilityManager.PickupInfo>)PickupProbabilityManager.Instance.Get("m_PickupInfos");
+    Assert.Equal(new[] { "0-5", "6-8", "9-10", "11-10", "11-11" }, infos.ConvertAll(p => p.Probability.Min + "-" + p.Probability.Max));
+    Assert.Equal(typeof(MysteryBoxCommonCurrency), infos[3].CurrencyType);
+    Assert.Equal("MysteryBox", infos[3].Id);
+    List<string> draws = Draw(300);
+    Assert.DoesNotContain("MysteryBox", draws);
+    Assert.Contains("Gems", draws);
+    ServerReply(PickupProbabilityManager.Instance, "{\"PROBABILITIES\":[{\"CurrencyType\":\"GemCurrency\",\"Weight\":1},{\"CurrencyType\":\"NoSuchCurrency\",\"Weight\":3}]}");
+    draws = Draw(40);
+    Assert.Contains("Gems", draws);
+    Assert.Contains("", draws);
+    ServerReply(PickupProbabilityManager.Instance, "{\"PROBABILITIES\":[]}");
+    Assert.Null(PickupProbabilityManager.Instance.GetNextPickup());
+    // An id names the first concrete currency of its kind.
+    Assert.True(typeof(BoostCurrency).IsAssignableFrom(new PickupProbabilityManager.PickupInfo("Boost").CurrencyType));
+  }
+
   [Fact] // C3: each element's slot on the colour ramp, g = 1 - (index/8 + 1/16), written to green only; unlisted ids fall to NONE's slot
   public void ElementRampValues()
   {
@@ -109,7 +153,6 @@ public class ChallengeDataTests : GameTest
   [Fact] // the challenge a mission panel makes: a slot for each chosen pony (NONE: empty); a swap keeps the chosen pony first
   public void ChallengeSlotsFollowTheSelection()
   {
-    MissionDataManager.Instance.Clear();
     ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
       MissionDataManager.Instance.GetMissionData("MISSION_2"), new List<string>(), new List<string>());
     Assert.Equal("MISSION_2", challenge.MissionId);
