@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's music and sound effects on its own audio sources: the music, one-shot effects,
-/// and looping effects by tag (a begin clip, the loop, and an end clip when the loop stops).
+/// and looping effects by tag (a begin clip, the loop, and an end clip when the loop stops). Each
+/// effect clip plays on its own source, so it can be stopped or retuned alone.
 /// </summary>
 public class AudioManager : SingletonComponent<AudioManager>
 {
@@ -14,7 +15,8 @@ public class AudioManager : SingletonComponent<AudioManager>
   }
 
   private AudioSource m_MusicSource;
-  private AudioSource m_SFXSource;
+  private readonly Dictionary<AudioClip, AudioSource> m_SFXSources = new Dictionary<AudioClip, AudioSource>();
+  private readonly Dictionary<AudioClip, int> m_SFXFrames = new Dictionary<AudioClip, int>();
   private AudioSource m_UISource;
   private readonly Dictionary<string, LoopingSFX> m_LoopingSFX = new Dictionary<string, LoopingSFX>();
 
@@ -23,7 +25,6 @@ public class AudioManager : SingletonComponent<AudioManager>
     base.Initialize();
     DontDestroyOnLoad(gameObject);
     m_MusicSource = gameObject.AddComponent<AudioSource>();
-    m_SFXSource = gameObject.AddComponent<AudioSource>();
     m_UISource = gameObject.AddComponent<AudioSource>();
   }
 
@@ -49,8 +50,60 @@ public class AudioManager : SingletonComponent<AudioManager>
   {
     if (clip != null)
     {
-      m_SFXSource.PlayOneShot(clip);
+      AudioSource source;
+      if (!m_SFXSources.TryGetValue(clip, out source))
+      {
+        source = gameObject.AddComponent<AudioSource>();
+        m_SFXSources.Add(clip, source);
+      }
+      source.PlayOneShot(clip);
     }
+  }
+
+  /// <summary>
+  /// Plays the effect unless it already started in the last frameCount frames (many hits at once sound
+  /// as one).
+  /// </summary>
+  public void PlaySFXEachXFrames(AudioClip clip, int frameCount)
+  {
+    int lastFrame;
+    if (clip == null || (m_SFXFrames.TryGetValue(clip, out lastFrame) && Time.frameCount - lastFrame < frameCount))
+    {
+      return;
+    }
+
+    m_SFXFrames[clip] = Time.frameCount;
+    PlaySFX(clip);
+  }
+
+  public void StopSFX(AudioClip clip)
+  {
+    AudioSource source = GetAudioSourceForClip(clip);
+    if (source != null)
+    {
+      source.Stop();
+    }
+  }
+
+  /// <summary>
+  /// The source the effect plays on; null before it first played.
+  /// </summary>
+  public AudioSource GetAudioSourceForClip(AudioClip clip)
+  {
+    AudioSource source = null;
+    if (clip != null)
+    {
+      m_SFXSources.TryGetValue(clip, out source);
+    }
+    return source;
+  }
+
+  /// <summary>
+  /// How much the pitch rises over that many semitones (2: about 0.12).
+  /// </summary>
+  public float GetRaisedPitch(int semitones)
+  {
+    return Mathf.Pow(2.0f, semitones / 12.0f) - 1.0f;
   }
 
   /// <summary>
@@ -60,7 +113,10 @@ public class AudioManager : SingletonComponent<AudioManager>
   {
     if (stopPrevious)
     {
-      m_SFXSource.Stop();
+      foreach (AudioSource source in m_SFXSources.Values)
+      {
+        source.Stop();
+      }
     }
     PlaySFX(Resources.Load<AudioClip>(clipName));
   }
@@ -111,5 +167,29 @@ public class AudioManager : SingletonComponent<AudioManager>
       Destroy(looping.m_Source);
       PlaySFX(looping.m_EndClip);
     }
+  }
+
+  public bool IsLoopingSFXPlaying(string tag)
+  {
+    return m_LoopingSFX.ContainsKey(tag);
+  }
+
+  public void PauseLoopingSFX(string tag)
+  {
+    m_LoopingSFX[tag].m_Source.Pause();
+  }
+
+  public void ResumeLoopingSFX(string tag)
+  {
+    m_LoopingSFX[tag].m_Source.UnPause();
+  }
+
+  /// <summary>
+  /// Stops the loop of the tag without its end clip.
+  /// </summary>
+  public void RemoveLoopingSFX(string tag)
+  {
+    m_LoopingSFX[tag].m_EndClip = null;
+    StopLoopingSFX(tag, false);
   }
 }

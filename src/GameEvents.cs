@@ -5,10 +5,13 @@ using UnityEngine;
 
 /// <summary>
 /// Routes game events to their listeners: a registered listener is called on its method named after
-/// the event, taking (object sender, params object[] args). Listeners are told in the order they registered.
+/// the event, taking (object sender, params object[] args), or a registered handler is called itself.
+/// Listeners are told in the order they registered.
 /// </summary>
 public static class GameEvents
 {
+  public delegate void Handler(object sender, params object[] args);
+
   private static readonly Dictionary<GameEvent, List<object>> s_Listeners = new Dictionary<GameEvent, List<object>>();
 
   public static void Register(GameEvent gameEvent, object listener)
@@ -24,6 +27,16 @@ public static class GameEvents
     {
       listeners.Add(listener);
     }
+  }
+
+  public static void Register(GameEvent gameEvent, Handler handler)
+  {
+    Register(gameEvent, (object)handler);
+  }
+
+  public static void Unregister(GameEvent gameEvent, Handler handler)
+  {
+    Unregister(gameEvent, (object)handler);
   }
 
   public static void Unregister(GameEvent gameEvent, object listener)
@@ -48,6 +61,12 @@ public static class GameEvents
       // A destroyed component listener is skipped.
       if (listener is UnityEngine.Object && (UnityEngine.Object)listener == null)
       {
+        continue;
+      }
+
+      if (listener is Handler)
+      {
+        ((Handler)listener)(sender, args);
         continue;
       }
 

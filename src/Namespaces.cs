@@ -9,3 +9,8 @@ namespace PocketPonies.Data { }
 namespace UnityEngine.Analytics { }
 namespace UI.Animations { }
 namespace PocketPonies.UI { }
+namespace PocketPonies.Challenge.Level { }
+namespace PocketPonies.Ride { }
+namespace Common.Data { }
+namespace PigeonCoopToolkit.Utillities { }
+namespace TelraTia.Utility { }

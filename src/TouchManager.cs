@@ -3,17 +3,30 @@ using UnityEngine;
 
 /// <summary>
 /// The game's touch input: each frame the device touches go to the registered handlers (began, moved,
-/// ended); while IsHandlingTouches is false, touches are ignored.
+/// ended); while IsHandlingTouches is false, touches are ignored. Cancelled touches are told to no
+/// handler until they end.
 /// </summary>
 public class TouchManager : SingletonComponent<TouchManager>
 {
   private List<TouchHandler> m_Handlers = new List<TouchHandler>();
+  private HashSet<int> m_CancelledTouches = new HashSet<int>();
 
   public bool IsHandlingTouches { get; set; } = true;
 
   public void Register(TouchHandler handler)
   {
     m_Handlers.Add(handler);
+  }
+
+  /// <summary>
+  /// Drops the touches in progress: their moves and end reach no handler.
+  /// </summary>
+  public void CancelAllTouches()
+  {
+    foreach (Touch touch in Input.touches)
+    {
+      m_CancelledTouches.Add(touch.fingerId);
+    }
   }
 
   private void Update()
@@ -25,6 +38,15 @@ public class TouchManager : SingletonComponent<TouchManager>
 
     foreach (Touch touch in Input.touches)
     {
+      if (m_CancelledTouches.Contains(touch.fingerId))
+      {
+        if (touch.phase == TouchPhase.Ended)
+        {
+          m_CancelledTouches.Remove(touch.fingerId);
+        }
+        continue;
+      }
+
       TouchEvent evt = new TouchEvent { position = touch.position, deltaPosition = touch.deltaPosition };
       foreach (TouchHandler handler in m_Handlers)
       {

@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// A touchable button: it fires ButtonFiredResponse when pressed while enabled. Its sprite shows the
-/// up, down and disabled states by name.
+/// up, down and disabled states by name. Touches reach it through its TouchHandler: one that begins
+/// on its collider presses it, and ending there fires it.
 /// </summary>
-public class UIButton : MonoBehaviour
+public class UIButton : MonoBehaviour, ITouchable
 {
   [SerializeField]
   protected bool m_IsEnabled = true;
@@ -30,6 +31,27 @@ public class UIButton : MonoBehaviour
   private bool m_SwallowsTouches;
 
   public event UIButtonResponse ButtonFiredResponse;
+  public event UIButtonResponse ButtonDownResponse;
+
+  private TouchableComponent m_TouchableComponent;
+  private bool m_IsTouched;
+
+  /// <summary>
+  /// The handler the button receives its touches through, registered at the TouchManager when first
+  /// asked for.
+  /// </summary>
+  public TouchHandler TouchHandler
+  {
+    get
+    {
+      if (m_TouchableComponent == null)
+      {
+        m_TouchableComponent = new TouchableComponent(this, false);
+        m_TouchableComponent.RegisterTouchComponent(TouchHandler.Priority.Interface6);
+      }
+      return m_TouchableComponent.getTouchHandler();
+    }
+  }
 
   /// <summary>
   /// Whether a touch on the button is kept from what lies under it.
@@ -80,6 +102,10 @@ public class UIButton : MonoBehaviour
     if (m_IsEnabled)
     {
       SwitchSprite(m_SpriteDownName);
+      if (ButtonDownResponse != null)
+      {
+        ButtonDownResponse();
+      }
     }
     return m_IsEnabled;
   }
@@ -111,4 +137,46 @@ public class UIButton : MonoBehaviour
       ButtonFiredResponse();
     }
   }
+
+  #region ITouchable
+  public bool OnTouchBegan(TouchEvent evt)
+  {
+    m_IsTouched = IsTouchedBy(evt) && OnButtonDown();
+    return m_IsTouched;
+  }
+
+  public void OnTouchMoved(TouchEvent evt)
+  {
+    if (m_IsTouched && !IsTouchedBy(evt))
+    {
+      m_IsTouched = false;
+      OnButtonCancel();
+    }
+  }
+
+  public void OnTouchEnded(TouchEvent evt)
+  {
+    if (m_IsTouched)
+    {
+      m_IsTouched = false;
+      OnButtonFire();
+    }
+  }
+
+  /// <summary>
+  /// Whether the touch lies on the button's collider, as the main camera sees it.
+  /// </summary>
+  private bool IsTouchedBy(TouchEvent evt)
+  {
+    Collider2D buttonCollider = GetComponent<Collider2D>();
+    if (buttonCollider == null || !isActiveAndEnabled)
+    {
+      return false;
+    }
+
+    Vector3 point = CameraManager.Instance.MainCamera.ScreenToWorldPoint(evt.position);
+    point.z = buttonCollider.bounds.center.z;
+    return buttonCollider.bounds.Contains(point);
+  }
+  #endregion
 }

@@ -14,6 +14,12 @@ public class eLocationId : TypeSafeEnum
         HALLWAY_1
     };
 
+    /// <summary> The challenge board of each location (its visuals are named after it). </summary>
+    public static readonly Dictionary<eLocationId, string> LocationGameboard = new Dictionary<eLocationId, string>
+    {
+        { HALLWAY_1, "Hallway" }
+    };
+
     public static implicit operator eLocationId(string value)
     {
         return CastedImplicitOperator<eLocationId>(value);

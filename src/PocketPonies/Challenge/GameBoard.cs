@@ -208,6 +208,7 @@ namespace PocketPonies.Challenge
             // projectile pool.
             InitializePonyControllers();
             m_PonyProjectileController.PostPonyInitialize();
+            m_PonyProjectileController.ProjectilePool.ActionOnGet += projectile => { if (!m_ActiveProjectiles.Contains(projectile.GetComponent<PonyProjectile>())) m_ActiveProjectiles.Add(projectile.GetComponent<PonyProjectile>()); };
 
             //Turn Context get initialized with the List of Data ids that represents all the levels for turns.
             m_TurnContext.Initialize(challengeDefinition.LevelDataIds);
@@ -595,9 +596,9 @@ namespace PocketPonies.Challenge
 
         void SetRandomSeed(string challengeId)
         {
-            // The random sequence is seeded from the mission id's string hash, so the same mission
-            // gives the same sequence for a given hash implementation.
-            UnityEngine.Random.InitState(challengeId.GetHashCode());
+            // The random sequence is seeded from a stable hash of the mission id, so the same mission
+            // gives the same sequence in every run.
+            UnityEngine.Random.InitState(System.Linq.Enumerable.Aggregate(challengeId, 17, (hash, character) => hash * 31 + character));
         }
 
         void LoadVisuals(eLocationId location, List<string> ponyIds, string missionId)

@@ -13,6 +13,8 @@ namespace PocketPonies.Challenge
         private Transform m_TopTransform;
         private Transform m_BottomTransform;
         private bool m_IsMaster;
+        private List<eElementId> m_RequirementElements;
+        private List<eElementId> m_PonyElements;
 
         public GameBoardInfo(Vector2Int boardSize, Vector2 tileSize, Vector2 tileSpacing, int nbPonies,
             Transform visibilityLimit, Transform topTransform, Transform bottomTransform,
@@ -23,6 +25,8 @@ namespace PocketPonies.Challenge
             m_TopTransform = topTransform;
             m_BottomTransform = bottomTransform;
             m_IsMaster = isMaster;
+            m_RequirementElements = requirementElements;
+            m_PonyElements = ponyElements;
         }
 
         public Vector2 TileSize { get { return m_TileSize; } }
@@ -36,5 +40,13 @@ namespace PocketPonies.Challenge
         /// Whether the challenge is a master's.
         /// </summary>
         public bool IsMaster { get { return m_IsMaster; } }
+        /// <summary>
+        /// The element each pony slot requires (NONE where it requires none), by slot.
+        /// </summary>
+        public List<eElementId> RequirementElements { get { return m_RequirementElements; } }
+        /// <summary>
+        /// The element of each chosen pony (NONE for an empty slot), by slot.
+        /// </summary>
+        public List<eElementId> PonyElements { get { return m_PonyElements; } }
     }
 }

@@ -117,9 +117,7 @@ namespace PocketPonies.Challenge
 			{
 				UpdateSpecialButtons();
 			}
-			// Scrolls downward here; UpdateRainbowOverlay scrolls upward at the same speed.
-			m_RainbowOffset.y -= Time.deltaTime * RAINBOW_SCROLL_SPEED;
-			m_ScrollingRainbow.material.SetTextureOffset( SHADER_TEX_PROPERTY, m_RainbowOffset );
+			UpdateRainbowOverlay();
 		}
 
 		void OnDestroy()

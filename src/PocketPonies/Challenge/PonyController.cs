@@ -869,6 +869,7 @@ namespace PocketPonies.Challenge
                 else
                 {
                     m_SpecialButton.Initialize(m_PonyData.Element);
+                    m_SpecialButton.ButtonFiredResponse -= ExecuteSpecial;
                     m_SpecialButton.ButtonFiredResponse += ExecuteSpecial;
                     m_SpecialFillEffect = m_SpecialButton.GetComponentInChildren<SpecialButtonFillEffect>();
                     if (m_SpecialFillEffect != null)
@@ -980,10 +981,9 @@ namespace PocketPonies.Challenge
                 {
                     for(int i = 0; i < eElementId.PRIORITY_ORDER.Count; i++)
                     {
-                        // Inserting at a random index below Count shuffles the list as it builds.
-                        // Because Range's upper bound is exclusive, the first item goes in at 0
-                        // and no new item is ever placed at the very end.
-                        m_ProjectileElementHistory.Insert(UnityEngine.Random.Range(0, m_ProjectileElementHistory.Count), eElementId.PRIORITY_ORDER[i]);
+                        // Inserting at a random index up to Count (the end included) shuffles the
+                        // list as it builds.
+                        m_ProjectileElementHistory.Insert(UnityEngine.Random.Range(0, m_ProjectileElementHistory.Count + 1), eElementId.PRIORITY_ORDER[i]);
                     }
                 }
 
@@ -1118,7 +1118,7 @@ namespace PocketPonies.Challenge
                 TransformUtilities.FindTransformContainingName(PONY_ASSET_TRANSFORM_NAME, anchor, ref ponyAsset, false, false);
                 if(ponyAsset != null)
                 {
-                    PocketPony.ApplyRainbowShader(this.PonyId, ponyAsset.GetComponent<Renderer>(), m_RainbowTemplate, ref m_RainbowMaterial);
+                    PocketPonyBase.ApplyRainbowShader(this.PonyId, ponyAsset.GetComponent<Renderer>(), m_RainbowTemplate, ref m_RainbowMaterial);
                 }
             }
         }

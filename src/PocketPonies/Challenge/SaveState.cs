@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using PocketPonies.Challenge.GamePieces.States;
 
 namespace PocketPonies.Challenge
 {
     /// <summary>
     /// What is kept of a challenge or its prep while the player is away from it (a popup, the store,
-    /// a revive): the definition, and for a battle each pony's state, so the view can restore it.
+    /// a revive): the definition, and for a battle each pony's state and the turn's (waves, pieces,
+    /// clock), so the view can restore it.
     /// </summary>
     public class SaveState : ScriptableObject
     {
@@ -19,6 +21,10 @@ namespace PocketPonies.Challenge
         /// </summary>
         public string CallForBackupId = string.Empty;
         public List<PonyInfo> Ponies = new List<PonyInfo>();
+        /// <summary>
+        /// The battle's turn; null until the battle was saved.
+        /// </summary>
+        public TurnContextInfo Turn;
 
         /// <summary>
         /// One pony of the battle: its slot, health and special gauge.
@@ -28,6 +34,40 @@ namespace PocketPonies.Challenge
             public PonySlot PonySlot;
             public int Hp;
             public float SpecialRatio;
+        }
+
+        /// <summary>
+        /// The turn of a battle: where the level is, the move under way, the clock, the pieces destroyed
+        /// and damaged by wave, and the pieces on, above and coming onto the board.
+        /// </summary>
+        public class TurnContextInfo : ScriptableObject
+        {
+            public eTurnStateId StateId = eTurnStateId.PLAYER_TURN_STATE;
+            public int RowIndex;
+            public int PreviousRowIndex;
+            public float DistanceToMove;
+            public float CurrentDistanceMoved;
+            public float TimeUntilNextWave;
+            public int PreviousNumRowsMoved;
+            public int ReviveWaveIndex;
+            public float TimerTimeLeft;
+            public Dictionary<int, List<Vector2Int>> DestroyedGamePieces = new Dictionary<int, List<Vector2Int>>();
+            public Dictionary<int, Dictionary<Vector2Int, int>> DamagedGamePieces = new Dictionary<int, Dictionary<Vector2Int, int>>();
+            public List<GamePieceInfo> ActiveGamePieces = new List<GamePieceInfo>();
+            public List<GamePieceInfo> SpawningGamePieces = new List<GamePieceInfo>();
+            public List<GamePieceInfo> PushedBackGamePieces = new List<GamePieceInfo>();
+        }
+
+        /// <summary>
+        /// One piece: what it is (its level info), its element, where it stands and its health.
+        /// </summary>
+        public class GamePieceInfo : ScriptableObject
+        {
+            public string Id;
+            public GamePieceLevelInfo LevelInfo;
+            public eElementId Element;
+            public Vector3 Position;
+            public int Health;
         }
     }
 }

@@ -794,6 +794,7 @@ namespace PocketPonies.Challenge
             GameEvents.Unregister(GameEvent.OnGamePieceDeactivated, this);
             GameEvents.Unregister(GameEvent.OnGamePieceRemoved, this);
             GameEvents.Unregister(GameEvent.OnGamePieceStartedFalling, this);
+            GameEvents.Unregister(GameEvent.OnGamePieceDestroyed, this);
             GameEvents.Unregister(GameEvent.ActionPushBackGamePieces, this);
             GameEvents.Unregister(GameEvent.ActionPauseTimer, this);
             GameEvents.Unregister(GameEvent.OnPocketPonyUnfrozen, this);

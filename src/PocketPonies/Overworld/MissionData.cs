@@ -1,21 +1,27 @@
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.JsonUtilities;
+using PocketPonies.Overworld.Requirement;
 
 namespace PocketPonies.Overworld
 {
     /// <summary>
-    /// One mission of the map: its id, the quest item it rewards and the levels its challenge plays.
+    /// One mission of the map: its id, the quest item it rewards, the levels its challenge plays, whether it
+    /// is a master's mission and the requirements of each of its pony slots ("SlotRequirements", one a slot).
     /// </summary>
     public class MissionData
     {
         private const string KEY_MISSION_ID = "MissionId";
         private const string KEY_MISSION_REWARD = "MissionReward";
         private const string KEY_LEVEL_DATA_IDS = "LevelDataIds";
+        private const string KEY_IS_MASTER = "IsMaster";
+        private const string KEY_SLOT_REQUIREMENTS = "SlotRequirements";
 
         private string m_MissionId = string.Empty;
         private string m_MissionReward = eQuestItem.NONE;
         private List<string> m_LevelDataIds = new List<string>();
+        private bool m_IsMaster;
+        private List<PonyRequirementData> m_SlotRequirements = new List<PonyRequirementData>();
 
         public MissionData(Hashtable table)
         {
@@ -29,6 +35,15 @@ namespace PocketPonies.Overworld
                     m_LevelDataIds.Add(levelDataId.ToString());
                 }
             }
+            table.TryGetValue(KEY_IS_MASTER, ref m_IsMaster);
+            ArrayList slotRequirements = table[KEY_SLOT_REQUIREMENTS] as ArrayList;
+            if (slotRequirements != null)
+            {
+                foreach (object slot in slotRequirements)
+                {
+                    m_SlotRequirements.Add(new PonyRequirementData(slot as Hashtable));
+                }
+            }
         }
 
         public string MissionId { get { return m_MissionId; } }
@@ -36,5 +51,9 @@ namespace PocketPonies.Overworld
         public eQuestItem MissionReward { get { return m_MissionReward; } }
 
         public List<string> LevelDataIds { get { return m_LevelDataIds; } }
+
+        public bool IsMaster { get { return m_IsMaster; } }
+
+        public List<PonyRequirementData> SlotRequirements { get { return m_SlotRequirements; } }
     }
 }

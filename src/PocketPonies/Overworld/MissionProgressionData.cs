@@ -6,6 +6,7 @@ namespace PocketPonies.Overworld
     public class MissionProgressionData
     {
         private const string SAVE_KEY_COMPLETED_FORMAT = "{0}_IsCompleted";
+        private const string SAVE_KEY_ATTEMPTS_FORMAT = "{0}_Attempts";
 
         private readonly string m_MissionId;
 
@@ -18,6 +19,15 @@ namespace PocketPonies.Overworld
         {
             get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), false); }
             set { SaveManager.Instance.Save(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), value); }
+        }
+
+        /// <summary>
+        /// How many times the mission's challenge was started.
+        /// </summary>
+        public int Attempts
+        {
+            get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_ATTEMPTS_FORMAT, m_MissionId), 0); }
+            set { SaveManager.Instance.Save(string.Format(SAVE_KEY_ATTEMPTS_FORMAT, m_MissionId), value); }
         }
     }
 }

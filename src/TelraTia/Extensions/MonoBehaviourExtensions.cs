@@ -8,9 +8,18 @@ namespace TelraTia.Extensions
     /// </summary>
     public static class MonoBehaviourExtensions
     {
-        public static StoppableCoroutine StartStoppableCoroutine(this MonoBehaviour owner, IEnumerator routine)
+        /// <summary>
+        /// Starts the routine on the owner, at once or (startNow false) from the next frame.
+        /// </summary>
+        public static StoppableCoroutine StartStoppableCoroutine(this MonoBehaviour owner, IEnumerator routine, bool startNow = true)
         {
-            return new StoppableCoroutine(owner, routine);
+            return new StoppableCoroutine(owner, startNow ? routine : StartNextFrame(routine));
+        }
+
+        private static IEnumerator StartNextFrame(IEnumerator routine)
+        {
+            yield return null;
+            yield return routine;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources (Unity engine): text data from Resources/<path>.{xml,json,txt,bytes}
 // beside the game assembly; a ScriptableObject from <path>.json; art as a blank placeholder; prefabs from <path>.json
-// (Prefabs); an async load is done at the next frame.
+// (Prefabs), or a component of a prefab's root; an async load is done at the next frame.
 using System;
 using System.IO;
 using System.Linq;
@@ -39,6 +39,7 @@ namespace UnityEngine
         return so;
       }
       if (type == typeof(GameObject)) return Prefabs.Load(path);
+      if (typeof(Component).IsAssignableFrom(type)) return Prefabs.Load(path)?.GetComponent(type);
       if (type == typeof(Object) || type == typeof(TextAsset))
       {
         string file = FindFile(path, TEXT_EXTENSIONS);

@@ -4,26 +4,32 @@ using TelraTia.JsonUtilities;
 namespace PocketPonies.Challenge.GamePieces
 {
     /// <summary>
-    /// A damageable piece's values at one level: the power it hits ponies with from the front line.
+    /// A damageable piece's values at one level: its health and the power it hits ponies with from the
+    /// front line.
     /// </summary>
     [System.Serializable]
     public class DamageableProgressionData : ISerializable
     {
+        private const string SAVE_KEY_HEALTH = "Health";
         private const string SAVE_KEY_FRONT_LINE_POWER = "FrontLinePower";
 
+        private int m_Health = 1;
         private int m_FrontLinePower;
 
+        public int Health { get { return m_Health; } }
         public int FrontLinePower { get { return m_FrontLinePower; } }
 
         public Hashtable Serialize()
         {
             Hashtable hashtable = new Hashtable();
+            hashtable.Add(SAVE_KEY_HEALTH, m_Health);
             hashtable.Add(SAVE_KEY_FRONT_LINE_POWER, m_FrontLinePower);
             return hashtable;
         }
 
         public void Deserialize(Hashtable hashtable, int serializationVersion)
         {
+            hashtable.TryGetValue(SAVE_KEY_HEALTH, ref m_Health);
             hashtable.TryGetValue(SAVE_KEY_FRONT_LINE_POWER, ref m_FrontLinePower);
         }
     }

@@ -46,6 +46,17 @@ namespace UnityEngine
         // Float in [0, 1], both ends included (23 random bits / (2^23 - 1)).
         public static float value => (Next() & 0x7FFFFF) / 8388607F;
 
+        // A point in the circle of radius 1 (two draws: angle and distance, spread evenly over the area).
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float angle = value * 2f * Mathf.PI;
+                float radius = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
+            }
+        }
+
         // Float in [min, max], both ends included.
         public static float Range(float minInclusive, float maxInclusive)
         {

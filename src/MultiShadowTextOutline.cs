@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// An outlined text with shadows under it: each shadow is a copy of the text drawn behind it.
+/// </summary>
+public class MultiShadowTextOutline : TextOutline
+{
+    [Header("Shadows")]
+    [SerializeField]
+    private List<ShadowComponent> m_ShadowComponents = new List<ShadowComponent>();
+
+    public List<ShadowComponent> ShadowComponents { get { return m_ShadowComponents; } }
+
+    /// <summary>
+    /// One shadow of the text: the object that draws it.
+    /// </summary>
+    [System.Serializable]
+    public class ShadowComponent
+    {
+        public GameObject ShadowObject;
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections;
+using System.Collections.Generic;
+using TelraTia.JsonUtilities;
+
+namespace PocketPonies.Overworld.Requirement
+{
+    /// <summary>
+    /// The requirements of one pony slot of a mission (an "ElementId" entry: the pony's element); a slot
+    /// with none takes any pony.
+    /// </summary>
+    public class PonyRequirementData
+    {
+        private const string KEY_ELEMENT_ID = "ElementId";
+
+        private List<PonyRequirement> m_Requirements = new List<PonyRequirement>();
+
+        public PonyRequirementData(Hashtable table)
+        {
+            string elementId = null;
+            if (table.TryGetValue(KEY_ELEMENT_ID, ref elementId))
+            {
+                m_Requirements.Add(new PonyElementRequirement(elementId));
+            }
+        }
+
+        public bool HasRequirement { get { return m_Requirements.Count > 0; } }
+
+        public List<T> GetRequirementsOfType<T>() where T : PonyRequirement
+        {
+            List<T> requirements = new List<T>();
+            foreach (PonyRequirement requirement in m_Requirements)
+            {
+                if (requirement is T)
+                {
+                    requirements.Add((T)requirement);
+                }
+            }
+            return requirements;
+        }
+    }
+}
