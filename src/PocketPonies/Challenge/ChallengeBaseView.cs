@@ -66,14 +66,6 @@ namespace PocketPonies.Challenge
             }
 
             m_GameBoard.Initialize(m_ChallengeDefinition);
-            for (int i = 0; i < m_GameBoard.PonyControllers.Count; ++i)
-            {
-                if (m_GameBoard.PonyControllers[i].Exists)
-                {
-                    m_GameBoard.PonyControllers[i].AddHealthBar(m_GameBoard.TurnContext.HealthBarController.GetPonyHealthBar());
-                }
-            }
-
             if (isSaved)
             {
                 m_GameBoard.LoadFromSave(s_SaveState);

@@ -51,7 +51,7 @@ namespace UnityEngine
         if (mb != null && mb.isActiveAndEnabled) Messages.Invoke(mb, message, value, value != null);
     }
 
-    /// <summary>Destroys every object and forgets all scripts (tests start from an empty world).</summary>
+    /// <summary>Destroys every object, forgets all scripts and restarts the clocks (tests start from an empty world).</summary>
     public static void Reset()
     {
       foreach (GameObject go in GameObject.AllObjects.ToArray()) if (go != null && go.transform.parent == null) go.DestroyNow();
@@ -59,6 +59,7 @@ namespace UnityEngine
       s_NextFrame.Clear();
       s_Behaviours.Clear();
       SceneManagement.SceneManager.ResetScenes();
+      Time.Reset();
     }
 
     static void CallStart(MonoBehaviour mb)

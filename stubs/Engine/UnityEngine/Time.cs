@@ -18,6 +18,14 @@ namespace UnityEngine
     public static int frameCount { get; private set; }
     public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Mathf.Max(0f, value); } }
 
+    /// <summary>Back to the start of a run (a new process starts its clocks at 0).</summary>
+    internal static void Reset()
+    {
+      frameCount = 0;
+      time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+      s_TimeScale = 1f;
+    }
+
     internal static void Advance()
     {
       frameCount++;
