@@ -49,6 +49,10 @@ public class BasePurchaseConfirmationPopup : PopupView
     {
         base.OnViewLoaded(parameters);
 
+        m_PonyId = m_Parameters.ContainsKey(SELECTED_PONY_ID_KEY) ? (ePocketPonyId)m_Parameters[SELECTED_PONY_ID_KEY].ToString() : null;
+        m_Cost = Convert.ToInt32(m_Parameters[PURCHASE_COST_KEY]);
+        m_CurrencyType = Type.GetType(m_Parameters[CURRENCY_TYPE_KEY].ToString());
+
         m_PurchaseButton.ButtonFiredResponse += OnPurchaseButtonFired;
     }
 
@@ -64,6 +68,10 @@ public class BasePurchaseConfirmationPopup : PopupView
             }
 
             parameters.Add(IS_CONFIRMED_KEY, m_IsConfirmed);
+            if (m_Parameters.ContainsKey(PURCHASE_CALLBACK_KEY))
+            {
+                parameters.Add(PURCHASE_CALLBACK_KEY, m_Parameters[PURCHASE_CALLBACK_KEY]);
+            }
         }
 
         base.CloseView(parameters);

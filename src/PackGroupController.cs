@@ -151,10 +151,7 @@ public class PackGroupController : MonoBehaviour
         BuildPackRow();
 
         // There are no rows built, we shouldn't be drawing this entire group.
-        if (m_RowCount <= 1)
-        {
-            gameObject.SetActive(false);
-        }
+        gameObject.SetActive(m_RowCount > 1);
     }
 
     /// <summary>
@@ -314,6 +311,7 @@ public class PackGroupController : MonoBehaviour
         for (int i = 1; i < m_BuilderList.Count; i++)
         {
             shouldReenableInAppDiscountTag = false;
+            shouldReenableCurrencyDiscountTag = false;
 
             // Get the previous pack's padding for an additional offset
             previousPadding = m_BuilderList[i - 1].Padding;

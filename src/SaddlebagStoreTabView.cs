@@ -5,6 +5,7 @@ using TelraTia.AgeGates;
 using TelraTia.DataTypes;
 using TelraTia.Extensions;
 using TelraTia.UBEX.Matching;
+using TelraTia.UnityIAP;
 using TelraTia.UnityIAP.Products;
 using Code.Data;
 using Code.DataModels.VisualAssets;
@@ -15,7 +16,6 @@ using PocketPonies.MysteryBoxes;
 using PocketPonies.Messaging;
 using PocketPonies.Overworld;
 using PocketPonies.Storage;
-using PocketPonies.Telemetry;
 using PocketPonies.Utilities;
 using PocketPonies.Views;
 using UnityEngine;
@@ -555,8 +555,7 @@ public class SaddlebagStoreTabView : SaddlebagTabView
         SaddleBagStorePack pack = subject as SaddleBagStorePack;
         if (pack != null && args != null)
         {
-            // Pack subjects are expected to send string args; any other type leaves arg null.
-            string arg = args as string;
+            string arg = args.ToString();
             Dictionary<string, object> param = new Dictionary<string, object>();
 
             if (arg.CompareTo("Event_OnAdViewed") == 0)

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,8 +6,11 @@ using UnityEngine;
 /// </summary>
 public class Timer
 {
-  public Action m_OnDone;
-  public Action m_OnUpdate;
+  public delegate void OnDone();
+  public delegate void OnUpdate();
+
+  public OnDone m_OnDone;
+  public OnUpdate m_OnUpdate;
 
   private float m_TimeSpent;
 

@@ -1,11 +1,19 @@
+using System;
 using UnityEngine;
 
 /// <summary>
 /// The bar at the top of every screen; it carries the bit and gem counters, which show the balances
-/// once it starts.
+/// once it starts, the back button, whose action the device back button runs too, and the counters'
+/// tally buttons, which open the store at their currency's packs.
 /// </summary>
 public class TopHUDController : SingletonComponent<TopHUDController>
 {
+    #region Constants
+
+    private const string OPEN_SADDLEBAG_STORE = "OPEN_SADDLEBAG_STORE";
+
+    #endregion
+
     #region Unity Members
 
     [SerializeField]
@@ -13,6 +21,35 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     [SerializeField]
     private GemUIController m_GemUIController = null;
+
+    [SerializeField]
+    private UIButton m_BackButton = null;
+
+    [SerializeField]
+    private UIButton m_BitTallyButton = null;
+
+    [SerializeField]
+    private UIButton m_GemTallyButton = null;
+
+    #endregion
+
+    #region Fields
+
+    private string m_BackButtonAction = string.Empty;
+
+    #endregion
+
+    #region Events
+
+    /// <summary>
+    /// Raised when the bit tally is pressed while something listens (the open store); else the tally opens the store.
+    /// </summary>
+    public event Action BitTallyButtonFiredResponse;
+
+    /// <summary>
+    /// Raised when the gem tally is pressed while something listens (the open store); else the tally opens the store.
+    /// </summary>
+    public event Action GemTallyButtonFiredResponse;
 
     #endregion
 
@@ -22,9 +59,68 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     public GemUIController GemUIController { get { return m_GemUIController; } }
 
+    /// <summary>
+    /// The flow action the back button runs; empty runs nothing.
+    /// </summary>
+    public string CurrentBackButtonAction { get { return m_BackButtonAction; } }
+
+    public Vector3 BackButtonPosition { get { return m_BackButton.transform.position; } }
+
     #endregion
 
     #region Public Methods
+
+    /// <summary>
+    /// Brings the bar on screen with its back button in the given state and running backAction; onShown
+    /// is called once it is there (at once: the bar does not slide here, whether inState asks it or not).
+    /// </summary>
+    public void Show(bool inState, TopHUDBackButton.eState eState, string backAction = "", Action onShown = null)
+    {
+        RefreshBackButtonAction(backAction);
+
+        if (onShown != null)
+        {
+            onShown();
+        }
+    }
+
+    /// <summary>
+    /// Takes the bar off screen; it is drawn nowhere here, so only its slide (a scene animation) would differ.
+    /// </summary>
+    public void Hide(bool inState)
+    {
+    }
+
+    /// <summary>
+    /// Enables or disables every button of the bar.
+    /// </summary>
+    public void ToggleButtons(bool isEnabled)
+    {
+        m_BackButton.SetEnabled(isEnabled);
+        ToggleTallyButtons(isEnabled);
+    }
+
+    public void ToggleTallyButtons(bool isEnabled)
+    {
+        m_BitTallyButton.SetEnabled(isEnabled);
+        m_GemTallyButton.SetEnabled(isEnabled);
+    }
+
+    /// <summary>
+    /// The back button, and the device back button, run backAction from now on.
+    /// </summary>
+    public void RefreshBackButtonAction(string backAction)
+    {
+        m_BackButtonAction = backAction ?? string.Empty;
+        FlowManager.Instance.OnBackButtonPressed = OnBackButtonFired;
+    }
+
+    /// <summary>
+    /// Puts the bar back in front of the views after a popup came or went; here nothing is drawn, so the order stays.
+    /// </summary>
+    public void RefreshDepth()
+    {
+    }
 
     /// <summary>
     /// Shows the avatar's rank again after it changed; the rank card is a scene object not built here.
@@ -54,6 +150,51 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     {
         m_BitUIController.Initialize();
         m_GemUIController.Initialize();
+
+        m_BackButton.ButtonFiredResponse += OnBackButtonFired;
+        m_BitTallyButton.ButtonFiredResponse += OnBitTallyButtonFired;
+        m_GemTallyButton.ButtonFiredResponse += OnGemTallyButtonFired;
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    private void OnBackButtonFired()
+    {
+        if (!string.IsNullOrEmpty(m_BackButtonAction))
+        {
+            FlowManager.Instance.TriggerAction(m_BackButtonAction);
+        }
+    }
+
+    private void OnBitTallyButtonFired()
+    {
+        if (BitTallyButtonFiredResponse != null)
+        {
+            BitTallyButtonFiredResponse();
+        }
+        else
+        {
+            OpenStore(SaddlebagStoreTabView.BIT_STORE_KEY);
+        }
+    }
+
+    private void OnGemTallyButtonFired()
+    {
+        if (GemTallyButtonFiredResponse != null)
+        {
+            GemTallyButtonFiredResponse();
+        }
+        else
+        {
+            OpenStore(SaddlebagStoreTabView.GEM_STORE_KEY);
+        }
+    }
+
+    private void OpenStore(string sectionKey)
+    {
+        FlowManager.Instance.TriggerAction(OPEN_SADDLEBAG_STORE, new System.Collections.Generic.Dictionary<string, object> { { sectionKey, true } });
     }
 
     #endregion

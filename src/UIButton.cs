@@ -31,6 +31,10 @@ public class UIButton : MonoBehaviour
 
   public event UIButtonResponse ButtonFiredResponse;
 
+  public event UIButtonResponse ButtonDownResponse;
+
+  public event UIButtonResponse ButtonUpResponse;
+
   /// <summary>
   /// Whether a touch on the button is kept from what lies under it.
   /// </summary>
@@ -80,6 +84,10 @@ public class UIButton : MonoBehaviour
     if (m_IsEnabled)
     {
       SwitchSprite(m_SpriteDownName);
+      if (ButtonDownResponse != null)
+      {
+        ButtonDownResponse();
+      }
     }
     return m_IsEnabled;
   }
@@ -90,6 +98,10 @@ public class UIButton : MonoBehaviour
   public virtual void OnButtonUp()
   {
     RefreshVisualStartState();
+    if (ButtonUpResponse != null)
+    {
+      ButtonUpResponse();
+    }
   }
 
   /// <summary>

@@ -3,7 +3,8 @@ using System;
 namespace PocketPonies.Utilities
 {
     /// <summary>
-    /// The timed pony upsell's state, kept in the save data through SaveManager.
+    /// The timed pony upsell's state, kept in the save data through SaveManager: the pony offered and when
+    /// its offer ends. Also the offer banner's countdown: the current limited-time offer's end.
     /// </summary>
     public class UpsellUtilities : Singleton<UpsellUtilities>
     {
@@ -29,6 +30,39 @@ namespace PocketPonies.Utilities
         private int m_BannerGrindCount;
         private eLocation m_CurrentDiscountLocation = eLocation.None;
 
+        private bool m_IsBannerTimerStarted;
+        private DateTime m_BannerEndTime;
+        private TimeSpan m_PreviousBannerTimeLeft;
+
+        #endregion
+
+        #region CONSTANTS
+
+        private const string UPSELL_TEXT_KEY = "UPSELL_DISCOUNT_BADGE";
+
+        #endregion
+
+        #region PROPERTIES
+
+        public ePocketPonyId CurrentUpsellPony { get { return m_CurrentUpsellPony; } }
+
+        /// <summary>
+        /// The time left on the pony's offer; zero once it ended.
+        /// </summary>
+        public TimeSpan PonyUpsellRemainingTime
+        {
+            get
+            {
+                TimeSpan remaining = m_EndTime - TimeUtilities.CurrentTime;
+                return remaining > TimeSpan.Zero ? remaining : TimeSpan.Zero;
+            }
+        }
+
+        /// <summary>
+        /// The time left on the limited-time offer the banner counts down (UTC, as the offers are kept).
+        /// </summary>
+        public TimeSpan BannerTimeLeft { get { return m_BannerEndTime - TimeUtilities.CurrentTime.ToUniversalTime(); } }
+
         #endregion
 
         #region FUNCTIONS
@@ -44,6 +78,47 @@ namespace PocketPonies.Utilities
         public void ReloadUpsell()
         {
             SaveManager.Instance.LoadPonyUpsell(ref m_CurrentUpsellPony, ref m_LastUpsellPony, ref m_GrindCount, ref m_EndTime, ref m_BannerGrindCount, ref m_CurrentDiscountLocation);
+        }
+
+        /// <summary>
+        /// The badge's text on the pony offered (a localized "SAVE ... NOW").
+        /// </summary>
+        public string GetUpsellText()
+        {
+            return LocalizationManager.Instance.GetLocalizedString(UPSELL_TEXT_KEY);
+        }
+
+        /// <summary>
+        /// A banner opens: it shows no countdown until StartBannerTimer.
+        /// </summary>
+        public void RestartBannerTimer()
+        {
+            m_IsBannerTimerStarted = false;
+        }
+
+        /// <summary>
+        /// The banner counts down to the end of the current limited-time offer.
+        /// </summary>
+        public void StartBannerTimer()
+        {
+            LimitedTimeOfferData offer = Singleton<LimitedTimeOfferManager>.Instance.GetCurrentLimitedTimeOffer();
+            m_BannerEndTime = Singleton<LimitedTimeOfferManager>.Instance.GetCurrentOfferStartTime() + TimeSpan.FromMinutes(offer != null ? offer.Duration : 0);
+            m_PreviousBannerTimeLeft = TimeSpan.MaxValue;
+            m_IsBannerTimerStarted = true;
+        }
+
+        /// <summary>
+        /// True once a second while the banner counts down: when the countdown's text would change.
+        /// </summary>
+        public bool ShouldUpdateBannerCooldown()
+        {
+            if (!m_IsBannerTimerStarted || !TimeUtilities.ShouldUpdateTime(m_PreviousBannerTimeLeft, BannerTimeLeft))
+            {
+                return false;
+            }
+
+            m_PreviousBannerTimeLeft = BannerTimeLeft;
+            return true;
         }
 
         #endregion

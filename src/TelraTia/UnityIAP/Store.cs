@@ -10,8 +10,9 @@ namespace TelraTia.UnityIAP
 {
   /// <summary>
   /// The game's in-app store: the products of the catalogue (Resources/IAPProductCatalog.json,
-  /// {"products": [{"id", "type", "IsOnSale", "ShouldDisplayDiscounts"}]}, type as Unity IAP's
-  /// ProductType), what the player owns, and the purchases the billing service completes.
+  /// {"products": [{"id", "type", "IsOnSale", "ShouldDisplayDiscounts", "Price", "OriginalPrice",
+  /// "DiscountPercentage"}]}, type as Unity IAP's ProductType), what the player owns, and the purchases
+  /// the billing service completes.
   /// </summary>
   public class Store : SingletonComponent<Store>, IStoreListener
   {
@@ -53,6 +54,18 @@ namespace TelraTia.UnityIAP
     }
 
     /// <summary>
+    /// Asks the billing service to sell the product; the purchase succeeds only once the player has paid.
+    /// </summary>
+    public void Purchase(string id)
+    {
+      StoreProduct product = GetProduct(id);
+      if (product != null)
+      {
+        UnityPurchasing.InitiatePurchase(product.Product);
+      }
+    }
+
+    /// <summary>
     /// Connects to the billing service after the start's frame, once the game has joined its callbacks.
     /// </summary>
     private void Start()
@@ -71,7 +84,13 @@ namespace TelraTia.UnityIAP
     public void ProcessPurchase(Product product)
     {
       StoreProduct storeProduct = GetProduct(product.id);
-      if (storeProduct != null && PurchaseSucceeded != null)
+      if (storeProduct == null)
+      {
+        return;
+      }
+
+      storeProduct.PurchaseCount++;
+      if (PurchaseSucceeded != null)
       {
         PurchaseSucceeded(storeProduct);
       }

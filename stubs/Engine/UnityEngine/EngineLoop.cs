@@ -185,7 +185,7 @@ namespace UnityEngine
       }
     }
 
-    /// <summary>What Unity's serializer does to a new script: serialized List and array fields left null start empty.</summary>
+    /// <summary>What Unity's serializer does to a new script: serialized List, array and AnimationCurve fields left null start empty.</summary>
     internal static class Serializer
     {
       internal static IEnumerable<FieldInfo> SerializedFields(Type type)
@@ -203,6 +203,7 @@ namespace UnityEngine
           if (f.GetValue(c) != null) continue;
           if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
           else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+          else if (f.FieldType == typeof(AnimationCurve)) f.SetValue(c, new AnimationCurve());
         }
       }
     }

@@ -43,6 +43,11 @@ namespace UnityEngine.Purchasing
       listener.OnInitialized(products);
     }
 
+    /// <summary>The billing service's purchase screen: nobody pays here, so the purchase stays unpaid and the listener hears nothing.</summary>
+    public static void InitiatePurchase(Product product)
+    {
+    }
+
     /// <summary>Test only (the game never calls it): the player pays for the product.</summary>
     public static void CompletePurchase(string productId)
     {

@@ -1,0 +1,28 @@
+using System;
+
+/// <summary>
+/// The bar at the bottom of the saddlebag and map screens (the tabs). It is a scene object not built
+/// here: showing and hiding it call back at once.
+/// </summary>
+public class BottomHUDController : SingletonComponent<BottomHUDController>
+{
+    #region Public Methods
+
+    public void Show(bool inState, Action onDone = null)
+    {
+        if (onDone != null)
+        {
+            onDone();
+        }
+    }
+
+    public void Hide(bool inState = false, Action onDone = null)
+    {
+        if (onDone != null)
+        {
+            onDone();
+        }
+    }
+
+    #endregion
+}

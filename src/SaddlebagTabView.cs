@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A tab of the saddlebag (store, ponies, quests). On load it shows the top bar, whose back button
+/// runs the action the opener passed (BACK_ACTION_KEY) or goes to the map, and the bottom bar with the
+/// tabs unless the opener restricts it.
+/// </summary>
+public class SaddlebagTabView : View
+{
+    #region Constants
+
+    public const string BACK_ACTION_KEY = "BACK_ACTION_KEY";
+    public const string PARAM_RESTRICT_BOTTOM_HUD = "RESTRICT_BOTTOM_HUD";
+
+    /// <summary>
+    /// The answer a popup hands back when it closes over the tab (an AgeGate.eResult).
+    /// </summary>
+    public const string PARAM_RESULT = "RESULT";
+
+    #endregion
+
+    #region Fields
+
+    protected string m_BackButtonActionKey = FlowConstants.FLOW_ACTION_GO_TO_MAP;
+
+    #endregion
+
+    #region View
+
+    public override void OnViewLoaded(Dictionary<string, object> parameters)
+    {
+        base.OnViewLoaded(parameters);
+
+        if (m_Parameters.ContainsKey(BACK_ACTION_KEY))
+        {
+            m_BackButtonActionKey = m_Parameters[BACK_ACTION_KEY].ToString();
+        }
+
+        ShowHUDs(m_Parameters);
+    }
+
+    /// <summary>
+    /// The tab reads the answer of the popup it comes back from with its own parameters; an answer
+    /// counts for this return only.
+    /// </summary>
+    public override void GainFocus(Dictionary<string, object> parameters)
+    {
+        m_Parameters.Remove(PARAM_RESULT);
+        if (parameters != null && parameters.ContainsKey(PARAM_RESULT))
+        {
+            m_Parameters.Add(PARAM_RESULT, parameters[PARAM_RESULT]);
+        }
+
+        base.GainFocus(parameters);
+    }
+
+    #endregion
+
+    #region Protected Methods
+
+    protected virtual void ShowHUDs(Dictionary<string, object> parameters)
+    {
+        SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, m_BackButtonActionKey);
+
+        if (!parameters.ContainsKey(PARAM_RESTRICT_BOTTOM_HUD))
+        {
+            SingletonComponent<BottomHUDController>.Instance.Show(false);
+        }
+    }
+
+    #endregion
+}
