@@ -9,3 +9,5 @@ namespace PocketPonies.Data { }
 namespace UnityEngine.Analytics { }
 namespace UI.Animations { }
 namespace PocketPonies.UI { }
+namespace TelraTia.UnityIAP.Products { }
+namespace PocketPonies.Matching { }
