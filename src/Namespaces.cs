@@ -34,3 +34,5 @@ namespace PocketPonies.ClientConfig { }
 namespace PocketPonies.Living { }
 namespace TouchScript { }
 namespace UnityEngine.Assertions { }
+namespace TelraTia.UnityIAP.Products { }
+namespace PocketPonies.Matching { }
