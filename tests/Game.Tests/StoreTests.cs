@@ -116,6 +116,29 @@ public class StoreTests : GameTest
     Assert.Equal(0, BitCurrencyManager.GetFundsAmount());
   }
 
+  [Fact] // E6 rules: a row restores each pack's own sale tags: a discounted bit-priced pack's, not the real-money pack after it
+  public void Pack_rows_restore_only_each_packs_own_sale_tags()
+  {
+    BoostStorePack boosts = Scenes.BoostPack();
+    GameObject boostTag = new GameObject("BoostTag"), gemTag = new GameObject("GemTag");
+    GameObject iapTag = new GameObject("IapTag");
+    gemTag.SetActive(false);
+    iapTag.SetActive(false);
+    boosts.AddTo("m_DiscountTags", boostTag);
+    GemStorePack gems = new GameObject("Gems").AddComponent<GemStorePack>().Set("m_PackName", "GemPack_Small");
+    gems.Set("m_BuyButton", new GameObject("Buy").AddComponent<PocketPoniesStorePackController>().Set("m_DiscountTag", iapTag)
+      .Set("m_OriginalPriceText", new GameObject("Price").AddComponent<BoundedText>()));
+    gems.AddTo("m_DiscountTags", gemTag);
+    PackGroupController group = new GameObject("Group").AddComponent<PackGroupController>();
+    group.AddTo("m_OrderedPacks", boosts);
+    group.AddTo("m_OrderedPacks", gems);
+    group.Initialize();
+    Assert.True(boosts.IsDiscountActive);
+    Assert.True(boostTag.activeSelf);
+    Assert.False(gemTag.activeSelf);
+    Assert.Same(group.transform.Find("01"), gems.transform.parent);
+  }
+
   [Fact] // E7: a bit pack bought through its bit button and the confirmation popup; a pony bought with gems
   public void Confirmed_purchases_spend_the_currency_and_grant_the_pack_or_the_ponys_box()
   {
@@ -157,6 +180,7 @@ public class StoreTests : GameTest
     Frames(20);
     Assert.Equal("SADDLEBAG_STORE", Top);
     Assert.Equal(0f, Group("Bits").position.y, 3);
+    Group("Boxes").GetComponentInChildren<MysteryBoxSingleStorePack>().NotifyObservers(TouchPhase.Ended);
 
     BitCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 500);
     Flow.CurrentView.SendMessage("RefreshPacks");
