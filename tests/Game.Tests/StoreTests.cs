@@ -97,23 +97,30 @@ public class StoreTests : GameTest
     Assert.Equal(25, GemCurrencyManager.GetFundsAmount());
   }
 
-  [Fact] // E6 rules: a failed age gate buys nothing and leaves the store by its back action; a hidden group comes back
-  public void Failed_age_gate_leaves_the_store_and_empty_groups_hide_until_they_have_packs()
+  [Fact] // E6 rules: a hidden group comes back; a paid bit pack adds its bits as its dialog closes; a failed age gate leaves the store
+  public void Empty_groups_hide_bit_packs_grant_their_bits_and_a_failed_age_gate_leaves_the_store()
   {
-    SaddlebagStoreTabView store = OpenStore(SaddlebagStoreTabView.BIT_STORE_KEY);
+    OpenStore(SaddlebagStoreTabView.BIT_STORE_KEY);
     PackGroupController boxes = Group("Boxes").GetComponent<PackGroupController>();
-    ConfigurationManager.Instance.Set("m_Values", new System.Collections.Hashtable { { "MysteryBoxPacks", new System.Collections.ArrayList() } });
+    System.Collections.Hashtable config = (System.Collections.Hashtable)ConfigurationManager.Instance.Get("m_Values");
+    config["MysteryBoxPacks"] = new System.Collections.ArrayList();
     boxes.Initialize();
     Assert.False(boxes.gameObject.activeSelf);
-    ConfigurationManager.Instance.Set("m_Values", new System.Collections.Hashtable());
+    config.Remove("MysteryBoxPacks");
     boxes.Initialize();
     Assert.True(boxes.gameObject.activeSelf);
+
+    UnityPurchasing.CompletePurchase("BitPack_Small");
+    Assert.Equal(0, BitCurrencyManager.GetFundsAmount());
+    Assert.True(Wiring.RunUntil(() => Top == "DIALOG_PROMPT" && !Flow.IsBusy));
+    AnswerDialog(true);
+    Assert.Equal(500, BitCurrencyManager.GetFundsAmount());
 
     GameObject.Find("BitPack_Small").GetComponentInChildren<PocketPoniesStorePackController>().OnButtonFire();
     Assert.True(Wiring.RunUntil(() => Top == "DIALOG_PROMPT" && !Flow.IsBusy));
     AnswerDialog(false);
     Assert.Equal("GO_TO_MAP", Flow.LastUsedActionKey);
-    Assert.Equal(0, BitCurrencyManager.GetFundsAmount());
+    Assert.Equal(500, BitCurrencyManager.GetFundsAmount());
   }
 
   [Fact] // E6 rules: a row restores each pack's own sale tags: a discounted bit-priced pack's, not the real-money pack after it
