@@ -245,9 +245,9 @@ public class StoreTests : GameTest
     Frames(1);
     Assert.Equal("00:00:30", texts[2].GetComponent<TextMesh>().text);
 
-    texts[0].UpdateText("");
-    new GameObject("Other").AddComponent<UpsellDiscountBadge>().Set("m_DisabledText", new List<TextMesh>()).Initialize(ePocketPonyId.ALL[3]);
-    Assert.Equal("", texts[0].GetComponent<TextMesh>().text);
+    TextMesh otherPlain = new GameObject("OtherPrice").AddComponent<TextMesh>();
+    new GameObject("Other").AddComponent<UpsellDiscountBadge>().Set("m_DisabledText", new List<TextMesh> { otherPlain }).Initialize(ePocketPonyId.ALL[3]);
+    Assert.True(otherPlain.gameObject.activeSelf);
 
     UpsellPonyPopupOpening opening = new GameObject("Opening").AddComponent<UpsellPonyPopupOpening>().Set("m_AnimationTime", 0.5f);
     Transform from = new GameObject("From").transform, to = new GameObject("To").transform, mover = new GameObject("Mover").transform;
@@ -320,7 +320,7 @@ public class StoreTests : GameTest
     Assert.Equal(3, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
     Assert.False(TouchManager.Instance.IsHandlingTouches);
     Transform sequence = CurrencyVFXManager.Instance.GetComponentInChildren<BoostSequence>().transform;
-    Assert.Equal(1, sequence.childCount - 2);
+    Assert.Equal(3, sequence.childCount);
     Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 900));
     Assert.Equal(2, sequence.childCount);
     Assert.Equal(-2000f, sequence.position.x);
