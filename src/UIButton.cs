@@ -31,7 +31,6 @@ public class UIButton : MonoBehaviour, ITouchable
   private bool m_SwallowsTouches;
 
   public event UIButtonResponse ButtonFiredResponse;
-  public event UIButtonResponse ButtonDownResponse;
 
   private TouchableComponent m_TouchableComponent;
   private bool m_IsTouched;
@@ -52,6 +51,10 @@ public class UIButton : MonoBehaviour, ITouchable
       return m_TouchableComponent.getTouchHandler();
     }
   }
+
+  public event UIButtonResponse ButtonDownResponse;
+
+  public event UIButtonResponse ButtonUpResponse;
 
   /// <summary>
   /// Whether a touch on the button is kept from what lies under it.
@@ -116,6 +119,10 @@ public class UIButton : MonoBehaviour, ITouchable
   public virtual void OnButtonUp()
   {
     RefreshVisualStartState();
+    if (ButtonUpResponse != null)
+    {
+      ButtonUpResponse();
+    }
   }
 
   /// <summary>
