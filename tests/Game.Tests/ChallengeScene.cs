@@ -157,9 +157,18 @@ static class ChallengeScene
   {
     Enemy parasprite = Piece<Enemy>(templates, "Parasprite", 100);
     parasprite.Set("m_FrontLineAction", parasprite.gameObject.AddComponent<Attack>());
-    Node(parasprite.transform, "Shake").AddComponent<ShakeEffect>().gameObject.SetActive(false);
+    Effects(parasprite.transform);
     yield return parasprite.gameObject;
+    Enemy shooter = Piece<Enemy>(templates, "Shooter", 100);
+    shooter.AddTo("m_Actions", shooter.gameObject.AddComponent<Attack>());
+    Effects(shooter.transform);
+    yield return shooter.gameObject;
     yield return Piece<Wall>(templates, "WallBrown", 100).gameObject;
+    yield return Piece<Wall>(templates, "WallSilver", 100).gameObject;
+    RewardWall rewardWall = Piece<RewardWall>(templates, "WallBits", 100);
+    rewardWall.Set("m_FullSprite", Sprite(rewardWall.transform, "Full").MeshRenderer).Set("m_EmptySprite", Sprite(rewardWall.transform, "Empty").MeshRenderer)
+      .Set("m_CounterCollectionEffect", Node(rewardWall.transform, "Counter").AddComponent<CounterCollectionEffect>());
+    yield return rewardWall.gameObject;
     yield return Piece<Bomb>(templates, "BombFourWay", 100).gameObject;
 
     TreasureChest chest = Piece<TreasureChest>(templates, "TreasureChest", 100);
@@ -176,6 +185,15 @@ static class ChallengeScene
     yield return Piece<Gems>(templates, "Gems", 60).gameObject;
     yield return Piece<Boost>(templates, "Boost", 60).gameObject;
     yield return Piece<MysteryBox>(templates, "MysteryBox", 60).gameObject;
+  }
+
+  /// <summary>The effects the board's events switch on a piece, each waiting switched off.</summary>
+  static void Effects(Transform piece)
+  {
+    Node(piece, "Shake").AddComponent<ShakeEffect>().gameObject.SetActive(false);
+    Node(piece, "Poison").AddComponent<PoisonEffect>().gameObject.SetActive(false);
+    Node(piece, "Stun").AddComponent<StunEffect>().gameObject.SetActive(false);
+    Node(piece, "Selected").AddComponent<SelectedEffect>().gameObject.SetActive(false);
   }
 
   static T Piece<T>(Transform templates, string id, float size) where T : Component

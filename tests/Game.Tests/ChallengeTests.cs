@@ -23,14 +23,26 @@ public class ChallengeTests : GameTest
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());
   }
 
-  /// <summary>Opens MISSION_1 (Level_1) through the flow with these ponies, and runs until its first player turn.</summary>
-  protected static GameBoard OpenFor(params string[] ponies) { return Open(ponies); }
+  /// <summary>A pony's shot as the pieces see it.</summary>
+  class Shot : IProjectile
+  {
+    public eElementId ElementId { get; set; } = eElementId.POWER;
+    public ePocketPonyRarity Rarity { get { return ePocketPonyRarity.COMMON; } }
+    public int Damage { get; set; } = 1;
+    public Vector2 Position { get { return Vector2.zero; } }
+    public int Bounces, Kills;
+    public void Bounce() { Bounces++; }
+    public void Kill(Object killer) { Kills++; }
+  }
 
+  /// <summary>Opens MISSION_1 (Level_1) through the flow with these ponies ("PONY+BOOST" for a boosted one; past the first tutorial: the turn clock runs), until its first player turn.</summary>
   static GameBoard Open(params string[] ponies)
   {
-    List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
+    SaveManager.Instance.Hallway1FTUX = false;
+    List<string> selected = ponies.Select(pony => pony.Split('+')[0]).Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
+    List<string> boosts = ponies.Select(pony => pony.Contains('+') ? pony.Split('+')[1] : "NONE").Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
     ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.NONE,
-      MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, new List<string> { "NONE", "NONE", "NONE" });
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, boosts);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy));
     Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
@@ -38,7 +50,18 @@ public class ChallengeTests : GameTest
     return Object.FindObjectOfType<GameBoard>();
   }
 
-  protected static void FireAt(GameBoard board, Vector3 target) { Fire(board, target); }
+  /// <summary>A piece of that id set on a tile, as a wave brings it (active from the next frame).</summary>
+  static GamePieceBase Spawn(GameBoard board, string id, int x, int y)
+  {
+    TurnContext turns = board.TurnContext;
+    GamePieceBase piece = turns.GetGamePieceFromPool(id);
+    piece.transform.SetParent(turns.transform, false);
+    piece.transform.position = board.TileRows[y].Tiles[x].transform.position;
+    piece.Initialize(board.BoardInfo, new GamePieceLevelInfo(id, eElementId.POWER, 9, new Vector2Int(x, y), null));
+    if (piece is IDamageable damageable) damageable.AssignHealthBar(turns.HealthBarController.GetGamePieceHealthBar(piece.ElementId));
+    turns.SpawningGamePieces.Add(piece);
+    return piece;
+  }
 
   static void Fire(GameBoard board, Vector3 target)
   {
@@ -48,14 +71,13 @@ public class ChallengeTests : GameTest
     handler.Touchable.OnTouchEnded(touch);
   }
 
-  protected static State State(TurnContext turns) { return (State)turns.Get("m_CurrentState"); }
+  static State State(TurnContext turns) { return (State)turns.Get("m_CurrentState"); }
 
   static bool Logged(string name) { return EllaRix.Events.Any(e => e.Name == name); }
 
   [Fact] // C4 C5 C6: the flow opens the board of a mission, a pony fires through its touch handler, waves come until the game ends
   public void A_challenge_opened_through_the_flow_plays_its_waves_until_it_ends()
   {
-    SaveManager.Instance.Hallway1FTUX = false;
     GameBoard board = Open("SCOOTALOO");
     Assert.True(Logged("Challenge.Started"));
     Assert.Equal(3, board.TurnContext.ActiveGamePieces.Count);
@@ -64,5 +86,143 @@ public class ChallengeTests : GameTest
     Assert.True(Wiring.RunUntil(() => Logged("Challenge.Completed") || Logged("Challenge.Failed"), 4000));
     Assert.True(Logged("Challenge.Failed"));
     Assert.Equal(0, board.PonyControllers[0].CurrentHealth);
+    Assert.IsType<EndTurnState>(State(board.TurnContext));
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_FAILED_PAYOFF", 60));
+  }
+
+  [Fact] // C5: won once every wave came and only walls are left (a chest's pickup still counts); the turns then stop listening
+  public void The_board_is_won_when_every_wave_came_and_only_walls_are_left()
+  {
+    GameBoard board = Open("SCOOTALOO", "PINKIE_PIE");
+    TurnContext turns = board.TurnContext;
+    Assert.True(Wiring.RunUntil(() => turns.HasSpawnedAllGamePieces && State(turns) is PlayerTurnState && turns.SpawningGamePieces.Count == 0, 600));
+    Shot shot = new Shot { Damage = 5 };
+    foreach (GamePieceBase piece in turns.ActiveGamePieces.Where(piece => !(piece is IWall)).ToList()) piece.HandleCollision(shot, Vector2.zero);
+    Assert.True(Wiring.RunUntil(() => turns.ActiveGamePieces.Any(piece => piece is Pickup), 60));
+    Frames(30);
+    Assert.False(Logged("Challenge.Completed"));
+
+    turns.ActiveGamePieces.First(piece => piece is Pickup).HandleCollision(shot, Vector2.zero);
+    Assert.True(Wiring.RunUntil(() => Logged("Challenge.Completed"), 30));
+    Assert.IsType<EndTurnState>(State(turns));
+    GamePieceBase wall = Assert.Single(turns.ActiveGamePieces);
+    GameEvents.Fire(GameEvent.OnGamePieceDestroyed, board.PonyControllers[0], wall);
+    Assert.False(turns.DestroyedGamePieces.ContainsKey(wall.WaveIndex) && turns.DestroyedGamePieces[wall.WaveIndex].Contains(wall.WavePosition));
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_SUCCESS_PAYOFF", 60));
+  }
+
+  [Fact] // C6: a volley is the pony's shots at its cadence; shots speed up when asked; a rainbow pony's shots take each element once a round
+  public void A_volley_fires_at_its_cadence_and_a_rainbow_pony_shuffles_every_element()
+  {
+    GameBoard board = Open("TWILIGHT_SPARKLE");
+    PonyController pony = board.PonyControllers[0];
+    Transform flying = GameObject.Find("ActiveShots").transform;
+    Fire(board, new Vector3(0, 1500, 0));
+    Assert.True(pony.IsShooting);
+    Assert.Equal(1, flying.childCount);
+    Frames(3);
+    Assert.False(pony.IsShooting);
+    Assert.Equal(2, flying.childCount);
+    board.SpeedUpProjectiles();
+    Assert.All(flying.GetComponentsInChildren<PonyProjectile>(), shot => Assert.True((bool)shot.Get("m_IsSpeedingUp")));
+
+    pony.Set("m_PonyData", new PocketPonyData(pony.PonyId, new System.Collections.Hashtable { { "Element", "POWER" }, { "Rarity", "RAINBOW" } }, 0));
+    System.Reflection.MethodInfo next = typeof(PonyController).GetMethod("GetNextProjectileElement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+    HashSet<eElementId> lastOfRound = new HashSet<eElementId>();
+    for (int round = 0; round < 20; round++)
+    {
+      List<eElementId> elements = Enumerable.Range(0, 6).Select(i => (eElementId)next.Invoke(pony, null)).ToList();
+      Assert.Equal(eElementId.PRIORITY_ORDER.OrderBy(e => e.Value), elements.OrderBy(e => e.Value));
+      lastOfRound.Add(elements[5]);
+    }
+    Assert.True(lastOfRound.Count > 1);
+  }
+
+  [Fact] // C7: damage and heal (to full), a shield's hits (a whole hit or a freeze each), a freeze for its time, a curse's heal on kills, faint and revive, boosts
+  public void A_pony_is_damaged_healed_shielded_frozen_cursed_fainted_and_revived()
+  {
+    GameBoard board = Open("FLUTTERSHY", "SCOOTALOO+HP");
+    PonyController pony = board.PonyControllers[0];
+    int full = pony.Health;
+    Assert.Equal(board.PonyControllers[1].Get("m_PonyData") is PocketPonyData data ? data.HP + 2 : 0, board.PonyControllers[1].Health);
+    Assert.True(pony.Damage(eElementId.POWER, 2));
+    Assert.Equal(full - 2, pony.CurrentHealth);
+    pony.Heal(5);
+    Assert.Equal(full, pony.CurrentHealth);
+
+    pony.Protect(new PocketPonyShield(2));
+    Assert.False(pony.Damage(eElementId.POWER, 1));
+    Assert.False(pony.Freeze(1f));
+    Assert.Equal(full, pony.CurrentHealth);
+    Frames(1);
+    Assert.True(pony.Freeze(1f));
+    Assert.True(pony.IsFrozen);
+    Assert.True(Wiring.RunUntil(() => !pony.IsFrozen, 35));
+    Assert.True(pony.Damage(eElementId.POWER, 1));
+
+    pony.Curse(1);
+    pony.OnDestroyedEnemyWithProjectile(Vector2.zero, eElementId.POWER);
+    Assert.Equal(full, pony.CurrentHealth);
+
+    pony.Damage(eElementId.POWER, 99);
+    Assert.True(pony.HasFainted);
+    Assert.True(Wiring.RunUntil(() => pony.ReviveButton.gameObject.activeSelf, 20));
+    pony.Revive();
+    Assert.Equal(full, pony.CurrentHealth);
+    Assert.False(pony.ReviveButton.gameObject.activeSelf);
+  }
+
+  [Fact] // C8: the board's events: an attack hits the closest pony, a bomb hits each pony one slot-step later, heal and a shared shield for the ponies, poison and heal for the pieces, a bomb blast spreading as a cross ring by ring
+  public void Board_effects_reach_the_ponies_and_pieces_through_game_events()
+  {
+    GameBoard board = Open("SCOOTALOO", "FLUTTERSHY", "APPLE_BLOOM");
+    List<PonyController> ponies = board.PonyControllers;
+    GamePieceBase right = Spawn(board, "Parasprite", 5, 3), bomb = Spawn(board, "BombFourWay", 2, 2);
+    Wall beside = (Wall)Spawn(board, "WallBrown", 3, 2), above = (Wall)Spawn(board, "WallBrown", 2, 4), diagonal = (Wall)Spawn(board, "WallBrown", 3, 3);
+    Frames(1);
+    board.RefreshAllTiles();
+    int full = ponies[0].Health;
+
+    GameEvents.Fire(GameEvent.ActionAttackPonies, right, true, true, 1);
+    Assert.Equal(new[] { full, ponies[1].Health, ponies[2].Health - 1 }, ponies.Select(pony => pony.CurrentHealth));
+    GameEvents.Fire(GameEvent.ActionHealPonies, ponies[0], null, 1);
+    Assert.Equal(ponies[2].Health, ponies[2].CurrentHealth);
+    GameEvents.Fire(GameEvent.ActionExplodePonies, bomb, false, false, 1);
+    Frames(5);
+    Assert.Equal(new[] { ponies[0].Health, ponies[1].Health - 1, ponies[2].Health }, ponies.Select(pony => pony.CurrentHealth));
+    Frames(7);
+    Assert.Equal(new[] { ponies[0].Health - 1, ponies[1].Health - 1, ponies[2].Health - 1 }, ponies.Select(pony => pony.CurrentHealth));
+    GameEvents.Fire(GameEvent.ActionProtectPonies, ponies[0], null, true, 1);
+    Assert.False(ponies[1].Damage(eElementId.POWER, 1));
+    Assert.True(ponies[2].Damage(eElementId.POWER, 1));
+
+    ((IDamageable)beside).TakeDirectDamage(eElementId.POWER, ePocketPonyRarity.NONE, 1);
+    GameEvents.Fire(GameEvent.ActionHealBoard, bomb, null, 1, false, (System.Action<List<Vector2Int>>)null);
+    Assert.Equal(3, ((IDamageable)beside).CurrentHealth);
+    GameEvents.Fire(GameEvent.ActionPoisonBoard, ponies[0], 1f, 1, 0.5f);
+    Assert.True(Wiring.RunUntil(() => ((IDamageable)right).IsDead, 20));
+    Assert.Equal(3, ((IDamageable)beside).CurrentHealth);
+
+    ((IDamageable)bomb).TakeDirectDamage(eElementId.POWER, ePocketPonyRarity.NONE, 1);
+    Assert.True(Wiring.RunUntil(() => !bomb.IsActive, 10));
+    Assert.Equal(3, ((IDamageable)beside).CurrentHealth);
+    Frames(5);
+    Assert.Equal(new[] { 2, 3, 3 }, new[] { beside, above, diagonal }.Select(wall => ((IDamageable)wall).CurrentHealth));
+  }
+
+  [Fact] // C9: an enemy's shots go to the nearest ponies in turn, pass a fainted one, and on arrival hurt and freeze; the event's values reach the shooter in its order
+  public void Enemy_shots_go_to_the_nearest_ponies_in_turn_and_hurt_and_freeze_them()
+  {
+    GameBoard board = Open("SCOOTALOO", "FLUTTERSHY", "APPLE_BLOOM");
+    List<PonyController> ponies = board.PonyControllers;
+    GamePieceBase shooter = Spawn(board, "Shooter", 0, 5);
+    Frames(1);
+    ponies[1].Damage(eElementId.POWER, 99);
+
+    GameEvents.Fire(GameEvent.ActionShoot, shooter, 4, 900f, 1, 0.5f);
+    Assert.Equal(3, GameObject.Find("EnemyShots").GetComponentsInChildren<EnemyProjectile>().Length);
+    Assert.True(Wiring.RunUntil(() => ponies[0].CurrentHealth == ponies[0].Health - 2 && ponies[2].CurrentHealth == ponies[2].Health - 1, 40));
+    Assert.True(ponies[0].IsFrozen);
+    Assert.Equal(0, ponies[1].CurrentHealth);
   }
 }
