@@ -3,6 +3,7 @@ using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.GamePieces;
 using PocketPonies.Challenge.GamePieces.States;
+using PocketPonies.Challenge.SpecialAbility;
 using PocketPonies.Overworld;
 using TelraTia.Telemetry;
 using UnityEngine;
@@ -14,7 +15,7 @@ public class ChallengeTests : GameTest
 {
   static FlowManager Flow { get { return FlowManager.Instance; } }
 
-  public ChallengeTests() { SceneManager.sceneLoaded += Wire; EllaRix.Events.Clear(); }
+  public ChallengeTests() { SceneManager.sceneLoaded += Wire; EllaRix.Events.Clear(); ChallengeBaseView.RemoveSave(); }
 
   public override void Dispose() { SceneManager.sceneLoaded -= Wire; base.Dispose(); }
 
@@ -72,6 +73,8 @@ public class ChallengeTests : GameTest
   }
 
   static State State(TurnContext turns) { return (State)turns.Get("m_CurrentState"); }
+
+  static float[] Heights(IEnumerable<GamePieceBase> pieces) { return pieces.Select(piece => Mathf.Round(piece.transform.position.y)).OrderBy(y => y).ToArray(); }
 
   static bool Logged(string name) { return EllaRix.Events.Any(e => e.Name == name); }
 
@@ -224,5 +227,86 @@ public class ChallengeTests : GameTest
     Assert.True(Wiring.RunUntil(() => ponies[0].CurrentHealth == ponies[0].Health - 2 && ponies[2].CurrentHealth == ponies[2].Health - 1, 40));
     Assert.True(ponies[0].IsFrozen);
     Assert.Equal(0, ponies[1].CurrentHealth);
+  }
+
+  [Fact] // C10: a full special fires once: the board pauses for the action shot, a push-back lifts the pieces two rows (those above the top wait) and the next wave brings them back over 2 × PushbackTimePerRow; an attack special's kills are its pony's
+  public void A_special_pushes_the_pieces_back_and_an_attack_specials_kills_are_its_ponys()
+  {
+    GameBoard board = Open("PINKIE_PIE", "SCOOTALOO");
+    TurnContext turns = board.TurnContext;
+    List<object> destroyedBy = new List<object>();
+    GameEvents.Handler onDestroyed = (sender, args) => destroyedBy.Add(sender);
+    GameEvents.Register(GameEvent.OnGamePieceDestroyed, onDestroyed);
+    float[] heights = Heights(turns.ActiveGamePieces);
+
+    SpecialButton button = board.PonyControllers[0].SpecialButton;
+    button.SetFillRatio(1f);
+    button.OnButtonFire();
+    Assert.True(board.IsPaused);
+    Assert.True(Logged("Challenge.Pony.SpecialtyUsed"));
+    Assert.True(Wiring.RunUntil(() => !board.IsPaused, 150));
+    Assert.Equal(heights.Select(y => y + 2 * ChallengeScene.PITCH), Heights(turns.PushedBackGamePieces));
+    Assert.Empty(turns.ActiveGamePieces);
+    Assert.True(Wiring.RunUntil(() => State(turns) is SpawnTurnState, 400));
+    Assert.True(Wiring.RunUntil(() => State(turns) is PlayerTurnState, 100));
+    Assert.Equal(10f, turns.TimeUntilNextWave);
+    Assert.Equal(heights, Heights(turns.ActiveGamePieces));
+
+    button = board.PonyControllers[1].SpecialButton;
+    button.SetFillRatio(1f);
+    button.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !board.IsPaused, 150));
+    Assert.Equal(new object[] { board.PonyControllers[1], board.PonyControllers[1] }, destroyedBy);
+    Assert.Single(turns.ActiveGamePieces);
+  }
+
+  [Fact] // C11: back from a call for backup, the new pony takes the fainted one's slot, the battle is kept and the wave rewinds; the new pony's special fires once
+  public void Back_from_a_backup_the_new_pony_takes_the_slot_the_battle_is_kept_and_the_wave_rewinds()
+  {
+    GameBoard board = Open("SCOOTALOO", "FLUTTERSHY");
+    TurnContext turns = board.TurnContext;
+    PonyController pony = board.PonyControllers[0];
+    pony.Damage(eElementId.POWER, 99);
+    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "FAINTED_PONY", "SCOOTALOO" }, { "SWAP_PONY", "PINKIE_PIE" } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+
+    Assert.Equal("PINKIE_PIE", (string)pony.PonyId);
+    Assert.Equal(new[] { "SCOOTALOO", "PINKIE_PIE" }, ChallengeBaseView.SaveState.Ponies[0].PonySlot.PonyIds);
+    Assert.NotNull(ChallengeBaseView.SaveState.Turn);
+    Assert.True(Wiring.RunUntil(() => !turns.IsResetting, 200));
+    Assert.Empty(turns.ActiveGamePieces);
+    Assert.Equal(pony.Health, pony.CurrentHealth);
+    Assert.True(Wiring.RunUntil(() => State(turns) is SpawnTurnState, 400));
+    Assert.True(Wiring.RunUntil(() => State(turns) is PlayerTurnState, 100));
+    Assert.Equal(3, turns.ActiveGamePieces.Count);
+
+    int used = 0;
+    GameEvents.Register(GameEvent.OnSpecialAbilityUsed, (GameEvents.Handler)((sender, args) => used++));
+    pony.SpecialButton.SetFillRatio(1f);
+    pony.SpecialButton.OnButtonFire();
+    Assert.Equal(1, used);
+  }
+
+  [Fact] // C11: a kept battle comes back when the challenge loads again (ponies' health, pieces where and as damaged as they were; kept in a player's turn, it goes on with the next wave); going to the payoff drops it
+  public void A_kept_battle_comes_back_when_the_challenge_loads_again_and_the_payoff_drops_it()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    board.PonyControllers[0].Damage(eElementId.POWER, 1);
+    ((IDamageable)board.TurnContext.ActiveGamePieces.First(piece => piece is Wall)).TakeDirectDamage(eElementId.POWER, ePocketPonyRarity.NONE, 2);
+    float[] heights = Heights(board.TurnContext.ActiveGamePieces);
+    ((ChallengeBaseView)Flow.CurrentView).SaveCurrentState();
+
+    Assert.True(Flow.TriggerAction("RESTART_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", ChallengeBaseView.SaveState.Challenge } }));
+    Assert.True(Wiring.RunUntil(() => board == null && !Flow.IsBusy && State(Object.FindObjectOfType<TurnContext>()) is PlayerTurnState));
+    board = Object.FindObjectOfType<GameBoard>();
+    Assert.Equal(board.PonyControllers[0].Health - 1, board.PonyControllers[0].CurrentHealth);
+    Assert.Equal(heights.Select(y => y - ChallengeScene.PITCH).Concat(new[] { 770f, 770f }).OrderBy(y => y), Heights(board.TurnContext.ActiveGamePieces));
+    Assert.Equal(1, ((IDamageable)board.TurnContext.ActiveGamePieces.First(piece => piece is Wall)).CurrentHealth);
+
+    board.GoToFailPayoff();
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_FAILED_PAYOFF", 60));
+    Assert.Null(ChallengeBaseView.SaveState.Turn);
   }
 }

@@ -7,7 +7,8 @@ namespace PocketPonies.Challenge
     /// The challenge screen: it starts the board from the ChallengeDefinition it is opened with (or, when
     /// the battle of that mission was saved, restores it) and plays once open. The board is paused while
     /// another view is over it; coming back from a call for backup swaps the fainted pony, and from a
-    /// revive revives it. The saved state is kept across views (for the prep, the backup and the payoff).
+    /// revive revives it. The saved state is kept across views (for the prep, the backup and the payoff);
+    /// its battle is dropped when the challenge goes to its payoff.
     /// </summary>
     public class ChallengeBaseView : View
     {
@@ -16,6 +17,8 @@ namespace PocketPonies.Challenge
         private const string PARAM_FAINTED_PONY = "FAINTED_PONY";
         private const string PARAM_SWAP_PONY = "SWAP_PONY";
         private const string PARAM_REVIVED_PONY = "PonyId";
+        private const string FLOW_SUCCESS_PAYOFF = "GO_TO_SUCCESS_PAYOFF";
+        private const string FLOW_FAILED_PAYOFF = "GO_TO_FAILED_PAYOFF";
         #endregion
 
         #region Serialized Members
@@ -101,6 +104,15 @@ namespace PocketPonies.Challenge
             }
 
             base.GainFocus(parameters);
+        }
+
+        public override bool OnTriggerAction(string actionKey, Dictionary<string, object> parameters)
+        {
+            if ((actionKey == FLOW_SUCCESS_PAYOFF || actionKey == FLOW_FAILED_PAYOFF) && s_SaveState != null)
+            {
+                s_SaveState.Turn = null;
+            }
+            return base.OnTriggerAction(actionKey, parameters);
         }
 
         protected override void OnViewOpened()
