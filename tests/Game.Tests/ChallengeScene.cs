@@ -105,7 +105,7 @@ static class ChallengeScene
     PocketPonySpecialAbilityController specials = Node(t, "Specials").AddComponent<PocketPonySpecialAbilityController>();
     specials.Set("m_TouchBlocker", Node(specials.transform, "TouchBlocker")).Set("m_Rainbow1", Node(specials.transform, "Rainbow1"))
       .Set("m_Rainbow2", Sprite(specials.transform, "Rainbow2").gameObject).Set("m_ScrollingRainbow", Sprite(specials.transform, "Scrolling").MeshRenderer)
-      .Set("m_RainbowOverlays", new Renderer[0])
+      .Set("m_RainbowOverlays", new Renderer[] { Sprite(specials.transform, "Overlay").MeshRenderer })
       .Set("m_SpecialScaleTime", 1f).Set("m_SpecialWaitTime", 1f);
 
     List<PonyController> ponies = new List<PonyController>();

@@ -5,6 +5,8 @@ using PocketPonies.Challenge.GamePieces;
 using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Challenge.SpecialAbility;
 using PocketPonies.Overworld;
+using TelraTia.Voiceovers;
+using TelraTia.Voiceovers.VoiceoverResources;
 using TelraTia.Telemetry;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,10 +38,12 @@ public class ChallengeTests : GameTest
     public void Kill(Object killer) { Kills++; }
   }
 
-  /// <summary>Opens MISSION_1 (Level_1) through the flow with these ponies ("PONY+BOOST" for a boosted one; past the first tutorial: the turn clock runs), until its first player turn.</summary>
-  static GameBoard Open(params string[] ponies)
+  /// <summary>Opens MISSION_1 (Level_1) through the flow with these ponies ("PONY+BOOST" for a boosted one; past the first tutorial, the turn clock runs), until its first player turn.</summary>
+  static GameBoard Open(params string[] ponies) { return Open(false, ponies); }
+
+  static GameBoard Open(bool isFirstTutorial, params string[] ponies)
   {
-    SaveManager.Instance.Hallway1FTUX = false;
+    SaveManager.Instance.Hallway1FTUX = isFirstTutorial;
     List<string> selected = ponies.Select(pony => pony.Split('+')[0]).Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
     List<string> boosts = ponies.Select(pony => pony.Contains('+') ? pony.Split('+')[1] : "NONE").Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
     ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.NONE,
@@ -258,6 +262,12 @@ public class ChallengeTests : GameTest
     Assert.True(Wiring.RunUntil(() => !board.IsPaused, 150));
     Assert.Equal(new object[] { board.PonyControllers[1], board.PonyControllers[1] }, destroyedBy);
     Assert.Single(turns.ActiveGamePieces);
+
+    PocketPonySpecialAbilityController specials = Object.FindObjectOfType<PocketPonySpecialAbilityController>();
+    specials.Set("m_RainbowFadeState", PocketPonySpecialAbilityController.eRainbowState.FADE_IN);
+    Frames(31);
+    Assert.Equal(PocketPonySpecialAbilityController.eRainbowState.IDLE, specials.Get("m_RainbowFadeState"));
+    Assert.Equal(1f, ((Renderer[])specials.Get("m_RainbowOverlays"))[0].material.color.a);
   }
 
   [Fact] // C11: back from a call for backup, the new pony takes the fainted one's slot, the battle is kept and the wave rewinds; the new pony's special fires once
@@ -308,5 +318,108 @@ public class ChallengeTests : GameTest
     board.GoToFailPayoff();
     Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_FAILED_PAYOFF", 60));
     Assert.Null(ChallengeBaseView.SaveState.Turn);
+  }
+
+  [Fact] // C12: an invincible wall takes no damage and a brown one breaks; a reward wall pays each hit; a chest gives a pickup 0.3 s after it dies and goes once open; a shot collects a pickup worth its pack
+  public void Walls_reward_walls_chests_and_pickups_act_on_their_hits()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    TurnContext turns = board.TurnContext;
+    GamePieceBase silver = Spawn(board, "WallSilver", 0, 2), brown = Spawn(board, "WallBrown", 1, 2), bits = Spawn(board, "WallBits", 2, 2), chest = Spawn(board, "TreasureChest", 3, 2);
+    Frames(1);
+    List<object[]> collected = new List<object[]>();
+    GameEvents.Register(GameEvent.OnCurrencyCollected, (GameEvents.Handler)((sender, args) => collected.Add(new[] { sender, args[0], args[1] })));
+    Shot shot = new Shot();
+    for (int hit = 0; hit < 3; hit++) Assert.True(new[] { silver, brown, bits }.All(piece => piece.HandleCollision(shot, Vector2.zero)));
+    Assert.Equal(Enumerable.Repeat(new object[] { typeof(BitCurrency), 10f, true }, 3), collected);
+    Assert.True(Wiring.RunUntil(() => !brown.IsActive && !bits.IsActive, 20));
+    Assert.True(silver.IsActive);
+
+    Assert.True(chest.HandleCollision(shot, Vector2.zero));
+    Assert.True(Wiring.RunUntil(() => turns.SpawningGamePieces.Count > 0, 30));
+    GamePieceBase pickup = turns.SpawningGamePieces[0];
+    Assert.Equal(chest.transform.position, pickup.transform.position);
+    Assert.True(Wiring.RunUntil(() => !chest.IsActive && pickup.IsActive, 30));
+    int value = ((Pickup)pickup).Value;
+    Assert.Equal(PocketPonyCurrencyManager.Instance.GetCurrencyAmount((string)pickup.Get("m_PackName"), (System.Type)pickup.Get("m_CurrencyType")), value);
+    Assert.False(pickup.HandleCollision(shot, Vector2.zero));
+    Assert.Equal(new object[] { pickup.Get("m_CurrencyType"), (float)value, true }, collected.Last());
+    Assert.False(pickup.IsActive);
+  }
+
+  [Fact] // C17: a challenge tutorial event plays its line and calls back when done (at once for a piece with no line); RainbowTextEffect renders its text once into a texture and gives the chosen shadows the rainbow
+  public void Challenge_tutorial_events_play_their_lines_and_rainbow_text_is_drawn_once()
+  {
+    AssetBundle bundle = new AssetBundle("voiceovers", AudioClip.Create("FTUX_11_TARGETS", 30, 1, 100, false));
+    try
+    {
+      new GameObject("Challenge").AddComponent<ChallengeVoiceoverEventHandler>();
+      AudioSource source = SingletonComponent<VoiceoverManager>.Instance.GetComponent<AudioSource>();
+      VoiceoverResource done = null;
+      bool noLineDone = false;
+      GameEvents.Fire(GameEvent.OnNewGamePieceFtux, this, "Parasprite", (System.Action<VoiceoverResource>)(line => done = line));
+      Assert.True(Wiring.RunUntil(() => source.isPlaying, 30));
+      Assert.Equal("FTUX_11_TARGETS", source.clip.name);
+      Assert.True(Wiring.RunUntil(() => done != null, 60));
+      GameEvents.Fire(GameEvent.OnNewGamePieceFtux, this, "Unicorn", (System.Action<VoiceoverResource>)(line => noLineDone = line == null));
+      Assert.True(noLineDone);
+    }
+    finally
+    {
+      bundle.Unload(true);
+    }
+
+    GameObject title = new GameObject("Title");
+    title.SetActive(false);
+    MeshRenderer text = title.AddComponent<MeshRenderer>();
+    MultiShadowTextOutline outline = title.AddComponent<MultiShadowTextOutline>();
+    MeshRenderer shadow = new GameObject("Shadow").AddComponent<MeshRenderer>();
+    outline.ShadowComponents.Add(new MultiShadowTextOutline.ShadowComponent { ShadowObject = shadow.gameObject });
+    GameObject effectObject = new GameObject("Rainbow");
+    MeshRenderer effect = effectObject.AddComponent<MeshRenderer>();
+    effect.sharedMaterial = new Material(Shader.Find("Standard"));
+    effect.enabled = false;
+    Material template = new Material(Shader.Find("Standard"));
+    RainbowTextEffect rainbow = effectObject.AddComponent<RainbowTextEffect>().Set("m_ShadowedTextOutline", outline)
+      .Set("m_ScreenshotCamera", new GameObject("Camera").AddComponent<Camera>()).Set("m_AffectedShadows", new[] { true }).Set("m_RainbowTemplate", template);
+    rainbow.CreateEffect();
+    Assert.True(effect.enabled);
+    Assert.False(text.enabled);
+    Assert.Equal(LayerMask.NameToLayer("Screenshot"), title.layer);
+    Assert.IsType<RenderTexture>(effect.material.mainTexture);
+    Assert.NotSame(template, shadow.sharedMaterial);
+    Assert.Equal(template.shader, shadow.sharedMaterial.shader);
+  }
+
+  [Fact] // C5: in the first tutorial the clock is off and a turn ends once a volley is done; after a wave the enemies on the board act (a shooter hits every pony); the mission's draws are seeded the same in every run
+  public void In_the_tutorial_a_turn_ends_with_a_volley_and_enemies_act_after_each_wave()
+  {
+    GameBoard board = Open(true, "FLUTTERSHY", "APPLE_BLOOM");
+    Assert.Equal("MISSION_1".Aggregate(17, (hash, character) => hash * 31 + character), UnityEngine.Random.state.Get("seed"));
+    TurnContext turns = board.TurnContext;
+    Spawn(board, "Shooter", 2, 4);
+    Frames(400);
+    Assert.IsType<PlayerTurnState>(State(turns));
+    Fire(board, new Vector3(-220, 1500, 0));
+    Assert.True(Wiring.RunUntil(() => State(turns) is SpawnTurnState, 200));
+    Assert.True(Wiring.RunUntil(() => State(turns) is PlayerTurnState, 200));
+    Assert.All(board.PonyControllers.Take(2), pony => Assert.Equal(pony.Health - 2, pony.CurrentHealth));
+  }
+
+  [Fact] // C8: a freeze holds the turn's clock and the pieces, stuns the pieces that come on the board meanwhile, and ends after its time
+  public void A_freeze_holds_the_clock_and_stuns_pieces_that_come_on_until_it_ends()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    Frames(10);
+    object clock = board.BoardTimer.Get("m_TimeLeft");
+    GameEvents.Fire(GameEvent.ActionPauseTimer, board.PonyControllers[0], 1f);
+    GamePieceBase late = Spawn(board, "Parasprite", 5, 3);
+    Frames(15);
+    Assert.Equal(clock, board.BoardTimer.Get("m_TimeLeft"));
+    Assert.True(late.GetComponentInChildren<StunEffect>(true).gameObject.activeSelf);
+    Frames(20);
+    Assert.Equal(0f, board.FrozenTimerDuration);
+    Assert.False(late.GetComponentInChildren<StunEffect>(true).gameObject.activeSelf);
+    Assert.NotEqual(clock, board.BoardTimer.Get("m_TimeLeft"));
   }
 }
