@@ -422,4 +422,25 @@ public class ChallengeTests : GameTest
     Assert.False(late.GetComponentInChildren<StunEffect>(true).gameObject.activeSelf);
     Assert.NotEqual(clock, board.BoardTimer.Get("m_TimeLeft"));
   }
+
+  [Fact] // C5 C11: with every pony fainted the game is lost, but a revive before the payoff (a popup holds it) continues: the payoff is called off and the wave rewinds
+  public void A_revive_before_the_failed_payoff_continues_the_challenge()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    PonyController pony = board.PonyControllers[0];
+    pony.Damage(eElementId.POWER, 99);
+    Assert.True(Wiring.RunUntil(() => Logged("Challenge.Failed"), 5));
+    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
+    Frames(60);
+    Assert.Equal("GO_TO_DIALOG_PROMPT", Flow.LastUsedActionKey);
+
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "PonyId", "SCOOTALOO" } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+    Assert.Equal(pony.Health, pony.CurrentHealth);
+    Assert.True(board.TurnContext.IsResetting);
+    Frames(60);
+    Assert.Equal("CLOSE", Flow.LastUsedActionKey);
+    Assert.IsType<PlayerTurnState>(State(board.TurnContext));
+  }
 }

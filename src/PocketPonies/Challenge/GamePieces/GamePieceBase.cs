@@ -58,7 +58,6 @@ namespace PocketPonies.Challenge.GamePieces
 
         public bool IsActive { get { return m_State == ePieceState.ACTIVE; } }
         public bool IsReadyToRepool { get { return m_State == ePieceState.REMOVED && m_PoolingTime >= m_RepoolDelay; } }
-        public bool IsRunningAction { get { return m_RunningAction != null; } }
         public bool HasBeenReleased { get; set; }
 
         /// <summary>
