@@ -2,15 +2,54 @@ namespace PocketPonies.Discord
 {
     /// <summary>
     /// The player's progression in the Discord event. The event's timed data is not part of this build,
-    /// so the event is never started here.
+    /// so the event is never started here. Discord's dialog counters and the play count are saved
+    /// through SaveManager.
     /// </summary>
     public class DiscordEventProgression : Singleton<DiscordEventProgression>
     {
+        private const string HAS_PLAYED_START_DIALOG_KEY = "Discord_HasPlayedStartDialog";
+        private const string START_DIALOG_COUNT_KEY = "Discord_StartDialogCount";
+        private const string HAS_PLAYED_REPLAY_DIALOG_KEY = "Discord_HasPlayedReplayDialog";
+        private const string REPLAY_DIALOG_COUNT_KEY = "Discord_ReplayDialogCount";
+        private const string PLAY_COUNT_KEY = "Discord_PlayCount";
+
         private bool m_IsEventStarted = false;
 
         public bool IsEventStarted
         {
             get { return m_IsEventStarted; }
+        }
+
+        /// <summary>
+        /// The number of times the Discord challenge was played.
+        /// </summary>
+        public int PlayCount
+        {
+            get { return SaveManager.Instance.Load(PLAY_COUNT_KEY, 0); }
+        }
+
+        public bool HasPlayedStartDialog
+        {
+            get { return SaveManager.Instance.Load(HAS_PLAYED_START_DIALOG_KEY, false); }
+            set { SaveManager.Instance.Save(HAS_PLAYED_START_DIALOG_KEY, value); }
+        }
+
+        public int DiscordStartDialogCount
+        {
+            get { return SaveManager.Instance.Load(START_DIALOG_COUNT_KEY, 0); }
+            set { SaveManager.Instance.Save(START_DIALOG_COUNT_KEY, value); }
+        }
+
+        public bool HasPlayedReplayDialog
+        {
+            get { return SaveManager.Instance.Load(HAS_PLAYED_REPLAY_DIALOG_KEY, false); }
+            set { SaveManager.Instance.Save(HAS_PLAYED_REPLAY_DIALOG_KEY, value); }
+        }
+
+        public int DiscordReplayDialogCount
+        {
+            get { return SaveManager.Instance.Load(REPLAY_DIALOG_COUNT_KEY, 0); }
+            set { SaveManager.Instance.Save(REPLAY_DIALOG_COUNT_KEY, value); }
         }
     }
 }

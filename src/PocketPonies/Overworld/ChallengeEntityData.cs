@@ -1,12 +1,33 @@
+using System.Collections;
 using System.Collections.Generic;
+using TelraTia.JsonUtilities;
 
 namespace PocketPonies.Overworld
 {
     /// <summary>
     /// A challenge on the map: the character who gives it and its missions.
     /// </summary>
-    public class ChallengeEntityData
+    public class ChallengeEntityData : EntityData
     {
+        private const string KEY_NPC_ID = "NPCId";
+        private const string KEY_MISSION_IDS = "MissionIds";
+
+        public ChallengeEntityData(Hashtable table) : base(table)
+        {
+            string npcId = eOverworldNPCId.NONE;
+            table.TryGetValue(KEY_NPC_ID, ref npcId);
+            NPCId = npcId;
+            MissionIds = new List<string>();
+            ArrayList missionIds = table[KEY_MISSION_IDS] as ArrayList;
+            if (missionIds != null)
+            {
+                foreach (object missionId in missionIds)
+                {
+                    MissionIds.Add(missionId.ToString());
+                }
+            }
+        }
+
         public eOverworldNPCId NPCId { get; set; }
 
         public List<string> MissionIds { get; set; }

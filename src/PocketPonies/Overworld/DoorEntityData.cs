@@ -7,7 +7,7 @@ namespace PocketPonies.Overworld
   /// A door of a location: where the pony walks and where the circle transition closes when it goes through.
   /// </summary>
   [Serializable]
-  public class DoorEntityData
+  public class DoorEntityData : EntityData
   {
     [SerializeField]
     private Vector3 m_CircleTransitionOrigin;

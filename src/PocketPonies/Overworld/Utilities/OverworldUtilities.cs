@@ -98,7 +98,7 @@ namespace PocketPonies.Overworld.Utilities
          * @param[in]  worldSpace The world space position in the main camera's coords.
          * @return  world space in the ui camera's coords.
          */
-        public static Vector2 MainCameraToGUICameraWorldSpace(Vector3 worldSpace)
+        public static Vector2 MainCameraToGUICameraWorldSpace(this Vector3 worldSpace)
         {
             Vector2 tempScreen = CameraManager.Instance.MainCamera.WorldToScreenPoint(worldSpace);
             return CameraManager.Instance.GUICamera.ScreenToWorldPoint(tempScreen);
@@ -109,7 +109,7 @@ namespace PocketPonies.Overworld.Utilities
          * @param[in] GUISpace This has to be a vector 3 because the z axis is problematic for the ui camera.
          * @return world space in the main camera's coords.
          */
-        public static Vector3 GUICameraToMainCameraWorldSpace(Vector3 GUISpace)
+        public static Vector3 GUICameraToMainCameraWorldSpace(this Vector3 GUISpace)
         {
             Vector2 tempScreen = CameraManager.Instance.GUICamera.WorldToScreenPoint(GUISpace);
             return CameraManager.Instance.MainCamera.ScreenToWorldPoint(tempScreen);
