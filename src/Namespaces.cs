@@ -36,3 +36,4 @@ namespace TouchScript { }
 namespace UnityEngine.Assertions { }
 namespace TelraTia.UnityIAP.Products { }
 namespace PocketPonies.Matching { }
+namespace PocketPonies.Overworld.Owui { }

@@ -188,6 +188,58 @@ public class MapTests : GameTest
     Assert.Equal(-half, view.position.x, 3);
   }
 
+  [Fact] // F16: a saved game's first start on the map asks about the progress found, showing the avatar; Yes keeps it and closes for good
+  public void Detected_progression_popup_shows_the_avatar_and_yes_keeps_the_progress()
+  {
+    DetectedProgressionPopup popup = SavedGameStartsOnTheDetectedProgressionPopup();
+    Assert.Equal("01", ((BoundedText)popup.Get("m_AvatarLevel")).GetComponent<TextMesh>().text);
+    Assert.Equal("AVATAR_YONA", popup.Get("m_AvatarName").Get("m_Key"));
+    Assert.Equal("AvatarButton_Yona_UP", ((AlriLix)popup.Get("m_AvatarSprite")).SpriteName);
+    AlriLix[] ramped = ((GameObject)popup.Get("m_SpriteAnchor")).GetComponentsInChildren<AlriLix>(true);
+    Assert.All(ramped, sprite => Assert.Equal(1f / 12f, sprite.color.g, 3)); // YONA: the last of six bands
+    Assert.Equal("SAVE_DATA_PROMPT_TITLE", ((MultiShadowTextOutline)popup.Get("m_Title")).CurrentText);
+
+    ((UIButton)popup.Get("m_YesButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
+    Assert.False(SaveManager.Instance.IsInitialLaunch);
+    Assert.Equal(1, AvatarProgression.Instance.NumCompletedLevels);
+  }
+
+  [Fact] // F16: No warns (No again returns to the welcome); Yes on the warning wipes the progression and starts over at the main menu
+  public void Detected_progression_popup_resets_the_progression_after_the_warning()
+  {
+    DetectedProgressionPopup popup = SavedGameStartsOnTheDetectedProgressionPopup();
+    UIButton yes = (UIButton)popup.Get("m_YesButton"), no = (UIButton)popup.Get("m_NoButton");
+    GameObject warning = (GameObject)popup.Get("m_Warning"), welcome = (GameObject)popup.Get("m_WelcomeBack");
+    MultiShadowTextOutline title = (MultiShadowTextOutline)popup.Get("m_Title");
+    no.OnButtonFire();
+    Assert.True(warning.activeSelf && !welcome.activeSelf);
+    Assert.Equal("SAVE_DATA_DELETE_TITLE", title.CurrentText);
+    no.OnButtonFire();
+    Assert.True(!warning.activeSelf && welcome.activeSelf);
+    Assert.Equal("SAVE_DATA_PROMPT_TITLE", title.CurrentText);
+
+    no.OnButtonFire();
+    yes.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy));
+    Assert.Equal("NONE", SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, ""));
+    Assert.False(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted);
+    Assert.Equal(0, AvatarProgression.Instance.NumCompletedLevels);
+    Assert.True(SaveManager.Instance.Hallway1FTUX);
+  }
+
+  /// <summary>A game saved with Yona and one mission done starts (on the map) and shows the popup.</summary>
+  DetectedProgressionPopup SavedGameStartsOnTheDetectedProgressionPopup()
+  {
+    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Hallway1FTUX = false;
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
+    Restart();
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => Top == "DETECTED_PROGRESSION_POPUP" && !Flow.IsBusy));
+    return Assert.IsType<DetectedProgressionPopup>(Flow.CurrentView);
+  }
+
   /// <summary>A map 20 units wide and 10 high (the camera's view is 10 high) with its camera.</summary>
   static MapCameraScrollController Map()
   {
@@ -207,6 +259,7 @@ public class MapTests : GameTest
     GameObject view = scene.GetRootGameObjects()[0];
     if (scene.name == "MainMenuView") WireMainMenu(view);
     if (scene.name == "MapView") WireMap(view);
+    if (scene.name == "DetectedProgressionPopup") WireDetectedProgression(view);
   }
 
   static void WireMainMenu(GameObject view)
@@ -248,6 +301,21 @@ public class MapTests : GameTest
     AddState<MainMenuMapShowAdvertisement>(states, "SHOW_ADVERTISEMENT_STATE", "END_STATE");
     AddState<MainMenuMapEndState>(states, "END_STATE", null);
     view.GetComponent<MapView>().Set("m_MapContext", context).Set("m_MapController", controller);
+  }
+
+  static void WireDetectedProgression(GameObject view)
+  {
+    GameObject level = Child(view, "Level"), avatar = Child(view, "Avatar");
+    level.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
+    foreach (string part in new[] { "Head", "Body" })
+      Child(avatar, part).AddComponent<AlriLix>().MeshRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+    view.GetComponent<DetectedProgressionPopup>().Set("m_Title", Child(view, "Title").AddComponent<MultiShadowTextOutline>())
+      .Set("m_WelcomeBack", Child(view, "WelcomeBack")).Set("m_Warning", Child(view, "Warning"))
+      .Set("m_AvatarLevel", level.AddComponent<BoundedText>()).Set("m_AvatarName", Child(view, "Name").AddComponent<LocalizedText>())
+      .Set("m_AvatarSprite", avatar.transform.GetChild(0).GetComponent<AlriLix>())
+      .Set("m_FontCenterer", Child(view, "Centerer").AddComponent<CenterFonts>())
+      .Set("m_YesButton", Child(view, "Yes").AddComponent<UIButton>()).Set("m_NoButton", Child(view, "No").AddComponent<UIButton>())
+      .Set("m_SpriteAnchor", avatar).Set("m_AvatarColorRamp", new Texture2D(16, 1));
   }
 
   static GameObject Child(GameObject parent, string name)

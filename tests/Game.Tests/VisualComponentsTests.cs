@@ -226,4 +226,32 @@ public class VisualComponentsTests : GameTest
     Assert.DoesNotContain(ePocketPonyId.NONE, ePocketPonyId.ALL);
     Assert.Throws<InvalidCastException>(() => (ePocketPonyId)"NOBODY");
   }
+
+  [Fact] // V6: each text moves right by half of what its children's renderers add beyond it; disabled renderers and particles don't count
+  public void CenterFontsShiftsEachTextByHalfItsChildrensOverhang()
+  {
+    TextMesh level = new GameObject("Level").AddComponent<TextMesh>();
+    level.text = "07";
+    TextMesh rank = new GameObject("Rank").AddComponent<TextMesh>();
+    rank.text = "Rank";
+    rank.transform.SetParent(level.transform);
+    rank.transform.localPosition = new Vector3(1f, 0f, 0f);
+    TextMesh name = new GameObject("Name").AddComponent<TextMesh>();
+    name.text = "Yona";
+    name.transform.position = new Vector3(0f, -2f, 0f);
+    TextMesh hidden = new GameObject("Hidden").AddComponent<TextMesh>();
+    hidden.text = "A long hidden line";
+    hidden.transform.SetParent(name.transform, false);
+    hidden.GetComponent<MeshRenderer>().enabled = false;
+    ParticleSystemRenderer sparkle = new GameObject("Sparkle").AddComponent<ParticleSystemRenderer>();
+    sparkle.transform.SetParent(name.transform, false);
+    sparkle.bounds = new Bounds(new Vector3(50f, 0f, 0f), Vector3.one);
+    CenterFonts centerer = new GameObject("Centerer").AddComponent<CenterFonts>();
+    centerer.AddTo("m_TextsToCenter", level);
+    centerer.AddTo("m_TextsToCenter", name);
+
+    centerer.Refresh();
+    Assert.Equal(new Vector3(1f, 0f, 0f), level.transform.position);
+    Assert.Equal(new Vector3(0f, -2f, 0f), name.transform.position);
+  }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace PocketPonies.Overworld
 {
@@ -20,6 +21,26 @@ namespace PocketPonies.Overworld
         {
             GALLUS, OCELLUS, SANDBAR, SILVERSTREAM, SMOLDER, YONA
         };
+
+        /// <summary>
+        /// Half the width of one band of the avatar colour ramp (one band a character, in ALL's order).
+        /// </summary>
+        private static readonly float COLOR_RAMP_CENTRE_OFFSET = (1f / ALL.Count) / 2f;
+
+        /// <summary>
+        /// Sets the green channel of each sprite to the centre of the character's band of the
+        /// avatar colour ramp: the first character gives 1 - 1/12, the last 1/12.
+        /// </summary>
+        public static void SetMultiRampColor(eOverworldPlayerId playerId, List<AlriLix> sprites)
+        {
+            float green = 1f - Mathf.Clamp01((float)ALL.IndexOf(playerId) / ALL.Count + COLOR_RAMP_CENTRE_OFFSET);
+            for (int i = 0; i < sprites.Count; i++)
+            {
+                Color color = sprites[i].color;
+                color.g = green;
+                sprites[i].color = color;
+            }
+        }
 
         public static implicit operator eOverworldPlayerId(string value)
         {

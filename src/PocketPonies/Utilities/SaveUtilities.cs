@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.Globalization;
+using PocketPonies.Overworld;
+using PocketPonies.Overworld.Utilities;
 using UnityEngine;
 
 namespace PocketPonies.Utilities
 {
     /// <summary>
-    /// Turns lists and vectors into the strings the save data holds, and back; resets the save.
+    /// Turns lists and vectors into the strings the save data holds, and back; resets the save or the
+    /// player's progression.
     /// </summary>
     public static class SaveUtilities
     {
@@ -13,6 +16,7 @@ namespace PocketPonies.Utilities
 
         private const char LIST_SEPARATOR = ':';
         private const char VECTOR_SEPARATOR = ',';
+        private const string GO_TO_MAIN_MENU = "GO_TO_MAIN_MENU";
 
         #endregion
 
@@ -70,6 +74,25 @@ namespace PocketPonies.Utilities
         public static void ResetGame()
         {
             SaveManager.Instance.Reset();
+        }
+
+        /// <summary>
+        /// Wipes the player's progression (character and location, completed missions, FTUX, dialog
+        /// and door reveal flags), each reset saved as it goes, and starts again at the main menu as a
+        /// new game. Currencies and ponies, which may have been bought, stay.
+        /// </summary>
+        public static void ResetProgression()
+        {
+            foreach (MissionData mission in MissionDataManager.Instance.MissionDatas)
+            {
+                MissionProgressionManager.Instance.GetMissionProgression(mission.MissionId).IsCompleted = false;
+            }
+            SaveManager.Instance.ResetFTUX();
+            SaveManager.Instance.ResetDoorRevealStates();
+            OverworldUtilities.ResetDialogs();
+            Singleton<AvatarProgression>.Instance.ResetProgression();
+
+            FlowManager.Instance.TriggerAction(GO_TO_MAIN_MENU);
         }
 
         #endregion

@@ -136,9 +136,10 @@ namespace UnityEngine
     internal override void DestroyNow()
     {
       if (m_Destroyed) return;
-      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.DestroyNow();
+      // As Unity: the object's own scripts get OnDestroy while its children are still there, then the children go.
       bool wasActive = activeInHierarchy;
       foreach (Component c in m_Components.ToArray()) EngineLoop.ComponentDestroyed(c, wasActive);
+      foreach (Transform child in m_Transform.Children.ToArray()) child.gameObject.DestroyNow();
       foreach (Component c in m_Components) c.m_Destroyed = true;
       if (m_Transform.parent != null) m_Transform.SetParent(null);
       m_Destroyed = true;
