@@ -42,3 +42,4 @@ namespace UnityEngine.Assertions { }
 namespace TelraTia.UnityIAP.Products { }
 namespace PocketPonies.Matching { }
 namespace TelraTia.ControllerBase { }
+namespace PocketPonies.Overworld.Owui { }
