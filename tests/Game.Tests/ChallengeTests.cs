@@ -118,11 +118,18 @@ public class ChallengeTests : GameTest
     Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_SUCCESS_PAYOFF", 60));
   }
 
-  [Fact] // C6: a volley is the pony's shots at its cadence; shots speed up when asked; a rainbow pony's shots take each element once a round
-  public void A_volley_fires_at_its_cadence_and_a_rainbow_pony_shuffles_every_element()
+  [Fact] // C6: a pony is chosen by a touch on it; a volley is its shots at its cadence; shots speed up when asked; a rainbow pony's shots take each element once a round
+  public void A_touched_pony_fires_its_volley_at_its_cadence_and_a_rainbow_pony_shuffles_every_element()
   {
-    GameBoard board = Open("TWILIGHT_SPARKLE");
-    PonyController pony = board.PonyControllers[0];
+    GameBoard board = Open("SCOOTALOO", "TWILIGHT_SPARKLE");
+    PonyController pony = board.PonyControllers[1];
+    Assert.Same(pony, TurnContext.CurrentSelectedPony);
+    foreach (PonyController touched in new[] { board.PonyControllers[0], pony })
+    {
+      TouchEvent touch = new TouchEvent { position = CameraManager.Instance.MainCamera.WorldToScreenPoint(touched.transform.position) };
+      touched.SelectionButtonTouchHandler.Touchable.OnTouchBegan(touch);
+      Assert.Same(touched, TurnContext.CurrentSelectedPony);
+    }
     Transform flying = GameObject.Find("ActiveShots").transform;
     Fire(board, new Vector3(0, 1500, 0));
     Assert.True(pony.IsShooting);
