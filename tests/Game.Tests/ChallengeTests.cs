@@ -29,13 +29,12 @@ public class ChallengeTests : GameTest
   /// <summary>A pony's shot as the pieces see it.</summary>
   class Shot : IProjectile
   {
-    public eElementId ElementId { get; set; } = eElementId.POWER;
+    public eElementId ElementId { get { return eElementId.POWER; } }
     public ePocketPonyRarity Rarity { get { return ePocketPonyRarity.COMMON; } }
     public int Damage { get; set; } = 1;
     public Vector2 Position { get { return Vector2.zero; } }
-    public int Bounces, Kills;
-    public void Bounce() { Bounces++; }
-    public void Kill(Object killer) { Kills++; }
+    public void Bounce() { }
+    public void Kill(Object killer) { }
   }
 
   /// <summary>Opens MISSION_1 (Level_1) through the flow with these ponies ("PONY+BOOST" for a boosted one; past the first tutorial, the turn clock runs), until its first player turn.</summary>
