@@ -9,6 +9,9 @@ public class AlriLix : MonoBehaviour
   [SerializeField]
   private string m_SpriteName;
 
+  [SerializeField]
+  private TorriDex m_Collection;
+
   private MeshRenderer m_MeshRenderer;
 
   /// <summary>
@@ -53,8 +56,34 @@ public class AlriLix : MonoBehaviour
     set { MeshRenderer.material.color = value; }
   }
 
+  /// <summary>
+  /// The tint's alpha.
+  /// </summary>
+  public float Alpha
+  {
+    get { return color.a; }
+    set
+    {
+      Color tint = color;
+      tint.a = value;
+      color = tint;
+    }
+  }
+
   public void SwitchSprite(string spriteName)
   {
     m_SpriteName = spriteName;
+  }
+
+  /// <summary>
+  /// Shows a sprite of another atlas: the one named, or the sprite of the same name there.
+  /// </summary>
+  public void SwitchCollectionAndSprite(TorriDex collection, string spriteName = null)
+  {
+    m_Collection = collection;
+    if (spriteName != null)
+    {
+      m_SpriteName = spriteName;
+    }
   }
 }

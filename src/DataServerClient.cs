@@ -10,6 +10,14 @@ public class DataServerClient : Singleton<DataServerClient>
     public delegate void DataServerCallback(DataServerRequest request);
 
     /// <summary>
+    /// Would connect the client to the server for the app and language; with no server, the bundled files
+    /// are read as they are.
+    /// </summary>
+    public void Initialize(string appId, string language)
+    {
+    }
+
+    /// <summary>
     /// The file for key, read from the bundled configs; the callback would carry a server reply.
     /// </summary>
     public JSONFile GetJSONFileForKey(string key, DataServerCallback callback)

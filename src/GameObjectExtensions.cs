@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Unity 3's SetActiveRecursively for the flow code: activating or deactivating an object also does its children.
+/// Unity 3's SetActiveRecursively for the flow code: activating or deactivating an object also does its children;
+/// and moving an object with all its children to a layer.
 /// </summary>
 public static class GameObjectExtensions
 {
@@ -13,5 +14,14 @@ public static class GameObjectExtensions
     }
 
     gameObject.SetActive(state);
+  }
+
+  public static void ChangeLayersRecursively(this GameObject gameObject, int layer)
+  {
+    gameObject.layer = layer;
+    foreach (Transform child in gameObject.transform)
+    {
+      child.gameObject.ChangeLayersRecursively(layer);
+    }
   }
 }

@@ -2,13 +2,15 @@ using System;
 using Budge.Advertisements;
 
 /// <summary>
-/// A button that shows a rewarded advertisement; OnFailCallback is called when no ad can be shown.
+/// A button that shows a rewarded advertisement: OnSuccessCallback once one was watched, OnFailCallback
+/// when none can be shown.
 /// </summary>
 public class IncentivizedAdButton : UIButton
 {
   [UnityEngine.SerializeField]
   private string m_AdLocation = string.Empty;
 
+  public event Action OnSuccessCallback;
   public event Action OnFailCallback;
 
   public string AdLocation { get { return m_AdLocation; } }

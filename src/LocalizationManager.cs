@@ -31,6 +31,13 @@ public class LocalizationManager : SingletonComponent<LocalizationManager>
     get { return LANGUAGE_CODE; }
   }
 
+  /// <summary>
+  /// Loads the strings of the language the player chose; English is the only one here, loaded with the manager.
+  /// </summary>
+  public void InitWithSavedLanguage()
+  {
+  }
+
   public string GetLocalizedString(string key)
   {
     string text;

@@ -43,3 +43,9 @@ namespace TelraTia.UnityIAP.Products { }
 namespace PocketPonies.Matching { }
 namespace TelraTia.ControllerBase { }
 namespace PocketPonies.Overworld.Owui { }
+namespace TelraTia.Purchasing { }
+namespace TelraTia.Events { }
+namespace TelraTia.Economy { }
+namespace Budge.Localization { }
+namespace ZALVEVEL.Camera { }
+namespace PocketPonies.Anchors { }

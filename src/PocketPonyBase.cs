@@ -7,10 +7,6 @@ using UnityEngine;
 /// </summary>
 public class PocketPonyBase : MonoBehaviour
 {
-    #region Constants
-    private const string RAINBOW_SHADER_OFFSET_PROPERTY = "_StartOffset";
-    #endregion
-
     #region Members
     protected PocketPonyData m_PonyData;
     protected PocketPonyProgression m_Progression;
@@ -25,6 +21,31 @@ public class PocketPonyBase : MonoBehaviour
     public ePocketPonyId PonyId { get { return m_PonyData.PonyId; } }
     public eElementId Element { get { return m_PonyData.Element; } }
     public ePocketPonyRarity Rarity { get { return m_PonyData.Rarity; } }
+
+    /// <summary>
+    /// The pony's name in asset and text keys: a rainbow form goes by its classic form's.
+    /// </summary>
+    public string PonyName { get { return ePocketPonyId.StrippedPonyId(PonyId); } }
+
+    public int Level { get { return m_Progression.Level; } }
+    public bool EarnsDoubleXP { get { return m_Progression.EarnsDoubleXP; } }
+    public bool IsMaxLevel { get { return Level >= Singleton<PocketPonyLevellingManager>.Instance.GetLevelCapForRarity(Rarity); } }
+
+    /// <summary>
+    /// The XP earned is enough for a level above the pony's (the level is then bought).
+    /// </summary>
+    public bool CanLevelUp { get { return Singleton<PocketPonyLevellingManager>.Instance.IsReadyToLevel(Rarity, m_Progression); } }
+
+    /// <summary>
+    /// Total XP at which the pony's level starts, and at which the next one does.
+    /// </summary>
+    public int PreviousRequiredXP { get { return Singleton<PocketPonyLevellingManager>.Instance.GetXpForLevel(Rarity, Level); } }
+    public int RequiredXP { get { return Singleton<PocketPonyLevellingManager>.Instance.GetXpForLevel(Rarity, Level + 1); } }
+
+    /// <summary>
+    /// XP earned within the pony's level.
+    /// </summary>
+    public int RelativeCurrentXP { get { return m_Progression.TotalExp - PreviousRequiredXP; } }
 
     public virtual int Health { get { return m_Health; } }
     public virtual int Power { get { return m_Power; } }
@@ -47,26 +68,6 @@ public class PocketPonyBase : MonoBehaviour
 
         m_Progression = Singleton<PocketPonyProgressionManager>.Instance.GetPonyProgression(ponyId);
         ApplyProgression(m_Progression);
-    }
-
-    /// <summary>
-    /// Gives the renderer a rainbow copy of the template, made once with a random start offset so rainbow
-    /// ponies shimmer out of step, and keeps the renderer's sprite texture on it. (PonyController calls it
-    /// here until PocketPony, which holds the same helper with per-pony tuning, is built.)
-    /// </summary>
-    public static void ApplyRainbowShader(ePocketPonyId ponyId, Renderer ponyRenderer, Material rainbowTemplate, ref Material rainbowCopy)
-    {
-        if (ponyRenderer != null && rainbowTemplate != null)
-        {
-            if (rainbowCopy == null)
-            {
-                rainbowCopy = new Material(rainbowTemplate);
-                rainbowCopy.SetFloat(RAINBOW_SHADER_OFFSET_PROPERTY, Random.Range(0.0f, 1.0f));
-            }
-
-            rainbowCopy.mainTexture = ponyRenderer.sharedMaterial.mainTexture;
-            ponyRenderer.sharedMaterial = rainbowCopy;
-        }
     }
     #endregion
 

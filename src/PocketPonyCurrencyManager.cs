@@ -24,6 +24,7 @@ public class PocketPonyCurrencyManager : Singleton<PocketPonyCurrencyManager>
         QuestReward,
         ThemedEventQuestReward,
         DiscordChallengeReward,
+        ChallengePayoff,
         ReviveFTUX,
         CallForBackup,
         DEBUGGING,

@@ -61,6 +61,14 @@ public class PocketPonyProgression
     public bool IsFatigued { get { return TimeUtilities.CurrentTime.Ticks < m_FatigueEnd; } }
 
     /// <summary>
+    /// The time the pony still rests; zero once it is not fatigued.
+    /// </summary>
+    public TimeSpan FatigueTimeLeft
+    {
+        get { return IsFatigued ? new DateTime(m_FatigueEnd) - TimeUtilities.CurrentTime : TimeSpan.Zero; }
+    }
+
+    /// <summary>
     /// Set when a completed diorama revived the pony; not saved.
     /// </summary>
     public bool ForceFatigue { get; set; }

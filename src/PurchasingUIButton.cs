@@ -93,6 +93,18 @@ public abstract class PurchasingUIButton : TwoSpriteUIButton
         }
     }
 
+    /// <summary>
+    /// Shows or hides the button's art and cost while the button keeps running, so its cost text still
+    /// updates while hidden.
+    /// </summary>
+    public void SetActive(bool isActive)
+    {
+        foreach (Renderer buttonRenderer in GetComponentsInChildren<Renderer>(true))
+        {
+            buttonRenderer.enabled = isActive;
+        }
+    }
+
     public void ClearRedirectAction()
     {
         m_RedirectAction = null;

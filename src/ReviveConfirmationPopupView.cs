@@ -244,7 +244,7 @@ public class ReviveConfirmationPopupView : PopupView
         PARAMETER_PONY_TO_REVIVE,
         (object) this.m_PonyId
       }
-    }, (Action) null, LoadSceneMode.Additive);
+    }, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
   }
 
   private void StartFtuxTimeline()
@@ -294,7 +294,7 @@ public class ReviveConfirmationPopupView : PopupView
 
   private void CloseView()
   {
-    FlowManager.Instance.TriggerAction("CLOSE", (Dictionary<string, object>) null, (Action) null, LoadSceneMode.Additive);
+    FlowManager.Instance.TriggerAction("CLOSE", (Dictionary<string, object>) null, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
   }
 
   [Serializable]

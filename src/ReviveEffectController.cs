@@ -208,7 +208,7 @@ public class ReviveEffectController : MonoBehaviour
         {
             m_ButtonRoot.gameObject.SetActive(true);
             m_ButtonRoot.Initialize(false);
-            m_ButtonRoot.StopBounce();
+            m_ButtonRoot.StopBounce(false);
         }
 
         InitializeActiveButton();

@@ -36,6 +36,14 @@ public abstract class SingletonComponent<T> : MonoBehaviour where T : MonoBehavi
 
   public static bool IsInstanceNull { get { return m_Instance == null; } }
 
+  /// <summary>
+  /// Makes (or finds) the instance now rather than on first use.
+  /// </summary>
+  public static void PrewarmInstance()
+  {
+    T instance = Instance;
+  }
+
   protected virtual void Initialize()
   {
   }

@@ -18,6 +18,26 @@ public class TimelineAnimationStarter : MonoBehaviour
   private Action m_OnDone;
   private bool m_IsPlaying;
 
+  public bool IsPlaying { get { return m_IsPlaying; } }
+
+  /// <summary>
+  /// The events the timeline drives from now on (a caller's own, e.g. those of the object it animates).
+  /// </summary>
+  public void SetEvents(List<TimelineBaseEvent> timelineEvents)
+  {
+    m_TimelineEvents = timelineEvents;
+  }
+
+  /// <summary>
+  /// Stops the timeline where it is; the done callback is dropped, not called.
+  /// </summary>
+  public void ForceStop()
+  {
+    m_IsPlaying = false;
+    m_OnDone = null;
+    m_Director.Stop();
+  }
+
   public void Play(Action onDone = null)
   {
     m_OnDone = onDone;

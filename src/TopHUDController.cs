@@ -31,6 +31,18 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     [SerializeField]
     private UIButton m_GemTallyButton = null;
 
+    /// <summary>
+    /// The Discord challenge's timer and enemy count, shown instead of the currency tallies.
+    /// </summary>
+    [SerializeField]
+    private Transform m_DiscordTimerAnchor = null;
+
+    [SerializeField]
+    private BoundedText m_EnemyKillCount = null;
+
+    [SerializeField]
+    private Transform m_TalliesAnchor = null;
+
     #endregion
 
     #region Fields
@@ -65,6 +77,15 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     public string CurrentBackButtonAction { get { return m_BackButtonAction; } }
 
     public Vector3 BackButtonPosition { get { return m_BackButton.transform.position; } }
+
+    public Transform DiscordTimerAnchor { get { return m_DiscordTimerAnchor; } }
+
+    public Transform TalliesAnchor { get { return m_TalliesAnchor; } }
+
+    /// <summary>
+    /// The bar's depth; what shows in front of it stands nearer.
+    /// </summary>
+    public float ZDepth { get { return transform.position.z; } }
 
     #endregion
 
@@ -120,6 +141,29 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// </summary>
     public void RefreshDepth()
     {
+    }
+
+    /// <summary>
+    /// The Discord timer and enemy count take the tallies' place.
+    /// </summary>
+    public void ShowDiscordTimer()
+    {
+        m_DiscordTimerAnchor.gameObject.SetActive(true);
+        m_TalliesAnchor.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The currency tallies come back in the Discord timer's place.
+    /// </summary>
+    public void ShowTallies()
+    {
+        m_DiscordTimerAnchor.gameObject.SetActive(false);
+        m_TalliesAnchor.gameObject.SetActive(true);
+    }
+
+    public void SetEnemyKillCount(int count)
+    {
+        m_EnemyKillCount.UpdateText(count.ToString());
     }
 
     /// <summary>

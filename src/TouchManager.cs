@@ -4,18 +4,35 @@ using UnityEngine;
 /// <summary>
 /// The game's touch input: each frame the device touches go to the registered handlers (began, moved,
 /// ended); while IsHandlingTouches is false, touches are ignored. Cancelled touches are told to no
-/// handler until they end.
+/// handler until they end. While some handlers are allowed (a tutorial's), only they are told.
 /// </summary>
 public class TouchManager : SingletonComponent<TouchManager>
 {
   private List<TouchHandler> m_Handlers = new List<TouchHandler>();
   private HashSet<int> m_CancelledTouches = new HashSet<int>();
+  private List<TouchHandler> m_AllowableTouches = new List<TouchHandler>();
 
   public bool IsHandlingTouches { get; set; } = true;
 
   public void Register(TouchHandler handler)
   {
     m_Handlers.Add(handler);
+  }
+
+  /// <summary>
+  /// From now on only the allowed handlers are told of touches.
+  /// </summary>
+  public void AddToAllowableTouches(TouchHandler handler)
+  {
+    m_AllowableTouches.Add(handler);
+  }
+
+  /// <summary>
+  /// Every handler is told of touches again.
+  /// </summary>
+  public void ClearAllowableTouches()
+  {
+    m_AllowableTouches.Clear();
   }
 
   /// <summary>
@@ -50,6 +67,10 @@ public class TouchManager : SingletonComponent<TouchManager>
       TouchEvent evt = new TouchEvent { position = touch.position, deltaPosition = touch.deltaPosition };
       foreach (TouchHandler handler in m_Handlers)
       {
+        if (m_AllowableTouches.Count > 0 && !m_AllowableTouches.Contains(handler))
+        {
+          continue;
+        }
         if (touch.phase == TouchPhase.Began)
         {
           handler.Touchable.OnTouchBegan(evt);

@@ -270,6 +270,16 @@ public class ePocketPonyId : TypeSafeEnum
     /// <summary> Ponies never offered in an upsell; the game names none. </summary>
     public static readonly List<ePocketPonyId> UpsellExclusionList = new List<ePocketPonyId>();
 
+    /// <summary> A rainbow pony's own tuning of the rainbow shader. </summary>
+    public struct sRainbowProperties
+    {
+        public float m_RainbowSaturationRatio;
+        public float m_ContrastRatio;
+    }
+
+    /// <summary> Rainbow ponies tuned apart from the shader's own values; the game names none. </summary>
+    public static readonly Dictionary<ePocketPonyId, sRainbowProperties> RAINBOW_PROPERTIES = new Dictionary<ePocketPonyId, sRainbowProperties>();
+
     /// <summary>
     /// Rebuilds ALL_AVAILABLE from the diorama order, once eSaddlebagDiorama has settled it.
     /// </summary>

@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 /// <summary>
-/// Pony rarities; each is named like the eMysteryBoxType of the box it comes from.
+/// Pony rarities; each is named like the eMysteryBoxType of the box it comes from, and shown (its text
+/// colours and colour ramp) as that box is. They order as ALL lists them, NONE first.
 /// </summary>
-public class ePocketPonyRarity : TypeSafeEnum
+public class ePocketPonyRarity : TypeSafeEnum, IComparable<ePocketPonyRarity>
 {
     public static readonly ePocketPonyRarity NONE = new ePocketPonyRarity();
     public static readonly ePocketPonyRarity COMMON = new ePocketPonyRarity();
@@ -39,6 +43,23 @@ public class ePocketPonyRarity : TypeSafeEnum
         RAINBOW,
         WINTER
     };
+
+    /// <summary> The colours of a rarity's text (main, shadow, outline): its box's. </summary>
+    public static readonly Dictionary<ePocketPonyRarity, Color32[]> TextColors = ALL.FindAll(rarity => eMysteryBoxType.BOX_TEXT_COLOURS.ContainsKey((eMysteryBoxType)(string)rarity))
+        .ToDictionary(rarity => rarity, rarity => eMysteryBoxType.BOX_TEXT_COLOURS[(eMysteryBoxType)(string)rarity]);
+
+    /// <summary>
+    /// Sets the sprite's colour ramp (its green channel) to the rarity's band, its box's.
+    /// </summary>
+    public static void SetMultiRampColor(ePocketPonyRarity rarity, AlriLix sprite)
+    {
+        eMysteryBoxType.SetMultiRampColor((eMysteryBoxType)(string)rarity, sprite);
+    }
+
+    public int CompareTo(ePocketPonyRarity other)
+    {
+        return ALL.IndexOf(this).CompareTo(ALL.IndexOf(other));
+    }
 
     /// <summary>
     /// The standing rarity a pony levels and is capped as: a themed rarity has no rows of its own in

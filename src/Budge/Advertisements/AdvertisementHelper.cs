@@ -21,6 +21,14 @@ namespace Budge.Advertisements
       }
     }
 
+    /// <summary>
+    /// Asks for an interstitial to be loaded ahead of showing it (none is ever available here).
+    /// </summary>
+    public static void PreLoadInterstitial(string location)
+    {
+      Debug.Log("Interstitial preload at " + location + " (no advertisements here)");
+    }
+
     public static bool CanShowAdvertisement(string location)
     {
       return false;

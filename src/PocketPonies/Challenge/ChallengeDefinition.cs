@@ -72,12 +72,7 @@ namespace PocketPonies.Challenge
         public static ChallengeDefinition CreateChallenge(eLocationId locationId, eOverworldNPCId npcId, MissionData missionData, List<string> selectedPonies, List<string> selectedBoosts)
         {
             ChallengeDefinition challenge = new ChallengeDefinition();
-            challenge.m_LocationId = locationId;
-            challenge.m_NPCId = npcId;
-            challenge.m_MissionData = missionData;
-            challenge.m_MissionId = missionData.MissionId;
-            challenge.SelectedPonies = selectedPonies;
-            challenge.m_SelectedBoosts = selectedBoosts;
+            challenge.Setup(locationId, npcId, missionData, selectedPonies, selectedBoosts);
             return challenge;
         }
 
@@ -89,6 +84,18 @@ namespace PocketPonies.Challenge
             m_IsDebug = true;
             m_MissionData = MissionDataManager.Instance.GetMissionData(m_MissionId);
             SelectedPonies = m_SelectedPonies;
+        }
+        #endregion
+
+        #region Protected Methods
+        protected void Setup(eLocationId locationId, eOverworldNPCId npcId, MissionData missionData, List<string> selectedPonies, List<string> selectedBoosts)
+        {
+            m_LocationId = locationId;
+            m_NPCId = npcId;
+            m_MissionData = missionData;
+            m_MissionId = missionData.MissionId;
+            SelectedPonies = selectedPonies;
+            m_SelectedBoosts = selectedBoosts;
         }
         #endregion
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Budge.Advertisements;
 using UnityEngine;
 
 namespace PocketPonies.Challenge
@@ -12,12 +13,20 @@ namespace PocketPonies.Challenge
         private const string FLOW_CALL_FOR_BACKUP = "GO_TO_CALL_FOR_BACKUP";
         private const string PARAM_ELEMENT_ID = "ELMENT_ID";
         private const string PARAM_FAINTED_PONY = "FAINTED_PONY";
+        private const string AD_LOCATION_UNLOCKED = "CallForBackupUnlockedAD";
+        private const string AD_LOCATION_LOCKED = "CallForBackupLockedAD";
 
         [SerializeField]
         private UIButton m_Button = null;
 
         private PocketPonyProgression m_Progression;
         private eElementId m_Element = eElementId.NONE;
+
+        /// <summary>
+        /// Whether the call for backup's rewarded ad is ready to show, for an owned pony and for a locked one.
+        /// </summary>
+        public static bool IsAdPreloaded_Unlocked { get { return AdvertisementHelper.CanShowAdvertisement(AD_LOCATION_UNLOCKED); } }
+        public static bool IsAdPreloaded_Locked { get { return AdvertisementHelper.CanShowAdvertisement(AD_LOCATION_LOCKED); } }
 
         public void Initialize(PocketPonyProgression progression, eElementId element)
         {

@@ -1118,7 +1118,7 @@ namespace PocketPonies.Challenge
                 TransformUtilities.FindTransformContainingName(PONY_ASSET_TRANSFORM_NAME, anchor, ref ponyAsset, false, false);
                 if(ponyAsset != null)
                 {
-                    PocketPonyBase.ApplyRainbowShader(this.PonyId, ponyAsset.GetComponent<Renderer>(), m_RainbowTemplate, ref m_RainbowMaterial);
+                    PocketPony.ApplyRainbowShader(this.PonyId, ponyAsset.GetComponent<Renderer>(), m_RainbowTemplate, ref m_RainbowMaterial);
                 }
             }
         }

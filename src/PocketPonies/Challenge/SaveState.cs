@@ -22,6 +22,10 @@ namespace PocketPonies.Challenge
         public string CallForBackupId = string.Empty;
         public List<PonyInfo> Ponies = new List<PonyInfo>();
         /// <summary>
+        /// The payoff of the challenge, kept so its screen can be rebuilt when it is come back to.
+        /// </summary>
+        public Payoff.ChallengePayoffDefinition Payoff;
+        /// <summary>
         /// The battle's turn; null until the battle was saved.
         /// </summary>
         public TurnContextInfo Turn;

@@ -2,11 +2,13 @@ using System.Collections;
 using System.Collections.Generic;
 using TelraTia.JsonUtilities;
 using UnityEngine;
+using PocketPonies.Discord.Challenge;
 
 namespace PocketPonies.Overworld
 {
     /// <summary>
-    /// The missions of the map, read from Configs/MissionData (a "MISSIONS" list).
+    /// The missions of the map, read from Configs/MissionData (a "MISSIONS" list); Discord's missions are
+    /// DiscordMissionData.
     /// </summary>
     public class MissionDataManager : Singleton<MissionDataManager>
     {
@@ -36,7 +38,8 @@ namespace PocketPonies.Overworld
             {
                 foreach (Hashtable mission in missions)
                 {
-                    m_MissionDatas.Add(new MissionData(mission));
+                    // A Discord mission is told by its reward tiers.
+                    m_MissionDatas.Add(mission.ContainsKey(DiscordMissionData.KEY_REWARD_TIERS) ? new DiscordMissionData(mission) : new MissionData(mission));
                 }
             }
             Object.Destroy(jsonFile);

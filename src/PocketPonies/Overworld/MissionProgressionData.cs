@@ -7,6 +7,7 @@ namespace PocketPonies.Overworld
     {
         private const string SAVE_KEY_COMPLETED_FORMAT = "{0}_IsCompleted";
         private const string SAVE_KEY_ATTEMPTS_FORMAT = "{0}_Attempts";
+        private const string SAVE_KEY_NEWLY_COMPLETED_FORMAT = "{0}_IsNewlyCompleted";
 
         private readonly string m_MissionId;
 
@@ -19,6 +20,15 @@ namespace PocketPonies.Overworld
         {
             get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), false); }
             set { SaveManager.Instance.Save(string.Format(SAVE_KEY_COMPLETED_FORMAT, m_MissionId), value); }
+        }
+
+        /// <summary>
+        /// Completed for the first time, and its payoff (the dialog and the rank it raises) not yet all seen.
+        /// </summary>
+        public bool IsNewlyCompleted
+        {
+            get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_NEWLY_COMPLETED_FORMAT, m_MissionId), false); }
+            set { SaveManager.Instance.Save(string.Format(SAVE_KEY_NEWLY_COMPLETED_FORMAT, m_MissionId), value); }
         }
 
         /// <summary>

@@ -27,16 +27,62 @@ namespace PocketPonies.Utilities
       renderTexture.name = textureName;
     }
 
+    private const string SCREENSHOT_NAME = "Screenshot";
+    private const string SCREENSHOT_LAYER = "Screenshot";
+
+    /// <summary>
+    /// How a screenshot's size is rounded to a power of two: not at all, to the closest, to the next one up.
+    /// </summary>
+    public enum ePowerOfTwo
+    {
+      NONE,
+      CLOSEST,
+      HIGHER
+    }
+
     /// <summary>
     /// Renders only the given renderers (moved to the named layer for the moment) through the camera
     /// into a render texture of the camera's size, and shows that texture on the target renderer.
     /// The camera is left drawing into the texture.
     /// </summary>
-    public static void TakeScreenshot(Camera camera, List<Renderer> renderers, Renderer target, ref RenderTexture renderTexture, string textureName, string layerName)
+    public static void TakeScreenshot(Camera camera, List<Renderer> renderers, Renderer target, ref RenderTexture renderTexture, string textureName = SCREENSHOT_NAME, string layerName = SCREENSHOT_LAYER)
     {
       camera.targetTexture = null;
       AssignRenderTexture(ref renderTexture, textureName, camera.pixelWidth, camera.pixelHeight);
+      Render(camera, renderers, target, renderTexture, layerName);
+    }
 
+    /// <summary>
+    /// The same for every renderer under root, into a texture of the camera's size times scale, rounded
+    /// to a power of two as asked.
+    /// </summary>
+    public static void TakeScreenshot(Camera camera, Transform root, Renderer target, ref RenderTexture renderTexture, string textureName, string layerName,
+                                      float scale = 1f, ePowerOfTwo powerOfTwo = ePowerOfTwo.NONE)
+    {
+      camera.targetTexture = null;
+      AssignRenderTexture(ref renderTexture, textureName, Size(camera.pixelWidth * scale, powerOfTwo), Size(camera.pixelHeight * scale, powerOfTwo));
+      Render(camera, new List<Renderer>(root.GetComponentsInChildren<Renderer>()), target, renderTexture, layerName);
+    }
+
+    private static int Size(float size, ePowerOfTwo powerOfTwo)
+    {
+      int rounded = Mathf.Max(1, Mathf.RoundToInt(size));
+      if (powerOfTwo == ePowerOfTwo.NONE)
+      {
+        return rounded;
+      }
+
+      int higher = 1;
+      while (higher < rounded)
+      {
+        higher *= 2;
+      }
+      // The closest of the power below and the one above (the one above on a tie).
+      return powerOfTwo == ePowerOfTwo.CLOSEST && rounded - higher / 2 < higher - rounded ? higher / 2 : higher;
+    }
+
+    private static void Render(Camera camera, List<Renderer> renderers, Renderer target, RenderTexture renderTexture, string layerName)
+    {
       int layer = LayerMask.NameToLayer(layerName);
       int[] layers = new int[renderers.Count];
       for (int i = 0; i < renderers.Count; i++)

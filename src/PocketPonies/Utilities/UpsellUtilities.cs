@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Budge.Advertisements;
 
 namespace PocketPonies.Utilities
 {
@@ -29,6 +31,7 @@ namespace PocketPonies.Utilities
         private DateTime m_EndTime;
         private int m_BannerGrindCount;
         private eLocation m_CurrentDiscountLocation = eLocation.None;
+        private static readonly Dictionary<eLocation, int> s_PushChances = new Dictionary<eLocation, int>();
 
         private bool m_IsBannerTimerStarted;
         private DateTime m_BannerEndTime;
@@ -66,6 +69,23 @@ namespace PocketPonies.Utilities
         #endregion
 
         #region FUNCTIONS
+
+        /// <summary>
+        /// Whether an upsell is pushed at the location now: one time in every `frequency` that it could
+        /// be, and an advertisement's only while an ad can be shown there.
+        /// </summary>
+        public static bool IsPushingUpsell(eLocation location, bool isAdvertisement, int frequency)
+        {
+            if (isAdvertisement && !AdvertisementHelper.CanShowAdvertisement(location.ToString()))
+            {
+                return false;
+            }
+
+            int chances;
+            s_PushChances.TryGetValue(location, out chances);
+            s_PushChances[location] = ++chances;
+            return chances % frequency == 1 % frequency;
+        }
 
         protected override void Initialize()
         {

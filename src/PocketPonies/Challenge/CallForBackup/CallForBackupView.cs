@@ -410,7 +410,7 @@ namespace PocketPonies.Challenge.CallForBackup
                 }
                 else
                 {
-                    GetReviveCost(DEFAULT_BEHAVIOUR_UNLOCKED, canDisplayAd, isUnlocked, numRevives, ponyData, defaultBehaviour);
+                    returnValue = GetReviveCost(DEFAULT_BEHAVIOUR_UNLOCKED, canDisplayAd, isUnlocked, numRevives, ponyData, defaultBehaviour);
                 }
             }
             else if (upsellType == eUpsellType.GEMS)
@@ -687,11 +687,11 @@ namespace PocketPonies.Challenge.CallForBackup
         {
             // Positions are locked before the bounce starts, so the intro bounces from the
             // laid-out positions.
-            this.m_TopBounceIn.Initialize(lockInitialPosition: true);
+            this.m_TopBounceIn.Initialize(initializeScale: true);
 
             for (int i = 0; i < m_BackupPanels.Count; i++)
             {
-                m_BackupPanels[i].BounceIn.Initialize(lockInitialPosition: true);
+                m_BackupPanels[i].BounceIn.Initialize(initializeScale: true);
             }
 
             Vector3 position = m_GodRays.transform.position;
@@ -806,14 +806,14 @@ namespace PocketPonies.Challenge.CallForBackup
 
         private void BounceOutPanels()
         {
-            m_TopBounceOut.Initialize(lockInitialPosition: true);
+            m_TopBounceOut.Initialize(initializeScale: true);
 
             for (int i = 0; i < m_BackupPanels.Count; i++)
             {
                 // The selected panel is left out because it has its own payoff animation.
                 if (m_BackupPanels[i] != this.m_CurrentPanel)
                 {
-                    m_BackupPanels[i].BounceOut.Initialize(lockInitialPosition: true);
+                    m_BackupPanels[i].BounceOut.Initialize(initializeScale: true);
                 }
             }
 
