@@ -343,6 +343,7 @@ public class DiscordPayoffView : View
         base.OnViewOpened();
 
         m_NextButton.ButtonFiredResponse += OnNextButtonFired;
+        m_SkipTimelineButton.ButtonFiredResponse += OnSkipTimelineFired;
 
         // A resumed view keeps its current timeline position and does not restart.
         if (!m_IsResumed)
@@ -414,9 +415,9 @@ public class DiscordPayoffView : View
             m_CollectedRewardRenderers[i].material.SetFloat("_Saturation", COLLECTED_REWARD_OVERLAY_SATURATION);
 
             // The collected overlay stays hidden on the first play, when nothing was earned, and
-            // for tiers whose index is above EarnedRewards. Otherwise the tier starts out marked
+            // for tiers whose index is EarnedRewards or above. Otherwise the tier starts out marked
             // as already collected.
-            if (Singleton<DiscordEventProgression>.Instance.PlayCount == 1 || Singleton<DiscordEventProgression>.Instance.EarnedRewards == 0 || Singleton<DiscordEventProgression>.Instance.EarnedRewards < i)
+            if (Singleton<DiscordEventProgression>.Instance.PlayCount == 1 || Singleton<DiscordEventProgression>.Instance.EarnedRewards == 0 || Singleton<DiscordEventProgression>.Instance.EarnedRewards <= i)
             {
                 m_CollectedRewardRenderers[i].gameObject.SetActive(false);
             }

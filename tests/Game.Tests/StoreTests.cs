@@ -439,27 +439,9 @@ public class StoreTests : GameTest
       GameObject buy = new GameObject("m_PurchaseButton");
       buy.transform.SetParent(view.transform);
       visuals.Set("m_PurchaseButton", buy).Set("m_PackController", buy.AddComponent<PocketPoniesStorePackController>()).Set("m_StorePack", buy.AddComponent<BitsAndGemsStorePack>());
-      Fill(visuals);
-      Fill(visuals.Get("m_PackController") as Component);
+      Wiring.Fill(visuals);
+      Wiring.Fill(visuals.Get("m_PackController") as Component);
       view.Set("m_UpsellVisuals", visuals).Set("m_BuyButton", visuals.Get("m_StorePack")).Set("m_NoThanksButton", Child<UIButton>(view.transform, "NoThanks"));
-    }
-
-    /// <summary>Each unset serialized object field of the component gets an object of its own, as a scene gives each part.</summary>
-    static void Fill(Component component, int depth = 2)
-    {
-      for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-        foreach (var field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
-        {
-          if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(component) as Object != null
-              || !typeof(Object).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(Shader) || field.FieldType == typeof(Texture)) continue;
-          GameObject go = new GameObject(field.Name);
-          go.transform.SetParent(component.transform);
-          Type type = field.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : field.FieldType;
-          object part = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.AddComponent(type);
-          if (part is Renderer renderer) renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-          field.SetValue(component, part);
-          if (part is MonoBehaviour script && depth > 1) Fill(script, depth - 1);
-        }
     }
   }
 }

@@ -48,4 +48,24 @@ public static class Wiring
     for (int i = 0; i < maxFrames && !condition(); i++) EngineLoop.RunFrame();
     return condition();
   }
+
+  /// <summary>Each unset serialized field of the component holding a scene part (a component or an object) gets an object of
+  /// its own under it, as a scene gives each part; so do the parts' own fields, to the depth given.</summary>
+  public static void Fill(Component component, int depth = 2)
+  {
+    for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+      foreach (FieldInfo field in t.GetFields(FIELDS | BindingFlags.DeclaredOnly))
+      {
+        if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(component) as UnityEngine.Object != null
+            || !(typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(GameObject))) continue;
+        GameObject go = new GameObject(field.Name);
+        go.transform.SetParent(component.transform);
+        Type type = field.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : field.FieldType;
+        object part = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.AddComponent(type);
+        if (part is Renderer renderer) renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        if (part is AlriLix sprite) sprite.MeshRenderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        field.SetValue(component, part);
+        if (part is MonoBehaviour script && depth > 1) Fill(script, depth - 1);
+      }
+  }
 }

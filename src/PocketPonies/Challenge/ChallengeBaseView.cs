@@ -7,7 +7,8 @@ namespace PocketPonies.Challenge
     /// The challenge screen: it starts the board from the ChallengeDefinition it is opened with (or, when
     /// the battle of that mission was saved, restores it) and plays once open. The board is paused while
     /// another view is over it; coming back from a call for backup swaps the fainted pony, and from a
-    /// revive revives it. The saved state is kept across views (for the prep, the backup and the payoff);
+    /// revive revives it; a call for backup is told the mission and the ponies on the board. The saved state is
+    /// kept across views (for the prep, the backup and the payoff);
     /// its battle is dropped when the challenge goes to its payoff.
     /// </summary>
     public class ChallengeBaseView : View
@@ -19,6 +20,9 @@ namespace PocketPonies.Challenge
         private const string PARAM_REVIVED_PONY = "PonyId";
         private const string FLOW_SUCCESS_PAYOFF = "GO_TO_SUCCESS_PAYOFF";
         private const string FLOW_FAILED_PAYOFF = "GO_TO_FAILED_PAYOFF";
+        private const string FLOW_CALL_FOR_BACKUP = "GO_TO_CALL_FOR_BACKUP";
+        private const string PARAM_ACTIVE_PONIES = "ACTIVE_PONIES";
+        private const string PARAM_CHALLENGE_NAME = "CHALLENGE_NAME";
         #endregion
 
         #region Serialized Members
@@ -111,6 +115,20 @@ namespace PocketPonies.Challenge
             if ((actionKey == FLOW_SUCCESS_PAYOFF || actionKey == FLOW_FAILED_PAYOFF) && s_SaveState != null)
             {
                 s_SaveState.Turn = null;
+            }
+            else if (actionKey == FLOW_CALL_FOR_BACKUP && parameters != null)
+            {
+                // The backup is called for a mission, and never offers a pony already on the board.
+                List<string> activePonies = new List<string>();
+                foreach (PonyController pony in m_GameBoard.PonyControllers)
+                {
+                    if (pony.Exists)
+                    {
+                        activePonies.Add(pony.PonyId);
+                    }
+                }
+                parameters[PARAM_ACTIVE_PONIES] = activePonies;
+                parameters[PARAM_CHALLENGE_NAME] = m_ChallengeDefinition.MissionId;
             }
             return base.OnTriggerAction(actionKey, parameters);
         }
