@@ -51,4 +51,22 @@ static class ScreensScene
     view.Set("m_BackupPanelResource", panel);
     Wiring.Fill(view);
   }
+
+  public static void Revive(ReviveConfirmationPopupView view)
+  {
+    Transform t = view.transform;
+    view.Set("m_GemButton", CostButton<GemUIButton>(t, "Gems")).Set("m_BitButton", CostButton<BitUIButton>(t, "Bits"))
+      .Set("m_PonySprite", Wiring.Make(typeof(ReviveConfirmationPopupView), "sPonySprite", "Root", new GameObject("PonyRoot"), "PonySprite", Sprite(t, "Pony"), "BaseSprite", Sprite(t, "Base")));
+    Wiring.Fill(view);
+  }
+
+  /// <summary>A pony's revive button: its bounce root with a gem and a bit button under it.</summary>
+  public static ReviveButton ReviveButton(Transform parent)
+  {
+    ReviveButton revive = Child<ReviveButton>(parent, "ReviveButton");
+    BouncyScale root = Child<BouncyScale>(revive.transform, "Root").Set("m_ItemToScale", revive.gameObject);
+    CostButton<GemUIButton>(root.transform, "Gems");
+    CostButton<BitUIButton>(root.transform, "Bits");
+    return revive;
+  }
 }

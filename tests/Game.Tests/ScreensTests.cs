@@ -4,6 +4,7 @@ using PocketPonies.Challenge;
 using PocketPonies.Challenge.CallForBackup;
 using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Overworld;
+using PocketPonies.Upsell;
 using PocketPonies.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,7 +25,7 @@ public class ScreensTests : GameTest
     foreach (string cached in new[] { "m_UpsellTypeLocked", "m_UpsellTypeUnlocked" }) typeof(CallForBackupView).GetField(cached, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
   }
 
-  public override void Dispose() { SceneManager.sceneLoaded -= Wire; base.Dispose(); }
+  public override void Dispose() { SceneManager.sceneLoaded -= Wire; ConfigurationManager.Instance.Initialize(); base.Dispose(); }
 
   static void Wire(Scene scene, LoadSceneMode mode)
   {
@@ -33,6 +34,7 @@ public class ScreensTests : GameTest
     {
       case "ChallengeBaseView": ChallengeScene.Build(root.GetComponent<ChallengeBaseView>()); break;
       case "CallForBackupView": ScreensScene.Backup(root.GetComponent<CallForBackupView>()); break;
+      case "ReviveConfirmationPopupView": ScreensScene.Revive(root.GetComponent<ReviveConfirmationPopupView>()); break;
     }
   }
 
@@ -71,5 +73,102 @@ public class ScreensTests : GameTest
     Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView));
     Assert.Equal("TWILIGHT_SPARKLE", (string)pony.PonyId);
     Assert.Equal(new[] { "SCOOTALOO", "TWILIGHT_SPARKLE" }, ChallengeBaseView.SaveState.Ponies[0].PonySlot.PonyIds);
+  }
+
+  static object Call(object target, string method, params object[] args)
+  {
+    return target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, args);
+  }
+
+  static void Configure(string key, object value) { ((System.Collections.Hashtable)ConfigurationManager.Instance.Get("m_Values"))[key] = value; }
+
+  [Fact] // C13: a backup is free, an ad (only when one can show, else free), or gems by rarity (a rainbow as its classic form); mixed gives one ad a kind, then gems
+  public void Backup_prices_follow_the_configured_kind()
+  {
+    Configure("CallForBackup_GEMS_RARE", 4);
+    Configure("CallForBackup_UpsellType_Locked", "NOT_A_KIND");
+    CallForBackupView view = new GameObject("Backup").AddComponent<CallForBackupView>();
+    Call(view, "InitConfigs");
+    PocketPonyData twilight = PocketPonyDataManager.Instance.GetPonyData(ePocketPonyId.TWILIGHT_SPARKLE);
+    System.Func<eUpsellType, bool, bool, PocketPonyData, int> price = (kind, canShowAd, isUnlocked, pony) =>
+      (int)Call(view, "GetReviveCost", kind, canShowAd, isUnlocked, 0, pony, isUnlocked ? eUpsellType.FREE : eUpsellType.GEMS);
+
+    Assert.Same(eUpsellType.FREE, CallForBackupView.UpsellTypeUnlocked);
+    Assert.Same(eUpsellType.GEMS, CallForBackupView.UpsellTypeLocked); // an unknown kind: the default
+    Assert.Equal(-1, price(eUpsellType.FREE, true, true, twilight));
+    Assert.Equal(-1, price(eUpsellType.AD_ONLY, false, true, twilight));
+    Assert.Equal(0, price(eUpsellType.AD_ONLY, true, true, twilight));
+    Assert.Equal(4, price(eUpsellType.GEMS, true, false, twilight));
+    Assert.Equal(4, price(eUpsellType.GEMS, true, false, PocketPonyDataManager.Instance.GetPonyData(ePocketPonyId.RBW_TWILIGHT_SPARKLE)));
+    Assert.Equal(-1, price(eUpsellType.GEMS, true, false, PocketPonyDataManager.Instance.GetPonyData(ePocketPonyId.SPIKE))); // no price for its rarity
+    Assert.Equal(new[] { 0, 4, 0, 4 }, new[] { true, true, false, false }.Select(isUnlocked => price(eUpsellType.MIXED, true, isUnlocked, twilight)));
+    Assert.Equal(4, price(eUpsellType.MIXED, false, true, twilight));
+    Assert.Equal(-1, price(eUpsellType.DISABLED, true, true, twilight));
+  }
+
+  [Fact] // C13: the ponies offered: the element's owned rested ponies by level (a rainbow form starts at 5), then locked ones by rarity (rainbows left out), then fatigued ones, never one on the board
+  public void Backup_ponies_are_owned_by_level_then_locked_by_rarity_then_fatigued()
+  {
+    CallForBackupView view = new GameObject("Backup").AddComponent<CallForBackupView>().Set("m_ElementId", "POWER");
+    System.Func<string[]> offered = () => ((List<PocketPonyData>)Call(view, "GetPonyDatas")).Select(pony => (string)pony.PonyId).ToArray();
+    StoreUtilities.UnlockPony(ePocketPonyId.TWILIGHT_SPARKLE);
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    PocketPonyLevellingManager.Instance.SetPonyLevel(ePocketPonyId.SCOOTALOO, 3);
+    Assert.Equal(new[] { "SCOOTALOO", "TWILIGHT_SPARKLE", "WINTER_SCOOTALOO", "SPIKE" }, offered());
+
+    StoreUtilities.UnlockPony(ePocketPonyId.RBW_SCOOTALOO);
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "SCOOTALOO", "WINTER_SCOOTALOO", "SPIKE" }, offered()); // two owned at most beside locked ones
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).SetFatigue();
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "TWILIGHT_SPARKLE", "WINTER_SCOOTALOO", "SPIKE", "SCOOTALOO" }, offered());
+    view.Set("m_ActivePonies", new List<string> { "TWILIGHT_SPARKLE", "SPIKE" });
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "WINTER_SCOOTALOO", "SCOOTALOO" }, offered());
+  }
+
+  static int Gems { get { return GemCurrencyManager.GetFundsAmount(); } }
+
+  [Fact] // C14: a revive button costs the level's revive price; pressed, the popup shows it and reviving spends it, rests the pony no more and closes back to the challenge, which revives the pony
+  public void A_revive_button_opens_the_popup_which_spends_and_revives_the_pony()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    PonyController pony = board.PonyControllers[0];
+    pony.Damage(eElementId.POWER, 99);
+    GemCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 5);
+    SaveManager.Instance.HasCompletedFaintFtux = true;
+    ReviveButton revive = ScreensScene.ReviveButton(Flow.CurrentView.transform);
+    revive.Initialize(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO));
+    Assert.Equal(new object[] { ePocketPonyId.SCOOTALOO, typeof(GemCurrency), 1 }, revive.GetReviveParameters().Values);
+    revive.GetComponentInChildren<GemUIButton>().OnButtonFire();
+    Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView));
+    Assert.True(PauseManager.Instance.IsPaused);
+
+    ((GemUIButton)Flow.CurrentView.Get("m_GemButton")).OnButtonFire();
+    Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView));
+    Assert.Equal(4, Gems);
+    Assert.False(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
+    Assert.Equal(pony.Health, pony.CurrentHealth);
+    Assert.False(PauseManager.Instance.IsPaused);
+  }
+
+  [Fact] // C14: in the tutorial the popup gives the revive's own currency; short of gems its button goes to the gem upsell and revives nothing
+  public void The_popup_tutorial_gives_the_revive_currency_and_short_of_funds_it_redirects()
+  {
+    Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
+    Assert.True(Settled());
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).SetFatigue();
+    Dictionary<string, object> popup = new Dictionary<string, object> { { "PonyId", ePocketPonyId.SCOOTALOO }, { "ReviveCurrency", typeof(BitCurrency) }, { "ReviveCost", 3 }, { "IsFTUX", true } };
+    Flow.TriggerAction("GO_TO_REVIVE_CONFIRMATION_POPUP", popup);
+    Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView)); // the narrator's panel starts the tutorial at once here
+    Assert.Equal(3, (int)TopHUDController.Instance.BitUIController.Get("m_TargetCurrency"));
+    Assert.Equal(0, (int)TopHUDController.Instance.GemUIController.Get("m_TargetCurrency"));
+    Flow.TriggerAction("CLOSE");
+    Assert.True(Settled(() => !(Flow.CurrentView is ReviveConfirmationPopupView)));
+
+    popup["ReviveCurrency"] = typeof(GemCurrency);
+    popup.Remove("IsFTUX");
+    Flow.TriggerAction("GO_TO_REVIVE_CONFIRMATION_POPUP", popup);
+    Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView));
+    ((GemUIButton)Flow.CurrentView.Get("m_GemButton")).OnButtonFire();
+    Assert.Equal("GO_TO_UPSELL_POPUP", Flow.LastUsedActionKey);
+    Assert.True(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
   }
 }
