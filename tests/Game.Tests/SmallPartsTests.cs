@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -93,5 +94,21 @@ public class SmallPartsTests : GameTest
     Assert.False(skip.gameObject.activeSelf);
     bubble.StartText(true);
     Assert.False(skip.gameObject.activeSelf);
+  }
+
+  [Fact] // F18: a mission slot's level requirement keeps the ponies at or above its level
+  public void PonyLevelRequirementFromSlotData()
+  {
+    var slot = new PocketPonies.Overworld.Requirement.PonyRequirementData(new System.Collections.Hashtable { { "MinLevel", "3" } });
+    var requirement = slot.GetRequirementsOfType<PocketPonies.Overworld.Requirement.PonyLevelRequirement>().Single();
+    Assert.Equal(3, requirement.MinLevel);
+    Assert.Empty(slot.GetRequirementsOfType<PocketPonies.Overworld.Requirement.PonyElementRequirement>());
+
+    PocketPonyLevellingManager.Instance.SetPonyLevel(ePocketPonyId.FLUTTERSHY, 4);
+    var meeting = new HashSet<ePocketPonyId>();
+    object met = requirement.GetType().GetMethod("IsRequirementMet", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+      .Invoke(requirement, new object[] { new List<ePocketPonyId> { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE }, meeting });
+    Assert.True((bool)met);
+    Assert.Equal(new[] { ePocketPonyId.FLUTTERSHY }, meeting);
   }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace PocketPonies.Overworld.Requirement
 {
     /// <summary>
@@ -13,5 +15,23 @@ namespace PocketPonies.Overworld.Requirement
         }
 
         public eElementId ElementId { get { return m_ElementId; } }
+
+        /// <summary>
+        /// Collects the ponies of the element
+        /// </summary>
+        protected override bool IsRequirementMet(List<ePocketPonyId> ponyList, HashSet<ePocketPonyId> poniesMeetingRequirement)
+        {
+            poniesMeetingRequirement.Clear();
+
+            for (int i = 0; i < ponyList.Count; i++)
+            {
+                if (Singleton<PocketPonyDataManager>.Instance.GetPonyData(ponyList[i]).Element == m_ElementId)
+                {
+                    poniesMeetingRequirement.Add(ponyList[i]);
+                }
+            }
+
+            return poniesMeetingRequirement.Count > 0;
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+
 namespace PocketPonies.Overworld.Requirement
 {
     /// <summary>
@@ -5,5 +8,26 @@ namespace PocketPonies.Overworld.Requirement
     /// </summary>
     public abstract class PonyRequirement
     {
+        /// <summary>
+        /// Where the requirement is checked among a slot's requirements (lower first).
+        /// </summary>
+        protected virtual int SortingPriority
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// Collects the ponies of the list that meet the requirement; true when there is one.
+        /// </summary>
+        protected abstract bool IsRequirementMet(List<ePocketPonyId> ponyList, HashSet<ePocketPonyId> poniesMeetingRequirement);
+
+        public virtual Hashtable Serialize()
+        {
+            return new Hashtable();
+        }
+
+        public virtual void Deserialize(Hashtable hashtable, int serializationVersion)
+        {
+        }
     }
 }

@@ -5,12 +5,13 @@ using TelraTia.JsonUtilities;
 namespace PocketPonies.Overworld.Requirement
 {
     /// <summary>
-    /// The requirements of one pony slot of a mission (an "ElementId" entry: the pony's element); a slot
-    /// with none takes any pony.
+    /// The requirements of one pony slot of a mission (an "ElementId" entry: the pony's element; a "MinLevel"
+    /// entry: the pony's lowest level); a slot with none takes any pony.
     /// </summary>
     public class PonyRequirementData
     {
         private const string KEY_ELEMENT_ID = "ElementId";
+        private const string KEY_MIN_LEVEL = "MinLevel";
 
         private List<PonyRequirement> m_Requirements = new List<PonyRequirement>();
 
@@ -20,6 +21,13 @@ namespace PocketPonies.Overworld.Requirement
             if (table.TryGetValue(KEY_ELEMENT_ID, ref elementId))
             {
                 m_Requirements.Add(new PonyElementRequirement(elementId));
+            }
+
+            if (table.ContainsKey(KEY_MIN_LEVEL))
+            {
+                PonyLevelRequirement levelRequirement = new PonyLevelRequirement();
+                levelRequirement.Deserialize(table, 0);
+                m_Requirements.Add(levelRequirement);
             }
         }
 
