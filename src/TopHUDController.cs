@@ -37,6 +37,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     private string m_BackButtonAction = string.Empty;
 
+    private bool m_IsQuestNotificationShown;
+
     #endregion
 
     #region Events
@@ -65,6 +67,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     public string CurrentBackButtonAction { get { return m_BackButtonAction; } }
 
     public Vector3 BackButtonPosition { get { return m_BackButton.transform.position; } }
+
+    public bool IsQuestNotificationShown { get { return m_IsQuestNotificationShown; } }
 
     #endregion
 
@@ -127,6 +131,14 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// </summary>
     public void RefreshAvatarRank()
     {
+    }
+
+    /// <summary>
+    /// Shows or hides the mark telling of quests to collect (drawn on a scene object not built here).
+    /// </summary>
+    public void ToggleQuestNotification(bool isShown)
+    {
+        m_IsQuestNotificationShown = isShown;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using PocketPonies.QuestSystem;
 
 namespace PocketPonies.Challenge
 {
@@ -74,10 +75,18 @@ namespace PocketPonies.Challenge
                 m_GameBoard.LoadFromSave(s_SaveState);
                 m_GameBoard.TurnContext.LoadFromSave(s_SaveState.Turn);
             }
+            else
+            {
+                // A kept battle goes on with the statistics it had.
+                ChallengeStatistics.Instance.StartNewChallenge(m_ChallengeDefinition.MissionId, m_ChallengeDefinition.SelectedPonies,
+                    m_ChallengeDefinition.SelectedBoosts, m_GameBoard.TurnContext.LevelData.TotalEnemies, false);
+            }
+            ChallengeStatistics.Instance.RegisterGameEvents();
         }
 
         public override void CloseView(Dictionary<string, object> parameters)
         {
+            ChallengeStatistics.Instance.UnregisterGameEvents();
             m_GameBoard.StopAmbiance();
             m_GameBoard.CleanCallbacks();
             m_GameBoard.CleanAssets();

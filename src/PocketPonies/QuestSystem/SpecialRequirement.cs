@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.Extensions;
+using TelraTia.JsonUtilities;
 
 namespace PocketPonies.QuestSystem
 {

@@ -1,8 +1,8 @@
 namespace PocketPonies.ThemedEvent
 {
     /// <summary>
-    /// The hidden item of the active themed event. No themed event is ever active here
-    /// (ThemedEventManager), so there is no active theme item.
+    /// The hidden item of the active themed event's theme. The game names no theme (eEventTheme.ALL
+    /// is empty), so there is no active theme item.
     /// </summary>
     public class ThemeHiddenItemManager : Singleton<ThemeHiddenItemManager>
     {
