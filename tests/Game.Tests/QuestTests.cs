@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.GamePieces;
-using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Overworld;
 using PocketPonies.QuestSystem;
 using PocketPonies.ThemedEvent;
@@ -32,7 +31,7 @@ public class QuestTests : GameTest
 
   static Quest ActiveQuest(string id) { return QuestManager.Instance.ActiveQuests.FirstOrDefault(quest => quest.Id == id); }
 
-  /// <summary>A new battle of MISSION_1 with these ponies, as the challenge view starts it.</summary>
+  /// <summary>A new battle of that mission with these ponies (no boosts), as the challenge view starts it.</summary>
   static ChallengeStatistics NewBattle(string missionId, params string[] ponies)
   {
     ChallengeStatistics.Instance.StartNewChallenge(missionId, ponies.ToList(), ponies.Select(pony => "NONE").ToList(), 3, false);
