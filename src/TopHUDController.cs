@@ -49,6 +49,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     private string m_BackButtonAction = string.Empty;
 
+    private bool m_IsQuestNotificationShown;
+
     #endregion
 
     #region Events
@@ -86,6 +88,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// The bar's depth; what shows in front of it stands nearer.
     /// </summary>
     public float ZDepth { get { return transform.position.z; } }
+
+    public bool IsQuestNotificationShown { get { return m_IsQuestNotificationShown; } }
 
     #endregion
 
@@ -171,6 +175,14 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// </summary>
     public void RefreshAvatarRank()
     {
+    }
+
+    /// <summary>
+    /// Shows or hides the mark telling of quests to collect (drawn on a scene object not built here).
+    /// </summary>
+    public void ToggleQuestNotification(bool isShown)
+    {
+        m_IsQuestNotificationShown = isShown;
     }
 
     /// <summary>
