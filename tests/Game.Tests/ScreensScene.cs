@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using PocketPonies.Challenge.CallForBackup;
+using PocketPonies.Challenge.Payoff;
+using PocketPonies.Challenge.Payoff.StateMachine;
+using UnityEngine.Playables;
 using UnityEngine;
 
 /// <summary>
@@ -68,5 +72,36 @@ static class ScreensScene
     CostButton<GemUIButton>(root.transform, "Gems");
     CostButton<BitUIButton>(root.transform, "Bits");
     return revive;
+  }
+
+  /// <summary>A timeline of that length, its events on objects under it.</summary>
+  public static PlayableDirector Timeline(Transform parent, string name, double length)
+  {
+    PlayableDirector director = Child<PlayableDirector>(parent, name);
+    director.playableAsset = ScriptableObject.CreateInstance<PlayableAsset>();
+    director.playableAsset.duration = length;
+    return director;
+  }
+
+  /// <summary>The payoff: its context with its states, a 1 s timeline, the next and skip buttons and three pedestals.</summary>
+  public static void Payoff(PayoffView view)
+  {
+    PayoffContext context = Child<PayoffContext>(view.transform, "Context");
+    Child<PayoffMainTimelineState>(context.transform, "MainTimeline");
+    Child<PayoffSkipToState>(context.transform, "SkipTo");
+    Child<PayoffRewardsState>(context.transform, "Rewards");
+    Child<PayoffEndState>(context.transform, "End");
+    List<PayoffPedestal> pedestals = new List<PayoffPedestal>();
+    for (int i = 0; i < 3; i++)
+    {
+      PayoffPedestal pedestal = Child<PayoffPedestal>(view.transform, "Pedestal" + i);
+      DisplayPony pony = Pony<DisplayPony>(pedestal.transform);
+      pedestals.Add(pedestal.Set("m_Pony", pony).Set("m_XPBar", pony.Get("m_XPBar")));
+    }
+    UIButton next = Child<UIButton>(view.transform, "Next");
+    Child<BouncyScale>(next.transform, "Bounce").Set("m_ItemToScale", next.gameObject);
+    context.Set("m_MainTimeline", Timeline(view.transform, "Timeline", 1)).Set("m_NextButton", next)
+      .Set("m_SkipTimelineButton", Child<UIButton>(view.transform, "Skip")).Set("m_Ponies", pedestals);
+    view.Set("m_PayoffContext", context);
   }
 }

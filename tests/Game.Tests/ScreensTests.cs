@@ -3,6 +3,8 @@ using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.CallForBackup;
 using PocketPonies.Challenge.GamePieces.States;
+using PocketPonies.Challenge.Payoff;
+using PocketPonies.Challenge.Payoff.StateMachine;
 using PocketPonies.Overworld;
 using PocketPonies.Upsell;
 using PocketPonies.Utilities;
@@ -35,6 +37,7 @@ public class ScreensTests : GameTest
       case "ChallengeBaseView": ChallengeScene.Build(root.GetComponent<ChallengeBaseView>()); break;
       case "CallForBackupView": ScreensScene.Backup(root.GetComponent<CallForBackupView>()); break;
       case "ReviveConfirmationPopupView": ScreensScene.Revive(root.GetComponent<ReviveConfirmationPopupView>()); break;
+      case "PayoffView": ScreensScene.Payoff(root.GetComponent<PayoffView>()); break;
     }
   }
 
@@ -170,5 +173,81 @@ public class ScreensTests : GameTest
     ((GemUIButton)Flow.CurrentView.Get("m_GemButton")).OnButtonFire();
     Assert.Equal("GO_TO_UPSELL_POPUP", Flow.LastUsedActionKey);
     Assert.True(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
+  }
+
+  static PayoffContext Payoff { get { return Object.FindObjectOfType<PayoffContext>(); } }
+
+  /// <summary>The challenge's ponies earn XP and pick up bits, then the board ends (won or lost) and its payoff opens.</summary>
+  static GameBoard EndWithRewards(bool isWon, params string[] ponies)
+  {
+    GameBoard board = Open(ponies);
+    GameEvents.Fire(GameEvent.OnXPCollected, board.PonyControllers[0], 30);
+    GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(BitCurrency), 25f, true);
+    GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(XPCurrency), 30f, true);
+    if (isWon) board.GoToSuccessPayoff(); else board.GoToFailPayoff();
+    Assert.True(Settled(() => Flow.CurrentView is PayoffView));
+    return board;
+  }
+
+  [Fact] // C15: a won mission is completed and its payoff saved; the payoff's timeline plays, the bits are paid and the pony's XP bar fills with its XP; Next goes to the mission's dialog
+  public void A_win_opens_the_payoff_which_pays_and_goes_on_to_the_dialog()
+  {
+    EndWithRewards(true, "SCOOTALOO", "FLUTTERSHY");
+    Assert.True(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsNewlyCompleted);
+    Assert.Contains("\"Id\":\"MISSION_1\"", SaveManager.Instance.Load("CurrentPayoff", ""));
+    Assert.Equal(30, PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).TotalExp);
+    Assert.True(Wiring.RunUntil(() => Payoff.IsPlaying, 5));
+    Assert.True(Wiring.RunUntil(() => Payoff.Get("m_CurrentState") is PayoffEndState, 120));
+    Assert.Equal(25, BitCurrencyManager.GetFundsAmount());
+    XPBar bar = Payoff.Ponies[0].Pony.Get("m_XPBar") as XPBar;
+    Assert.Equal((30, 100), (bar.CurrentValue, bar.MaxValue));
+    Assert.False(Payoff.Ponies[2].gameObject.activeSelf);
+
+    UIButton next = (UIButton)Payoff.Get("m_NextButton");
+    Assert.True(next.gameObject.activeSelf);
+    next.OnButtonFire();
+    Assert.Equal("GO_TO_CHARACTER_DIALOG", Flow.LastUsedActionKey);
+  }
+
+  [Fact] // C15: past the first level-up, a lost challenge's payoff skips to its end (rewards at once) and its Next goes to the overworld; the mission stays to do
+  public void A_lost_challenges_payoff_skips_to_its_end_and_goes_to_the_overworld()
+  {
+    SaveManager.Instance.FirstTimePocketPonyLevelUp = false;
+    EndWithRewards(false, "SCOOTALOO");
+    Assert.True(Wiring.RunUntil(() => Payoff.IsPlaying, 5));
+    ((UIButton)Payoff.Get("m_SkipTimelineButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => Payoff.Get("m_CurrentState") is PayoffEndState, 3));
+    Assert.Equal(25, BitCurrencyManager.GetFundsAmount());
+    Assert.Equal(30, ((XPBar)Payoff.Ponies[0].Pony.Get("m_XPBar")).CurrentValue);
+    Assert.False(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted);
+    ((UIButton)Payoff.Get("m_NextButton")).OnButtonFire();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+  }
+
+  [Fact] // C15: a first completion starts a payoff (slots' ponies last first, locked ones counted as rentals), saved over a restart; a repeat keeps it; once its moments are seen it ends
+  public void The_payoff_wrapper_keeps_a_first_completion_until_its_moments_are_seen()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    PonySlot swapped = new PonySlot("SCOOTALOO");
+    swapped.SwapPony(ePocketPonyId.TWILIGHT_SPARKLE);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsNewlyCompleted = true;
+    PayoffWrapper.Instance.OnMissionCompleted("MISSION_1", true, new List<PonySlot> { swapped, new PonySlot("FLUTTERSHY") }, eOverworldNPCId.TWILIGHT_SPARKLE);
+    Restart();
+    StoreUtilities.InitializePonyLockState();
+    PayoffWrapper payoff = PayoffWrapper.Instance;
+    Assert.Equal(("MISSION_1", 2, eOverworldNPCId.TWILIGHT_SPARKLE), (payoff.MissionId, payoff.RentalCount, payoff.NPCId));
+    Assert.Equal(new[] { "TWILIGHT_SPARKLE", "SCOOTALOO" }, payoff.LastPlayedPonies[0]);
+    Assert.Equal(new[] { "NONE" }, payoff.LastPlayedPonies[2]);
+
+    payoff.OnMissionCompleted("MISSION_2", false, new List<PonySlot>(), eOverworldNPCId.NONE);
+    Assert.Equal(("MISSION_1", "MISSION_2"), (payoff.MissionId, payoff.LasPlayedMissionId));
+    payoff.HasSeenDialog = true;
+    Assert.True(payoff.HasPayoff);
+    payoff.HasSeenAvatarProgression = true;
+    Assert.Equal((false, "MISSION_1"), (payoff.HasPayoff, payoff.LasPlayedMissionId));
+
+    payoff.OnMissionCompleted("MISSION_3", true, new List<PonySlot>(), eOverworldNPCId.RAINBOW_DASH);
+    Restart(); // its mission is no longer newly completed: as after a crash once the rewards were given, no payoff is left
+    Assert.False(PayoffWrapper.Instance.HasPayoff);
   }
 }
