@@ -244,16 +244,18 @@ public class ReviveConfirmationPopupView : PopupView
         PARAMETER_PONY_TO_REVIVE,
         (object) this.m_PonyId
       }
-    }, (Action) null, LoadSceneMode.Additive);
+    }, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
   }
 
   private void StartFtuxTimeline()
   {
     SingletonComponent<TouchManager>.Instance.IsHandlingTouches = false;
     // The timeline (whose callback event grants the currency) plays only for costs above 4.
-    // Smaller costs get gems straight away, even when the revive currency is bits.
+    // Smaller costs get the revive currency straight away.
     if (this.m_ReviveCost > 4)
       this.m_FtuxTimeline.Play(new Action(this.OnFtuxTimelineDone));
+    else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
+      this.GiveBits();
     else
       this.GiveGems();
   }
@@ -294,7 +296,7 @@ public class ReviveConfirmationPopupView : PopupView
 
   private void CloseView()
   {
-    FlowManager.Instance.TriggerAction("CLOSE", (Dictionary<string, object>) null, (Action) null, LoadSceneMode.Additive);
+    FlowManager.Instance.TriggerAction("CLOSE", (Dictionary<string, object>) null, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
   }
 
   [Serializable]
