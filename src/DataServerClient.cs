@@ -26,4 +26,20 @@ public class DataServerClient : Singleton<DataServerClient>
         jsonFile.Initialize(JSONFile.DefaultPathWithKey(key));
         return jsonFile;
     }
+
+    /// <summary>
+    /// How the server's replies reach the callback.
+    /// </summary>
+    public enum eDataServerCallbackMode
+    {
+        Single
+    }
+
+    /// <summary>
+    /// The same, with the callback for the server's replies (none come here).
+    /// </summary>
+    public void Initialize(string appId, string language, DataServerCallback callback, eDataServerCallbackMode callbackMode)
+    {
+        Initialize(appId, language);
+    }
 }

@@ -26,6 +26,9 @@ namespace TelraTia.Tween.Tweener { }
 namespace TelraTia.TwoScreenHUD { }
 namespace TelraTia.ScreenTransitions { }
 namespace TelraTia.TimeUtils { }
+namespace TelraTia.TimeManagement { }
+namespace TelraTia.Timeline { }
+namespace ThreeFourPuzzleGame { }
 namespace TelraTia.Swrve { }
 namespace Code.Data { }
 namespace Code.DataModels.VisualAssets { }

@@ -186,7 +186,7 @@ public class QuestsView : SaddlebagTabView
         }
         else if (!SaveManager.Instance.HasSeenLastNpcDialogFTUX)
         {
-            HintManager.Instance.PlayRippleHint("DIORAMA_PONY_REVEAL_HINT", SingletonComponent<TopHUDController>.Instance.BackButtonPosition, maxTimeOffset: 8f);
+            HintManager.Instance.PlayRippleHint("DIORAMA_PONY_REVEAL_HINT", SingletonComponent<TopHUDController>.Instance.BackButtonPosition, startDelay: 8f);
         }
     }
 

@@ -23,6 +23,12 @@ public class SaddlebagTabView : View
 
     protected string m_BackButtonActionKey = FlowConstants.FLOW_ACTION_GO_TO_MAP;
 
+    /// <summary>
+    /// The scene's debug switch: a tab run for debugging keeps its debug options.
+    /// </summary>
+    [UnityEngine.SerializeField]
+    protected bool m_IsDebug;
+
     #endregion
 
     #region View

@@ -53,6 +53,19 @@ public class TimelineAnimationStarter : MonoBehaviour
   }
 
   /// <summary>
+  /// Holds the timeline where it is; Resume plays it on.
+  /// </summary>
+  public void Pause()
+  {
+    m_Director.Pause();
+  }
+
+  public void Resume()
+  {
+    m_Director.Resume();
+  }
+
+  /// <summary>
   /// Runs each event's start-up (the work OnTimelineStarted does) ahead of the first Play, so that Play
   /// does not stall on it; events on inactive objects are included only when asked.
   /// </summary>

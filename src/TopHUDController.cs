@@ -25,6 +25,12 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     [SerializeField]
     private UIButton m_BackButton = null;
 
+    /// <summary>
+    /// The avatar's rank button; pressed, it opens the rank card.
+    /// </summary>
+    [SerializeField]
+    private UIButton m_AvatarButton = null;
+
     [SerializeField]
     private UIButton m_BitTallyButton = null;
 
@@ -72,6 +78,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     public BitUIController BitUIController { get { return m_BitUIController; } }
 
     public GemUIController GemUIController { get { return m_GemUIController; } }
+
+    public Vector3 AvatarButtonPosition { get { return m_AvatarButton.transform.position; } }
 
     /// <summary>
     /// The flow action the back button runs; empty runs nothing.

@@ -57,6 +57,23 @@ public class UIButton : MonoBehaviour, ITouchable
   public event UIButtonResponse ButtonUpResponse;
 
   /// <summary>
+  /// ButtonFire while the button tells its listeners that it fired, else ButtonUp.
+  /// </summary>
+  public ButtonComponent.ButtonState State { get; private set; }
+
+  /// <summary>
+  /// Drops the touch pressing the button, so that its release does not fire it.
+  /// </summary>
+  public void CancelButton()
+  {
+    if (m_IsTouched)
+    {
+      m_IsTouched = false;
+      OnButtonCancel();
+    }
+  }
+
+  /// <summary>
   /// Whether a touch on the button is kept from what lies under it.
   /// </summary>
   public void SetSwallowsTouches(bool swallowsTouches)
@@ -141,7 +158,9 @@ public class UIButton : MonoBehaviour, ITouchable
     RefreshVisualStartState();
     if (m_IsEnabled && ButtonFiredResponse != null)
     {
+      State = ButtonComponent.ButtonState.ButtonFire;
       ButtonFiredResponse();
+      State = ButtonComponent.ButtonState.ButtonUp;
     }
   }
 

@@ -35,7 +35,7 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
     }
 
     public void Show(VisualFtuxPanel.ePanelType type, string textKey, ePanelPosition position, Action onShowing, Action onStarted, Action onComplete,
-        GameEvent msgCompleteEvent, object msgCompleteSender, VisualFtuxPanel.ePanelNarrator narrator, Action onVoiceoverDone = null, string msgArg = null)
+        GameEvent? msgCompleteEvent, object msgCompleteSender, VisualFtuxPanel.ePanelNarrator narrator, Action onVoiceoverDone = null, string msgArg = null)
     {
         Show(type, textKey, position == ePanelPosition.TOP ? TOP_HEIGHT : BOTTOM_HEIGHT, onShowing, onStarted, onComplete, msgCompleteEvent, msgCompleteSender,
             narrator, onVoiceoverDone, msgArg);

@@ -103,5 +103,13 @@ namespace PocketPonies.Utilities
       }
       target.material.mainTexture = renderTexture;
     }
+
+    /// <summary>
+    /// Puts the main camera back at its rest place, where a screen expects it (the map scrolls it away).
+    /// </summary>
+    public static void ResetCamera()
+    {
+      CameraManager.Instance.MainCamera.transform.localPosition = Vector3.zero;
+    }
   }
 }
