@@ -7,6 +7,7 @@ using PocketPonies.Challenge.Payoff;
 using PocketPonies.Challenge.Payoff.StateMachine;
 using PocketPonies.Overworld;
 using PocketPonies.Upsell;
+using TelraTia.Voiceovers.VoiceoverResources;
 using PocketPonies.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -249,5 +250,32 @@ public class ScreensTests : GameTest
     payoff.OnMissionCompleted("MISSION_3", true, new List<PonySlot>(), eOverworldNPCId.RAINBOW_DASH);
     Restart(); // its mission is no longer newly completed: as after a crash once the rewards were given, no payoff is left
     Assert.False(PayoffWrapper.Instance.HasPayoff);
+  }
+
+  [Fact] // C15: a banner stat that rises floats its gain and, the first time for its stat, has the narrator tell of it; the bar counts up to it
+  public void A_banner_stat_shows_its_gain_and_tells_of_a_new_stat_once()
+  {
+    PayoffBannerStat stat = new GameObject("HP").AddComponent<PayoffBannerStat>();
+    Wiring.Fill(stat);
+    stat.Set("m_StatAlignment", null);
+    List<System.Action<VoiceoverResource>> lines = new List<System.Action<VoiceoverResource>>();
+    GameEvents.Register(GameEvent.OnLevelUpNewStat, (GameEvents.Handler)((sender, args) => lines.Add((System.Action<VoiceoverResource>)args[0])));
+    int dismissed = 0;
+    GameEvents.Register(GameEvent.OnStatLevelUpVisualFTUXDismissed, (GameEvents.Handler)((sender, args) => dismissed++));
+    stat.Initialize(10, 3, 20);
+    Frames(1);
+
+    stat.SetTarget(5);
+    Assert.Equal("+2", stat.GetComponentInChildren<SimpleFloatingCounter>().GetComponentInChildren<TextMesh>().text);
+    Assert.Single(lines);
+    Assert.True(Wiring.RunUntil(() => stat.CurrentValue == 5, 30));
+    lines[0](null);
+    Assert.Equal(1, dismissed);
+    Assert.True(SaveManager.Instance.HasPlayedStatVO("HP"));
+
+    stat.SetTarget(10);
+    Assert.Single(lines);
+    Assert.True(Wiring.RunUntil(() => dismissed == 2, 30));
+    Assert.Equal("10", ((TextMesh)stat.Get("m_CounterMesh")).text);
   }
 }
