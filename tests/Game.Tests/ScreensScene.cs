@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using PocketPonies.Challenge.CallForBackup;
 using PocketPonies.Challenge.Payoff;
 using PocketPonies.Challenge.Payoff.StateMachine;
+using PocketPonies.Discord.Payoff;
+using TMPro;
 using UnityEngine.Playables;
 using UnityEngine;
 
@@ -103,5 +105,38 @@ static class ScreensScene
     context.Set("m_MainTimeline", Timeline(view.transform, "Timeline", 1)).Set("m_NextButton", next)
       .Set("m_SkipTimelineButton", Child<UIButton>(view.transform, "Skip")).Set("m_Ponies", pedestals);
     view.Set("m_PayoffContext", context);
+  }
+
+  /// <summary>The Discord payoff: a 1 s intro, a meter 100 high with its three reward anchors at 30, 60 and 100 and each reward's labels,
+  /// bounces and collected overlay, fill particles that take 0.2 s, the next button.</summary>
+  public static void Discord(DiscordPayoffView view)
+  {
+    Transform t = view.transform;
+    DiscordPayoffProgressBar bar = Child<DiscordPayoffProgressBar>(t, "Meter");
+    Wiring.Fill(bar);
+    ((Transform)bar.Get("m_TopAnchor")).localPosition = new Vector3(0, 100, 0);
+    view.Set("m_Director", Timeline(t, "Intro", 1)).Set("m_ProgressBar", bar);
+    foreach (int height in new[] { 30, 60, 100 })
+    {
+      Transform anchor = new GameObject("Anchor").transform;
+      anchor.localPosition = new Vector3(0, height, 0);
+      bar.AddTo("m_RewardAnchors", anchor);
+      view.AddTo("m_RewardTexts", Child<TextMeshPro>(t, "Reward"));
+      view.AddTo("m_RewardThresholdTexts", Child<TextMeshPro>(t, "Threshold"));
+      foreach (string bounces in new[] { "m_RewardBouncyScales", "m_RewardThresholdBouncyScales" })
+      {
+        BouncyScale bounce = Child<BouncyScale>(t, "Bounce");
+        view.AddTo(bounces, bounce.Set("m_ItemToScale", bounce.gameObject));
+      }
+      MeshRenderer collected = Child<MeshRenderer>(t, "Collected");
+      collected.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+      view.AddTo("m_CollectedRewardRenderers", collected);
+    }
+    UIButton next = Child<UIButton>(t, "Next");
+    Child<BouncyScale>(next.transform, "Bounce").Set("m_ItemToScale", next.gameObject);
+    view.Set("m_NextButton", next);
+    Wiring.Fill(view);
+    ParticleSystem.MainModule fill = ((ParticleSystem)view.Get("m_MeterFillParticles")).main;
+    fill.duration = 0.2f;
   }
 }

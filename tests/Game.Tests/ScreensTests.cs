@@ -5,6 +5,7 @@ using PocketPonies.Challenge.CallForBackup;
 using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Challenge.Payoff;
 using PocketPonies.Challenge.Payoff.StateMachine;
+using PocketPonies.Discord;
 using PocketPonies.Overworld;
 using PocketPonies.Upsell;
 using TelraTia.Voiceovers.VoiceoverResources;
@@ -39,21 +40,25 @@ public class ScreensTests : GameTest
       case "CallForBackupView": ScreensScene.Backup(root.GetComponent<CallForBackupView>()); break;
       case "ReviveConfirmationPopupView": ScreensScene.Revive(root.GetComponent<ReviveConfirmationPopupView>()); break;
       case "PayoffView": ScreensScene.Payoff(root.GetComponent<PayoffView>()); break;
+      case "DiscordPayoffView": ScreensScene.Discord(root.GetComponent<DiscordPayoffView>()); break;
     }
   }
 
   static bool Settled(System.Func<bool> condition = null, int frames = 300) { return Wiring.RunUntil(() => !Flow.IsBusy && (condition == null || condition()), frames); }
 
-  /// <summary>Opens MISSION_1 through the flow with these ponies, until the board plays.</summary>
-  static GameBoard Open(params string[] ponies)
+  /// <summary>Opens MISSION_1 (or Discord's DISCORD_1) through the flow with these ponies, until the board plays.</summary>
+  static GameBoard Open(params string[] ponies) { return Open(false, ponies); }
+
+  static GameBoard Open(bool isDiscord, params string[] ponies)
   {
     SaveManager.Instance.Hallway1FTUX = false;
-    List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
-    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
-      MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, Enumerable.Repeat("NONE", 3).ToList());
+    List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList(), boosts = Enumerable.Repeat("NONE", 3).ToList();
+    ChallengeDefinition challenge = isDiscord
+      ? PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, MissionDataManager.Instance.GetMissionData("DISCORD_1"), selected, boosts)
+      : ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE, MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, boosts);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled());
-    Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
+    Assert.True(Flow.TriggerAction(isDiscord ? "GO_TO_DISCORD_CHALLENGE" : "GO_TO_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
     Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView && Object.FindObjectOfType<TurnContext>().Get("m_CurrentState") is PlayerTurnState));
     return Object.FindObjectOfType<GameBoard>();
   }
@@ -277,5 +282,35 @@ public class ScreensTests : GameTest
     Assert.Single(lines);
     Assert.True(Wiring.RunUntil(() => dismissed == 2, 30));
     Assert.Equal("10", ((TextMesh)stat.Get("m_CounterMesh")).text);
+  }
+
+  /// <summary>A pony's shot as the pieces see it.</summary>
+  class Shot : IProjectile
+  {
+    public eElementId ElementId { get { return eElementId.POWER; } }
+    public ePocketPonyRarity Rarity { get { return ePocketPonyRarity.COMMON; } }
+    public int Damage { get { return 99; } }
+    public Vector2 Position { get { return Vector2.zero; } }
+    public void Bounce() { }
+    public void Kill(Object killer) { }
+  }
+
+  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff fills the meter over them, tallies each, then Next goes to the overworld
+  public void A_Discord_challenges_end_pays_its_tiers_through_the_meter_then_the_overworld()
+  {
+    GameBoard board = Open(true, "SCOOTALOO");
+    foreach (var enemy in board.TurnContext.ActiveGamePieces.OfType<PocketPonies.Challenge.GamePieces.Enemy>().ToList()) enemy.HandleCollision(new Shot(), Vector2.zero);
+    board.GoToFailPayoff();
+    Assert.True(Settled(() => Flow.CurrentView is DiscordPayoffView));
+    Assert.Equal((50, 5, 0), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW)));
+    Assert.Equal((1, 2), (DiscordEventProgression.Instance.PlayCount, DiscordEventProgression.Instance.EarnedRewards));
+
+    UIButton next = (UIButton)Flow.CurrentView.Get("m_NextButton");
+    Assert.True(Wiring.RunUntil(() => next.gameObject.activeSelf, 900)); // each tier waits for its tally
+    Assert.Equal(0.6f, (float)Flow.CurrentView.Get("m_ProgressBar").Get("m_Ratio"), 3);
+    Assert.Equal(new[] { true, true, false }, ((List<Renderer>)Flow.CurrentView.Get("m_CollectedRewardRenderers")).Select(r => r.gameObject.activeSelf));
+    Assert.Equal("0", TopHUDController.Instance.transform.Find("DiscordTimer/EnemyCount").GetComponent<TextMesh>().text);
+    next.OnButtonFire();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
   }
 }
