@@ -2,10 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.CallForBackup;
+using PocketPonies.Challenge.GamePieces;
 using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Challenge.Payoff;
 using PocketPonies.Challenge.Payoff.StateMachine;
 using PocketPonies.Discord;
+using PocketPonies.Discord.Payoff;
+using DiscordChallenge = PocketPonies.Discord.Challenge.ChallengeDefinition;
 using PocketPonies.Overworld;
 using PocketPonies.Upsell;
 using TelraTia.Voiceovers.VoiceoverResources;
@@ -54,7 +57,7 @@ public class ScreensTests : GameTest
     SaveManager.Instance.Hallway1FTUX = false;
     List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList(), boosts = Enumerable.Repeat("NONE", 3).ToList();
     ChallengeDefinition challenge = isDiscord
-      ? PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, MissionDataManager.Instance.GetMissionData("DISCORD_1"), selected, boosts)
+      ? DiscordChallenge.CreateChallenge(eLocationId.HALLWAY_1, MissionDataManager.Instance.GetMissionData("DISCORD_1"), selected, boosts)
       : ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE, MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, boosts);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled());
@@ -299,7 +302,7 @@ public class ScreensTests : GameTest
   public void A_Discord_challenges_end_pays_its_tiers_through_the_meter_then_the_overworld()
   {
     GameBoard board = Open(true, "SCOOTALOO");
-    foreach (var enemy in board.TurnContext.ActiveGamePieces.OfType<PocketPonies.Challenge.GamePieces.Enemy>().ToList()) enemy.HandleCollision(new Shot(), Vector2.zero);
+    foreach (var enemy in board.TurnContext.ActiveGamePieces.OfType<Enemy>().ToList()) enemy.HandleCollision(new Shot(), Vector2.zero);
     board.GoToFailPayoff();
     Assert.True(Settled(() => Flow.CurrentView is DiscordPayoffView));
     Assert.Equal((50, 5, 0), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW)));
@@ -312,5 +315,26 @@ public class ScreensTests : GameTest
     Assert.Equal("0", TopHUDController.Instance.transform.Find("DiscordTimer/EnemyCount").GetComponent<TextMesh>().text);
     next.OnButtonFire();
     Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+  }
+
+  [Fact] // C16: each tier pays once over the plays; a later play shows the tiers earned before as collected (the next one not); the meter stands in its tier's segment
+  public void Discord_tiers_pay_once_and_the_meter_stands_between_their_anchors()
+  {
+    var mission = (PocketPonies.Discord.Challenge.DiscordMissionData)MissionDataManager.Instance.GetMissionData("DISCORD_1");
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, new DiscordPayoffDefinition(1, mission.RewardTiers));
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, new DiscordPayoffDefinition(1, mission.RewardTiers));
+    Assert.Equal((50, 0), (BitCurrencyManager.GetFundsAmount(), Gems));
+    var top = new DiscordPayoffDefinition(5, mission.RewardTiers);
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, top);
+    Assert.Equal((50, 5, 1, true), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW), top.HighestRewardEarned));
+
+    SaveManager.Instance.Save("Discord_EarnedRewards", 1);
+    DiscordPayoffView view = new GameObject("DiscordPayoffView").AddComponent<DiscordPayoffView>();
+    ScreensScene.Discord(view);
+    var challenge = DiscordChallenge.CreateChallenge(eLocationId.HALLWAY_1, mission, new List<string>(), new List<string>());
+    view.OnViewLoaded(new Dictionary<string, object> { { "ChallengeDefinition", challenge }, { "PayoffDefinition", top } });
+    Assert.Equal(new[] { true, false, false }, ((List<Renderer>)view.Get("m_CollectedRewardRenderers")).Select(r => r.gameObject.activeSelf));
+    System.Func<int, float> ratio = kills => { view.Set("m_PayoffDefinition", new DiscordPayoffDefinition(kills, mission.RewardTiers)); return (float)Call(view, "GetMeterFillRatio"); };
+    Assert.Equal(new[] { 0f, 0.3f, 0.6f, 0.8f, 1f, 1f }, new[] { 0, 1, 2, 3, 4, 9 }.Select(kills => (float)System.Math.Round(ratio(kills), 2)));
   }
 }
