@@ -193,18 +193,20 @@ public class ScreensTests : GameTest
     GameEvents.Fire(GameEvent.OnXPCollected, board.PonyControllers[0], 30);
     GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(BitCurrency), 25f, true);
     GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(XPCurrency), 30f, true);
+    GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(BoostHPCurrency), 2f, true);
     if (isWon) board.GoToSuccessPayoff(); else board.GoToFailPayoff();
     Assert.True(Settled(() => Flow.CurrentView is PayoffView));
     return board;
   }
 
-  [Fact] // C15: a won mission is completed and its payoff saved; the payoff's timeline plays, the bits are paid and the pony's XP bar fills with its XP; Next goes to the mission's dialog
+  [Fact] // C15: a won mission is completed and its payoff saved, its XP and boosts given; the payoff's timeline plays, the bits are paid and the pony's XP bar fills with its XP; Next goes to the mission's dialog
   public void A_win_opens_the_payoff_which_pays_and_goes_on_to_the_dialog()
   {
     EndWithRewards(true, "SCOOTALOO", "FLUTTERSHY");
     Assert.True(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsNewlyCompleted);
     Assert.Contains("\"Id\":\"MISSION_1\"", SaveManager.Instance.Load("CurrentPayoff", ""));
     Assert.Equal(30, PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).TotalExp);
+    Assert.Equal((2, 0), (PocketPonyCurrencyManager.Instance.GetFundsAmount(typeof(BoostHPCurrency)), BitCurrencyManager.GetFundsAmount()));
     Assert.True(Wiring.RunUntil(() => Payoff.IsPlaying, 5));
     Assert.True(Wiring.RunUntil(() => Payoff.Get("m_CurrentState") is PayoffEndState, 120));
     Assert.Equal(25, BitCurrencyManager.GetFundsAmount());

@@ -7,8 +7,9 @@ namespace PocketPonies.Challenge.Payoff
     /// <summary>
     /// What a challenge earned, gathered through the game events while it is played: each pony's XP, the
     /// currencies picked up (XP aside), and the ponies that fainted and were not revived. When the
-    /// challenge ends it takes the team's slots, notes each pony's XP within its level and gives the
-    /// ponies their XP; the payoff screen shows it all and pays the currencies.
+    /// challenge ends it takes the team's slots, notes each pony's XP within its level, gives the ponies
+    /// their XP and gives the currencies other than bits and gems (boosts, boxes); the payoff screen shows
+    /// it all and pays the bits and gems on the top bar.
     /// </summary>
     public class ChallengePayoffDefinition
     {
@@ -52,8 +53,9 @@ namespace PocketPonies.Challenge.Payoff
         }
 
         /// <summary>
-        /// The challenge ended: the team's slots are kept, and each pony that earned XP has its XP within
-        /// its level noted and the earned XP added (a level it reaches is bought later).
+        /// The challenge ended: the team's slots are kept, each pony that earned XP has its XP within its
+        /// level noted and the earned XP added (a level it reaches is bought later), and the currencies the
+        /// payoff does not count up are given.
         /// </summary>
         public void Complete(List<PonySlot> ponySlots)
         {
@@ -66,6 +68,14 @@ namespace PocketPonies.Challenge.Payoff
                 m_PonyXP[earned.Key] = levelXP;
                 progression.SetLevel(progression.Level, levelXP + earned.Value);
                 progression.Save();
+            }
+
+            foreach (KeyValuePair<Type, int> currency in m_CollectedCurrency)
+            {
+                if (currency.Key != typeof(BitCurrency) && currency.Key != typeof(GemCurrency))
+                {
+                    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.ChallengePayoff, currency.Value, currency.Key);
+                }
             }
         }
 

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace PocketPonies.Challenge.Payoff.StateMachine
 {
     /// <summary>
-    /// The rewards: the currencies picked up are paid (once; bits and gems counted up on the top bar) and
-    /// each pony's XP bar fills with its earned XP (at once after a skip); once all are full, the end.
+    /// The rewards: the bits and gems picked up are paid (once, counted up on the top bar) and each pony's XP
+    /// bar fills with its earned XP (at once after a skip); once all are full, the end. (A resumed payoff has
+    /// no bits or gems left to pay.)
     /// </summary>
     public class PayoffRewardsState : PayoffState
     {
@@ -58,10 +59,6 @@ namespace PocketPonies.Challenge.Payoff.StateMachine
                 else if (currency.Key == typeof(GemCurrency))
                 {
                     SingletonComponent<TopHUDController>.Instance.GemUIController.GiveCurrency(PocketPonyCurrencyManager.eCurrencyLocation.ChallengePayoff, currency.Value);
-                }
-                else
-                {
-                    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.ChallengePayoff, currency.Value, currency.Key);
                 }
             }
         }
