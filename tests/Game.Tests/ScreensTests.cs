@@ -300,7 +300,7 @@ public class ScreensTests : GameTest
     public void Kill(Object killer) { }
   }
 
-  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff fills the meter over them, tallies each, then Next goes to the overworld
+  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff (its intro skipped) fills the meter over them, tallies each, then Next goes to the overworld
   public void A_Discord_challenges_end_pays_its_tiers_through_the_meter_then_the_overworld()
   {
     GameBoard board = Open(true, "SCOOTALOO");
@@ -310,6 +310,10 @@ public class ScreensTests : GameTest
     Assert.Equal((50, 5, 0), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW)));
     Assert.Equal((1, 2), (DiscordEventProgression.Instance.PlayCount, DiscordEventProgression.Instance.EarnedRewards));
 
+    UnityEngine.Playables.PlayableDirector intro = (UnityEngine.Playables.PlayableDirector)Flow.CurrentView.Get("m_Director");
+    Assert.True(Wiring.RunUntil(() => intro.state == UnityEngine.Playables.PlayState.Playing, 5));
+    ((UIButton)Flow.CurrentView.Get("m_SkipTimelineButton")).OnButtonFire();
+    Assert.Equal(1, intro.time);
     UIButton next = (UIButton)Flow.CurrentView.Get("m_NextButton");
     Assert.True(Wiring.RunUntil(() => next.gameObject.activeSelf, 900)); // each tier waits for its tally
     Assert.Equal(0.6f, (float)Flow.CurrentView.Get("m_ProgressBar").Get("m_Ratio"), 3);
