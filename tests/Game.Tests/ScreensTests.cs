@@ -2,11 +2,16 @@ using System.Collections.Generic;
 using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.CallForBackup;
+using PocketPonies.Challenge.GamePieces;
 using PocketPonies.Challenge.GamePieces.States;
 using PocketPonies.Challenge.Payoff;
 using PocketPonies.Challenge.Payoff.StateMachine;
+using PocketPonies.Discord;
+using PocketPonies.Discord.Payoff;
+using DiscordChallenge = PocketPonies.Discord.Challenge.ChallengeDefinition;
 using PocketPonies.Overworld;
 using PocketPonies.Upsell;
+using TelraTia.Voiceovers.VoiceoverResources;
 using PocketPonies.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,21 +43,25 @@ public class ScreensTests : GameTest
       case "CallForBackupView": ScreensScene.Backup(root.GetComponent<CallForBackupView>()); break;
       case "ReviveConfirmationPopupView": ScreensScene.Revive(root.GetComponent<ReviveConfirmationPopupView>()); break;
       case "PayoffView": ScreensScene.Payoff(root.GetComponent<PayoffView>()); break;
+      case "DiscordPayoffView": ScreensScene.Discord(root.GetComponent<DiscordPayoffView>()); break;
     }
   }
 
   static bool Settled(System.Func<bool> condition = null, int frames = 300) { return Wiring.RunUntil(() => !Flow.IsBusy && (condition == null || condition()), frames); }
 
-  /// <summary>Opens MISSION_1 through the flow with these ponies, until the board plays.</summary>
-  static GameBoard Open(params string[] ponies)
+  /// <summary>Opens MISSION_1 (or Discord's DISCORD_1) through the flow with these ponies, until the board plays.</summary>
+  static GameBoard Open(params string[] ponies) { return Open(false, ponies); }
+
+  static GameBoard Open(bool isDiscord, params string[] ponies)
   {
     SaveManager.Instance.Hallway1FTUX = false;
-    List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList();
-    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
-      MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, Enumerable.Repeat("NONE", 3).ToList());
+    List<string> selected = ponies.Concat(Enumerable.Repeat("NONE", 3 - ponies.Length)).ToList(), boosts = Enumerable.Repeat("NONE", 3).ToList();
+    ChallengeDefinition challenge = isDiscord
+      ? DiscordChallenge.CreateChallenge(eLocationId.HALLWAY_1, MissionDataManager.Instance.GetMissionData("DISCORD_1"), selected, boosts)
+      : ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE, MissionDataManager.Instance.GetMissionData("MISSION_1"), selected, boosts);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled());
-    Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
+    Assert.True(Flow.TriggerAction(isDiscord ? "GO_TO_DISCORD_CHALLENGE" : "GO_TO_CHALLENGE", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
     Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView && Object.FindObjectOfType<TurnContext>().Get("m_CurrentState") is PlayerTurnState));
     return Object.FindObjectOfType<GameBoard>();
   }
@@ -184,18 +193,20 @@ public class ScreensTests : GameTest
     GameEvents.Fire(GameEvent.OnXPCollected, board.PonyControllers[0], 30);
     GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(BitCurrency), 25f, true);
     GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(XPCurrency), 30f, true);
+    GameEvents.Fire(GameEvent.OnCurrencyCollected, typeof(BoostHPCurrency), 2f, true);
     if (isWon) board.GoToSuccessPayoff(); else board.GoToFailPayoff();
     Assert.True(Settled(() => Flow.CurrentView is PayoffView));
     return board;
   }
 
-  [Fact] // C15: a won mission is completed and its payoff saved; the payoff's timeline plays, the bits are paid and the pony's XP bar fills with its XP; Next goes to the mission's dialog
+  [Fact] // C15: a won mission is completed and its payoff saved, its XP and boosts given; the payoff's timeline plays, the bits are paid and the pony's XP bar fills with its XP; Next goes to the mission's dialog
   public void A_win_opens_the_payoff_which_pays_and_goes_on_to_the_dialog()
   {
     EndWithRewards(true, "SCOOTALOO", "FLUTTERSHY");
     Assert.True(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsNewlyCompleted);
     Assert.Contains("\"Id\":\"MISSION_1\"", SaveManager.Instance.Load("CurrentPayoff", ""));
     Assert.Equal(30, PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).TotalExp);
+    Assert.Equal((2, 0), (PocketPonyCurrencyManager.Instance.GetFundsAmount(typeof(BoostHPCurrency)), BitCurrencyManager.GetFundsAmount()));
     Assert.True(Wiring.RunUntil(() => Payoff.IsPlaying, 5));
     Assert.True(Wiring.RunUntil(() => Payoff.Get("m_CurrentState") is PayoffEndState, 120));
     Assert.Equal(25, BitCurrencyManager.GetFundsAmount());
@@ -249,5 +260,87 @@ public class ScreensTests : GameTest
     payoff.OnMissionCompleted("MISSION_3", true, new List<PonySlot>(), eOverworldNPCId.RAINBOW_DASH);
     Restart(); // its mission is no longer newly completed: as after a crash once the rewards were given, no payoff is left
     Assert.False(PayoffWrapper.Instance.HasPayoff);
+  }
+
+  [Fact] // C15: a banner stat that rises floats its gain and, the first time for its stat, has the narrator tell of it; the bar counts up to it
+  public void A_banner_stat_shows_its_gain_and_tells_of_a_new_stat_once()
+  {
+    PayoffBannerStat stat = new GameObject("HP").AddComponent<PayoffBannerStat>();
+    Wiring.Fill(stat);
+    stat.Set("m_StatAlignment", null);
+    List<System.Action<VoiceoverResource>> lines = new List<System.Action<VoiceoverResource>>();
+    GameEvents.Register(GameEvent.OnLevelUpNewStat, (GameEvents.Handler)((sender, args) => lines.Add((System.Action<VoiceoverResource>)args[0])));
+    int dismissed = 0;
+    GameEvents.Register(GameEvent.OnStatLevelUpVisualFTUXDismissed, (GameEvents.Handler)((sender, args) => dismissed++));
+    stat.Initialize(10, 3, 20);
+    Frames(1);
+
+    stat.SetTarget(5);
+    Assert.Equal("+2", stat.GetComponentInChildren<SimpleFloatingCounter>().GetComponentInChildren<TextMesh>().text);
+    Assert.Single(lines);
+    Assert.True(Wiring.RunUntil(() => stat.CurrentValue == 5, 30));
+    lines[0](null);
+    Assert.Equal(1, dismissed);
+    Assert.True(SaveManager.Instance.HasPlayedStatVO("HP"));
+
+    stat.SetTarget(10);
+    Assert.Single(lines);
+    Assert.True(Wiring.RunUntil(() => dismissed == 2, 30));
+    Assert.Equal("10", ((TextMesh)stat.Get("m_CounterMesh")).text);
+  }
+
+  /// <summary>A pony's shot as the pieces see it.</summary>
+  class Shot : IProjectile
+  {
+    public eElementId ElementId { get { return eElementId.POWER; } }
+    public ePocketPonyRarity Rarity { get { return ePocketPonyRarity.COMMON; } }
+    public int Damage { get { return 99; } }
+    public Vector2 Position { get { return Vector2.zero; } }
+    public void Bounce() { }
+    public void Kill(Object killer) { }
+  }
+
+  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff (its intro skipped) fills the meter over them, tallies each, then Next goes to the overworld
+  public void A_Discord_challenges_end_pays_its_tiers_through_the_meter_then_the_overworld()
+  {
+    GameBoard board = Open(true, "SCOOTALOO");
+    foreach (var enemy in board.TurnContext.ActiveGamePieces.OfType<Enemy>().ToList()) enemy.HandleCollision(new Shot(), Vector2.zero);
+    board.GoToFailPayoff();
+    Assert.True(Settled(() => Flow.CurrentView is DiscordPayoffView));
+    Assert.Equal((50, 5, 0), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW)));
+    Assert.Equal((1, 2), (DiscordEventProgression.Instance.PlayCount, DiscordEventProgression.Instance.EarnedRewards));
+
+    UnityEngine.Playables.PlayableDirector intro = (UnityEngine.Playables.PlayableDirector)Flow.CurrentView.Get("m_Director");
+    Assert.True(Wiring.RunUntil(() => intro.state == UnityEngine.Playables.PlayState.Playing, 5));
+    ((UIButton)Flow.CurrentView.Get("m_SkipTimelineButton")).OnButtonFire();
+    Assert.Equal(1, intro.time);
+    UIButton next = (UIButton)Flow.CurrentView.Get("m_NextButton");
+    Assert.True(Wiring.RunUntil(() => next.gameObject.activeSelf, 900)); // each tier waits for its tally
+    Assert.Equal(0.6f, (float)Flow.CurrentView.Get("m_ProgressBar").Get("m_Ratio"), 3);
+    Assert.Equal(new[] { true, true, false }, ((List<Renderer>)Flow.CurrentView.Get("m_CollectedRewardRenderers")).Select(r => r.gameObject.activeSelf));
+    Assert.Equal("0", TopHUDController.Instance.transform.Find("DiscordTimer/EnemyCount").GetComponent<TextMesh>().text);
+    next.OnButtonFire();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+  }
+
+  [Fact] // C16: each tier pays once over the plays; a later play shows the tiers earned before as collected (the next one not); the meter stands in its tier's segment
+  public void Discord_tiers_pay_once_and_the_meter_stands_between_their_anchors()
+  {
+    var mission = (PocketPonies.Discord.Challenge.DiscordMissionData)MissionDataManager.Instance.GetMissionData("DISCORD_1");
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, new DiscordPayoffDefinition(1, mission.RewardTiers));
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, new DiscordPayoffDefinition(1, mission.RewardTiers));
+    Assert.Equal((50, 0), (BitCurrencyManager.GetFundsAmount(), Gems));
+    var top = new DiscordPayoffDefinition(5, mission.RewardTiers);
+    DiscordEventProgression.Instance.OnChallengeCompleted(mission, top);
+    Assert.Equal((50, 5, 1, true), (BitCurrencyManager.GetFundsAmount(), Gems, MysteryBoxCurrencyManager.GetFundsAmount(eMysteryBoxType.RAINBOW), top.HighestRewardEarned));
+
+    SaveManager.Instance.Save("Discord_EarnedRewards", 1);
+    DiscordPayoffView view = new GameObject("DiscordPayoffView").AddComponent<DiscordPayoffView>();
+    ScreensScene.Discord(view);
+    var challenge = DiscordChallenge.CreateChallenge(eLocationId.HALLWAY_1, mission, new List<string>(), new List<string>());
+    view.OnViewLoaded(new Dictionary<string, object> { { "ChallengeDefinition", challenge }, { "PayoffDefinition", top } });
+    Assert.Equal(new[] { true, false, false }, ((List<Renderer>)view.Get("m_CollectedRewardRenderers")).Select(r => r.gameObject.activeSelf));
+    System.Func<int, float> ratio = kills => { view.Set("m_PayoffDefinition", new DiscordPayoffDefinition(kills, mission.RewardTiers)); return (float)Call(view, "GetMeterFillRatio"); };
+    Assert.Equal(new[] { 0f, 0.3f, 0.6f, 0.8f, 1f, 1f }, new[] { 0, 1, 2, 3, 4, 9 }.Select(kills => (float)System.Math.Round(ratio(kills), 2)));
   }
 }
