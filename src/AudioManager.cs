@@ -31,6 +31,11 @@ public class AudioManager : SingletonComponent<AudioManager>
   public bool IsPlayingMusic { get { return m_MusicSource.isPlaying; } }
 
   /// <summary>
+  /// The music's clip while music plays, else null.
+  /// </summary>
+  public AudioClip PlayingMusicClip { get { return m_MusicSource.isPlaying ? m_MusicSource.clip : null; } }
+
+  /// <summary>
   /// Plays the clip as the music, in place of the music playing.
   /// </summary>
   public void PlayMusic(AudioClip clip, bool isLooping = false)
@@ -39,6 +44,33 @@ public class AudioManager : SingletonComponent<AudioManager>
     m_MusicSource.loop = isLooping;
     m_MusicSource.clip = clip;
     m_MusicSource.Play();
+  }
+
+  /// <summary>
+  /// Stops the music (a fade out would lower it first; here it stops at once).
+  /// </summary>
+  public void StopMusic(bool fadeOut = false)
+  {
+    m_MusicSource.Stop();
+  }
+
+  /// <summary>
+  /// The clip becomes the music again, going on from the music's present time (the screens' music
+  /// tracks keep in step); play starts it when it is not playing.
+  /// </summary>
+  public void SyncMusicTrackToUIMusic(AudioClip clip, bool play)
+  {
+    if (m_MusicSource.clip != clip)
+    {
+      float time = m_MusicSource.time;
+      m_MusicSource.clip = clip;
+      m_MusicSource.time = time;
+    }
+
+    if (play && !m_MusicSource.isPlaying)
+    {
+      m_MusicSource.Play();
+    }
   }
 
   public void SetMusicAsLooping(bool isLooping)

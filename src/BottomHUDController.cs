@@ -24,5 +24,12 @@ public class BottomHUDController : SingletonComponent<BottomHUDController>
         }
     }
 
+    /// <summary>
+    /// Puts the bar back in front of the views after a popup came or went; here nothing is drawn, so the order stays.
+    /// </summary>
+    public void RefreshDepth()
+    {
+    }
+
     #endregion
 }

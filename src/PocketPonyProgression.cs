@@ -73,6 +73,11 @@ public class PocketPonyProgression
     /// </summary>
     public bool ForceFatigue { get; set; }
 
+    /// <summary>
+    /// The player has picked or looked at the pony since the game started; not saved.
+    /// </summary>
+    public bool HasBeenSelected { get; set; }
+
     #endregion
 
     /// <summary>

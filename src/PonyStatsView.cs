@@ -106,7 +106,8 @@ public class PonyStatsView : View
     if (!(subject is StatPageItemManager) || string.Compare((string) args, "ScrollEnded") != 0)
       return;
     StatPage centredStatPage = this.m_ScrollItemController.CentredStatPage;
-    Telemetry.Pony_Stats_Selected(EnumExtensions.EnumToAssetName(centredStatPage.PonyId.Value));
+    if ((Object) centredStatPage != (Object) null)
+      Telemetry.Pony_Stats_Selected(EnumExtensions.EnumToAssetName(centredStatPage.PonyId.Value));
     if ((Object) centredStatPage != (Object) null && centredStatPage.Progression != null && StoreUtilities.IsPonyUnlocked(centredStatPage.PonyId))
     {
       centredStatPage.Progression.HasBeenSelected = true;
@@ -141,7 +142,7 @@ public class PonyStatsView : View
     ePocketPonyId defaultPony = this.m_OrderedPonies[0];
     if (parameters.ContainsKey("PonyID"))
       defaultPony = (ePocketPonyId) parameters["PonyID"].ToString();
-    this.m_ScrollItemController.Initialize((IReadOnlyList<ePocketPonyId>) this.m_OrderedPonies.AsReadOnly(), defaultPony);
+    this.m_ScrollItemController.Initialize(this.m_OrderedPonies, defaultPony);
     this.DebugUpdateButtonText();
     if (!parameters.ContainsKey("FTUXState"))
       return;

@@ -9,6 +9,9 @@ public class ShakeTransform : MonoBehaviour
     [SerializeField]
     private float m_Magnitude = 2f;
 
+    [SerializeField]
+    private float m_ShakeTime = 0.5f;
+
     private Transform m_Target;
     private Vector3 m_RestPosition;
     private float m_TimeLeft;
@@ -19,6 +22,14 @@ public class ShakeTransform : MonoBehaviour
         m_Target = target.transform;
         m_RestPosition = m_Target.localPosition;
         m_TimeLeft = time;
+    }
+
+    /// <summary>
+    /// Shakes this object for m_ShakeTime.
+    /// </summary>
+    public void Shake()
+    {
+        Shake(gameObject, m_ShakeTime);
     }
 
     public void StopShaking()

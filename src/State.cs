@@ -17,6 +17,19 @@ public class State : MonoBehaviour
   public bool IsDone { get { return m_IsDone; } }
   #endregion
 
+  #region Unity_Methods
+  /// <summary>
+  /// A state knows its context (the one above it) from its start, before the context first changes state.
+  /// </summary>
+  protected virtual void Start()
+  {
+    if (m_CurrentContext == null)
+    {
+      m_CurrentContext = GetComponentInParent<Context>();
+    }
+  }
+  #endregion
+
   #region Public_Methods
   public virtual void AssignContext(Context context)
   {

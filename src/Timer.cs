@@ -17,7 +17,7 @@ public class Timer
   /// <summary>
   /// Creates a stopped timer of startTime seconds; start it now when start is true.
   /// </summary>
-  public Timer(float startTime, bool start = false)
+  public Timer(float startTime = 0f, bool start = false)
   {
     StartTime = startTime;
     if (start)

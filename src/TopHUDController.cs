@@ -11,6 +11,7 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     #region Constants
 
     private const string OPEN_SADDLEBAG_STORE = "OPEN_SADDLEBAG_STORE";
+    private const string GO_TO_PROGRESSION_CARD_POPUP = "GO_TO_PROGRESSION_CARD_POPUP";
 
     #endregion
 
@@ -71,6 +72,16 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// </summary>
     public event Action GemTallyButtonFiredResponse;
 
+    /// <summary>
+    /// Raised when the avatar button is pressed while something listens (the open rank card); else the button opens the rank card.
+    /// </summary>
+    public event Action AvatarButtonFiredResponse;
+
+    /// <summary>
+    /// Raised when the back button is pressed, before its action runs.
+    /// </summary>
+    public event Action BackButtonFiredResponse;
+
     #endregion
 
     #region Properties
@@ -80,6 +91,11 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     public GemUIController GemUIController { get { return m_GemUIController; } }
 
     public Vector3 AvatarButtonPosition { get { return m_AvatarButton.transform.position; } }
+
+    /// <summary>
+    /// The bar's panel (the bar itself), in front of which a tutorial lifts what it shows.
+    /// </summary>
+    public GameObject TopHUDPanel { get { return gameObject; } }
 
     /// <summary>
     /// The flow action the back button runs; empty runs nothing.
@@ -216,6 +232,7 @@ public class TopHUDController : SingletonComponent<TopHUDController>
         m_GemUIController.Initialize();
 
         m_BackButton.ButtonFiredResponse += OnBackButtonFired;
+        m_AvatarButton.ButtonFiredResponse += OnAvatarButtonFired;
         m_BitTallyButton.ButtonFiredResponse += OnBitTallyButtonFired;
         m_GemTallyButton.ButtonFiredResponse += OnGemTallyButtonFired;
     }
@@ -226,9 +243,26 @@ public class TopHUDController : SingletonComponent<TopHUDController>
 
     private void OnBackButtonFired()
     {
+        if (BackButtonFiredResponse != null)
+        {
+            BackButtonFiredResponse();
+        }
+
         if (!string.IsNullOrEmpty(m_BackButtonAction))
         {
             FlowManager.Instance.TriggerAction(m_BackButtonAction);
+        }
+    }
+
+    private void OnAvatarButtonFired()
+    {
+        if (AvatarButtonFiredResponse != null)
+        {
+            AvatarButtonFiredResponse();
+        }
+        else
+        {
+            FlowManager.Instance.TriggerAction(GO_TO_PROGRESSION_CARD_POPUP);
         }
     }
 

@@ -27,6 +27,11 @@ public class TouchManager : SingletonComponent<TouchManager>
     m_AllowableTouches.Add(handler);
   }
 
+  public void RemoveFromAllowableTouches(TouchHandler handler)
+  {
+    m_AllowableTouches.Remove(handler);
+  }
+
   /// <summary>
   /// Every handler is told of touches again.
   /// </summary>

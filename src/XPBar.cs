@@ -23,11 +23,16 @@ public class XPBar : ProgressBar
     [SerializeField]
     private GameObject m_LockVisual;
 
+    [SerializeField]
+    private Pulse m_Pulse;
+
     /// <summary>
     /// The sprites tinted to the element (those tagged "Element"; the others take the neutral ramp).
     /// </summary>
     [SerializeField]
     private List<AlriLix> m_RampedSprites = new List<AlriLix>();
+
+    public Pulse Pulse { get { return m_Pulse; } }
 
     public void Initialize(int level, bool earnsDoubleXP, bool isMaxLevel, int levelXP, Action onTargetReached)
     {

@@ -24,6 +24,19 @@ namespace PocketPonies.Utilities
         }
 
         /// <summary>
+        /// Gives the renderer a ramped instance of its material under that id, unless it has one already.
+        /// </summary>
+        public static void SetMaterialInstance(Renderer renderer, string materialId, Texture colourRamp)
+        {
+            if (renderer.sharedMaterial.name != materialId)
+            {
+                Material instance = ColourRamping.CreateMaterial(renderer.sharedMaterial, colourRamp);
+                instance.name = materialId;
+                renderer.sharedMaterial = instance;
+            }
+        }
+
+        /// <summary>
         /// Destroys the renderer's material when it is an instance made under that id (or the
         /// renderer's own copy of one).
         /// </summary>

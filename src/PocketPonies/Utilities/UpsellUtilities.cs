@@ -50,6 +50,14 @@ namespace PocketPonies.Utilities
         public ePocketPonyId CurrentUpsellPony { get { return m_CurrentUpsellPony; } }
 
         /// <summary>
+        /// The upsell pony is offered at a discount (one was offered somewhere and its time still runs).
+        /// </summary>
+        public bool HasDiscount
+        {
+            get { return m_CurrentUpsellPony != ePocketPonyId.NONE && m_CurrentDiscountLocation != eLocation.None && PonyUpsellRemainingTime > TimeSpan.Zero; }
+        }
+
+        /// <summary>
         /// The time left on the pony's offer; zero once it ended.
         /// </summary>
         public TimeSpan PonyUpsellRemainingTime

@@ -1,0 +1,116 @@
+using UnityEngine;
+
+/// <summary>
+/// A horizontal scroller over its ScrollData's entries, laid out m_ItemSpacing apart under
+/// m_ItemContainersParent, which moves to centre the selected entry. Only the entries within
+/// m_ItemsShownEachSide of the selected one are shown. A scroll moves at its velocity and, once it
+/// settles, tells SCROLL_FINISHED.
+/// </summary>
+public class ScrollItemController : BaseItemController
+{
+    [SerializeField]
+    protected ScrollData m_ScrollData;
+
+    [SerializeField]
+    protected Transform m_ItemContainersParent;
+
+    [SerializeField]
+    private float m_ItemSpacing = 1000f;
+
+    [SerializeField]
+    private int m_ItemsShownEachSide = 1;
+
+    private int m_SelectedIndex;
+    private bool m_IsScrolling;
+    private float m_ScrollVelocity;
+
+    public ScrollData ScrollData
+    {
+        get { return m_ScrollData; }
+        set { m_ScrollData = value; }
+    }
+
+    public Transform ItemContainersParent
+    {
+        get { return m_ItemContainersParent; }
+    }
+
+    public bool IsScrolling
+    {
+        get { return m_IsScrolling; }
+    }
+
+    public ScrollDataItem GetSelectedComponent()
+    {
+        return m_ScrollData.ComponentList[m_SelectedIndex];
+    }
+
+    /// <summary>
+    /// Lays the entries out in order and snaps to the first.
+    /// </summary>
+    public void ResetScrollController()
+    {
+        for (int i = 0; i < m_ScrollData.ComponentList.Count; i++)
+        {
+            Transform item = m_ScrollData.ComponentList[i].transform;
+            item.SetParent(m_ItemContainersParent, false);
+            item.localPosition = new Vector3(i * m_ItemSpacing, 0f, 0f);
+        }
+
+        SnapToItem(0);
+    }
+
+    public virtual void SnapToItem(int index)
+    {
+        m_IsScrolling = false;
+        m_SelectedIndex = Mathf.Clamp(index, 0, m_ScrollData.ComponentList.Count - 1);
+        m_ItemContainersParent.localPosition = new Vector3(-m_SelectedIndex * m_ItemSpacing, 0f, 0f);
+        ShowItemsInView();
+    }
+
+    /// <summary>
+    /// Snaps to the entry with that id (to the first when none has it).
+    /// </summary>
+    public void SnapToItem(string itemId)
+    {
+        SnapToItem(Mathf.Max(0, m_ScrollData.ComponentList.FindIndex(item => item.ItemId == itemId)));
+    }
+
+    /// <summary>
+    /// Scrolls to the entry at velocity (units a second); the entries on the way are shown as they come.
+    /// </summary>
+    public void ScrollTo(float velocity, int index)
+    {
+        m_SelectedIndex = Mathf.Clamp(index, 0, m_ScrollData.ComponentList.Count - 1);
+        m_ScrollVelocity = velocity;
+        m_IsScrolling = true;
+    }
+
+    protected virtual void Update()
+    {
+        if (!m_IsScrolling)
+        {
+            return;
+        }
+
+        Vector3 position = m_ItemContainersParent.localPosition;
+        position.x = Mathf.MoveTowards(position.x, -m_SelectedIndex * m_ItemSpacing, m_ScrollVelocity * Time.deltaTime);
+        m_ItemContainersParent.localPosition = position;
+        ShowItemsInView();
+
+        if (position.x == -m_SelectedIndex * m_ItemSpacing)
+        {
+            m_IsScrolling = false;
+            NotifyObservers(eNotifyState.SCROLL_FINISHED);
+        }
+    }
+
+    private void ShowItemsInView()
+    {
+        float centre = -m_ItemContainersParent.localPosition.x / m_ItemSpacing;
+        for (int i = 0; i < m_ScrollData.ComponentList.Count; i++)
+        {
+            m_ScrollData.ComponentList[i].gameObject.SetActive(Mathf.Abs(i - centre) <= m_ItemsShownEachSide);
+        }
+    }
+}
