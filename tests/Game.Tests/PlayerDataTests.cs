@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using PocketPonies.PonyStatsPage;
 using PocketPonies.QuestSystem;
 using PocketPonies.ThemedEvent;
 using PocketPonies.Utilities;
@@ -126,5 +127,117 @@ public class PlayerDataTests : GameTest
     Open<QuestItemPopupView>("GO_TO_QUEST_ITEM_POPUP", item);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !(Flow.CurrentView is QuestItemPopupView), 600));
     Assert.Empty(AvatarProgression.Instance.CarriedQuestItems);
+  }
+
+  [Fact] // P11: the stats page opens at the pony asked; its power level button opens the level-up confirmation while the gems cover
+  // the cost, else the gem upsell; a scroll to another pony marks it seen; the intro tutorial holds touches until its end
+  public void Pony_stats_power_level_goes_to_the_level_up_with_enough_gems_else_to_the_upsell()
+  {
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    StoreUtilities.UnlockPony(ePocketPonyId.PINKIE_PIE);
+    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.QuestReward, 5, typeof(GemCurrency));
+    PonyStatsView view = Open<PonyStatsView>("GO_TO_PONY_STATS", new Dictionary<string, object> {
+      { PonyStatsView.SELECTED_PONY_ID_KEY, "PINKIE_PIE" }, { PonyStatsView.FTUX_STATE_KEY, (string)eStatPageFTUXStateId.INTRO_STATE } });
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 60));
+    Assert.Equal("END_STATE", view.Get("m_FTUXContext").Get("m_PreviousStateId"));
+    StatPageScrollItemController scroller = (StatPageScrollItemController)view.Get("m_ScrollItemController");
+    StatPage page = scroller.CentredStatPage;
+    Assert.Equal(ePocketPonyId.PINKIE_PIE, page.PonyId);
+    Assert.Equal("5", ((BoundedText)page.PowerLevelController.Get("m_PowerLevelButtonText")).GetComponent<TextMesh>().text);
+
+    page.PowerLevelController.PowerLevelButton.OnButtonFire();
+    LevelUpConfirmationView confirmation = null;
+    Assert.True(Wiring.RunUntil(() => (confirmation = Flow.CurrentView as LevelUpConfirmationView) != null && !Flow.IsBusy));
+    Dictionary<string, object> asked = (Dictionary<string, object>)confirmation.Get("m_Parameters");
+    Assert.Equal(ePocketPonyId.PINKIE_PIE, asked["PonyToLevel"]);
+    Assert.True(asked.ContainsKey("IsPowerupLevel"));
+    PocketPonyCurrencyManager.Instance.SpendFunds("LEVEL_UP", 5, 1, typeof(GemCurrency));
+    Assert.True(Flow.TriggerAction("CLOSE"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+
+    scroller.ScrollTo(3000, 0);
+    Assert.True(Wiring.RunUntil(() => !scroller.IsScrolling));
+    page = scroller.CentredStatPage;
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, page.PonyId);
+    Assert.True(page.Progression.HasBeenSelected);
+    page.PowerLevelController.PowerLevelButton.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.LastUsedActionKey == "GO_TO_UPSELL_POPUP"));
+  }
+
+  [Fact] // P12: the top bar's avatar button opens the rank card at the avatar's rank; pressed again, the card slides its panel away and closes
+  public void Rank_card_opens_from_the_avatar_button_and_closes_from_it()
+  {
+    UIButton avatar = TopHUDController.Instance.transform.Find("AvatarButton").GetComponent<UIButton>();
+    avatar.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ProgressionCardPopupView));
+    AvatarProgressionCard card = Flow.CurrentView.GetComponentInChildren<AvatarProgressionCard>();
+    Assert.Equal("01", ((TMPro.TextMeshPro)card.Get("m_RankNumber")).text);
+    Assert.Equal("RANK_1", ((LocalizedText)card.Get("m_RankTitle")).Get("m_Key"));
+    Assert.Equal(5, ((AvatarProgressBar)card.Get("m_ProgressBar")).MaxValue);
+
+    avatar.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !(Flow.CurrentView is ProgressionCardPopupView)));
+    avatar.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ProgressionCardPopupView));
+  }
+
+  [Fact] // P12: the collection pony shows the button its state calls for: a locked pony its purchase (its event's quests while the
+  // event runs), an owned one its power level, one whose XP reached the next level its level-up, and none of these while it rests
+  public void Collection_pony_shows_the_button_its_state_calls_for()
+  {
+    SaveManager.Instance.HasSeenDioramaPonyRevealFTUX = true;
+    SaveManager.Instance.Hallway1FTUX = false;
+    DisplayPony pony = PlayerDataScenes.CollectionPony();
+    string[] buttons = { "m_PurchaseButton", "m_ThemeButton", "m_PowerLevelUpButton", "m_LevelUpButton" };
+    System.Func<string> shown = () => string.Join(",", buttons.Where(button => ((Component)pony.Get(button)).gameObject.activeSelf));
+    Dictionary<Material, Material> materials = new Dictionary<Material, Material>();
+
+    pony.Initialize(ePocketPonyId.FLUTTERSHY, materials);
+    Assert.Equal("m_PurchaseButton", shown());
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    pony.Initialize(ePocketPonyId.FLUTTERSHY, materials);
+    Assert.Equal("m_PowerLevelUpButton", shown());
+    PocketPonyProgression progression = PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.FLUTTERSHY);
+    progression.SetLevel(1, 100);
+    pony.Refresh();
+    Assert.Equal("m_LevelUpButton", shown());
+    progression.SetFatigue();
+    pony.Refresh();
+    Assert.Equal("", shown());
+
+    TimeUtilities.CurrentTime = new System.DateTime(2018, 12, 24);
+    try
+    {
+      pony.Initialize(ePocketPonyId.WINTER_SCOOTALOO, materials);
+      Assert.Equal("m_ThemeButton", shown());
+    }
+    finally
+    {
+      typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+  }
+
+  [Fact] // P12: the level-up white-out: the badge bounces and shakes, the screen goes white, the level and title swap to the new
+  // level under it, the jingle plays once and the bursts follow; once the white clears, the bars step begins
+  public void Level_up_white_out_swaps_to_the_new_level_under_the_white_then_hands_over_to_the_bars()
+  {
+    AudioClip jingle = AudioClip.Create("LevelUpJingle", 100, 1, 100, false);
+    LevelUpSequenceContext context = PlayerDataScenes.LevelUpSequence(jingle);
+    LevelUpSequenceWhiteOutState whiteOut = context.GetComponentInChildren<LevelUpSequenceWhiteOutState>();
+    context.NextLevel = 5;
+    context.SetCurrentState(eLevelUpSequenceStateId.WHITE_OUT_STATE);
+    Assert.Same(jingle, AudioManager.Instance.PlayingMusicClip);
+    Renderer white = ((List<Renderer>)whiteOut.Get("m_ScreenshotLayers"))[0];
+    Frames(3);
+    Assert.InRange(white.sharedMaterial.color.a, 0.1f, 0.9f);
+    Assert.NotEqual("5", context.LevelNumber.text);
+
+    Assert.True(Wiring.RunUntil(() => context.LevelNumber.text == "5", 60));
+    Assert.Equal("LEVEL 5", ((LocalizedText)whiteOut.Get("m_LevelTitle")).CurrentText);
+    Assert.True(Wiring.RunUntil(() => ((State)context.Get("m_CurrentState")).StateId == eLevelUpSequenceStateId.UPDATE_BARS_STATE, 60));
+    Assert.True(((ParticleSystem)whiteOut.Get("m_RingBurst")).isPlaying);
+    Assert.Equal(0f, white.sharedMaterial.color.a);
+    Assert.Same(jingle, AudioManager.Instance.PlayingMusicClip);
   }
 }
