@@ -19,5 +19,13 @@ public class MultiShadowTextOutline : TextOutline
     public class ShadowComponent
     {
         public GameObject ShadowObject;
+
+        /// <summary>
+        /// The shadow's copy of the text takes the colour.
+        /// </summary>
+        public void UpdateShadowColor(Color color)
+        {
+            ShadowObject.GetComponent<TextMesh>().color = color;
+        }
     }
 }

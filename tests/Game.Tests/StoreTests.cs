@@ -267,6 +267,69 @@ public class StoreTests : GameTest
     Assert.True(Wiring.RunUntil(() => done, 10));
   }
 
+  /// <summary>The upsell offers the pony, its discount running until the given end (none: default).</summary>
+  static ePocketPonyId OfferPony(DateTime end)
+  {
+    ePocketPonyId pony = ePocketPonyId.ALL[2];
+    SaveManager.Instance.SavePonyUpsell((string)pony, (string)ePocketPonyId.NONE, 0, end, 0, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp);
+    UpsellUtilities.Instance.ReloadUpsell();
+    return pony;
+  }
+
+  [Fact] // E11: the timed pony upsell shows the offered pony with its discount, and closes and ends the upsell when the time is over
+  public void Pony_upsell_popup_shows_the_discounted_pony_and_closes_when_its_time_is_over()
+  {
+    DateTime now = new DateTime(2024, 1, 1, 12, 0, 0);
+    TimeUtilities.CurrentTime = now;
+    ePocketPonyId pony = OfferPony(now.AddMinutes(10));
+    Assert.True(Go("GO_TO_PONY_UPSELL", new Dictionary<string, object> { { UpsellPonyPopupView.PONY_UPSELL_KEY, true } }));
+    UpsellPonyPopup popup = Flow.CurrentView.GetComponentInChildren<UpsellPonyPopup>();
+    Assert.Equal("PONY_UPSELL_POPUP", Top);
+    Assert.Equal((string)pony, ((PocketPonyPurchaseButton)popup.Get("m_PurchaseButton")).PackName);
+    Assert.True(((GameObject)popup.Get("m_TimedUpsell")).activeSelf);
+    Assert.Equal(PocketPonyDataManager.Instance.GetPonyData(pony).Cost.ToString(), ((BoundedText)popup.Get("m_OldPriceText")).GetComponent<TextMesh>().text);
+    Assert.Equal(eElementId.TEXT_SHADOW_COLORS[PocketPonyDataManager.Instance.GetPonyData(pony).Element][0],
+      (Color32)((MultiShadowTextOutline)popup.Get("m_PonyName")).ShadowComponents[0].ShadowObject.GetComponent<TextMesh>().color);
+
+    TimeUtilities.CurrentTime = now.AddMinutes(9).AddSeconds(59);
+    Frames(5);
+    Assert.Equal("PONY_UPSELL_POPUP", Top);
+    TimeUtilities.CurrentTime = now.AddMinutes(10);
+    Assert.True(Wiring.RunUntil(() => Top != "PONY_UPSELL_POPUP" && !Flow.IsBusy));
+    Assert.Equal("CLOSE", Flow.LastUsedActionKey);
+    UpsellUtilities.Instance.ReloadUpsell();
+    Assert.Equal(ePocketPonyId.NONE, UpsellUtilities.Instance.CurrentUpsellPony);
+    Assert.False(UpsellUtilities.Instance.HasDiscount);
+  }
+
+  [Fact] // E11 rules: the discount stands until the end of time is checked; no countdown, no discount layout; a pony bought over the popup ends the upsell
+  public void Pony_upsell_discount_ends_only_when_checked_and_a_bought_pony_ends_the_upsell()
+  {
+    DateTime now = new DateTime(2024, 1, 1, 12, 0, 0);
+    TimeUtilities.CurrentTime = now;
+    ePocketPonyId pony = OfferPony(now.AddMinutes(1));
+    Assert.True(UpsellUtilities.Instance.DisplayLockedVisual);
+    Assert.False(UpsellUtilities.Instance.CheckForEndOfTime());
+    TimeUtilities.CurrentTime = now.AddMinutes(2);
+    Assert.True(UpsellUtilities.Instance.HasDiscount);
+    Assert.False(UpsellUtilities.Instance.CanShowGrindDiscount);
+    Assert.True(UpsellUtilities.Instance.CheckForEndOfTime());
+    Assert.False(UpsellUtilities.Instance.CheckForEndOfTime());
+
+    OfferPony(default(DateTime));
+    Assert.False(UpsellUtilities.Instance.HasDiscount);
+    Assert.True(Go("GO_TO_PONY_UPSELL"));
+    Assert.False(((GameObject)Flow.CurrentView.GetComponentInChildren<UpsellPonyPopup>().Get("m_TimedUpsell")).activeSelf);
+    GemCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 40);
+    Assert.True(Go(BasePurchaseConfirmationPopup.GO_TO_PURCHASE_CONFIRMATION_POPUP, new Dictionary<string, object> {
+      { BasePurchaseConfirmationPopup.SELECTED_PONY_ID_KEY, pony }, { BasePurchaseConfirmationPopup.PURCHASE_COST_KEY, "30" },
+      { BasePurchaseConfirmationPopup.CURRENCY_TYPE_KEY, typeof(GemCurrency).ToString() } }));
+    ((UIButton)Flow.CurrentView.Get("m_PurchaseButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "OPEN_SADDLEBAG_PONIES"));
+    Assert.Equal(ePocketPonyId.NONE, UpsellUtilities.Instance.CurrentUpsellPony);
+    Assert.Equal(10, GemCurrencyManager.GetFundsAmount());
+  }
+
   [Fact] // E12: the limited-time offer banner starts the offer clock and counts down; it stays unpaid, and leaves to the map at its end
   public void Offer_banner_is_never_paid_here_and_leaves_to_the_map_when_the_offer_ends()
   {
@@ -338,6 +401,7 @@ public class StoreTests : GameTest
         case "BasePurchaseConfirmationPopup": root.GetComponent<View>().Set("m_PurchaseButton", Child<TwoSpriteUIButton>(root.transform, "Buy")); break;
         case "UpsellView": Upsell(root.GetComponent<UpsellView>()); break;
         case "UpsellBannerView": Banner(root.GetComponent<UpsellBannerView>()); break;
+        case "UpsellPonyPopupView": PonyPopup(root.GetComponent<UpsellPonyPopupView>()); break;
       }
     }
 
@@ -429,6 +493,15 @@ public class StoreTests : GameTest
     {
       TimelineAnimationStarter timeline = Child<TimelineAnimationStarter>(parent, name);
       return timeline.Set("m_Director", timeline.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>());
+    }
+
+    static void PonyPopup(UpsellPonyPopupView view)
+    {
+      UpsellPonyPopup popup = Child<UpsellPonyPopup>(view.transform, "Popup");
+      Wiring.Fill(popup.Set("m_Pony", ScreensScene.Pony<DisplayPony>(popup.transform)));
+      MultiShadowTextOutline name = (MultiShadowTextOutline)popup.Get("m_PonyName");
+      name.ShadowComponents.Add(new MultiShadowTextOutline.ShadowComponent { ShadowObject = Child<TextMesh>(name.transform, "Shadow").gameObject });
+      view.Set("m_Popup", popup).Set("m_OpeningAnimation", Child<UpsellPonyPopupOpening>(view.transform, "Opening").Set("m_AnimationTime", 0.5f));
     }
 
     static void Banner(UpsellBannerView view)

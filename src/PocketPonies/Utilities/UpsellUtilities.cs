@@ -50,6 +50,22 @@ namespace PocketPonies.Utilities
         public ePocketPonyId CurrentUpsellPony { get { return m_CurrentUpsellPony; } }
 
         /// <summary>
+        /// The pony offered has a timed discount (an end time is saved); it stands until CheckForEndOfTime
+        /// finds its time over or the pony is bought.
+        /// </summary>
+        public bool HasDiscount { get { return m_CurrentUpsellPony != ePocketPonyId.NONE && m_EndTime != default(DateTime); } }
+
+        /// <summary>
+        /// The popup shows the timed discount, with its countdown, while its time runs.
+        /// </summary>
+        public bool CanShowGrindDiscount { get { return HasDiscount && PonyUpsellRemainingTime > TimeSpan.Zero; } }
+
+        /// <summary>
+        /// The pony offered is shown as a locked silhouette while the player does not own it.
+        /// </summary>
+        public bool DisplayLockedVisual { get { return !StoreUtilities.IsPonyUnlocked(m_CurrentUpsellPony); } }
+
+        /// <summary>
         /// The time left on the pony's offer; zero once it ended.
         /// </summary>
         public TimeSpan PonyUpsellRemainingTime
@@ -98,6 +114,34 @@ namespace PocketPonies.Utilities
         public void ReloadUpsell()
         {
             SaveManager.Instance.LoadPonyUpsell(ref m_CurrentUpsellPony, ref m_LastUpsellPony, ref m_GrindCount, ref m_EndTime, ref m_BannerGrindCount, ref m_CurrentDiscountLocation);
+        }
+
+        /// <summary>
+        /// True once the discount's time is over: the upsell then ends, as when its pony is bought.
+        /// </summary>
+        public bool CheckForEndOfTime()
+        {
+            if (!HasDiscount || PonyUpsellRemainingTime > TimeSpan.Zero)
+            {
+                return false;
+            }
+
+            ResetPonyUpsell();
+            return true;
+        }
+
+        /// <summary>
+        /// Ends the upsell (its pony bought or its time over): no pony is offered, the last one is kept so
+        /// the next upsell can tell, and the state is saved.
+        /// </summary>
+        public void ResetPonyUpsell()
+        {
+            m_LastUpsellPony = m_CurrentUpsellPony;
+            m_CurrentUpsellPony = ePocketPonyId.NONE;
+            m_GrindCount = 0;
+            m_EndTime = default(DateTime);
+            m_CurrentDiscountLocation = eLocation.None;
+            SaveManager.Instance.SavePonyUpsell((string)m_CurrentUpsellPony, (string)m_LastUpsellPony, m_GrindCount, m_EndTime, m_BannerGrindCount, m_CurrentDiscountLocation);
         }
 
         /// <summary>
