@@ -140,7 +140,7 @@ static class PlayerDataScenes
   }
 
   /// <summary>The stats screen: its scroller (an entry template showing a pony's page, the page template), the scroller's
-  /// item manager telling the view, and the tutorial with its intro and end steps.</summary>
+  /// item manager telling the view, and the tutorial with its intro, power level and end steps.</summary>
   static void PonyStats(PonyStatsView view)
   {
     ScrollDataItem item = Template<ScrollDataItem>(view.transform);
@@ -153,6 +153,7 @@ static class PlayerDataScenes
     items.RegisterObserver(view);
     StatPageFTUXContext tutorial = Child<StatPageFTUXContext>(view.transform, "Tutorial");
     State<StatPageFTUXIntroState>(tutorial.transform, "m_StatPageFTUXStateId", eStatPageFTUXStateId.INTRO_STATE);
+    State<StatPageFTUXPowerLevelState>(tutorial.transform, "m_StatPageFTUXStateId", eStatPageFTUXStateId.POWER_LEVEL_STATE).Set("m_ScrollItemController", scroller);
     State<StatPageFTUXEndState>(tutorial.transform, "m_StatPageFTUXStateId", eStatPageFTUXStateId.END_STATE);
     view.Set("m_ScrollItemController", scroller).Set("m_FTUXContext", tutorial);
   }

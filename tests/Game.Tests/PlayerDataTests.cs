@@ -165,6 +165,28 @@ public class PlayerDataTests : GameTest
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.LastUsedActionKey == "GO_TO_UPSELL_POPUP"));
   }
 
+  [Fact] // P11: the power level tutorial holds the button under a circle hint, then its press opens the level-up confirmation
+  // (forced, whatever the gems) and the tutorial ends when the stats page has the focus back
+  public void Power_level_tutorial_forces_the_level_up_confirmation_once_its_hint_is_done()
+  {
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    var hints = (Dictionary<System.Type, List<TelraTia.GUIControl.Hint>>)HintManager.Instance.Get("m_Hints");
+    hints[typeof(TelraTia.GUIControl.CircleHint)] = new List<TelraTia.GUIControl.Hint> { new GameObject("Circle").AddComponent<TelraTia.GUIControl.CircleHint>() };
+    PonyStatsView view = Open<PonyStatsView>("GO_TO_PONY_STATS", new Dictionary<string, object> {
+      { PonyStatsView.SELECTED_PONY_ID_KEY, "FLUTTERSHY" }, { PonyStatsView.FTUX_STATE_KEY, (string)eStatPageFTUXStateId.POWER_LEVEL_STATE } });
+    UIButton button = ((StatPageScrollItemController)view.Get("m_ScrollItemController")).CentredStatPage.PowerLevelController.PowerLevelButton;
+    Assert.False((bool)button.Get("m_IsEnabled"));
+    Assert.True(Wiring.RunUntil(() => (bool)button.Get("m_IsEnabled"), 120));
+
+    button.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is LevelUpConfirmationView));
+    Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
+    Assert.Equal(new object[] { ePocketPonyId.FLUTTERSHY, true }, new[] { asked["PonyToLevel"], asked["ForcePowerLevel"] });
+    Assert.True(Flow.TriggerAction("CLOSE"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && SaveManager.Instance.HasSeenPostGrindFTUX && TouchManager.Instance.IsHandlingTouches));
+  }
+
   [Fact] // P12: the top bar's avatar button opens the rank card at the avatar's rank; pressed again, the card slides its panel away and closes
   public void Rank_card_opens_from_the_avatar_button_and_closes_from_it()
   {
