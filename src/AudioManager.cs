@@ -36,11 +36,13 @@ public class AudioManager : SingletonComponent<AudioManager>
   public AudioClip PlayingMusicClip { get { return m_MusicSource.isPlaying ? m_MusicSource.clip : null; } }
 
   /// <summary>
-  /// Plays the clip as the music, in place of the music playing.
+  /// Plays the clip as the music at the volume, in place of the music playing. There is one music source
+  /// here and the clip replaces the music at once, so interrupt and fadeTime change nothing.
   /// </summary>
-  public void PlayMusic(AudioClip clip, bool isLooping = false)
+  public void PlayMusic(AudioClip clip, bool isLooping = false, float volume = 1f, bool interrupt = true, float fadeTime = 0f)
   {
     m_MusicSource.Stop();
+    m_MusicSource.volume = volume;
     m_MusicSource.loop = isLooping;
     m_MusicSource.clip = clip;
     m_MusicSource.Play();

@@ -112,12 +112,12 @@ public class BoostCPPack : StorePackBase
 
   protected override void RedirectToBitSection()
   {
-    FlowManager.Instance.TriggerUpsell(UpsellView.eUpsellType.INSUFFICIENT_BITS, (System.Action<object>) null);
+    FlowManager.Instance.TriggerUpsell(UpsellView.eUpsellType.INSUFFICIENT_BITS);
   }
 
   protected override void RedirectToGemSection()
   {
-    FlowManager.Instance.TriggerUpsell(UpsellView.eUpsellType.INSUFFICIENT_GEMS, (System.Action<object>) null);
+    FlowManager.Instance.TriggerUpsell(UpsellView.eUpsellType.INSUFFICIENT_GEMS);
   }
 
   protected override int GetOriginalPackCost(System.Type currencyType)

@@ -15,6 +15,12 @@ public class DisplayPony : PocketPony
     [SerializeField]
     private GameObject m_LockIcon;
 
+    [Header("Upsell")]
+    [SerializeField]
+    private GameObject m_GodRays;
+    [SerializeField]
+    private LocalizedText m_UpsellText;
+
     protected bool m_IsUnlocked;
 
     public bool IsUnlocked
@@ -63,6 +69,32 @@ public class DisplayPony : PocketPony
         if (m_LockIcon != null)
         {
             m_LockIcon.SetActive(isLocked && !isOffered);
+        }
+    }
+
+    /// <summary>
+    /// The rays behind a pony on offer.
+    /// </summary>
+    public void ToggleGodRays(bool isShown)
+    {
+        if (m_GodRays != null)
+        {
+            m_GodRays.SetActive(isShown);
+        }
+    }
+
+    /// <summary>
+    /// The offer's badge text over the pony.
+    /// </summary>
+    protected void ToggleUpsellText(bool isShown)
+    {
+        if (m_UpsellText != null)
+        {
+            m_UpsellText.gameObject.SetActive(isShown);
+            if (isShown)
+            {
+                m_UpsellText.UpdateText(UpsellUtilities.Instance.GetUpsellText());
+            }
         }
     }
 

@@ -13,6 +13,7 @@ public static class FlowConstants
   public const string GO_TO_CHALLENGE_PREP = "GO_TO_CHALLENGE_PREP";
   public const string GO_TO_CHALLENGE = "GO_TO_CHALLENGE";
   public const string ACTION_OPEN_SADDLEBAG_PONIES = "OPEN_SADDLEBAG_PONIES";
+  public const string ACTION_OPEN_SADDLEBAG_STORE = "OPEN_SADDLEBAG_STORE";
   #endregion
 
   #region Views
@@ -53,6 +54,34 @@ public static class FlowConstants
     }
     parameters[PARAMETER_OPEN_MYSTERY_BOX] = null;
     FlowManager.Instance.TriggerAction(ACTION_OPEN_SADDLEBAG_PONIES, parameters);
+  }
+
+  /// <summary>
+  /// When the closing view leaves for the saddlebag (its ponies or store tab, the last action), the tab
+  /// is told through the parameters whether it shows its bottom bar and, if the caller asks, that its back
+  /// button returns to the challenge prep (the flow keeps that back action too).
+  /// </summary>
+  public static void CheckForSaddlebagRedirect(ref Dictionary<string, object> parameters, bool showBottomHUD, bool returnToChallengePrep)
+  {
+    string action = FlowManager.Instance.LastUsedActionKey;
+    if (action != ACTION_OPEN_SADDLEBAG_PONIES && action != ACTION_OPEN_SADDLEBAG_STORE)
+    {
+      return;
+    }
+
+    if (parameters == null)
+    {
+      parameters = new Dictionary<string, object>();
+    }
+    if (!showBottomHUD)
+    {
+      parameters[SaddlebagTabView.PARAM_RESTRICT_BOTTOM_HUD] = true;
+    }
+    if (returnToChallengePrep)
+    {
+      parameters[SaddlebagTabView.BACK_ACTION_KEY] = GO_TO_CHALLENGE_PREP;
+      FlowManager.Instance.SavedBackAction = GO_TO_CHALLENGE_PREP;
+    }
   }
   #endregion
 }

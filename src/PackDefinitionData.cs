@@ -2,10 +2,22 @@ using System.Collections.Generic;
 using TelraTia.PackDefinitionModule;
 
 /// <summary>
-/// A store pack definition; the names of the pony packs sold in the store.
+/// A store pack definition, which stands for its name; the names of the pony packs sold in the store.
 /// </summary>
 public class PackDefinitionData
 {
+    private readonly string m_PackName;
+
+    public PackDefinitionData(string packName)
+    {
+        m_PackName = packName;
+    }
+
+    public static implicit operator string(PackDefinitionData pack)
+    {
+        return pack.m_PackName;
+    }
+
     public const string STARTER_PACK = "STARTER_PACK";
     public const string BOOSTER_PACK = "BOOSTER_PACK";
     public const string MASTER_PACK = "MASTER_PACK";

@@ -5,7 +5,8 @@ using TelraTia.JsonUtilities;
 
 /// <summary>
 /// One pony's progress, kept in the save data under "&lt;pony&gt;_Progression": its level, its total
-/// XP, whether it earns double XP, and until when it is fatigued (fainted). A pony with nothing saved
+/// XP, whether it earns double XP, until when it is fatigued (fainted) and when it was last taken into
+/// a challenge. A pony with nothing saved
 /// starts at the first level of its rarity.
 /// </summary>
 public class PocketPonyProgression
@@ -15,6 +16,7 @@ public class PocketPonyProgression
     private const string KEY_TOTAL_EXP = "TotalExp";
     private const string KEY_EARNS_DOUBLE_XP = "EarnsDoubleXP";
     private const string KEY_FATIGUE_END = "FatigueEnd";
+    private const string KEY_LAST_EQUIPPED = "LastEquipped";
 
     private int m_Level = 0;
     private int m_TotalExp = 0;
@@ -23,6 +25,7 @@ public class PocketPonyProgression
     /// Local time, in ticks, at which the pony stops being fatigued.
     /// </summary>
     private long m_FatigueEnd = 0;
+    private long m_LastEquipped = 0;
 
     public PocketPonyProgression(ePocketPonyId ponyId)
     {
@@ -33,6 +36,7 @@ public class PocketPonyProgression
             saved.TryGetValue(KEY_TOTAL_EXP, ref m_TotalExp);
             saved.TryGetValue(KEY_EARNS_DOUBLE_XP, ref m_EarnsDoubleXP);
             saved.TryGetValue(KEY_FATIGUE_END, ref m_FatigueEnd);
+            saved.TryGetValue(KEY_LAST_EQUIPPED, ref m_LastEquipped);
         }
         else
         {
@@ -78,6 +82,11 @@ public class PocketPonyProgression
     /// </summary>
     public bool HasBeenSelected { get; set; }
 
+    /// <summary>
+    /// Local time, in ticks, at which the pony was last taken into a challenge; 0 if never.
+    /// </summary>
+    public long LastEquipped { get { return m_LastEquipped; } }
+
     #endregion
 
     /// <summary>
@@ -107,6 +116,15 @@ public class PocketPonyProgression
         Save();
     }
 
+    /// <summary>
+    /// The pony is taken into a challenge now; saved.
+    /// </summary>
+    public void SetAsEquipped()
+    {
+        m_LastEquipped = TimeUtilities.CurrentTime.Ticks;
+        Save();
+    }
+
     public void Save()
     {
         Hashtable table = new Hashtable();
@@ -114,6 +132,7 @@ public class PocketPonyProgression
         table.Add(KEY_TOTAL_EXP, m_TotalExp);
         table.Add(KEY_EARNS_DOUBLE_XP, m_EarnsDoubleXP);
         table.Add(KEY_FATIGUE_END, m_FatigueEnd);
+        table.Add(KEY_LAST_EQUIPPED, m_LastEquipped);
         SaveManager.Instance.Save(string.Format(SAVE_KEY_FORMAT, PonyId), table.toJson());
     }
 }

@@ -15,6 +15,14 @@ public class ScrollData : MonoBehaviour
     }
 
     /// <summary>
+    /// The place of the entry with that id in the list; -1 when none has it.
+    /// </summary>
+    public int GetIndex(string itemId)
+    {
+        return m_ComponentList.FindIndex(item => item.ItemId == itemId);
+    }
+
+    /// <summary>
     /// Readies the entries for the scroller: an entry with nothing set to show shows itself; hidden entries
     /// are shown by the scroller as they come into view.
     /// </summary>

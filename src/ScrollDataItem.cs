@@ -7,6 +7,11 @@ public class ScrollDataItem : MonoBehaviour
 {
     public GameObject m_ToBeDisplayed;
 
+    /// <summary>
+    /// The entry's extent on the scroller (its width lays the shelves out).
+    /// </summary>
+    public Collider2D m_ItemCollider;
+
     [SerializeField]
     private string m_ItemId;
 

@@ -23,6 +23,7 @@ public class ScrollItemController : BaseItemController
     private int m_SelectedIndex;
     private bool m_IsScrolling;
     private float m_ScrollVelocity;
+    private ScrollTouchController m_DraggingTouch;
 
     public ScrollData ScrollData
     {
@@ -38,6 +39,14 @@ public class ScrollItemController : BaseItemController
     public bool IsScrolling
     {
         get { return m_IsScrolling; }
+    }
+
+    /// <summary>
+    /// While a finger drags the items, no other touch can take them.
+    /// </summary>
+    public virtual bool IsItemContainerDragged
+    {
+        get { return m_DraggingTouch != null; }
     }
 
     public ScrollDataItem GetSelectedComponent()
@@ -85,6 +94,40 @@ public class ScrollItemController : BaseItemController
         m_ScrollVelocity = velocity;
         m_IsScrolling = true;
     }
+
+    #region Touches
+    /// <summary>
+    /// A finger takes the items (unless they are taken): the scroll stops and the observers are told.
+    /// </summary>
+    public virtual bool OnTouchStart(ScrollTouchController touchCtrl)
+    {
+        if (IsItemContainerDragged)
+        {
+            return false;
+        }
+
+        m_DraggingTouch = touchCtrl;
+        m_IsScrolling = false;
+        NotifyObservers(touchCtrl);
+        return true;
+    }
+
+    public void OnTouchMove(float deltaX)
+    {
+        m_ItemContainersParent.localPosition += new Vector3(deltaX, 0f, 0f);
+        ShowItemsInView();
+    }
+
+    /// <summary>
+    /// The finger lets go: the observers are told, and the items scroll to the entry nearest the centre.
+    /// </summary>
+    public void OnTouchEnd(ScrollTouchController touchCtrl, float velocity)
+    {
+        m_DraggingTouch = null;
+        NotifyObservers(touchCtrl);
+        ScrollTo(velocity, Mathf.RoundToInt(-m_ItemContainersParent.localPosition.x / m_ItemSpacing));
+    }
+    #endregion
 
     protected virtual void Update()
     {

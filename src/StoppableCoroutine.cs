@@ -19,6 +19,19 @@ public class StoppableCoroutine
     }
 
     /// <summary>
+    /// Starts the routine on the owner, at once or (startNow false) from the next frame.
+    /// </summary>
+    public StoppableCoroutine(MonoBehaviour owner, IEnumerator routine, bool startNow) : this(owner, startNow ? routine : StartNextFrame(routine))
+    {
+    }
+
+    private static IEnumerator StartNextFrame(IEnumerator routine)
+    {
+        yield return null;
+        yield return routine;
+    }
+
+    /// <summary>
     /// Stops the routine; a routine already finished, or an owner already destroyed, is left as it is.
     /// </summary>
     public void Stop()

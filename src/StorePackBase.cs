@@ -81,6 +81,17 @@ public abstract class StorePackBase : Subject
     }
 
     /// <summary>
+    /// Shows again what a purchase may have changed: whether the bits are enough for the pack.
+    /// </summary>
+    public void OnPurchaseRefresh()
+    {
+        if (m_BitButton != null)
+        {
+            m_BitButton.Refresh();
+        }
+    }
+
+    /// <summary>
     /// Grants what the pack holds.
     /// </summary>
     public abstract void PurchasePack();

@@ -104,7 +104,7 @@ namespace PocketPonies.ChallengePrep
                 else
                 {
                     m_BoostWrapper.BottleAnimation.PlayDefaultAnimation();
-                    m_BoostEquipAnimation.Stop();
+                    m_BoostEquipAnimation.ForceStop();
                 }
             }
         }

@@ -58,6 +58,7 @@ namespace PocketPonies.ChallengePrep
                 }
             }
 
+            m_SpecialButton.ButtonFiredResponse -= OnSpecialInfoButtonFired;
             m_SpecialButton.ButtonFiredResponse += OnSpecialInfoButtonFired;
         }
 

@@ -270,7 +270,7 @@ namespace PocketPonies.ChallengePrep
 			{
 				if (m_SaveState != null && m_SaveState.RedirectPony != ePocketPonyId.NONE)
 				{
-					int redirectIndex = m_ItemControllers.PonyScrollItemController.ScrollData.GetIndex((string)m_SaveState.RedirectPony);
+					int redirectIndex = m_ItemControllers.PonyScrollItemController.ScrollData.GetIndex(ePocketPonyId.StrippedPonyId(m_SaveState.RedirectPony));
 					// Snapping three items before the redirect pony keeps it inside the visible
 					// window instead of at its edge; Max clamps the index at 0 for the first
 					// entries.
@@ -399,7 +399,7 @@ namespace PocketPonies.ChallengePrep
 
 			if (FlowManager.Instance.LastActiveViewKey == "REVIVE_CONFIRMATION_POPUP")
 			{
-				if (m_Parameters.ContainsKey("PonyId"))
+				if (parameters.ContainsKey("PonyId"))
 				{
 					Telemetry.Challenge_Prep_Pony_Revived(m_ChallengeDefinition.MissionId);
 				}
@@ -633,7 +633,7 @@ namespace PocketPonies.ChallengePrep
 							{
 								for (int k = 0; k < m_ItemControllers.PonyScrollItemController.ScrollData.ComponentList.Count; k++)
 								{
-									if (m_ItemControllers.PonyScrollItemController.ScrollData.ComponentList[k].ItemId == (string)ponyOrder[i])
+									if (m_ItemControllers.PonyScrollItemController.ScrollData.ComponentList[k].ItemId == ePocketPonyId.StrippedPonyId(ponyOrder[i]))
 									{
 										m_FaintedFtuxIndex = k;
 										break;
@@ -833,7 +833,8 @@ namespace PocketPonies.ChallengePrep
 			foreach (string boostType in selectedBoosts)
 			{
 				// Spend a boost
-				BoostCurrencyManager.SpendFunds(CHALLENGE_PREP, 1, 1, (eBoostType)boostType);
+				if (boostType != (string)eBoostType.NONE)
+					BoostCurrencyManager.SpendFunds(CHALLENGE_PREP, 1, 1, (eBoostType)boostType);
 			}
 		}
 

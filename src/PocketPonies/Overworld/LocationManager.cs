@@ -23,6 +23,19 @@ namespace PocketPonies.Overworld
             return m_LocationDatas.Find(location => location.LocationId == (string)locationId);
         }
 
+        /// <summary>
+        /// The challenge the character gives at the location with that mission, or null.
+        /// </summary>
+        public ChallengeEntityData GetChallengeEntity(eLocationId locationId, string npcId, string missionId)
+        {
+            LocationData location = GetLocation(locationId);
+            if (location == null)
+            {
+                return null;
+            }
+            return location.AllChallengeEntityDatas.Find(entity => entity.NPCId == (eOverworldNPCId)npcId && entity.MissionIds.Contains(missionId));
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

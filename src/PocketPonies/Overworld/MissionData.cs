@@ -55,5 +55,12 @@ namespace PocketPonies.Overworld
         public bool IsMaster { get { return m_IsMaster; } }
 
         public List<PonyRequirementData> SlotRequirements { get { return m_SlotRequirements; } }
+
+        /// <summary>
+        /// Readies the mission's data for play; it is all read when the data is made, so nothing is left to load.
+        /// </summary>
+        public void Load()
+        {
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Budge.Advertisements;
+using PocketPonies.ChallengePrep;
+using PocketPonies.Overworld;
 
 namespace PocketPonies.Utilities
 {
@@ -48,6 +50,16 @@ namespace PocketPonies.Utilities
         #region PROPERTIES
 
         public ePocketPonyId CurrentUpsellPony { get { return m_CurrentUpsellPony; } }
+
+        /// <summary>
+        /// The kind of the pony upsell last shown (an eUpsellType name); null before any.
+        /// </summary>
+        public static string UpsellType { get; set; }
+
+        /// <summary>
+        /// The challenge prep's slot upsell shows the pony's timed discount while it runs.
+        /// </summary>
+        public bool CanShowSlotUpsell { get { return CanShowGrindDiscount; } }
 
         /// <summary>
         /// The pony offered has a timed discount (an end time is saved); it stands until CheckForEndOfTime
@@ -150,6 +162,29 @@ namespace PocketPonies.Utilities
         public string GetUpsellText()
         {
             return LocalizationManager.Instance.GetLocalizedString(UPSELL_TEXT_KEY);
+        }
+
+        /// <summary>
+        /// The challenge prep offers the pony on offer for a slot left empty: a pony is on offer that the
+        /// player lacks, and an empty slot of the mission takes any pony.
+        /// </summary>
+        public bool HasPonySlotUpsell(string missionId, PocketPoniesSlotObserver slotObserver)
+        {
+            if (m_CurrentUpsellPony == ePocketPonyId.NONE || StoreUtilities.IsPonyUnlocked(m_CurrentUpsellPony))
+            {
+                return false;
+            }
+
+            MissionData mission = Singleton<MissionDataManager>.Instance.GetMissionData(missionId);
+            for (int i = 0; i < mission.SlotRequirements.Count; i++)
+            {
+                ChallengePrepItemSlot slot = slotObserver.GetSlot(i);
+                if (slot != null && slot.ItemInSlot == null && !slot.IsLocked && !mission.SlotRequirements[i].HasRequirement)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

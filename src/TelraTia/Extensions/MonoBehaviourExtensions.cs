@@ -13,13 +13,7 @@ namespace TelraTia.Extensions
         /// </summary>
         public static StoppableCoroutine StartStoppableCoroutine(this MonoBehaviour owner, IEnumerator routine, bool startNow = true)
         {
-            return new StoppableCoroutine(owner, startNow ? routine : StartNextFrame(routine));
-        }
-
-        private static IEnumerator StartNextFrame(IEnumerator routine)
-        {
-            yield return null;
-            yield return routine;
+            return new StoppableCoroutine(owner, routine, startNow);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
     internal Transform() { }
 
     #region Hierarchy
-    internal Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+    public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
     public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
     public int childCount { get { return Children.Count; } }
     public Transform GetChild(int index) { return Children[index]; }

@@ -14,6 +14,11 @@ namespace PocketPonies.Discord.Challenge
             get { return base.CurrentMissionData as DiscordMissionData; }
         }
 
+        public eChallengeModifier ChallengeModifier
+        {
+            get { return CurrentMissionData.ChallengeModifier; }
+        }
+
         public static ChallengeDefinition CreateChallenge(eLocationId locationId, MissionData missionData, List<string> selectedPonies, List<string> selectedBoosts)
         {
             ChallengeDefinition challenge = new ChallengeDefinition();

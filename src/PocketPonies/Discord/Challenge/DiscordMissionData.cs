@@ -9,7 +9,8 @@ namespace PocketPonies.Discord.Challenge
     /// <summary>
     /// A mission of the Discord challenge: besides a mission's data, its reward tiers ("RewardTiers": the
     /// enemies to destroy for each tier, ascending) and each tier's reward ("Rewards", one a tier:
-    /// {"CurrencyType" (a currency class), "Amount"}).
+    /// {"CurrencyType" (a currency class), "Amount"}) and its rule ("ChallengeModifier", an eChallengeModifier name; none
+    /// without).
     /// </summary>
     public class DiscordMissionData : MissionData
     {
@@ -17,6 +18,7 @@ namespace PocketPonies.Discord.Challenge
         private const string KEY_REWARDS = "Rewards";
         private const string KEY_CURRENCY_TYPE = "CurrencyType";
         private const string KEY_AMOUNT = "Amount";
+        private const string KEY_CHALLENGE_MODIFIER = "ChallengeModifier";
 
         private readonly List<int> m_RewardTiers = new List<int>();
         private readonly List<Type> m_RewardTypes = new List<Type>();
@@ -24,6 +26,12 @@ namespace PocketPonies.Discord.Challenge
 
         public DiscordMissionData(Hashtable table) : base(table)
         {
+            string modifier = null;
+            if (table.TryGetValue(KEY_CHALLENGE_MODIFIER, ref modifier))
+            {
+                ChallengeModifier = (eChallengeModifier)Enum.Parse(typeof(eChallengeModifier), modifier);
+            }
+
             foreach (object tier in (ArrayList)table[KEY_REWARD_TIERS])
             {
                 m_RewardTiers.Add(Convert.ToInt32(tier));
@@ -45,6 +53,8 @@ namespace PocketPonies.Discord.Challenge
         }
 
         public List<int> RewardTiers { get { return m_RewardTiers; } }
+
+        public eChallengeModifier ChallengeModifier { get; private set; }
 
         /// <summary>
         /// The reward of a tier, counted from 1: its amount, and its currency; none (0 and null) for a tier
