@@ -4,8 +4,7 @@ using PocketPonies.Utilities;
 
 /// <summary>
 /// Hands out each pony's progression, one object per pony, loaded from the save data when first asked for.
-/// Keeps the order the pony shelves show: the ponies of the dioramas (those the pony data knows) in one
-/// form (classic or rainbow), the unlocked ones first, the last taken into a challenge foremost, the rest in diorama order.
+/// Keeps the order the pony shelves show: the ponies of the dioramas in one form (classic or rainbow), the unlocked ones first, the last taken into a challenge foremost, the rest in diorama order.
 /// </summary>
 public class PocketPonyProgressionManager : Singleton<PocketPonyProgressionManager>
 {
@@ -39,8 +38,7 @@ public class PocketPonyProgressionManager : Singleton<PocketPonyProgressionManag
     /// </summary>
     public void UpdatePonyOrderList(bool isRainbow)
     {
-        List<ePocketPonyId> ponies = ePocketPonyId.ALL_AVAILABLE.FindAll(pony => ePocketPonyId.ALL_RAINBOW.Contains(pony) == isRainbow
-            && Singleton<PocketPonyDataManager>.Instance.GetPonyData(pony) != null);
+        List<ePocketPonyId> ponies = ePocketPonyId.ALL_AVAILABLE.FindAll(pony => ePocketPonyId.ALL_RAINBOW.Contains(pony) == isRainbow);
         m_SortedPonies = ponies.Where(StoreUtilities.IsPonyUnlocked).OrderByDescending(pony => GetPonyProgression(pony).LastEquipped)
             .Concat(ponies.Where(pony => !StoreUtilities.IsPonyUnlocked(pony))).ToList();
     }

@@ -55,8 +55,6 @@ namespace PocketPonies.ChallengePrep
 
         public bool IsEquipped { get { return Slot != null; } }
 
-        public TouchHandler TouchHandler { get { return m_TouchableComponent.getTouchHandler(); } }
-
         #endregion Properties
 
         protected virtual void Start()

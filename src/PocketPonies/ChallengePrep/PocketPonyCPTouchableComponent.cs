@@ -31,11 +31,12 @@ namespace PocketPonies.ChallengePrep
         }
 
         /// <summary>
-        /// The shelf pony's own visual hides while its clone is out.
+        /// The clone shares the shelf entry; the shelf pony's own visual hides while its clone is out.
         /// </summary>
         protected override void CreateClonedObject()
         {
             base.CreateClonedObject();
+            ((PocketPonyCPTouchableComponent)m_Clone).PonyVisualController = PonyVisualController;
             PonyVisualController.OnCloned(true);
             PlaySnapSFX();
         }

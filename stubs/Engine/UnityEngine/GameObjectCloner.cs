@@ -101,6 +101,11 @@ namespace UnityEngine
           IList nl = (IList)Activator.CreateInstance(value.GetType());
           foreach (object item in l) nl.Add(CopyValue(item, map));
           return nl;
+        case ValueType v when v.GetType().Assembly != typeof(object).Assembly && v.GetType().Assembly != typeof(Object).Assembly && !v.GetType().IsEnum && v.GetType().IsDefined(typeof(SerializableAttribute), false):
+          // A serializable struct of the game is copied field by field, its references pointing at their copies.
+          object ns = Activator.CreateInstance(v.GetType());
+          foreach (FieldInfo f in EngineLoop.Serializer.SerializedFields(v.GetType())) f.SetValue(ns, CopyValue(f.GetValue(v), map));
+          return ns;
         default: return value;
       }
     }
