@@ -9,7 +9,7 @@ using UnityEngine;
 /// The challenge prep scene as its file lays it out: the pony shelf (shelf, pony entry and display pony templates,
 /// 300 apart, all shown) with its touch area, the boost shelf (health, power and projectile bottles with their counters,
 /// banners and touchables), the three team slots at y -400 (x -300, 0, 300) each with its pony and boost slots, the panel moved
-/// in 0.1 s, the next button and the boost tutorial.
+/// in 0.1 s, the next button, the boost tutorial and a backdrop for the first hallway and the map.
 /// </summary>
 static class PrepScene
 {
@@ -131,10 +131,13 @@ static class PrepScene
       }));
     }
 
+    LocationBasedAssetSwapper backdrop = Child<LocationBasedAssetSwapper>(t, "Backdrop");
+    Child<Transform>(backdrop.transform, "HALLWAY_1");
+    Child<Transform>(backdrop.transform, "MAP");
     ChallengePrepTransition panel = Child<ChallengePrepTransition>(t, "Panel").Set("m_Duration", 0.1f);
     view.Set("m_PonyUpsell", Child<UpsellPonyChallengePrepPopup>(templates, "SlotUpsell"));
     Child<BoostSelectionPrompt>(t, "BoostTutorial");
-    view.Set("m_PoniesSlotObserver", ponySlots).Set("m_BoostSlotObserver", boostSlots).Set("m_Transitionner", panel)
+    view.Set("m_AssetSwapper", backdrop).Set("m_PoniesSlotObserver", ponySlots).Set("m_BoostSlotObserver", boostSlots).Set("m_Transitionner", panel)
       .Set("m_NextButton", Child<UIButton>(t, "Next", 0, -800)).AddTo("m_ScrollTouchControllers", touchArea);
     Wiring.Fill(view);
   }

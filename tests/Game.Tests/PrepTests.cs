@@ -20,9 +20,11 @@ public class PrepTests : GameTest
   public PrepTests()
   {
     ChallengeBaseView.RemoveSave();
+    ChallengePrepView.RemoveSave();
     SceneManager.sceneLoaded += Wire;
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializePonyLockState();
     Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
@@ -45,7 +47,8 @@ public class PrepTests : GameTest
     challenge = challenge ?? ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
       MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
     Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE_PREP", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView));
+    // The view is opened (its challenge kept) once the loading screen has gone.
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView && ChallengePrepView.SaveState != null));
     return (ChallengePrepView)Flow.CurrentView;
   }
 
@@ -74,13 +77,90 @@ public class PrepTests : GameTest
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
   static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
 
-  [Fact] // CP1: the prep opens with a slot for each of the mission's requirements
+  [Fact] // CP1: the prep opens with a slot for each of the mission's requirements, on the location's backdrop, its challenge
+  // kept for a return; the unlocked ponies come first on the shelf
   public void Prep_opens_with_the_missions_slots()
   {
-    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
-    ChallengePrepView view = Open();
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
+    ChallengePrepView view = Open(challenge);
+    Transform backdrop = ((Component)view.Get("m_AssetSwapper")).transform;
+    Assert.Equal(3, PonySlots(view).NumberOfEquippableSlots);
+    Assert.Same(challenge, ChallengePrepView.SaveState.Challenge);
+    Assert.Equal(ePocketPonyId.SCOOTALOO, view.ItemControllers.OrderedPonies[0]);
+    Assert.True(backdrop.Find("HALLWAY_1").gameObject.activeSelf);
+    Assert.False(backdrop.Find("MAP").gameObject.activeSelf);
+  }
+
+  [Fact] // CP1, CP6: a one-pony Discord challenge opens one slot (the middle one, the others under the other lock), tells its
+  // rule once the shelf settles, and its pony goes to the Discord challenge
+  public void One_pony_Discord_challenge_takes_its_single_pony_to_the_Discord_challenge()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengePrepView view = Open(PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1,
+      MissionDataManager.Instance.GetMissionData("DISCORD_2"), new List<string>(), new List<string>()));
     PocketPoniesSlotObserver slots = PonySlots(view);
-    Assert.Equal(3, slots.NumberOfEquippableSlots);
+    Assert.Equal(1, slots.NumberOfEquippableSlots);
+    Assert.Equal(ChallengePrepItemSlot.eLockState.OTHER_LOCK, slots.GetSlot(1).LockState);
+    Assert.False(slots.GetSlot(0).IsLocked);
+    GameObject rule = (GameObject)view.Get("m_SinglePonyContext").Get("m_Panel");
+    Assert.True(Wiring.RunUntil(() => rule.activeSelf));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.True(Wiring.RunUntil(() => view.GetComponentsInChildren<ChallengePrepBoostSlot>()[1].IsEquippable, 60));
+    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal("GO_TO_DISCORD_CHALLENGE", Flow.LastUsedActionKey);
+    Assert.Equal(new[] { "SCOOTALOO", "NONE", "NONE" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+  }
+
+  [Fact] // CP2: a slot takes the unlocked ponies of its element and of its lowest level; those fitting some slot lead the shelf,
+  // and a pony dropped on a slot it does not fit goes back
+  public void Slots_take_only_the_ponies_meeting_their_requirements()
+  {
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    Assert.Equal(new[] { "FLUTTERSHY" }, view.AvailablePoniesPerSlot[0].Select(pony => (string)pony));
+    Assert.Equal(new[] { "PINKIE_PIE" }, view.AvailablePoniesPerSlot[1].Select(pony => (string)pony));
+    Assert.Equal(3, view.AvailablePoniesPerSlot[2].Count);
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "SCOOTALOO" }, view.ItemControllers.OrderedPonies.Take(3).Select(pony => (string)pony));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedPonies);
+    Assert.False(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent.IsSelected);
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(1));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(0));
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "NONE" }, view.ItemControllers.SelectedPonies);
+  }
+
+  [Fact] // CP3: slots 0/1/2 (left, middle, right) are stored at 1/0/2; a pony moved onto a taken slot swaps places, one dropped
+  // off the slots is back on the shelf and can be taken again; past the three slots nothing is stored
+  public void Team_slots_are_stored_middle_left_right_and_swap_or_return_their_ponies()
+  {
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, 3 }.Select(ChallengePrepSelectedPonies.MapToSelected));
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, -1 }.Select(ChallengePrepSelectedPonies.ReverseMapIndex));
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    ChallengePrepView view = Open();
+    ChallengePrepSelectedPonies selection = (ChallengePrepSelectedPonies)view.ItemControllers.Get("m_ChallengePrepSelectedPonies");
+    selection.AddPony(ePocketPonyId.SCOOTALOO, 3, false);
+    Assert.Equal(0, view.SelectedPonyCount);
+
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(2));
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), Slot(0));
+    Assert.Equal(new[] { "NONE", "PINKIE_PIE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, selection.GetPonyAtSlot(2));
+    Assert.Equal(0, selection.IndexOf(ePocketPonyId.PINKIE_PIE));
+
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), new Vector3(0, 300, 0));
+    Assert.Equal(new[] { "NONE", "NONE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Null(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.Equal(2, view.SelectedPonyCount);
   }
 
   [Fact] // CP3-CP6: ponies dragged onto the slots (stored middle, left, right), the boost panel once they are full, a boost
