@@ -101,7 +101,7 @@ static class PrepScene
           .Set("m_Counter", Child<TextMeshPro>(bottle.transform, "Counter")).Set("m_SelectedBoosts", selectedBoosts);
         Wiring.Fill(saddlebag);
         TimelineAnimationStarter equip = Child<TimelineAnimationStarter>(touch, "Equip");
-        Child<AlriLix>(equip.transform, "Glow");
+        Child<AlriLix>(equip.transform, "Glow").MeshRenderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         Wiring.Fill(equip);
         BoostCPTouchableComponent touchable = touch.gameObject.AddComponent<BoostCPTouchableComponent>().Set("m_SaddlebagBoost", saddlebag).Set("m_BoostEquipAnimation", equip);
         Wiring.Fill(touchable);

@@ -39,6 +39,7 @@ public class PrepTests : GameTest
   {
     if (scene.name == "ChallengePrepView") PrepScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepView>());
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());
+    if (scene.name == "ChallengePrepInfoView") Wiring.Fill(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepInfoView>());
   }
 
   /// <summary>The prep of the mission (MISSION_1 by Twilight in the first hallway, or a Discord one), opened through the flow.</summary>
@@ -74,6 +75,25 @@ public class PrepTests : GameTest
     return ((ChallengePrepSelectedBoosts)view.ItemControllers.Get("m_ChallengePrepSelectedBoosts")).BoostsTouchableComponents.First(item => item.ItemId == boost);
   }
 
+  static int Count(ChallengePrepView view, string boost) { return ((CPSaddlebagBoost)ShelfBoost(view, boost).Get("m_SaddlebagBoost")).CurrentBoostAmount; }
+
+  /// <summary>Three ponies dragged onto the slots (left, middle, right), until the boost panel is up.</summary>
+  static void FillTeam(ChallengePrepView view, params ePocketPonyId[] ponies)
+  {
+    for (int i = 0; i < ponies.Length; i++) Drag(ShelfPony(view, ponies[i]).TouchableComponent, Slot(i));
+    Assert.True(Wiring.RunUntil(() => view.GetComponentsInChildren<ChallengePrepBoostSlot>().All(slot => slot.IsEquippable), 60));
+  }
+
+  static readonly ePocketPonyId[] TEAM = { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO };
+
+  static void Unlock(params ePocketPonyId[] ponies) { foreach (ePocketPonyId pony in ponies) StoreUtilities.UnlockPony(pony); }
+
+  /// <summary>Three boosts of the kind.</summary>
+  static void GiveBoosts(eBoostType boost)
+  {
+    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
+  }
+
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
   static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
 
@@ -93,11 +113,10 @@ public class PrepTests : GameTest
     Assert.False(backdrop.Find("MAP").gameObject.activeSelf);
   }
 
-  [Fact] // CP1, CP6: a one-pony Discord challenge opens one slot (the middle one, the others under the other lock), tells its
-  // rule once the shelf settles, and its pony goes to the Discord challenge
+  [Fact] // CP1, CP5, CP6: a one-pony Discord challenge opens one slot (the middle one, the others under the other lock), tells
+  // its rule once the shelf settles; before the boosts' intro mission is done its pony goes straight to the Discord challenge
   public void One_pony_Discord_challenge_takes_its_single_pony_to_the_Discord_challenge()
   {
-    SaveManager.Instance.ChallengePrepBoostFTUX = false;
     StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
     ChallengePrepView view = Open(PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1,
       MissionDataManager.Instance.GetMissionData("DISCORD_2"), new List<string>(), new List<string>()));
@@ -109,8 +128,6 @@ public class PrepTests : GameTest
     Assert.True(Wiring.RunUntil(() => rule.activeSelf));
 
     Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
-    Assert.True(Wiring.RunUntil(() => view.GetComponentsInChildren<ChallengePrepBoostSlot>()[1].IsEquippable, 60));
-    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
     Assert.Equal("GO_TO_DISCORD_CHALLENGE", Flow.LastUsedActionKey);
     Assert.Equal(new[] { "SCOOTALOO", "NONE", "NONE" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
@@ -168,8 +185,8 @@ public class PrepTests : GameTest
   public void Ponies_and_boosts_chosen_on_the_slots_go_into_the_challenge()
   {
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
-    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
-    BoostCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, "BoostPack_HP", eBoostType.HP);
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
     ChallengePrepView view = Open();
     Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
     Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
@@ -190,5 +207,72 @@ public class PrepTests : GameTest
     Assert.True(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).LastEquipped > 0);
     Assert.Equal(2, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
     Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.POWER));
+  }
+
+  [Fact] // CP4: a shelf boost counts its funds less those on the slots; one dropped off the slots or replaced goes back to its
+  // count, and an empty one makes no clone (the empty boost event instead)
+  public void Boost_counts_follow_the_boosts_on_the_slots()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    GiveBoosts(eBoostType.POWER);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(0));
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    Assert.Equal(1, Count(view, "HP"));
+    Drag(ShelfBoost(view, "POWER"), Slot(1));
+    Assert.Equal(new[] { "POWER", "HP", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(2, Count(view, "HP"));
+    Assert.Equal(2, ((CPSaddlebagBoost)ShelfBoost(view, "HP").Get("m_SaddlebagBoost")).GetAmount());
+    Drag(view.GetComponentsInChildren<ChallengePrepBoostSlot>()[0].ItemInSlot, new Vector3(0, 300, 0));
+    Assert.Equal(3, Count(view, "HP"));
+
+    int emptyTaps = 0;
+    GameEvents.Register(GameEvent.OnEmptyBoostTapped, (GameEvents.Handler)((sender, args) => emptyTaps++));
+    BoostCPTouchableComponent projectile = ShelfBoost(view, "PROJECTILE");
+    Assert.False(projectile.OnTouchBegan(new TouchEvent { position = OnScreen(projectile.transform.position) }));
+    Assert.Equal(1, emptyTaps);
+  }
+
+  [Fact] // CP4, CP6: while the boost tutorial is to come, the shelf gives one free health boost only; it is not spent and the
+  // tutorial is done once the prep closes
+  public void Boost_tutorial_gives_one_free_health_boost_not_spent()
+  {
+    Unlock(TEAM);
+    ChallengePrepView view = Open();
+    Assert.Equal(new[] { 1, 0, 0 }, PrepScene.BOOSTS.Select(boost => Count(view, boost)));
+    FillTeam(view, TEAM);
+    Assert.True(view.GetComponentInChildren<PocketPonies.ChallengePrep.FTUX.BoostSelectionPrompt>().IsStarted);
+    Drag(ShelfBoost(view, "HP"), Slot(2));
+    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "SCOOTALOO" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+    Assert.Equal(new[] { "NONE", "NONE", "HP" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedBoosts);
+    Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
+    Assert.False(SaveManager.Instance.ChallengePrepBoostFTUX);
+  }
+
+  [Fact] // CP5, CP7: back on the boost panel takes the boosts off (back to their counts) and empties the team on the way back to
+  // the ponies; back there leaves for the overworld
+  public void Back_from_the_boosts_empties_the_slots_then_back_goes_to_the_overworld()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(3, Count(view, "HP"));
+    Assert.Empty(view.GetComponentsInChildren<BaseCPTouchableComponent>().Where(item => item.IsClone));
+    Assert.False(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent.IsSelected);
+
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+    Assert.Null(ChallengePrepView.SaveState);
   }
 }
