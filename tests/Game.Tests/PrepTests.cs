@@ -6,6 +6,7 @@ using PocketPonies.Overworld;
 using PocketPonies.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using TelraTia.GUIControl;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -25,6 +26,9 @@ public class PrepTests : GameTest
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     eSaddlebagDiorama.Initialize();
     StoreUtilities.InitializePonyLockState();
+    // As the game's camera stands: a screen's height of units in view, in front of the scenes.
+    CameraManager.Instance.MainCamera.orthographicSize = 960;
+    CameraManager.Instance.MainCamera.transform.position = new Vector3(0, 0, -100);
     Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
@@ -92,6 +96,14 @@ public class PrepTests : GameTest
   static void GiveBoosts(eBoostType boost)
   {
     PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
+  }
+
+  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
+  static T Pool<T>() where T : Hint
+  {
+    T hint = new GameObject(typeof(T).Name).AddComponent<T>();
+    ((Dictionary<System.Type, List<Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<Hint> { hint };
+    return hint;
   }
 
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
@@ -274,5 +286,112 @@ public class PrepTests : GameTest
     FlowManager.Instance.OnBackButtonPressed();
     Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
     Assert.Null(ChallengePrepView.SaveState);
+  }
+
+  [Fact] // CP8: idle on the pony panel, a drag hint shows a pony on screen that fits going onto the first open slot, stopped by a
+  // touch on the shelf; idle on the boost panel, a boost goes onto a pony without one, then the next idle time ripples Next
+  public void Idle_hints_show_the_next_move()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    DragHint drag = Pool<DragHint>();
+    RippleHint ripple = Pool<RippleHint>();
+    ChallengePrepView view = Open();
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 300));
+    Assert.Equal(PonySlots(view).GetSlot(0).ItemTransform.position, drag.Get("m_EndPosition"));
+    Assert.Contains(drag.Get("m_StartPosition"), TEAM.Select(pony => (object)ShelfPony(view, pony).PonyVisualPosition));
+    ScrollTouchController shelf = ((List<ScrollTouchController>)view.Get("m_ScrollTouchControllers"))[0];
+    TouchEvent touch = new TouchEvent { position = OnScreen(shelf.transform.position) };
+    Assert.True(shelf.OnTouchBegan(touch));
+    Assert.False(drag.IsPlayingHint);
+    shelf.OnTouchEnded(touch);
+
+    FillTeam(view, TEAM);
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 200));
+    Assert.Equal(ShelfBoost(view, "HP").transform.position, drag.Get("m_StartPosition"));
+    Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 400));
+    Assert.Equal(((Component)view.Get("m_NextButton")).transform.position, ripple.transform.position);
+  }
+
+  [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
+  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once
+  public void Special_buttons_open_the_info_popup_and_the_prep_takes_the_focus_back()
+  {
+    SaveManager.Instance.Hallway1FTUX = false;
+    Unlock(TEAM);
+    RippleHint ripple = Pool<RippleHint>();
+    ChallengePrepView view = Open();
+    Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
+    DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
+    Assert.Equal(pony.SpecialButton.transform.position, ripple.transform.position);
+    pony.SpecialButton.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
+    Assert.False(ripple.IsPlayingHint);
+    LocalizedText description = (LocalizedText)Flow.CurrentView.Get("m_PonyInfo").Get("m_SpecialDesc");
+    Assert.Equal("SPECIAL_DESC_" + pony.PonyId + "\n\nMOST_EFFECTIVE_" + PocketPonyDataManager.Instance.GetPonyData(pony.PonyId).Element, description.CurrentText);
+    int purchases = 0;
+    CallbackWrapper purchase = new CallbackWrapper();
+    purchase.Callback += () => purchases++;
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "PURCHASE_CALLBACK", purchase } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+    Assert.False(SaveManager.Instance.ChallengePrepSpecialInfoFTUX);
+    Assert.Equal(1, purchases);
+
+    ((UIButton)((CPSaddlebagBoost)ShelfBoost(view, "POWER").Get("m_SaddlebagBoost")).SpecialButton).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
+    Assert.Equal("BOOST_DESC_POWER", Flow.CurrentView.Get("m_BoostInfo").Get("m_SpecialDesc").Get("m_Key"));
+  }
+
+  [Fact] // CP12: the shelf lays a pony entry per pony between shelves (half shelves at the ends); a pony's display comes from
+  // the pool when its entry shows and goes back when it hides; a pony that fits no slot shows as unavailable
+  public void Pony_shelf_lays_out_the_ponies_between_shelves()
+  {
+    Unlock(ePocketPonyId.FLUTTERSHY);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    List<ScrollDataItem> items = view.ItemControllers.PonyScrollItemController.ScrollData.ComponentList;
+    int ponies = PocketPonyProgressionManager.Instance.SortedPonyCount;
+    Assert.Equal(2 * ponies + 1, items.Count);
+    Assert.True(items.Where((item, i) => i % 2 == 0).All(item => item.ItemId == "SHELF"));
+    Assert.Equal(items[0].transform.localScale.x * 2, items[2].transform.localScale.x, 3);
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, ((CPScrollDataItemPony)items[1]).PonyVisuals.PonyId);
+    Assert.True(((CPScrollDataItemPony)items[1]).PonyVisuals.IsAvailable);
+    Assert.False(((CPScrollDataItemPony)items[3]).PonyVisuals.IsAvailable);
+
+    PonyShelfVisualsController second = ((CPScrollDataItemPony)items[3]).PonyVisuals;
+    DisplayPonyPrep display = second.Visual;
+    second.gameObject.SetActive(false);
+    Assert.Null(second.Visual);
+    Assert.Same(display, ((PonyShelfBuilder)view.ItemControllers.Get("m_PonyShelfBuilder")).PonyPool.Get());
+  }
+
+  [Fact] // CP13: the prep's tutorial events ask for their lines
+  public void Prep_tutorial_events_ask_for_their_lines()
+  {
+    List<string> asked = new List<string>();
+    Application.LogCallback onLog = (message, trace, type) => { if (message.EndsWith(" voiceover resources was not found.")) asked.Add(message.Split(' ')[0]); };
+    Application.logMessageReceived += onLog;
+    try
+    {
+      new GameObject("Prep").AddComponent<PocketPonies.ChallengePrep.VoiceOvers.ChallengePrepVOEventHandler>();
+      GameEvents.Fire(GameEvent.FTUX_SlotColor1, this);
+      GameEvents.Fire(GameEvent.FTUX_SlotColor2, this);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this, false);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this, null, "POWER");
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this);
+      GameEvents.Fire(GameEvent.FTUX_BoostEquip, this);
+      GameEvents.Fire(GameEvent.FTUX_TapStorePony, this, new PackDefinitionData(PackDefinitionData.BOOSTER_PACK));
+      UpsellUtilities.UpsellType = eUpsellType.DISCOUNT.ToString();
+      GameEvents.Fire(GameEvent.OnChallengePrepUpsell, this);
+      GameEvents.Fire(GameEvent.OnFaintFtuxFirstPanel, this);
+    }
+    finally
+    {
+      Application.logMessageReceived -= onLog;
+    }
+    Assert.Equal(new[] { "FTUX_SLOT_COLOR1", "FTUX_SLOT_COLOR2", "FTUX_SPECIAL_INFO_BUTTON", "FTUX_BOOST_INFO_BUTTON", "BOOST_INFO_POWER",
+      "FTUX_SPECIAL_INFO_POPUP", "FTUX_BOOST_EQUIP", "PONIES_SCREEN_TAP_BOOSTER", "UPSELL_COLLECTION_1", "FTUX_FAINTED_SINGLE_PONY" }, asked);
   }
 }
