@@ -315,7 +315,8 @@ public class PrepTests : GameTest
   }
 
   [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
-  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once
+  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once; back with a
+  // mystery box to open, the prep keeps its pony and goes to the box
   public void Special_buttons_open_the_info_popup_and_the_prep_takes_the_focus_back()
   {
     SaveManager.Instance.Hallway1FTUX = false;
@@ -341,6 +342,13 @@ public class PrepTests : GameTest
     ((UIButton)((CPSaddlebagBoost)ShelfBoost(view, "POWER").Get("m_SaddlebagBoost")).SpecialButton).OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
     Assert.Equal("BOOST_DESC_POWER", Flow.CurrentView.Get("m_BoostInfo").Get("m_SpecialDesc").Get("m_Key"));
+
+    // Back with a pony bought from a mystery box: the prep remembers it for its return and leaves for the box sequence,
+    // whose saddlebag comes back to the prep.
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "OPEN_MYSTERY_BOX_POP_UP", null }, { "PonyId", "GABBY" } }));
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "OPEN_SADDLEBAG_PONIES" && !Flow.IsBusy));
+    Assert.Equal(ePocketPonyId.GABBY, ChallengePrepView.SaveState.RedirectPony);
+    Assert.Equal(FlowConstants.GO_TO_CHALLENGE_PREP, Flow.SavedBackAction);
   }
 
   [Fact] // CP12: the shelf lays a pony entry per pony between shelves (half shelves at the ends); a pony's display comes from
@@ -393,5 +401,25 @@ public class PrepTests : GameTest
     }
     Assert.Equal(new[] { "FTUX_SLOT_COLOR1", "FTUX_SLOT_COLOR2", "FTUX_SPECIAL_INFO_BUTTON", "FTUX_BOOST_INFO_BUTTON", "BOOST_INFO_POWER",
       "FTUX_SPECIAL_INFO_POPUP", "FTUX_BOOST_EQUIP", "PONIES_SCREEN_TAP_BOOSTER", "UPSELL_COLLECTION_1", "FTUX_FAINTED_SINGLE_PONY" }, asked);
+  }
+
+  [Fact] // CP5, CP7: the tutorial challenge's prep (an FTUX entity) has no way back, shows its drag hint without waiting, and once
+  // its team is full goes straight to the challenge, a second later
+  public void Tutorial_prep_has_no_back_and_goes_straight_to_the_challenge()
+  {
+    Unlock(TEAM);
+    DragHint drag = Pool<DragHint>();
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RARITY,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>()));
+    Assert.True(view.IsFTUX);
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 5));
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.Equal("GO_TO_CHALLENGE_PREP", Flow.LastUsedActionKey);
+
+    for (int i = 0; i < TEAM.Length; i++) Drag(ShelfPony(view, TEAM[i]).TouchableComponent, Slot(i));
+    Assert.Equal("GO_TO_CHALLENGE", Flow.LastUsedActionKey);
+    Frames(25);
+    Assert.Same(view, Flow.CurrentView);
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
   }
 }
