@@ -1,7 +1,7 @@
 /// <summary>
-/// A view that keeps what it shows across a detour to another view: it remembers its state (its
-/// own save state) when it loses focus or closes for a while, and is rebuilt from it when the flow
-/// comes back to it.
+/// A view the player can leave for a detour (a store, a popup) and come back to as it was: each such
+/// view keeps its own save state (the challenge prep's SaveState, for one) and is rebuilt from it when
+/// the flow comes back to it.
 /// </summary>
 public class SavedView : View
 {

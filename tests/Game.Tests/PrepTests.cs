@@ -280,7 +280,7 @@ public class PrepTests : GameTest
     Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
     Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedBoosts);
     Assert.Equal(3, Count(view, "HP"));
-    Assert.Empty(view.GetComponentsInChildren<BaseCPTouchableComponent>().Where(item => item.IsClone));
+    Assert.Empty(view.GetComponentsInChildren<BaseCPTouchableComponent>().Where(item => item.Original != item));
     Assert.False(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent.IsSelected);
 
     FlowManager.Instance.OnBackButtonPressed();

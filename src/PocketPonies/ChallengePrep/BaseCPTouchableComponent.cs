@@ -39,8 +39,6 @@ namespace PocketPonies.ChallengePrep
         /// </summary>
         public bool IsHidden { get; set; }
 
-        public bool IsClone { get { return m_IsClone; } }
-
         /// <summary>
         /// The shelf item a clone was made from (the item itself for a shelf item).
         /// </summary>
