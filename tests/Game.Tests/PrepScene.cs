@@ -9,7 +9,7 @@ using UnityEngine;
 /// The challenge prep scene as its file lays it out: the pony shelf (shelf, pony entry and display pony templates,
 /// 300 apart, all shown) with its touch area, the boost shelf (health, power and projectile bottles with their counters,
 /// banners and touchables), the three team slots at y -400 (x -300, 0, 300) each with its pony and boost slots, the panel moved
-/// in 0.1 s, the next button, the boost tutorial and a backdrop for the first hallway and the map.
+/// in 0.1 s, the next button, the boost tutorial, the slot's pony offer and a backdrop for the first hallway and the map.
 /// </summary>
 static class PrepScene
 {
@@ -135,7 +135,14 @@ static class PrepScene
     Child<Transform>(backdrop.transform, "HALLWAY_1");
     Child<Transform>(backdrop.transform, "MAP");
     ChallengePrepTransition panel = Child<ChallengePrepTransition>(t, "Panel").Set("m_Duration", 0.1f);
-    view.Set("m_PonyUpsell", Child<UpsellPonyChallengePrepPopup>(templates, "SlotUpsell"));
+    UpsellPonyChallengePrepPopup offer = Asleep<UpsellPonyChallengePrepPopup>(t, "SlotUpsell", 0, 0, popup =>
+    {
+      Wiring.Fill(popup.Set("m_Pony", ScreensScene.Pony<DisplayPony>(popup.transform)));
+      MultiShadowTextOutline name = (MultiShadowTextOutline)popup.Get("m_PonyName");
+      name.ShadowComponents.Add(new MultiShadowTextOutline.ShadowComponent { ShadowObject = Child<TextMesh>(name.transform, "Shadow").gameObject });
+    });
+    offer.gameObject.SetActive(false);
+    view.Set("m_PonyUpsell", offer);
     Child<BoostSelectionPrompt>(t, "BoostTutorial");
     view.Set("m_AssetSwapper", backdrop).Set("m_PoniesSlotObserver", ponySlots).Set("m_BoostSlotObserver", boostSlots).Set("m_Transitionner", panel)
       .Set("m_NextButton", Child<UIButton>(t, "Next", 0, -800)).AddTo("m_ScrollTouchControllers", touchArea);

@@ -422,4 +422,27 @@ public class PrepTests : GameTest
     Assert.Same(view, Flow.CurrentView);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
   }
+
+  [Fact] // CP5: a pony on offer and a slot left empty that none of the player's ponies can fill: the team is done, the offer
+  // comes up (once), and Later moves on to the boosts over the filled slots
+  public void A_slot_left_empty_brings_the_pony_offer_then_the_boosts()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE);
+    SaveManager.Instance.SavePonyUpsell("SCOOTALOO", "NONE", 0, default(System.DateTime), 0, UpsellUtilities.eLocation.None);
+    UpsellUtilities.Instance.ReloadUpsell();
+    ChallengePrepView view = Open();
+    UpsellPonyChallengePrepPopup offer = (UpsellPonyChallengePrepPopup)view.Get("m_PonyUpsell");
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Assert.False(offer.gameObject.activeSelf);
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.True(offer.gameObject.activeSelf);
+    Assert.True(SaveManager.Instance.HasSeenInitialSlotUpsell);
+    Assert.True(Wiring.RunUntil(() => ((GameObject)offer.Get("m_Arrow")).activeSelf, 30));
+
+    offer.LaterButton.OnButtonFire();
+    ChallengePrepBoostSlot[] boostSlots = view.GetComponentsInChildren<ChallengePrepBoostSlot>();
+    Assert.True(Wiring.RunUntil(() => !offer.gameObject.activeSelf && boostSlots[0].IsEquippable, 60));
+    Assert.Equal(new[] { true, true, false }, boostSlots.Select(slot => slot.IsEquippable));
+  }
 }
