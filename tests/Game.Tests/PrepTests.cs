@@ -352,7 +352,8 @@ public class PrepTests : GameTest
   }
 
   [Fact] // CP12: the shelf lays a pony entry per pony between shelves (half shelves at the ends); a pony's display comes from
-  // the pool when its entry shows and goes back when it hides; a pony that fits no slot shows as unavailable
+  // the pool when its entry shows and goes back when it hides; a pony that fits no slot shows as unavailable; the sort
+  // button turns the shelf to the rainbow ponies
   public void Pony_shelf_lays_out_the_ponies_between_shelves()
   {
     Unlock(ePocketPonyId.FLUTTERSHY);
@@ -372,6 +373,14 @@ public class PrepTests : GameTest
     second.gameObject.SetActive(false);
     Assert.Null(second.Visual);
     Assert.Same(display, ((PonyShelfBuilder)view.ItemControllers.Get("m_PonyShelfBuilder")).PonyPool.Get());
+    second.gameObject.SetActive(true);
+
+    // The sort button turns the shelf to the rainbow ponies, each in its classic form's place; a rainbow pony fits any element.
+    Unlock(ePocketPonyId.RBW_PINKIE_PIE);
+    ((UIButton)view.Get("m_SortButton").Get("m_Button")).OnButtonFire();
+    Assert.True(RainbowMode.IsEnabled(RainbowMode.eLocation.CHALLENGE_PREP));
+    Assert.Equal(ePocketPonyId.RBW_PINKIE_PIE, ((CPScrollDataItemPony)items[1]).PonyVisuals.PonyId);
+    Assert.Contains(ePocketPonyId.RBW_PINKIE_PIE, view.AvailablePoniesPerSlot[0]);
   }
 
   [Fact] // CP13: the prep's tutorial events ask for their lines
