@@ -35,6 +35,14 @@ public class AlriLix : MonoBehaviour
     set { SwitchSprite(value); }
   }
 
+  /// <summary>
+  /// The sprites of its atlas.
+  /// </summary>
+  public System.Collections.Generic.List<SpriteData> SpriteDataList
+  {
+    get { return m_Collection.SpriteDataList; }
+  }
+
   public MeshRenderer MeshRenderer
   {
     get

@@ -187,9 +187,18 @@ public class AudioManager : SingletonComponent<AudioManager>
   }
 
   /// <summary>
+  /// Loops the clip under the tag until StopLoopingSFX (no begin or end clip). There is one sound
+  /// category here, so defaultToNonLoopCategory changes nothing.
+  /// </summary>
+  public void PlayLoopingSFX(string tag, AudioClip loopClip, float volume = 1f, bool defaultToNonLoopCategory = false)
+  {
+    PlayLoopingSFX(tag, null, loopClip, null, volume);
+  }
+
+  /// <summary>
   /// Stops the loop of the tag and plays its end clip.
   /// </summary>
-  public void StopLoopingSFX(string tag, bool fadeOut)
+  public void StopLoopingSFX(string tag, bool fadeOut = false)
   {
     LoopingSFX looping;
     if (m_LoopingSFX.TryGetValue(tag, out looping))

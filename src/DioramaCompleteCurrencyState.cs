@@ -170,7 +170,7 @@ public class DioramaCompleteCurrencyState : DioramaCompleteState
 
     private void GiveGems()
     {
-        SingletonComponent<TopHUDController>.Instance.GemUIController.GiveCurrency(PocketPonyCurrencyManager.eCurrencyLocation.DioramaReward, m_GemsRewarded, GEMS_2_METER_SFX);
+        SingletonComponent<TopHUDController>.Instance.GemUIController.GiveCurrency(PocketPonyCurrencyManager.eCurrencyLocation.DioramaReward, m_GemsRewarded, GEMS_2_METER_SFX, false);
     }
 
     private void FadeOutGemText()
@@ -248,7 +248,7 @@ public class DioramaCompleteCurrencyState : DioramaCompleteState
 
     private void GiveBits()
     {
-        SingletonComponent<TopHUDController>.Instance.BitUIController.GiveCurrency(PocketPonyCurrencyManager.eCurrencyLocation.DioramaReward, m_BitsRewarded, BITS_2_METER_SFX);
+        SingletonComponent<TopHUDController>.Instance.BitUIController.GiveCurrency(PocketPonyCurrencyManager.eCurrencyLocation.DioramaReward, m_BitsRewarded, BITS_2_METER_SFX, false);
     }
 
     private void OnBitTallyComplete()

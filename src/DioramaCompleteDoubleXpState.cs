@@ -96,10 +96,6 @@ public class DioramaCompleteDoubleXpState : DioramaCompleteState
 
     private void MoveOverlayBehindPonies()
     {
-        // SetupPonyRenderers has already run in OnBegin, so this second call adds every pony to
-        // m_CurrentPonies again.
-        SetupPonyRenderers();
-
         List<Renderer> renderers = new List<Renderer>();
 
         for (int i = 0; i < m_CurrentPonies.Count; i++)
@@ -134,7 +130,8 @@ public class DioramaCompleteDoubleXpState : DioramaCompleteState
             if (m_DioramaPonies[i].RequiresRevive)
             {
                 m_NbFaintedPonies++;
-                m_DioramaPonies[i].ReviveButton.OnReviveComplete = OnPonyReviveComplete;
+                m_DioramaPonies[i].ReviveButton.OnReviveComplete -= OnPonyReviveComplete;
+                m_DioramaPonies[i].ReviveButton.OnReviveComplete += OnPonyReviveComplete;
                 m_DioramaPonies[i].DisableForcedFatigue();
             }
         }
@@ -224,6 +221,7 @@ public class DioramaCompleteDoubleXpState : DioramaCompleteState
         {
             m_LevelRenderers.Clear();
             m_LevelTMPro.Clear();
+            m_LevelUpButtonRenderers.Clear();
 
             AudioManager.Instance.StopLoopingSFX(XP_FILL_TAG);
 
@@ -235,6 +233,7 @@ public class DioramaCompleteDoubleXpState : DioramaCompleteState
                 {
                     m_LevelRenderers.AddRange(m_DioramaPonies[i].XPBar.GetComponentsInChildren<Renderer>());
                     m_LevelTMPro.AddRange(m_DioramaPonies[i].XPBar.GetComponentsInChildren<TMPro.TextMeshPro>());
+                    m_LevelUpButtonRenderers.AddRange(m_DioramaPonies[i].LevelUpButton.GetComponentsInChildren<Renderer>());
                 }
             }
 

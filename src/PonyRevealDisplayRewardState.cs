@@ -58,7 +58,10 @@ public class PonyRevealDisplayRewardState : PonyRevealState
     {
         // Should only continue the state when there is a duplicate pony.
         // Otherwise the state waits for the xp bar to finish too.
-        m_IsDone = m_PonyRevealContext.IsDuplicatePony;
+        if (m_PonyRevealContext.IsDuplicatePony)
+        {
+            m_IsDone = true;
+        }
     }
 
     private void OnXPAnimationDone()

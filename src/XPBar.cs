@@ -26,6 +26,9 @@ public class XPBar : ProgressBar
     [SerializeField]
     private Pulse m_Pulse;
 
+    [SerializeField]
+    private ParticleSystem m_LevelUpGlow;
+
     /// <summary>
     /// The sprites tinted to the element (those tagged "Element"; the others take the neutral ramp).
     /// </summary>
@@ -33,6 +36,8 @@ public class XPBar : ProgressBar
     private List<AlriLix> m_RampedSprites = new List<AlriLix>();
 
     public Pulse Pulse { get { return m_Pulse; } }
+
+    public ParticleSystem LevelUpGlow { get { return m_LevelUpGlow; } }
 
     public void Initialize(int level, bool earnsDoubleXP, bool isMaxLevel, int levelXP, Action onTargetReached)
     {
@@ -47,6 +52,30 @@ public class XPBar : ProgressBar
         }
 
         Initialize(levelXP, onTargetReached);
+    }
+
+    /// <summary>
+    /// Shows the level and the double XP mark as given (as they were before a progression changed).
+    /// </summary>
+    public void RefreshInstance(int level, bool earnsDoubleXP)
+    {
+        m_LevelText.UpdateText(level.ToString());
+        if (m_DoubleXPIcon != null)
+        {
+            m_DoubleXPIcon.SetActive(earnsDoubleXP);
+        }
+    }
+
+    /// <summary>
+    /// Shows the double XP mark, then calls back.
+    /// </summary>
+    public void StartDoubleXPReveal(Action onDone)
+    {
+        if (m_DoubleXPIcon != null)
+        {
+            m_DoubleXPIcon.SetActive(true);
+        }
+        onDone();
     }
 
     /// <summary>

@@ -16,6 +16,14 @@ namespace TelraTia.Extensions
             return new StoppableCoroutine(owner, startNow ? routine : StartNextFrame(routine));
         }
 
+        /// <summary>
+        /// The same, the routine first: starts it on the owner now.
+        /// </summary>
+        public static StoppableCoroutine StartStoppableCoroutine(this IEnumerator routine, MonoBehaviour owner)
+        {
+            return owner.StartStoppableCoroutine(routine);
+        }
+
         private static IEnumerator StartNextFrame(IEnumerator routine)
         {
             yield return null;

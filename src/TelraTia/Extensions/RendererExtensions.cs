@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PocketPonies.Utilities;
 using UnityEngine;
 
@@ -15,6 +16,14 @@ namespace TelraTia.Extensions
         public static void SetRendererAlpha(this Renderer renderer, float alpha, bool considerColors)
         {
             FadeUtilities.SetRendererAlpha(renderer, alpha);
+        }
+
+        /// <summary>
+        /// The same for each renderer of the list.
+        /// </summary>
+        public static void SetRenderersAlpha(this List<Renderer> renderers, float alpha, bool considerColors)
+        {
+            FadeUtilities.SetRendererAlpha(renderers, alpha);
         }
     }
 }

@@ -31,6 +31,8 @@ namespace UnityCommon.Tools
 
         public bool IsFull { get { return m_CurrentValue >= m_MaxValue; } }
 
+        public float CurrentRatio { get { return m_CurrentRatio; } }
+
         public void Initialize(int maxValue, Action onTargetReached = null, int currentValue = 0)
         {
             if (!m_HasFullScale)
@@ -66,6 +68,18 @@ namespace UnityCommon.Tools
             {
                 m_IsUpdating = true;
             }
+        }
+
+        /// <summary>
+        /// Fills over time from currentRatio to targetRatio of the bar, then calls onTargetReached (in
+        /// place of the bar's own callback).
+        /// </summary>
+        public void SetTargetRatio(float targetRatio, float currentRatio, Action onTargetReached)
+        {
+            m_OnTargetReached = onTargetReached;
+            SetRatio(currentRatio);
+            m_TargetRatio = targetRatio;
+            m_IsUpdating = true;
         }
 
         protected virtual void Update()
