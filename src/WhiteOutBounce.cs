@@ -17,9 +17,9 @@ public class WhiteOutBounce : MonoBehaviour
     private void Update()
     {
         m_DelayTimer.Update();
-        m_WhiteOutTimer.Update();
-        if (m_WhiteOutTimer.IsStarted || m_WhiteOutTimer.IsDone)
+        if (m_WhiteOutTimer.IsStarted)
         {
+            m_WhiteOutTimer.Update();
             m_Renderer.material.SetFloat(WHITE_OUT_SHADER_PROPERTY, 1f - Mathf.Abs(2f * m_WhiteOutTimer.Ratio - 1f));
         }
     }

@@ -32,7 +32,7 @@ static class PlayerDataScenes
   }
 
   /// <summary>An outlined text: its text, the quad showing the outline and the camera drawing it.</summary>
-  static T Outline<T>(Transform parent, string name) where T : TextOutline
+  public static T Outline<T>(Transform parent, string name) where T : TextOutline
   {
     GameObject text = new GameObject(name);
     text.transform.SetParent(parent, false);

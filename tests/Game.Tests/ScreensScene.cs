@@ -28,7 +28,7 @@ static class ScreensScene
   }
 
   /// <summary>A pony on show: its sprite, base and XP bar (level text and fill).</summary>
-  public static T Pony<T>(Transform parent) where T : DisplayPony
+  public static T Pony<T>(Transform parent) where T : PocketPony
   {
     T pony = Child<T>(parent, "Pony");
     XPBar bar = Child<XPBar>(pony.transform, "XPBar");
