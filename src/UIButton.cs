@@ -1,11 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A touchable button: it fires ButtonFiredResponse when pressed while enabled. Its sprite shows the
+/// A touchable button: it fires ButtonFiredResponse (and tells its observers) when pressed while enabled. Its sprite shows the
 /// up, down and disabled states by name. Touches reach it through its TouchHandler: one that begins
 /// on its collider presses it, and ending there fires it.
 /// </summary>
-public class UIButton : MonoBehaviour, ITouchable
+public class UIButton : Subject, ITouchable
 {
   [SerializeField]
   protected bool m_IsEnabled = true;
@@ -156,12 +156,24 @@ public class UIButton : MonoBehaviour, ITouchable
   public virtual void OnButtonFire()
   {
     RefreshVisualStartState();
-    if (m_IsEnabled && ButtonFiredResponse != null)
+    if (m_IsEnabled)
     {
       State = ButtonComponent.ButtonState.ButtonFire;
-      ButtonFiredResponse();
+      if (ButtonFiredResponse != null)
+      {
+        ButtonFiredResponse();
+      }
+      NotifyObservers(State);
       State = ButtonComponent.ButtonState.ButtonUp;
     }
+  }
+
+  /// <summary>
+  /// Whether what an observer is told (the subject and its args) is this button firing.
+  /// </summary>
+  public bool IsFired(ISubject subject, object args)
+  {
+    return ReferenceEquals(subject, this) && args is ButtonComponent.ButtonState && (ButtonComponent.ButtonState)args == ButtonComponent.ButtonState.ButtonFire;
   }
 
   #region ITouchable

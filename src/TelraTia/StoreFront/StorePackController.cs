@@ -64,8 +64,9 @@ namespace TelraTia.StoreFront
             UpdatePackVisual();
         }
 
-        protected virtual void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             if (!SingletonComponent<Store>.IsInstanceNull)
             {
                 SingletonComponent<Store>.Instance.PurchaseSucceeded -= OnPurchaseSucceeded;
