@@ -149,7 +149,7 @@ public class DioramaPonyRevealUIState : DioramaPonyRevealState
 		}
 
 		// Check saved back action
-		if (string.IsNullOrEmpty(FlowManager.Instance.SavedBackAction) == false && (string.Compare(FlowManager.Instance.SavedBackAction, "GO_TO_FAILED_PAYOFF") != 0 || string.Compare(FlowManager.Instance.SavedBackAction, "GO_TO_SUCCESS_PAYOFF") != 0) && string.Compare(FlowManager.Instance.LastActiveViewKey, "MYSTERY_BOX_SEQUENCE") != 0 && string.Compare(FlowManager.Instance.LastActiveViewKey, "MYSTERY_BOX_DUPLICATE_PONY") != 0)
+		if (string.IsNullOrEmpty(FlowManager.Instance.SavedBackAction) == false && (string.Compare(FlowManager.Instance.SavedBackAction, "GO_TO_FAILED_PAYOFF") != 0 && string.Compare(FlowManager.Instance.SavedBackAction, "GO_TO_SUCCESS_PAYOFF") != 0) && string.Compare(FlowManager.Instance.LastActiveViewKey, "MYSTERY_BOX_SEQUENCE") != 0 && string.Compare(FlowManager.Instance.LastActiveViewKey, "MYSTERY_BOX_DUPLICATE_PONY") != 0)
         {
             SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, FlowManager.Instance.SavedBackAction);
         }
@@ -219,11 +219,16 @@ public class DioramaPonyRevealUIState : DioramaPonyRevealState
         {
             // Base positions are captured once, from the editor layout; a second capture would
             // record an already offset position.
-            m_TitleFinalPosition = m_TitleDownEndPosition = m_TitleUpEndPosition = m_Title.transform.localPosition;
-            m_LeftArrowFinalPosition = m_LeftArrowBeginPosition = m_LeftArrowInPosition = m_LeftArrow.transform.localPosition;
-            m_RightArrowFinalPosition = m_RightArrowBeginPosition = m_RightArrowInPosition = m_rightArrow.transform.localPosition;
+            m_TitleFinalPosition = m_Title.transform.localPosition;
+            m_LeftArrowFinalPosition = m_LeftArrow.transform.localPosition;
+            m_RightArrowFinalPosition = m_rightArrow.transform.localPosition;
             m_IsInitialized = true;
         }
+
+        // The offset positions are made again from the base ones, so the offsets below apply once.
+        m_TitleDownEndPosition = m_TitleUpEndPosition = m_TitleFinalPosition;
+        m_LeftArrowBeginPosition = m_LeftArrowInPosition = m_LeftArrowFinalPosition;
+        m_RightArrowBeginPosition = m_RightArrowInPosition = m_RightArrowFinalPosition;
 
         // Offset to normalize positions
         m_TitleDownEndPosition.y -= TITLE_OFFSET;
