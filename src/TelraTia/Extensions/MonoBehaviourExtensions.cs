@@ -13,7 +13,7 @@ namespace TelraTia.Extensions
         /// </summary>
         public static StoppableCoroutine StartStoppableCoroutine(this MonoBehaviour owner, IEnumerator routine, bool startNow = true)
         {
-            return new StoppableCoroutine(owner, startNow ? routine : StartNextFrame(routine));
+            return new StoppableCoroutine(owner, routine, startNow);
         }
 
         /// <summary>
@@ -22,12 +22,6 @@ namespace TelraTia.Extensions
         public static StoppableCoroutine StartStoppableCoroutine(this IEnumerator routine, MonoBehaviour owner)
         {
             return owner.StartStoppableCoroutine(routine);
-        }
-
-        private static IEnumerator StartNextFrame(IEnumerator routine)
-        {
-            yield return null;
-            yield return routine;
         }
     }
 }

@@ -1,0 +1,278 @@
+using System.Collections.Generic;
+using System.Linq;
+using PocketPonies.Challenge;
+using PocketPonies.ChallengePrep;
+using PocketPonies.Overworld;
+using PocketPonies.Utilities;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// CP1-CP13: the challenge prep opened through the flow with the game's challenge definitions, on the scene wired as
+/// its file would be (PrepScene): ponies and boosts dragged onto the slots, then the challenge.
+/// </summary>
+public class PrepTests : GameTest
+{
+  static FlowManager Flow { get { return FlowManager.Instance; } }
+
+  public PrepTests()
+  {
+    ChallengeBaseView.RemoveSave();
+    ChallengePrepView.RemoveSave();
+    SceneManager.sceneLoaded += Wire;
+    Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializePonyLockState();
+    Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
+  }
+
+  public override void Dispose()
+  {
+    SceneManager.sceneLoaded -= Wire;
+    base.Dispose();
+  }
+
+  static void Wire(Scene scene, LoadSceneMode mode)
+  {
+    if (scene.name == "ChallengePrepView") PrepScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepView>());
+    if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());
+    if (scene.name == "ChallengePrepInfoView") Wiring.Fill(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepInfoView>());
+  }
+
+  /// <summary>The prep of the mission (MISSION_1 by Twilight in the first hallway, or a Discord one), opened through the flow.</summary>
+  static ChallengePrepView Open(ChallengeDefinition challenge = null)
+  {
+    challenge = challenge ?? ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
+    Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE_PREP", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
+    // The view is opened (its challenge kept) once the loading screen has gone.
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView && ChallengePrepView.SaveState != null));
+    return (ChallengePrepView)Flow.CurrentView;
+  }
+
+  static PocketPoniesSlotObserver PonySlots(ChallengePrepView view) { return (PocketPoniesSlotObserver)view.Get("m_PoniesSlotObserver"); }
+
+  static Vector2 OnScreen(Vector3 world) { return CameraManager.Instance.MainCamera.WorldToScreenPoint(world); }
+
+  /// <summary>A finger takes the item and lets it go at the place.</summary>
+  static void Drag(BaseCPTouchableComponent item, Vector3 to)
+  {
+    Assert.True(item.OnTouchBegan(new TouchEvent { position = OnScreen(item.transform.position) }));
+    item.OnTouchMoved(new TouchEvent { position = OnScreen(to) });
+    item.OnTouchEnded(new TouchEvent { position = OnScreen(to) });
+  }
+
+  static DisplayPonyPrep ShelfPony(ChallengePrepView view, ePocketPonyId ponyId)
+  {
+    return view.ItemControllers.PonyScrollItemController.ItemContainersParent.GetComponentsInChildren<DisplayPonyPrep>().First(pony => pony.PonyId == ponyId);
+  }
+
+  static BoostCPTouchableComponent ShelfBoost(ChallengePrepView view, string boost)
+  {
+    return ((ChallengePrepSelectedBoosts)view.ItemControllers.Get("m_ChallengePrepSelectedBoosts")).BoostsTouchableComponents.First(item => item.ItemId == boost);
+  }
+
+  static int Count(ChallengePrepView view, string boost) { return ((CPSaddlebagBoost)ShelfBoost(view, boost).Get("m_SaddlebagBoost")).CurrentBoostAmount; }
+
+  /// <summary>Three ponies dragged onto the slots (left, middle, right), until the boost panel is up.</summary>
+  static void FillTeam(ChallengePrepView view, params ePocketPonyId[] ponies)
+  {
+    for (int i = 0; i < ponies.Length; i++) Drag(ShelfPony(view, ponies[i]).TouchableComponent, Slot(i));
+    Assert.True(Wiring.RunUntil(() => view.GetComponentsInChildren<ChallengePrepBoostSlot>().All(slot => slot.IsEquippable), 60));
+  }
+
+  static readonly ePocketPonyId[] TEAM = { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO };
+
+  static void Unlock(params ePocketPonyId[] ponies) { foreach (ePocketPonyId pony in ponies) StoreUtilities.UnlockPony(pony); }
+
+  /// <summary>Three boosts of the kind.</summary>
+  static void GiveBoosts(eBoostType boost)
+  {
+    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
+  }
+
+  /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
+  static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
+
+  [Fact] // CP1: the prep opens with a slot for each of the mission's requirements, on the location's backdrop, its challenge
+  // kept for a return; the unlocked ponies come first on the shelf
+  public void Prep_opens_with_the_missions_slots()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
+    ChallengePrepView view = Open(challenge);
+    Transform backdrop = ((Component)view.Get("m_AssetSwapper")).transform;
+    Assert.Equal(3, PonySlots(view).NumberOfEquippableSlots);
+    Assert.Same(challenge, ChallengePrepView.SaveState.Challenge);
+    Assert.Equal(ePocketPonyId.SCOOTALOO, view.ItemControllers.OrderedPonies[0]);
+    Assert.True(backdrop.Find("HALLWAY_1").gameObject.activeSelf);
+    Assert.False(backdrop.Find("MAP").gameObject.activeSelf);
+  }
+
+  [Fact] // CP1, CP5, CP6: a one-pony Discord challenge opens one slot (the middle one, the others under the other lock), tells
+  // its rule once the shelf settles; before the boosts' intro mission is done its pony goes straight to the Discord challenge
+  public void One_pony_Discord_challenge_takes_its_single_pony_to_the_Discord_challenge()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengePrepView view = Open(PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1,
+      MissionDataManager.Instance.GetMissionData("DISCORD_2"), new List<string>(), new List<string>()));
+    PocketPoniesSlotObserver slots = PonySlots(view);
+    Assert.Equal(1, slots.NumberOfEquippableSlots);
+    Assert.Equal(ChallengePrepItemSlot.eLockState.OTHER_LOCK, slots.GetSlot(1).LockState);
+    Assert.False(slots.GetSlot(0).IsLocked);
+    GameObject rule = (GameObject)view.Get("m_SinglePonyContext").Get("m_Panel");
+    Assert.True(Wiring.RunUntil(() => rule.activeSelf));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal("GO_TO_DISCORD_CHALLENGE", Flow.LastUsedActionKey);
+    Assert.Equal(new[] { "SCOOTALOO", "NONE", "NONE" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+  }
+
+  [Fact] // CP2: a slot takes the unlocked ponies of its element and of its lowest level; those fitting some slot lead the shelf,
+  // and a pony dropped on a slot it does not fit goes back
+  public void Slots_take_only_the_ponies_meeting_their_requirements()
+  {
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    Assert.Equal(new[] { "FLUTTERSHY" }, view.AvailablePoniesPerSlot[0].Select(pony => (string)pony));
+    Assert.Equal(new[] { "PINKIE_PIE" }, view.AvailablePoniesPerSlot[1].Select(pony => (string)pony));
+    Assert.Equal(3, view.AvailablePoniesPerSlot[2].Count);
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "SCOOTALOO" }, view.ItemControllers.OrderedPonies.Take(3).Select(pony => (string)pony));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedPonies);
+    Assert.False(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent.IsSelected);
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(1));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(0));
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "NONE" }, view.ItemControllers.SelectedPonies);
+  }
+
+  [Fact] // CP3: slots 0/1/2 (left, middle, right) are stored at 1/0/2; a pony moved onto a taken slot swaps places, one dropped
+  // off the slots is back on the shelf and can be taken again; past the three slots nothing is stored
+  public void Team_slots_are_stored_middle_left_right_and_swap_or_return_their_ponies()
+  {
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, 3 }.Select(ChallengePrepSelectedPonies.MapToSelected));
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, -1 }.Select(ChallengePrepSelectedPonies.ReverseMapIndex));
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    ChallengePrepView view = Open();
+    ChallengePrepSelectedPonies selection = (ChallengePrepSelectedPonies)view.ItemControllers.Get("m_ChallengePrepSelectedPonies");
+    selection.AddPony(ePocketPonyId.SCOOTALOO, 3, false);
+    Assert.Equal(0, view.SelectedPonyCount);
+
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(2));
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), Slot(0));
+    Assert.Equal(new[] { "NONE", "PINKIE_PIE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, selection.GetPonyAtSlot(2));
+    Assert.Equal(0, selection.IndexOf(ePocketPonyId.PINKIE_PIE));
+
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), new Vector3(0, 300, 0));
+    Assert.Equal(new[] { "NONE", "NONE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Null(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.Equal(2, view.SelectedPonyCount);
+  }
+
+  [Fact] // CP3-CP6: ponies dragged onto the slots (stored middle, left, right), the boost panel once they are full, a boost
+  // onto a pony, then Next starts the challenge with them: ponies marked equipped, one boost spent per boosted pony
+  public void Ponies_and_boosts_chosen_on_the_slots_go_into_the_challenge()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    ChallengePrepView view = Open();
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "NONE" }, view.ItemControllers.SelectedPonies);
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(2));
+    ChallengePrepBoostSlot[] boostSlots = view.GetComponentsInChildren<ChallengePrepBoostSlot>();
+    Assert.True(Wiring.RunUntil(() => boostSlots.All(slot => slot.IsEquippable), 60));
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    Assert.Equal(new[] { "HP", "NONE", "NONE" }, view.ItemControllers.SelectedBoosts);
+
+    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal("GO_TO_CHALLENGE", Flow.LastUsedActionKey);
+    ChallengeDefinition challenge = (ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition");
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "SCOOTALOO" }, challenge.PonySlots.Select(slot => slot.OriginalPony));
+    Assert.Equal(new[] { "HP", "NONE", "NONE" }, challenge.SelectedBoosts);
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "SCOOTALOO" }, Object.FindObjectOfType<PocketPonies.Challenge.GameBoard>().PonyControllers.Select(pony => (string)pony.PonyId));
+    Assert.True(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).LastEquipped > 0);
+    Assert.Equal(2, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
+    Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.POWER));
+  }
+
+  [Fact] // CP4: a shelf boost counts its funds less those on the slots; one dropped off the slots or replaced goes back to its
+  // count, and an empty one makes no clone (the empty boost event instead)
+  public void Boost_counts_follow_the_boosts_on_the_slots()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    GiveBoosts(eBoostType.POWER);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(0));
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    Assert.Equal(1, Count(view, "HP"));
+    Drag(ShelfBoost(view, "POWER"), Slot(1));
+    Assert.Equal(new[] { "POWER", "HP", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(2, Count(view, "HP"));
+    Assert.Equal(2, ((CPSaddlebagBoost)ShelfBoost(view, "HP").Get("m_SaddlebagBoost")).GetAmount());
+    Drag(view.GetComponentsInChildren<ChallengePrepBoostSlot>()[0].ItemInSlot, new Vector3(0, 300, 0));
+    Assert.Equal(3, Count(view, "HP"));
+
+    int emptyTaps = 0;
+    GameEvents.Register(GameEvent.OnEmptyBoostTapped, (GameEvents.Handler)((sender, args) => emptyTaps++));
+    BoostCPTouchableComponent projectile = ShelfBoost(view, "PROJECTILE");
+    Assert.False(projectile.OnTouchBegan(new TouchEvent { position = OnScreen(projectile.transform.position) }));
+    Assert.Equal(1, emptyTaps);
+  }
+
+  [Fact] // CP4, CP6: while the boost tutorial is to come, the shelf gives one free health boost only; it is not spent and the
+  // tutorial is done once the prep closes
+  public void Boost_tutorial_gives_one_free_health_boost_not_spent()
+  {
+    Unlock(TEAM);
+    ChallengePrepView view = Open();
+    Assert.Equal(new[] { 1, 0, 0 }, PrepScene.BOOSTS.Select(boost => Count(view, boost)));
+    FillTeam(view, TEAM);
+    Assert.True(view.GetComponentInChildren<PocketPonies.ChallengePrep.FTUX.BoostSelectionPrompt>().IsStarted);
+    Drag(ShelfBoost(view, "HP"), Slot(2));
+    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "SCOOTALOO" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+    Assert.Equal(new[] { "NONE", "NONE", "HP" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedBoosts);
+    Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
+    Assert.False(SaveManager.Instance.ChallengePrepBoostFTUX);
+  }
+
+  [Fact] // CP5, CP7: back on the boost panel takes the boosts off (back to their counts) and empties the team on the way back to
+  // the ponies; back there leaves for the overworld
+  public void Back_from_the_boosts_empties_the_slots_then_back_goes_to_the_overworld()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(3, Count(view, "HP"));
+    Assert.Empty(view.GetComponentsInChildren<BaseCPTouchableComponent>().Where(item => item.IsClone));
+    Assert.False(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent.IsSelected);
+
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+    Assert.Null(ChallengePrepView.SaveState);
+  }
+}
