@@ -10,6 +10,11 @@ public class MultiShadowTextOutline : TextOutline
     [SerializeField]
     private List<ShadowComponent> m_ShadowComponents = new List<ShadowComponent>();
 
+    /// <summary>
+    /// Whether the text is laid out on more than one line (its outline then takes the lighter blur).
+    /// </summary>
+    public bool m_IsMultiline;
+
     public List<ShadowComponent> ShadowComponents { get { return m_ShadowComponents; } }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,12 @@ public class ScrollItemController : BaseItemController
     private bool m_IsScrolling;
     private float m_ScrollVelocity;
     private ScrollTouchController m_DraggingTouch;
+    private ScrollBehaviour m_ScrollBehaviour = new ScrollBehaviour();
+
+    /// <summary>
+    /// The entries' places, in order.
+    /// </summary>
+    protected List<Transform> m_ItemContainers = new List<Transform>();
 
     public ScrollData ScrollData
     {
@@ -39,6 +46,11 @@ public class ScrollItemController : BaseItemController
     public bool IsScrolling
     {
         get { return m_IsScrolling; }
+    }
+
+    public ScrollBehaviour ScrollBehaviour
+    {
+        get { return m_ScrollBehaviour; }
     }
 
     /// <summary>
@@ -59,14 +71,24 @@ public class ScrollItemController : BaseItemController
     /// </summary>
     public void ResetScrollController()
     {
-        for (int i = 0; i < m_ScrollData.ComponentList.Count; i++)
-        {
-            Transform item = m_ScrollData.ComponentList[i].transform;
-            item.SetParent(m_ItemContainersParent, false);
-            item.localPosition = new Vector3(i * m_ItemSpacing, 0f, 0f);
-        }
-
+        AdjustNbItemContainer(-1);
         SnapToItem(0);
+    }
+
+    /// <summary>
+    /// The entry before this one, the last before the first.
+    /// </summary>
+    public virtual int GetPreviousIndex(int index)
+    {
+        return index > 0 ? index - 1 : m_ItemContainers.Count - 1;
+    }
+
+    /// <summary>
+    /// The entry after this one, the first after the last.
+    /// </summary>
+    public virtual int GetNextIndex(int index)
+    {
+        return index + 1 < m_ItemContainers.Count ? index + 1 : 0;
     }
 
     public virtual void SnapToItem(int index)
@@ -93,6 +115,23 @@ public class ScrollItemController : BaseItemController
         m_SelectedIndex = Mathf.Clamp(index, 0, m_ScrollData.ComponentList.Count - 1);
         m_ScrollVelocity = velocity;
         m_IsScrolling = true;
+    }
+
+    /// <summary>
+    /// Lays the first entries out in order, one place each, m_ItemSpacing apart: as many as asked, or (-1) all
+    /// of them (after entries were added or taken away).
+    /// </summary>
+    protected void AdjustNbItemContainer(int nbContainers)
+    {
+        int count = nbContainers < 0 ? m_ScrollData.ComponentList.Count : Mathf.Min(nbContainers, m_ScrollData.ComponentList.Count);
+        m_ItemContainers.Clear();
+        for (int i = 0; i < count; i++)
+        {
+            Transform item = m_ScrollData.ComponentList[i].transform;
+            item.SetParent(m_ItemContainersParent, false);
+            item.localPosition = new Vector3(i * m_ItemSpacing, 0f, 0f);
+            m_ItemContainers.Add(item);
+        }
     }
 
     #region Touches

@@ -65,22 +65,57 @@ static class DioramaScenes
     return reward;
   }
 
-  /// <summary>The scroller on the diorama, the reveal context with its states and the completion context beside it.</summary>
+  static TransformBounce MoveBounce(Transform parent, string name)
+  {
+    TransformBounce bounce = Child<TransformBounce>(parent, name);
+    return bounce.Set("m_ItemToMove", bounce.gameObject);
+  }
+
+  /// <summary>The ponies screen's dioramas: the scroller (a window of them), its item manager with its arrows, the diorama
+  /// controller (scaler, reveal pool) and the title's effects (outlined title with its blur and shadow, banner bounces).</summary>
+  public static SaddlebagPonyItemManager Dioramas(Transform screen)
+  {
+    PonyScrollItemController scroller = Child<PonyScrollItemController>(screen, "Scroller");
+    ScrollData data = Child<ScrollData>(scroller.transform, "Data");
+    scroller.Set("m_ScrollData", data).Set("m_ItemContainersParent", Child<Transform>(scroller.transform, "Items"));
+    SaddlebagVFXController vfx = Child<SaddlebagVFXController>(screen, "TitleEffects");
+    MultiShadowTextOutline title = PlayerDataScenes.Outline<MultiShadowTextOutline>(vfx.transform, "Title");
+    Child<UnityStandardAssets.ImageEffects.BlurOptimized>(title.transform, "Blur");
+    title.ShadowComponents.Add(new MultiShadowTextOutline.ShadowComponent { ShadowObject = Child<TextMesh>(title.transform, "Shadow").gameObject });
+    vfx.Set("m_DioramaTitle", title);
+    foreach (string screenShape in new[] { "Ipad", "Iphone" })
+      vfx.Set("m_Banner" + screenShape + "Bounce", Wiring.Make(typeof(SaddlebagVFXController), "sBannerBounces",
+        "BounceIn", MoveBounce(vfx.transform, screenShape + "In"), "BounceOut", MoveBounce(vfx.transform, screenShape + "Out")));
+    Wiring.Fill(vfx);
+    vfx.Get<MaskedShineEffect>("m_CompletedDioramaTitleShine").gameObject.SetActive(false);
+    SaddlebagDioramaController dioramas = Child<SaddlebagDioramaController>(screen, "Dioramas").Set("m_SaddlebagVFXController", vfx).Set("m_DioramaScroller", scroller);
+    Wiring.Fill(dioramas);
+    SaddlebagPonyItemManager manager = Child<SaddlebagPonyItemManager>(screen, "ItemManager").Set("ast", scroller).Set("m_ScrollData", data)
+      .Set("m_SaddlebagDioramaController", dioramas);
+    Wiring.Fill(manager);
+    scroller.RegisterObserver(manager);
+    return manager;
+  }
+
+  /// <summary>The ponies screen on the diorama (put in its scroller as the item manager puts it), the reveal context with
+  /// its states (slide-in, then the title and arrows) and the completion context beside it.</summary>
   public static DioramaPonyRevealContext Reveal(PonyScrollDataItem diorama)
   {
     Transform screen = new GameObject("PoniesScreen").transform;
-    ScrollItemController scroller = Child<ScrollItemController>(screen, "Scroller");
-    ScrollData data = Child<ScrollData>(scroller.transform, "Data");
-    data.ComponentList.Add(diorama);
-    diorama.transform.SetParent(data.transform, false);
-    scroller.Set("m_ScrollData", data).Set("m_ItemContainersParent", data.transform);
+    SaddlebagPonyItemManager manager = Dioramas(screen);
+    ScrollItemController scroller = manager.Get<ScrollItemController>("ast");
+    scroller.ScrollData.ComponentList.Add(diorama);
+    scroller.SnapToItem(0);
 
     DioramaPonyRevealContext reveal = Child<DioramaPonyRevealContext>(screen, "Reveal");
     reveal.Set("m_Shelves", Child<Transform>(screen, "Shelves")).Set("m_DioramaCompleteContext", Complete(screen));
-    DioramaPonyRevealSlideInState slideIn = State<DioramaPonyRevealSlideInState>(reveal.transform, "m_DioramaPonyRevealStateId", "SLIDE_IN");
+    DioramaPonyRevealSlideInState slideIn = State<DioramaPonyRevealSlideInState>(reveal.transform, "m_DioramaPonyRevealStateId", "SLIDE_IN", "m_NextDioramaPonyRevealStateId", "UI");
     slideIn.Set("m_ScrollItemController", scroller);
     Wiring.Fill(slideIn);
     slideIn.Get<Transform>("m_ShelvesOffscreenTransform").position = new Vector3(0, -800, 0);
+    DioramaPonyRevealUIState ui = State<DioramaPonyRevealUIState>(reveal.transform, "m_DioramaPonyRevealStateId", "UI");
+    ui.Set("m_SaddlebagPonyItemManager", manager);
+    Wiring.Fill(ui);
     return reveal;
   }
 

@@ -18,7 +18,7 @@ public class DioramaTests : GameTest
 {
   public DioramaTests() { SceneManager.sceneLoaded += DioramaScenes.Wire; }
 
-  public override void Dispose() { SceneManager.sceneLoaded -= DioramaScenes.Wire; base.Dispose(); }
+  public override void Dispose() { SceneManager.sceneLoaded -= DioramaScenes.Wire; ConfigurationManager.Instance.Initialize(); base.Dispose(); }
 
   static FlowManager Flow { get { return FlowManager.Instance; } }
 
@@ -59,6 +59,28 @@ public class DioramaTests : GameTest
     Assert.True(diorama.Crystals[0].gameObject.activeSelf);
     Assert.Equal(0, Rewards.RemainingRewardReveals);
     Assert.Empty(reveal.CompletedDioramaIds);
+    DioramaPonyRevealUIState ui = reveal.GetComponentInChildren<DioramaPonyRevealUIState>(); // then the title dropped in, the arrows shown
+    Assert.Equal(Vector3.zero, ui.Get<GameObject>("m_Title").transform.localPosition);
+    Assert.Equal(1f, ui.Get<AlriLix>("m_LeftArrow").Alpha);
+    Assert.Equal("GO_TO_OVERWORLD", TopHUDController.Instance.CurrentBackButtonAction);
+  }
+
+  [Fact] // CP15: the title step's back action: a saved one, but never back to a payoff; its offsets are made once however often it is readied
+  public void Reveal_title_step_picks_the_back_action()
+  {
+    Launch();
+    PonyScrollDataItem diorama = DioramaScenes.Diorama(null, eSaddlebagDiorama.CUTIE_MARK_CRUSADERS);
+    DioramaPonyRevealContext reveal = DioramaScenes.Reveal(diorama);
+    DioramaPonyRevealUIState ui = reveal.GetComponentInChildren<DioramaPonyRevealUIState>();
+    reveal.Initialize(null);
+    reveal.Initialize(null);
+    Assert.Equal((-20f, -30f), (ui.Get<Vector3>("m_TitleDownEndPosition").y, ui.Get<Vector3>("m_RightArrowBeginPosition").x));
+    foreach ((string saved, string back) in new[] { ("GO_TO_MAP", "GO_TO_MAP"), ("GO_TO_SUCCESS_PAYOFF", "GO_TO_OVERWORLD") })
+    {
+      Flow.SavedBackAction = saved;
+      reveal.SetCurrentState("UI");
+      Assert.Equal(back, TopHUDController.Instance.CurrentBackButtonAction);
+    }
   }
 
   [Fact] // CP15: two ponies won on one diorama: the second reveal keeps the diorama in place and ends at once
@@ -209,5 +231,37 @@ public class DioramaTests : GameTest
     Assert.Same(pool.transform, first.transform.parent);
     Assert.Equal(Vector3.zero, first.transform.localPosition);
     Assert.Same(first, pool.Get());
+  }
+
+  [Fact] // CP14: the ponies screen's dioramas load a window around the centred one; an arrow scrolls one step, the window moves with it once the scroll settles, and an arrow at an end hides; no drag while scrolling
+  public void Diorama_window_follows_the_arrows()
+  {
+    Launch();
+    ((System.Collections.Hashtable)ConfigurationManager.Instance.Get("m_Values"))["ActiveDioramaList"] =
+      new System.Collections.ArrayList { "MANE_SIX", "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION", "TOO_COOL_FOR_SCHOOL" };
+    eSaddlebagDiorama.Refresh();
+    SaddlebagPonyItemManager dioramas = DioramaScenes.Dioramas(new GameObject("PoniesScreen").transform);
+    PonyScrollItemController scroller = dioramas.Get<PonyScrollItemController>("ast");
+    UIButton left = dioramas.Get<UIButton>("m_LeftArrow"), right = dioramas.Get<UIButton>("m_RightArrow");
+    string[] Loaded() { return scroller.ScrollData.ComponentList.ConvertAll(item => item.ItemId).ToArray(); }
+
+    dioramas.Initialize(1, true);
+    Assert.Equal(new[] { "MANE_SIX", "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION" }, Loaded());
+    Assert.Equal(("CUTIE_MARK_CRUSADERS", 1), (scroller.GetSelectedComponent().ItemId, dioramas.CurrentDioramaIndex));
+    right.OnButtonFire();
+    Assert.False(scroller.OnTouchStart(new GameObject("Touch").AddComponent<ScrollTouchController>()));
+    Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == 2, 30));
+    Assert.Equal(new[] { "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION", "TOO_COOL_FOR_SCHOOL" }, Loaded());
+    Assert.Equal("ROYALTY_COLLECTION", scroller.GetSelectedComponent().ItemId);
+    Assert.Equal((2, 0), (scroller.GetNextIndex(2), scroller.GetPreviousIndex(0))); // no wrapping round the window
+    right.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == 3, 30));
+    Assert.Equal(new[] { "ROYALTY_COLLECTION", "TOO_COOL_FOR_SCHOOL" }, Loaded());
+    Assert.False(right.gameObject.activeSelf);
+    left.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == 2, 30));
+    Assert.Equal(new[] { "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION", "TOO_COOL_FOR_SCHOOL" }, Loaded());
+    Assert.True(right.gameObject.activeSelf);
+    Assert.Equal("ROYALTY_COLLECTION", scroller.GetSelectedComponent().ItemId);
   }
 }
