@@ -390,7 +390,7 @@ public class StoreTests : GameTest
   }
 
   /// <summary>What the scene files hold: the store with its pack groups, the popups' buttons and parts.</summary>
-  static class Scenes
+  internal static class Scenes
   {
     public static void Wire(Scene scene, LoadSceneMode mode)
     {
