@@ -158,10 +158,6 @@ public class DioramaPonyRevealContext : Context
         SetCurrentState(eDioramaPonyRevealStateId.SLIDE_IN);
     }
 
-    public void OnContextGainFocus(Dictionary<string, object> parameters)
-    {
-    }
-
     public void FadeGodRays()
     {
         if (m_PonyReward != null && m_PonyReward.GodRays.activeSelf)
