@@ -15,5 +15,13 @@ namespace TelraTia.Extensions
         {
             return new StoppableCoroutine(owner, routine, startNow);
         }
+
+        /// <summary>
+        /// The same, the routine first: starts it on the owner now.
+        /// </summary>
+        public static StoppableCoroutine StartStoppableCoroutine(this IEnumerator routine, MonoBehaviour owner)
+        {
+            return owner.StartStoppableCoroutine(routine);
+        }
     }
 }
