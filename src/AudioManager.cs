@@ -14,6 +14,8 @@ public class AudioManager : SingletonComponent<AudioManager>
     public AudioClip m_EndClip;
   }
 
+  private const string UI_MUSIC_PATH = "Audio/Music/UIMusic";
+
   private AudioSource m_MusicSource;
   private readonly Dictionary<AudioClip, AudioSource> m_SFXSources = new Dictionary<AudioClip, AudioSource>();
   private readonly Dictionary<AudioClip, int> m_SFXFrames = new Dictionary<AudioClip, int>();
@@ -73,6 +75,14 @@ public class AudioManager : SingletonComponent<AudioManager>
     {
       m_MusicSource.Play();
     }
+  }
+
+  /// <summary>
+  /// The screens' music (Resources/Audio/Music/UIMusic) becomes the music, looping.
+  /// </summary>
+  public void PlayUIMusic()
+  {
+    PlayMusic(Resources.Load<AudioClip>(UI_MUSIC_PATH), true);
   }
 
   public void SetMusicAsLooping(bool isLooping)

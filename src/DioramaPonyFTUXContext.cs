@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using PocketPonies.Utilities;
+using UnityEngine;
 
 /// <summary>
 /// The diorama tutorial run after a pony reveal, on the revealed pony's diorama; the ponies screen is
@@ -7,6 +9,9 @@ using System.Collections.Generic;
 /// </summary>
 public class DioramaPonyFTUXContext : FlowContext
 {
+    [SerializeField]
+    private SaddlebagDioramaController m_SaddlebagDioramaController;
+
     private Action m_OnFlowDone;
     private bool m_HasCompletedDiorama;
 
@@ -15,6 +20,12 @@ public class DioramaPonyFTUXContext : FlowContext
     public PonyScrollDataItem SelectedDiorama { get; private set; }
 
     public DisplayPonyDiorama TargetPony { get; private set; }
+
+    /// <summary>
+    /// Once set (the reveal's tutorial over), each diorama the scroller settles on may start the faint
+    /// tutorial.
+    /// </summary>
+    public bool CanStartFlowOnSnap { get; set; }
 
     public void Initialize(Action onFlowDone, PonyScrollDataItem selectedDiorama, DisplayPonyDiorama targetPony, bool hasCompletedDiorama)
     {
@@ -41,6 +52,34 @@ public class DioramaPonyFTUXContext : FlowContext
         if (state != null)
         {
             state.OnStateFocusGain(parameters);
+        }
+    }
+
+    /// <summary>
+    /// Until the faint tutorial is done, a fainted owned pony on the centred diorama starts it.
+    /// </summary>
+    public void TryStartFaintFtux()
+    {
+        if (SaveManager.Instance.HasCompletedFaintFtux)
+        {
+            return;
+        }
+
+        DisplayPonyDiorama pony = m_SaddlebagDioramaController.CurrentDiorama.Ponies.Find(
+            diorama => StoreUtilities.IsPonyUnlocked(diorama.PonyId) && diorama.RequiresRevive);
+        if (pony != null)
+        {
+            GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, this, pony);
+        }
+    }
+
+    public override void OnNotify(ISubject subject, object args)
+    {
+        base.OnNotify(subject, args);
+
+        if (CanStartFlowOnSnap && args is BaseItemController.eNotifyState && (BaseItemController.eNotifyState)args == BaseItemController.eNotifyState.SCROLL_FINISHED)
+        {
+            TryStartFaintFtux();
         }
     }
 

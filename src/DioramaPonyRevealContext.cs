@@ -158,6 +158,14 @@ public class DioramaPonyRevealContext : Context
         SetCurrentState(eDioramaPonyRevealStateId.SLIDE_IN);
     }
 
+    /// <summary>
+    /// Focus coming back to the ponies screen: nothing of the reveal waits on it (its steps run on
+    /// their own timers, with touches off), so it goes on as it was.
+    /// </summary>
+    public void OnContextGainFocus(Dictionary<string, object> parameters)
+    {
+    }
+
     public void FadeGodRays()
     {
         if (m_PonyReward != null && m_PonyReward.GodRays.activeSelf)

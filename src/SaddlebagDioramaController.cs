@@ -49,6 +49,7 @@ public class SaddlebagDioramaController : MonoBehaviour {
 		foreach(var pony in item.Ponies) {
 			if (pony.PonyId == Singleton<UpsellUtilities>.Instance.CurrentUpsellPony && Singleton<UpsellUtilities>.Instance.HasDiscount) {
 				m_SaddlebagVFXController.PlayUpsellVFX(m_DioramaPonyRevealPool.Get(), pony);
+				m_DioramaUpsellIndex = eSaddlebagDiorama.DioramaOrderList.IndexOf(item.ItemId);
 				break;
 			}
 		}
@@ -79,6 +80,7 @@ public class SaddlebagDioramaController : MonoBehaviour {
 		if (dioramaIndex == m_DioramaUpsellIndex) {
 			m_DioramaPonyRevealPool.Return(m_SaddlebagVFXController.UpsellPony);
 			m_SaddlebagVFXController.ResetUpsellPony();
+			m_DioramaUpsellIndex = -1;
 		}
 
 		PonyScrollDataItem dataItem = (PonyScrollDataItem)m_DioramaScroller.ScrollData.ComponentList[itemIndex];

@@ -167,6 +167,15 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     /// <summary>
     /// Puts the bar back in front of the views after a popup came or went; here nothing is drawn, so the order stays.
     /// </summary>
+    /// <summary>
+    /// The device's back button acts as the top bar's back button again (a tutorial or popup may have
+    /// taken it).
+    /// </summary>
+    public void RefreshAndroidBackButton()
+    {
+        FlowManager.Instance.OnBackButtonPressed = OnBackButtonFired;
+    }
+
     public void RefreshDepth()
     {
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PocketPonies.MysteryBoxes.Probabilities;
 using UnityEngine;
 
 namespace PocketPonies.MysteryBoxes
@@ -48,6 +49,27 @@ namespace PocketPonies.MysteryBoxes
         {
             base.Initialize();
             DontDestroyOnLoad(gameObject);
+        }
+
+        /// <summary>
+        /// Sets up the next box to open: the given pony's (bought, or a quest's reward), else a pony drawn
+        /// from the first kind of box held; with neither there is no box (MysteryBoxPonyData null).
+        /// </summary>
+        public void SetupMysteryBox(ePocketPonyId ponyId)
+        {
+            MysteryBoxPonyData = null;
+
+            if (ponyId != null)
+            {
+                MysteryBoxPonyData = PocketPonyDataManager.Instance.GetPonyData(ponyId);
+                return;
+            }
+
+            eMysteryBoxType boxType = eMysteryBoxType.ALL.Find(type => MysteryBoxCurrencyManager.GetFundsAmount(type) > 0);
+            if (boxType != null)
+            {
+                MysteryBoxPonyData = Singleton<MysteryBoxProbabilityManager>.Instance.GetNextReward(boxType);
+            }
         }
 
         /// <summary>
