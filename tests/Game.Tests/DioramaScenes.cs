@@ -101,12 +101,18 @@ static class DioramaScenes
   /// its states (slide-in, then the title and arrows) and the completion context beside it.</summary>
   public static DioramaPonyRevealContext Reveal(PonyScrollDataItem diorama)
   {
-    Transform screen = new GameObject("PoniesScreen").transform;
-    SaddlebagPonyItemManager manager = Dioramas(screen);
+    SaddlebagPonyItemManager manager = Dioramas(new GameObject("PoniesScreen").transform);
     ScrollItemController scroller = manager.Get<ScrollItemController>("ast");
     scroller.ScrollData.ComponentList.Add(diorama);
     scroller.SnapToItem(0);
+    return Reveal(manager);
+  }
 
+  /// <summary>The reveal context with its states beside the screen's dioramas (their item manager).</summary>
+  public static DioramaPonyRevealContext Reveal(SaddlebagPonyItemManager manager)
+  {
+    Transform screen = manager.transform.parent;
+    ScrollItemController scroller = manager.Get<ScrollItemController>("ast");
     DioramaPonyRevealContext reveal = Child<DioramaPonyRevealContext>(screen, "Reveal");
     reveal.Set("m_Shelves", Child<Transform>(screen, "Shelves")).Set("m_DioramaCompleteContext", Complete(screen));
     DioramaPonyRevealSlideInState slideIn = State<DioramaPonyRevealSlideInState>(reveal.transform, "m_DioramaPonyRevealStateId", "SLIDE_IN", "m_NextDioramaPonyRevealStateId", "UI");
