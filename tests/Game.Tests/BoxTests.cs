@@ -23,7 +23,14 @@ public class BoxTests : GameTest
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
 
-  public override void Dispose() { SceneManager.sceneLoaded -= BoxScenes.Wire; ConfigurationManager.Instance.Initialize(); base.Dispose(); }
+  /// <summary>The dioramas on show are static: the next test starts with the default ones.</summary>
+  public override void Dispose()
+  {
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+    ConfigurationManager.Instance.Initialize();
+    eSaddlebagDiorama.Refresh();
+    base.Dispose();
+  }
 
   static FlowManager Flow { get { return FlowManager.Instance; } }
   static string Top { get { return Flow.CurrentView == null ? null : Flow.CurrentView.Key; } }

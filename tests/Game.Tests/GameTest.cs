@@ -38,10 +38,16 @@ public abstract class GameTest : IDisposable
     ForgetSingletons();
   }
 
-  /// <summary>Drops the plain singletons (Singleton&lt;T&gt;), the game event listeners and SaveManager's loaded flag, as a new process would have them.</summary>
+  /// <summary>Drops the plain singletons (Singleton&lt;T&gt;), the game event listeners, SaveManager's loaded flag and the ponies'
+  /// lock state (StoreUtilities' static tables), as a new process would have them.</summary>
   static void ForgetSingletons()
   {
     SaveManager.m_Loaded = false;
+    foreach (string table in new[] { "m_PonyUnlockedState", "m_UnlockedFTUXPonies" })
+    {
+      object value = typeof(PocketPonies.Utilities.StoreUtilities).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+      value.GetType().GetMethod("Clear").Invoke(value, null);
+    }
     ((System.Collections.IDictionary)typeof(GameEvents).GetField("s_Listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     foreach (Type type in typeof(AppLauncher).Assembly.GetTypes().Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>)))
       type.BaseType.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
