@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PocketPonies.MysteryBoxes;
 using PocketPonies.Utilities;
+using TelraTia.GUIControl;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,13 +14,13 @@ public class BoxTests : GameTest
   public BoxTests()
   {
     SceneManager.sceneLoaded += BoxScenes.Wire;
-    // As AppLauncher: the top bar and the lock state; the flow starts on a plain view (a PopupView).
+    // As AppLauncher: the top bar and the lock state; the flow starts on a plain popup.
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     StoreUtilities.InitializePonyLockState();
     ((System.Collections.Hashtable)ConfigurationManager.Instance.Get("m_Values"))["ActiveDioramaList"] =
       new System.Collections.ArrayList { "MANE_SIX", "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION", "TOO_COOL_FOR_SCHOOL" };
     eSaddlebagDiorama.Refresh();
-    Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
+    Flow.Launch("XML/Flow", "DAILY_BONUS", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
 
@@ -35,6 +36,20 @@ public class BoxTests : GameTest
   static FlowManager Flow { get { return FlowManager.Instance; } }
   static string Top { get { return Flow.CurrentView == null ? null : Flow.CurrentView.Key; } }
   static MysteryBoxRewardManager Rewards { get { return MysteryBoxRewardManager.Instance; } }
+
+  static bool Go(string action, Dictionary<string, object> parameters = null)
+  {
+    bool displayed = false;
+    return Flow.TriggerAction(action, parameters, () => displayed = true) && Wiring.RunUntil(() => displayed && !Flow.IsBusy);
+  }
+
+  static RippleHint PooledRipple()
+  {
+    var pool = (Dictionary<System.Type, List<Hint>>)typeof(HintManager).GetField("m_Hints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(HintManager.Instance);
+    RippleHint ripple = new GameObject("Ripple").AddComponent<RippleHint>();
+    pool[typeof(RippleHint)] = new List<Hint> { ripple };
+    return ripple;
+  }
 
   static string BoxStep()
   {
@@ -66,12 +81,38 @@ public class BoxTests : GameTest
 
     PocketPonyData first = OpenBox();
     Assert.Equal(1, MysteryBoxCurrencyManager.NumBoxes);
-    Assert.True(Wiring.RunUntil(() => Rewards.HasReward(first.PonyId)));
+    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.ContainsKey(first.PonyId)));
     PocketPonyData second = OpenBox();
     Assert.NotEqual(first.PonyId, second.PonyId);
     Assert.Equal(0, MysteryBoxCurrencyManager.NumBoxes);
-    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.HasReward(second.PonyId)));
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.PonyRewards.ContainsKey(second.PonyId)));
     Assert.Equal(second.PonyId, Rewards.LastRewardToReveal);
     Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 900)); // both revealed on their dioramas
+  }
+
+  [Fact] // E8: the ponies screen opens on the asked diorama with the pony tap hint; a pony bought there opens its box over it, and the box closes to the pony's reveal on the screen
+  public void Ponies_screen_opens_its_dioramas_and_a_pony_bought_there_is_opened_and_revealed()
+  {
+    SceneManager.sceneLoaded += StoreTests.Scenes.Wire;
+    RippleHint ripple = PooledRipple();
+    StoreUtilities.UnlockPony(ePocketPonyId.RARITY);
+    Assert.True(Go("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 1 } }));
+    SaddlebagPoniesTabView tab = (SaddlebagPoniesTabView)Flow.CurrentView;
+    ScrollItemController scroller = tab.Get<SaddlebagPonyItemManager>("m_SaddlebagPonyItemManager").Get<ScrollItemController>("ast");
+    Assert.Equal(new[] { "MANE_SIX", "CUTIE_MARK_CRUSADERS", "ROYALTY_COLLECTION" }, scroller.ScrollData.ComponentList.ConvertAll(item => item.ItemId).ToArray());
+    Assert.Equal("CUTIE_MARK_CRUSADERS", scroller.GetSelectedComponent().ItemId);
+    Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint && ripple.HintID == SaddlebagPoniesTabView.DIORAMA_PONY_REVEAL_HINT));
+
+    GemCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 40);
+    Assert.True(Go(BasePurchaseConfirmationPopup.GO_TO_PURCHASE_CONFIRMATION_POPUP, new Dictionary<string, object> {
+      { BasePurchaseConfirmationPopup.SELECTED_PONY_ID_KEY, ePocketPonyId.SCOOTALOO }, { BasePurchaseConfirmationPopup.PURCHASE_COST_KEY, "30" },
+      { BasePurchaseConfirmationPopup.CURRENCY_TYPE_KEY, typeof(GemCurrency).ToString() } }));
+    ((UIButton)Flow.CurrentView.Get("m_PurchaseButton")).OnButtonFire();
+    Assert.Equal(ePocketPonyId.SCOOTALOO, OpenBox().PonyId);
+    Assert.Equal((0, ""), (MysteryBoxCurrencyManager.NumBoxes, SaveManager.Instance.PurchasedPony));
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.PonyRewards.ContainsKey(ePocketPonyId.SCOOTALOO)));
+    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 900));
+    Assert.True(((PonyScrollDataItem)scroller.GetSelectedComponent()).Ponies[0].IsUnlocked); // SCOOTALOO shows as owned
+    SceneManager.sceneLoaded -= StoreTests.Scenes.Wire;
   }
 }

@@ -94,9 +94,12 @@ namespace PocketPonies.MysteryBoxes
             m_RewardReveals = new List<ePocketPonyId>(m_PonyRewards.Keys);
         }
 
+        /// <summary>
+        /// Whether the pony waits for its reveal: won, or held by the box being opened.
+        /// </summary>
         public bool HasReward(ePocketPonyId ponyId)
         {
-            return m_PonyRewards.ContainsKey(ponyId);
+            return m_PonyRewards.ContainsKey(ponyId) || (MysteryBoxPonyData != null && MysteryBoxPonyData.PonyId == ponyId);
         }
 
         /// <summary>
