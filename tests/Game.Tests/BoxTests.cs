@@ -115,4 +115,49 @@ public class BoxTests : GameTest
     Assert.True(((PonyScrollDataItem)scroller.GetSelectedComponent()).Ponies[0].IsUnlocked); // SCOOTALOO shows as owned
     SceneManager.sceneLoaded -= StoreTests.Scenes.Wire;
   }
+
+  [Fact] // E9 rules: a box already on screen does not slide in; idle at its tap a ripple hints at it, the tap (or back) stops it; the first pony owned leads on to Twilight's dialog
+  public void First_box_skips_its_slide_in_hints_when_idle_and_leads_to_the_character_dialog()
+  {
+    RippleHint ripple = PooledRipple();
+    MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 1, eMysteryBoxType.RARE);
+    FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "IsSlidingIn", false } });
+    Assert.True(Wiring.RunUntil(() => BoxStep() == "TAP", 60));
+    Assert.Equal(0, ((UnityEngine.Playables.PlayableDirector)Object.FindObjectOfType<MysteryBoxSlideInState>().Get("m_Director")).time);
+    Frames(155); // 5 s idle
+    Assert.True(ripple.IsPlayingHint);
+    Assert.Equal("MYSTERY_BOX_INACTIVITY_HINT", ripple.HintID);
+    Input.Press(KeyCode.Escape); // the back button: a tap
+    Assert.True(Wiring.RunUntil(() => BoxStep() == "TENSION_TAP", 5));
+    Assert.False(ripple.IsPlayingHint);
+    GameObject.Find("BoxTensionTap").SendMessage("OnButtonFire");
+    Assert.True(Wiring.RunUntil(() => BoxStep() == "EXPLODE", 5));
+    Assert.Single(StoreUtilities.GetUnlockedPonies());
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_CHARACTER_DIALOG", 300));
+    Assert.Equal(eMysteryBoxType.RARE, PocketPonyDataManager.Instance.GetPonyData(StoreUtilities.GetUnlockedPonies()[0]).MysteryBoxRarity);
+  }
+
+  [Fact] // E8 rules: the offered pony's diorama shows the pooled picture over it; unloaded, the diorama gives the picture back to the pool
+  public void Offered_ponys_picture_goes_back_to_the_pool_when_its_diorama_unloads()
+  {
+    SaveManager.Instance.SavePonyUpsell((string)ePocketPonyId.SCOOTALOO, (string)ePocketPonyId.NONE, 0, System.DateTime.Now.AddHours(1), 0, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp);
+    UpsellUtilities.Instance.ReloadUpsell();
+    SaddlebagPonyItemManager dioramas = DioramaScenes.Dioramas(new GameObject("PoniesScreen").transform);
+    DioramaPonyRevealPool pool = dioramas.Get<SaddlebagDioramaController>("m_SaddlebagDioramaController").Get<DioramaPonyRevealPool>("m_DioramaPonyRevealPool");
+    DioramaPonyRevealReward picture = DioramaScenes.Child<DioramaPonyRevealReward>(pool.transform, "Picture");
+    Wiring.Fill(picture);
+    pool.Add(picture);
+
+    dioramas.Initialize(1, true);
+    Assert.Equal("Pony0", picture.transform.parent.name); // over SCOOTALOO
+    Assert.True(picture.GodRays.activeSelf);
+    for (int centre = 2; centre <= 3; centre++)
+    {
+      dioramas.Get<UIButton>("m_RightArrow").OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == centre, 30));
+    }
+    Assert.Same(pool.transform, picture.transform.parent);
+    Assert.False(picture.GodRays.activeSelf);
+    Assert.Same(picture, pool.Get());
+  }
 }
