@@ -38,6 +38,7 @@ public class MysterBoxRevealContext : Context
     #region Variables
 
     private Timer m_InactivityTimer;
+    private bool m_HasBox;
 
     #endregion
 
@@ -79,11 +80,13 @@ public class MysterBoxRevealContext : Context
     #region Public Methods
 
     /// <summary>
-    /// Readies the box for its pony; a box already on screen skips the slide-in.
+    /// Readies the box for its pony (hasBox: a box held holds it, not a pony given without one); a box
+    /// already on screen skips the slide-in.
     /// </summary>
-    public void Initialize(PocketPonyData ponyData, bool isSlidingIn)
+    public void Initialize(PocketPonyData ponyData, bool hasBox, bool isSlidingIn)
     {
         PonyData = ponyData;
+        m_HasBox = hasBox;
         m_InactivityTimer = new Timer(m_InactivityTime);
         m_InactivityTimer.m_OnDone = PlayInactivityHint;
         m_SlideInState.InitializeTimeline(!isSlidingIn);
@@ -112,8 +115,9 @@ public class MysterBoxRevealContext : Context
     }
 
     /// <summary>
-    /// The box is open: its pony is unlocked (a pony already owned is a duplicate), the box spent and
-    /// the draw counted, then the pony shows; onDone is called when the reveal ends.
+    /// The box is open: its pony is unlocked (a pony already owned is a duplicate), the box (of the
+    /// pony's rarity) spent and the draw counted, then the pony shows; onDone is called when the
+    /// reveal ends.
     /// </summary>
     public void ShowReward(Action onDone)
     {
@@ -121,8 +125,7 @@ public class MysterBoxRevealContext : Context
         eMysteryBoxType boxType = PonyData.MysteryBoxRarity;
         bool isDuplicatePony = StoreUtilities.IsPonyUnlocked(ponyId);
 
-        // A pony given without a box (a quest's reward) spends none.
-        if (MysteryBoxCurrencyManager.GetFundsAmount(boxType) > 0)
+        if (m_HasBox)
         {
             MysteryBoxCurrencyManager.SpendFunds(ponyId, 1, 1, boxType);
         }

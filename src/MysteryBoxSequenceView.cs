@@ -4,13 +4,15 @@ using PocketPonies.MysteryBoxes;
 /// <summary>
 /// The mystery box opening (MYSTERY_BOX_SEQUENCE), shown over the ponies screen: it runs the box's
 /// reveal context for the box the reward manager has set up. "IsSlidingIn" false keeps a box already
-/// on screen from sliding in.
+/// on screen from sliding in. A pony given by its id (a quest's reward) comes without a box, unless it
+/// is the pony bought (whose box the purchase gave).
 /// </summary>
 public class MysteryBoxSequenceView : View
 {
     #region Constants
 
     private const string IS_SLIDING_IN_KEY = "IsSlidingIn";
+    private const string PONY_ID_KEY = "PonyId";
 
     #endregion
 
@@ -27,8 +29,10 @@ public class MysteryBoxSequenceView : View
     {
         base.OnViewLoaded(parameters);
 
+        PocketPonyData ponyData = SingletonComponent<MysteryBoxRewardManager>.Instance.MysteryBoxPonyData;
+        bool hasBox = !parameters.ContainsKey(PONY_ID_KEY) || SaveManager.Instance.PurchasedPony == (string)ponyData.PonyId;
         bool isSlidingIn = !parameters.ContainsKey(IS_SLIDING_IN_KEY) || (bool)parameters[IS_SLIDING_IN_KEY];
-        m_MysterBoxRevealContext.Initialize(SingletonComponent<MysteryBoxRewardManager>.Instance.MysteryBoxPonyData, isSlidingIn);
+        m_MysterBoxRevealContext.Initialize(ponyData, hasBox, isSlidingIn);
     }
 
     protected override void OnViewOpened()

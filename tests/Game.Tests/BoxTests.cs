@@ -160,4 +160,25 @@ public class BoxTests : GameTest
     Assert.False(picture.GodRays.activeSelf);
     Assert.Same(picture, pool.Get());
   }
+
+  [Fact] // E9 rules: a quest's pony comes without a box: one already owned shows as a duplicate (no XP bar) and the box held stays, to be opened next
+  public void Given_pony_already_owned_is_a_duplicate_and_spends_no_box()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.RARITY);
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 1, eMysteryBoxType.COMMON);
+    FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", ePocketPonyId.FLUTTERSHY } });
+    Assert.True(Wiring.RunUntil(() => Top == "MYSTERY_BOX_SEQUENCE" && BoxStep() == "TAP"));
+    GameObject.Find("BoxTap").SendMessage("OnButtonFire");
+    Frames(1);
+    GameObject.Find("BoxTensionTap").SendMessage("OnButtonFire");
+    Assert.True(Wiring.RunUntil(() => BoxStep() == "EXPLODE", 5));
+    MysteryBoxPonyReveal reveal = Object.FindObjectOfType<MysteryBoxPonyReveal>();
+    Assert.True(reveal.IsDuplicatePony);
+    Assert.False(reveal.GetComponentInChildren<TimelineAnimationStarter>(true).gameObject.activeSelf);
+    Assert.Equal(1, MysteryBoxCurrencyManager.NumBoxes);
+    MysterBoxRevealContext box = Object.FindObjectOfType<MysterBoxRevealContext>();
+    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.ContainsKey(ePocketPonyId.FLUTTERSHY) && BoxStep() == "TAP"));
+    Assert.NotSame(box, Object.FindObjectOfType<MysterBoxRevealContext>()); // the sequence reloaded for the box held
+  }
 }
