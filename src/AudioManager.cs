@@ -14,6 +14,8 @@ public class AudioManager : SingletonComponent<AudioManager>
     public AudioClip m_EndClip;
   }
 
+  private const string OVERWORLD_MUSIC_PATH_FORMAT = "Audio/Music/{0}";
+
   private AudioSource m_MusicSource;
   private readonly Dictionary<AudioClip, AudioSource> m_SFXSources = new Dictionary<AudioClip, AudioSource>();
   private readonly Dictionary<AudioClip, int> m_SFXFrames = new Dictionary<AudioClip, int>();
@@ -52,6 +54,22 @@ public class AudioManager : SingletonComponent<AudioManager>
   /// Stops the music (a fade out would lower it first; here it stops at once).
   /// </summary>
   public void StopMusic(bool fadeOut = false)
+  {
+    m_MusicSource.Stop();
+  }
+
+  /// <summary>
+  /// Loops the location's music (Audio/Music/&lt;location&gt;).
+  /// </summary>
+  public void PlayOverworldMusic(eLocationId locationId)
+  {
+    PlayMusic(Resources.Load<AudioClip>(string.Format(OVERWORLD_MUSIC_PATH_FORMAT, locationId)), true);
+  }
+
+  /// <summary>
+  /// The screens' music plays on the one music source here, so it stops with the music.
+  /// </summary>
+  public void StopUIMusic()
   {
     m_MusicSource.Stop();
   }

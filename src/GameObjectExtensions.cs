@@ -16,6 +16,11 @@ public static class GameObjectExtensions
     gameObject.SetActive(state);
   }
 
+  public static void ChangeLayersRecursively(this GameObject gameObject, string layerName)
+  {
+    gameObject.ChangeLayersRecursively(LayerMask.NameToLayer(layerName));
+  }
+
   public static void ChangeLayersRecursively(this GameObject gameObject, int layer)
   {
     gameObject.layer = layer;

@@ -52,3 +52,6 @@ namespace TelraTia.Economy { }
 namespace Budge.Localization { }
 namespace ZALVEVEL.Camera { }
 namespace PocketPonies.Anchors { }
+namespace TelraTia.Managers { }
+namespace TelraTia.Shaders { }
+namespace PocketPonies.Config { }

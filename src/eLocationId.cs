@@ -14,6 +14,15 @@ public class eLocationId : TypeSafeEnum
         HALLWAY_1
     };
 
+    /// <summary> The hubs, whose doors lead to other locations. </summary>
+    public static readonly List<eLocationId> HUB_LOCATIONS = new List<eLocationId>
+    {
+        HALLWAY_1
+    };
+
+    /// <summary> The rooms, reached through a hub's door; the code names none. </summary>
+    public static readonly List<eLocationId> ROOM_LOCATIONS = new List<eLocationId>();
+
     /// <summary> The challenge board of each location (its visuals are named after it). </summary>
     public static readonly Dictionary<eLocationId, string> LocationGameboard = new Dictionary<eLocationId, string>
     {

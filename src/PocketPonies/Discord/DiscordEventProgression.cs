@@ -26,6 +26,15 @@ namespace PocketPonies.Discord
         }
 
         /// <summary>
+        /// Which of the Discord challenge entities the running event places Discord at (counted from 1); 0
+        /// while the event places him nowhere, as here, where it never runs.
+        /// </summary>
+        public int ActiveEntityId
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
         /// The number of times the Discord challenge was played.
         /// </summary>
         public int PlayCount

@@ -31,5 +31,29 @@ namespace PocketPonies.Overworld
         public eOverworldNPCId NPCId { get; set; }
 
         public List<string> MissionIds { get; set; }
+
+        /// <summary>
+        /// The data of the character's missions, in order.
+        /// </summary>
+        public List<MissionData> MissionDatas
+        {
+            get { return MissionIds.ConvertAll(missionId => MissionDataManager.Instance.GetMissionData(missionId)); }
+        }
+
+        /// <summary>
+        /// Each of the character's missions and its stage with the character (1 for the first).
+        /// </summary>
+        public Dictionary<string, int> MissionIdToGroup
+        {
+            get
+            {
+                Dictionary<string, int> groups = new Dictionary<string, int>();
+                for (int i = 0; i < MissionIds.Count; i++)
+                {
+                    groups[MissionIds[i]] = i + 1;
+                }
+                return groups;
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TelraTia.JsonUtilities;
 using PocketPonies.Overworld.Requirement;
+using PocketPonies.Utilities;
 
 namespace PocketPonies.Overworld
 {
@@ -55,6 +56,15 @@ namespace PocketPonies.Overworld
         public bool IsMaster { get { return m_IsMaster; } }
 
         public List<PonyRequirementData> SlotRequirements { get { return m_SlotRequirements; } }
+
+        /// <summary>
+        /// Whether the player's unlocked ponies can fill each of the mission's slots.
+        /// </summary>
+        public bool AreRequirementsAchievable()
+        {
+            List<ePocketPonyId> ponies = StoreUtilities.GetUnlockedPonies();
+            return m_SlotRequirements.TrueForAll(slot => slot.IsAchievableWith(ponies));
+        }
 
         /// <summary>
         /// Readies the mission's data for play; it is all read when the data is made, so nothing is left to load.

@@ -1,3 +1,5 @@
+using PocketPonies.Discord.Challenge;
+
 namespace PocketPonies.Overworld
 {
     /// <summary>
@@ -29,6 +31,33 @@ namespace PocketPonies.Overworld
         {
             get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_NEWLY_COMPLETED_FORMAT, m_MissionId), false); }
             set { SaveManager.Instance.Save(string.Format(SAVE_KEY_NEWLY_COMPLETED_FORMAT, m_MissionId), value); }
+        }
+
+        /// <summary>
+        /// A mission can be played once every mission listed before it is completed; Discord's missions, which
+        /// stand apart, always can.
+        /// </summary>
+        public bool IsUnlocked
+        {
+            get
+            {
+                if (MissionDataManager.Instance.GetMissionData(m_MissionId) is DiscordMissionData)
+                {
+                    return true;
+                }
+                foreach (MissionData mission in MissionDataManager.Instance.MissionDatas)
+                {
+                    if (mission.MissionId == m_MissionId)
+                    {
+                        return true;
+                    }
+                    if (!(mission is DiscordMissionData) && !MissionProgressionManager.Instance.GetMissionProgression(mission.MissionId).IsCompleted)
+                    {
+                        return false;
+                    }
+                }
+                return false;
+            }
         }
 
         /// <summary>

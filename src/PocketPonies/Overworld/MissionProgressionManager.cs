@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PocketPonies.Discord.Challenge;
 
 namespace PocketPonies.Overworld
 {
@@ -16,6 +17,22 @@ namespace PocketPonies.Overworld
                 m_Progressions.Add(missionId, new MissionProgressionData(missionId));
             }
             return m_Progressions[missionId];
+        }
+
+        /// <summary>
+        /// The first mission, in the missions' order, not yet completed (Discord's, which stand apart, left
+        /// out); null once all are.
+        /// </summary>
+        public string GetNextMissionID()
+        {
+            foreach (MissionData mission in MissionDataManager.Instance.MissionDatas)
+            {
+                if (!(mission is DiscordMissionData) && !GetMissionProgression(mission.MissionId).IsCompleted)
+                {
+                    return mission.MissionId;
+                }
+            }
+            return null;
         }
     }
 }

@@ -5,16 +5,43 @@ using UnityEngine;
 namespace PocketPonies.Overworld
 {
   /// <summary>
-  /// The player's pony on the overworld: walks to target positions at a speed, one frame at a time.
+  /// The player's pony on the overworld: the player's character (its rig), facing left or right; walks to
+  /// target positions at a speed, one frame at a time, facing the way it goes.
   /// </summary>
   public class PlayableCharacterController : MonoBehaviour
   {
+    public event Action OnPonyMoved;
     public event Action OnPonyMoveEnd;
     public event Action OnMidDoorTransition;
+
+    private GameObject m_Rig;
+    private bool m_IsFacingLeft;
 
     private readonly List<Vector3> m_Path = new List<Vector3>();
     private float m_Speed;
     private bool m_HasMidPoint;
+
+    /// <summary>
+    /// Shows the character's rig (once), facing as saved, in the location.
+    /// </summary>
+    public void Initialize(eOverworldPlayerId playerId, bool isFacingLeft, Location location, EntityData.eEntityLifetime lifetime)
+    {
+      if (m_Rig == null && AvatarProgression.Instance.AvatarResource != null)
+      {
+        m_Rig = Instantiate(AvatarProgression.Instance.AvatarResource, transform);
+      }
+      Face(isFacingLeft);
+    }
+
+    /// <summary>
+    /// Keeps where the pony stands, and which way it faces, in the location.
+    /// </summary>
+    public void SaveCharacterProgression(eLocationId locationId)
+    {
+      AvatarProgression.Instance.Location = locationId;
+      AvatarProgression.Instance.Position = transform.position;
+      AvatarProgression.Instance.IsFacingLeft = m_IsFacingLeft;
+    }
 
     /// <summary>
     /// Walks straight to the target at speed units a second.
@@ -44,6 +71,23 @@ namespace PocketPonies.Overworld
       m_Path.AddRange(points);
       m_Speed = speed;
       m_HasMidPoint = hasMidPoint;
+      if (points[0].x != transform.position.x)
+      {
+        Face(points[0].x < transform.position.x);
+      }
+
+      if (OnPonyMoved != null)
+      {
+        OnPonyMoved();
+      }
+    }
+
+    private void Face(bool isFacingLeft)
+    {
+      m_IsFacingLeft = isFacingLeft;
+      Vector3 scale = transform.localScale;
+      scale.x = Mathf.Abs(scale.x) * (isFacingLeft ? -1f : 1f);
+      transform.localScale = scale;
     }
 
     private void Update()

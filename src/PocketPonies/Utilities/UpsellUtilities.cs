@@ -52,6 +52,11 @@ namespace PocketPonies.Utilities
         public ePocketPonyId CurrentUpsellPony { get { return m_CurrentUpsellPony; } }
 
         /// <summary>
+        /// Whether the saddlebag's upsell voice-over has played on this visit; the overworld clears it.
+        /// </summary>
+        public static bool HasPlayedVoInSaddlebag { get; set; }
+
+        /// <summary>
         /// The kind of the pony upsell last shown (an eUpsellType name); null before any.
         /// </summary>
         public static string UpsellType { get; set; }

@@ -21,6 +21,16 @@ namespace PocketPonies.Overworld.Requirement
         /// </summary>
         protected abstract bool IsRequirementMet(List<ePocketPonyId> ponyList, HashSet<ePocketPonyId> poniesMeetingRequirement);
 
+        /// <summary>
+        /// The ponies of the list that meet the requirement.
+        /// </summary>
+        public List<ePocketPonyId> GetPoniesMeetingRequirement(List<ePocketPonyId> ponyList)
+        {
+            HashSet<ePocketPonyId> ponies = new HashSet<ePocketPonyId>();
+            IsRequirementMet(ponyList, ponies);
+            return new List<ePocketPonyId>(ponies);
+        }
+
         public virtual Hashtable Serialize()
         {
             return new Hashtable();

@@ -33,6 +33,18 @@ namespace PocketPonies.Overworld.Requirement
 
         public bool HasRequirement { get { return m_Requirements.Count > 0; } }
 
+        /// <summary>
+        /// Whether one pony of the list meets all the slot's requirements.
+        /// </summary>
+        public bool IsAchievableWith(List<ePocketPonyId> ponyList)
+        {
+            foreach (PonyRequirement requirement in m_Requirements)
+            {
+                ponyList = requirement.GetPoniesMeetingRequirement(ponyList);
+            }
+            return ponyList.Count > 0;
+        }
+
         public List<T> GetRequirementsOfType<T>() where T : PonyRequirement
         {
             List<T> requirements = new List<T>();
