@@ -22,6 +22,7 @@ public class ScrollItemController : BaseItemController
 
     private int m_SelectedIndex;
     private bool m_IsScrolling;
+    private bool m_IsNotifying = true;
     private float m_ScrollVelocity;
     private ScrollTouchController m_DraggingTouch;
 
@@ -47,6 +48,11 @@ public class ScrollItemController : BaseItemController
     public virtual bool IsItemContainerDragged
     {
         get { return m_DraggingTouch != null; }
+    }
+
+    public int SelectedIndex
+    {
+        get { return m_SelectedIndex; }
     }
 
     public ScrollDataItem GetSelectedComponent()
@@ -93,6 +99,35 @@ public class ScrollItemController : BaseItemController
         m_SelectedIndex = Mathf.Clamp(index, 0, m_ScrollData.ComponentList.Count - 1);
         m_ScrollVelocity = velocity;
         m_IsScrolling = true;
+    }
+
+    /// <summary>
+    /// Scrolls to the entry (snaps there when snap); nothing moves, and no SCROLL_FINISHED is told, when the
+    /// entry is already centred. Without notify, the scroll's end is told to no one.
+    /// </summary>
+    public void ScrollTo(float velocity, int index, bool notify, bool snap)
+    {
+        index = Mathf.Clamp(index, 0, m_ScrollData.ComponentList.Count - 1);
+        if (m_ItemContainersParent.localPosition.x == -index * m_ItemSpacing)
+        {
+            m_SelectedIndex = index;
+            return;
+        }
+
+        m_IsNotifying = notify;
+        if (snap)
+        {
+            SnapToItem(index);
+        }
+        else
+        {
+            ScrollTo(velocity, index);
+        }
+    }
+
+    public void ScrollTo(float velocity, string itemId, bool notify, bool snap)
+    {
+        ScrollTo(velocity, m_ScrollData.GetIndex(itemId), notify, snap);
     }
 
     #region Touches
@@ -144,7 +179,11 @@ public class ScrollItemController : BaseItemController
         if (position.x == -m_SelectedIndex * m_ItemSpacing)
         {
             m_IsScrolling = false;
-            NotifyObservers(eNotifyState.SCROLL_FINISHED);
+            if (m_IsNotifying)
+            {
+                NotifyObservers(eNotifyState.SCROLL_FINISHED);
+            }
+            m_IsNotifying = true;
         }
     }
 

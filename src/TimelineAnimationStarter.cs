@@ -20,6 +20,10 @@ public class TimelineAnimationStarter : MonoBehaviour
 
   public bool IsPlaying { get { return m_IsPlaying; } }
 
+  public float DirectorCurrentTime { get { return (float)m_Director.time; } }
+
+  public float DirectorDuration { get { return (float)m_Director.duration; } }
+
   /// <summary>
   /// The events the timeline drives from now on (a caller's own, e.g. those of the object it animates).
   /// </summary>

@@ -2,6 +2,7 @@ using TelraTia.CyteTec;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using PocketPonies.Overworld;
 
 namespace PocketPonies.CharacterDialog
 {

@@ -1,6 +1,7 @@
 using PocketPonies.Overworld.Utilities;
 using System.Collections.Generic;
 using UnityEngine;
+using PocketPonies.Overworld;
 
 namespace PocketPonies.CharacterDialog
 {

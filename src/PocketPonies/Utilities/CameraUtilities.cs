@@ -11,7 +11,7 @@ namespace PocketPonies.Utilities
     /// <summary>
     /// Makes the render texture anew when it is missing or of another size.
     /// </summary>
-    public static void AssignRenderTexture(ref RenderTexture renderTexture, string textureName, int width, int height, int depth = 24)
+    public static void AssignRenderTexture(ref RenderTexture renderTexture, string textureName, int width, int height, int depth = 24, RenderTextureFormat format = RenderTextureFormat.Default)
     {
       if (renderTexture != null && renderTexture.width == width && renderTexture.height == height)
       {
@@ -23,7 +23,7 @@ namespace PocketPonies.Utilities
         renderTexture.Release();
       }
 
-      renderTexture = new RenderTexture(width, height, depth);
+      renderTexture = new RenderTexture(width, height, depth, format);
       renderTexture.name = textureName;
     }
 
@@ -53,15 +53,22 @@ namespace PocketPonies.Utilities
     }
 
     /// <summary>
-    /// The same for every renderer under root, into a texture of the camera's size times scale, rounded
-    /// to a power of two as asked.
+    /// The same for every renderer under root but the ignored ones, into a texture (of the format) of the
+    /// camera's size times scale, rounded to a power of two as asked, shown through the target's texture
+    /// property.
     /// </summary>
     public static void TakeScreenshot(Camera camera, Transform root, Renderer target, ref RenderTexture renderTexture, string textureName, string layerName,
-                                      float scale = 1f, ePowerOfTwo powerOfTwo = ePowerOfTwo.NONE)
+                                      float scale = 1f, ePowerOfTwo powerOfTwo = ePowerOfTwo.NONE, string textureProperty = "_MainTex",
+                                      List<Renderer> ignoredRenderers = null, RenderTextureFormat format = RenderTextureFormat.Default)
     {
       camera.targetTexture = null;
-      AssignRenderTexture(ref renderTexture, textureName, Size(camera.pixelWidth * scale, powerOfTwo), Size(camera.pixelHeight * scale, powerOfTwo));
-      Render(camera, new List<Renderer>(root.GetComponentsInChildren<Renderer>()), target, renderTexture, layerName);
+      AssignRenderTexture(ref renderTexture, textureName, Size(camera.pixelWidth * scale, powerOfTwo), Size(camera.pixelHeight * scale, powerOfTwo), 24, format);
+      List<Renderer> renderers = new List<Renderer>(root.GetComponentsInChildren<Renderer>());
+      if (ignoredRenderers != null)
+      {
+        renderers.RemoveAll(ignoredRenderers.Contains);
+      }
+      Render(camera, renderers, target, renderTexture, layerName, textureProperty);
     }
 
     private static int Size(float size, ePowerOfTwo powerOfTwo)
@@ -81,7 +88,7 @@ namespace PocketPonies.Utilities
       return powerOfTwo == ePowerOfTwo.CLOSEST && rounded - higher / 2 < higher - rounded ? higher / 2 : higher;
     }
 
-    private static void Render(Camera camera, List<Renderer> renderers, Renderer target, RenderTexture renderTexture, string layerName)
+    private static void Render(Camera camera, List<Renderer> renderers, Renderer target, RenderTexture renderTexture, string layerName, string textureProperty = "_MainTex")
     {
       int layer = LayerMask.NameToLayer(layerName);
       int[] layers = new int[renderers.Count];
@@ -101,7 +108,7 @@ namespace PocketPonies.Utilities
       {
         renderers[i].gameObject.layer = layers[i];
       }
-      target.material.mainTexture = renderTexture;
+      target.material.SetTexture(textureProperty, renderTexture);
     }
 
     /// <summary>

@@ -1,0 +1,69 @@
+using PocketPonies.Challenge.Payoff;
+using PocketPonies.Overworld;
+using UnityEngine;
+
+namespace PocketPonies.CharacterDialog
+{
+  /// <summary>
+  /// The character's dialog for this visit (none when it was already seen): the character fades in and the
+  /// lines show one by one, the board revealing itself on the tutorial's board line. A seen dialog is saved
+  /// under its name. After a payoff's dialog, the payoff's dialog moment is reached (with its quest item
+  /// added and revealed, when the mission gives one) and the dialog ends; otherwise the mission panels come.
+  /// </summary>
+  public class CharacterDialogLinesState : CharacterDialogState
+  {
+    [SerializeField]
+    private float m_FadeInTime = 0.3f;
+
+    public override void OnBegin()
+    {
+      base.OnBegin();
+
+      CharacterDialogContext context = DialogContext;
+      if (!context.DialogLoader.LoadDialogObject(context.ChallengeEntityData.MissionDatas, context.NPCId))
+      {
+        OnDialogDone();
+        return;
+      }
+
+      context.DialogNPC.FadeIn(m_FadeInTime);
+      context.BubbleController.OnGameBoardDialogPlay = context.BoardReveal.StartReveal;
+      context.BubbleController.Initialize(context.DialogLoader.DialogObject, context.DialogNPC.Animation, context.RestartInactivityHint);
+      context.EnableInactivityHint(true);
+      context.BubbleController.StartDialog(OnDialogDone);
+    }
+
+    public override string GetNextStateId()
+    {
+      return DialogContext.HasPayoff ? (string)eCharacterDialogStateId.PANEL_SLIDE_OUT_STATE : base.GetNextStateId();
+    }
+
+    private void OnDialogDone()
+    {
+      CharacterDialogContext context = DialogContext;
+      context.EnableInactivityHint(false);
+      if (context.DialogLoader.DialogObject != null)
+      {
+        SaveManager.Instance.Save(context.DialogLoader.DialogObject.name, true);
+      }
+
+      if (!context.HasPayoff)
+      {
+        m_IsDone = true;
+        return;
+      }
+
+      MissionData mission = MissionDataManager.Instance.GetMissionData(PayoffWrapper.Instance.MissionId);
+      if (mission == null || mission.MissionReward == eQuestItem.NONE)
+      {
+        PayoffWrapper.Instance.HasSeenDialog = true;
+        m_IsDone = true;
+        return;
+      }
+
+      context.QuestUI.AddItem(mission.MissionReward);
+      MissionPanelScrollDataItem item = context.MissionScrollData.MissionItems.Find(missionItem => missionItem.ItemId == mission.MissionId);
+      context.QuestItemPayoff.StartReveal(context.QuestUI.GetRevealItem(mission.MissionReward), item == null ? null : item.Panel, delegate { m_IsDone = true; });
+    }
+  }
+}
