@@ -140,8 +140,8 @@ namespace PocketPonies.Challenge
         }
 
         /// <summary>
-        /// The mission is completed; completed for the first time, it is newly completed and its payoff
-        /// (the dialog, the rank) is started.
+        /// The mission is completed; completed for the first time, it is newly completed, counts towards the
+        /// avatar's rank and its payoff (the dialog, the rank) is started.
         /// </summary>
         private void CompleteMission()
         {
@@ -151,6 +151,7 @@ namespace PocketPonies.Challenge
             if (isNew)
             {
                 mission.IsNewlyCompleted = true;
+                AvatarProgression.Instance.AddToRankProgression();
             }
             PayoffWrapper.Instance.OnMissionCompleted(m_ChallengeDefinition.MissionId, isNew, m_ChallengeDefinition.PonySlots, m_ChallengeDefinition.NPCId);
         }

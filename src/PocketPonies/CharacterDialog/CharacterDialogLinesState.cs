@@ -7,7 +7,8 @@ namespace PocketPonies.CharacterDialog
   /// <summary>
   /// The character's dialog for this visit (none when it was already seen): the character fades in and the
   /// lines show one by one, the board revealing itself on the tutorial's board line. A seen dialog is saved
-  /// under its name. After a payoff's dialog, the payoff's dialog moment is reached (with its quest item
+  /// under its name; after the first hallway, the tutorial's challenge dialog, then its after-challenge
+  /// dialog, play once each. After a payoff's dialog, the payoff's dialog moment is reached (with its quest item
   /// added and revealed, when the mission gives one) and the dialog ends; otherwise the mission panels come.
   /// </summary>
   public class CharacterDialogLinesState : CharacterDialogState
@@ -45,6 +46,14 @@ namespace PocketPonies.CharacterDialog
       if (context.DialogLoader.DialogObject != null)
       {
         SaveManager.Instance.Save(context.DialogLoader.DialogObject.name, true);
+        if (!SaveManager.Instance.Hallway1FTUX && SaveManager.Instance.TwilightSparkleChallengeDialogFTUX)
+        {
+          SaveManager.Instance.TwilightSparkleChallengeDialogFTUX = false;
+        }
+        else if (!SaveManager.Instance.Hallway1FTUX && !context.DialogLoader.IsStart)
+        {
+          SaveManager.Instance.TwilightSparklePostChallengeFTUX = false;
+        }
       }
 
       if (!context.HasPayoff)
