@@ -6,6 +6,7 @@ using PocketPonies.Overworld;
 using PocketPonies.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using TelraTia.GUIControl;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -20,9 +21,14 @@ public class PrepTests : GameTest
   public PrepTests()
   {
     ChallengeBaseView.RemoveSave();
+    ChallengePrepView.RemoveSave();
     SceneManager.sceneLoaded += Wire;
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializePonyLockState();
+    // As the game's camera stands: a screen's height of units in view, in front of the scenes.
+    CameraManager.Instance.MainCamera.orthographicSize = 960;
+    CameraManager.Instance.MainCamera.transform.position = new Vector3(0, 0, -100);
     Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
@@ -37,6 +43,7 @@ public class PrepTests : GameTest
   {
     if (scene.name == "ChallengePrepView") PrepScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepView>());
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());
+    if (scene.name == "ChallengePrepInfoView") Wiring.Fill(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepInfoView>());
   }
 
   /// <summary>The prep of the mission (MISSION_1 by Twilight in the first hallway, or a Discord one), opened through the flow.</summary>
@@ -45,7 +52,8 @@ public class PrepTests : GameTest
     challenge = challenge ?? ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
       MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
     Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE_PREP", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView));
+    // The view is opened (its challenge kept) once the loading screen has gone.
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView && ChallengePrepView.SaveState != null));
     return (ChallengePrepView)Flow.CurrentView;
   }
 
@@ -71,16 +79,117 @@ public class PrepTests : GameTest
     return ((ChallengePrepSelectedBoosts)view.ItemControllers.Get("m_ChallengePrepSelectedBoosts")).BoostsTouchableComponents.First(item => item.ItemId == boost);
   }
 
+  static int Count(ChallengePrepView view, string boost) { return ((CPSaddlebagBoost)ShelfBoost(view, boost).Get("m_SaddlebagBoost")).CurrentBoostAmount; }
+
+  /// <summary>Three ponies dragged onto the slots (left, middle, right), until the boost panel is up.</summary>
+  static void FillTeam(ChallengePrepView view, params ePocketPonyId[] ponies)
+  {
+    for (int i = 0; i < ponies.Length; i++) Drag(ShelfPony(view, ponies[i]).TouchableComponent, Slot(i));
+    Assert.True(Wiring.RunUntil(() => view.GetComponentsInChildren<ChallengePrepBoostSlot>().All(slot => slot.IsEquippable), 60));
+  }
+
+  static readonly ePocketPonyId[] TEAM = { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO };
+
+  static void Unlock(params ePocketPonyId[] ponies) { foreach (ePocketPonyId pony in ponies) StoreUtilities.UnlockPony(pony); }
+
+  /// <summary>Three boosts of the kind.</summary>
+  static void GiveBoosts(eBoostType boost)
+  {
+    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
+  }
+
+  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
+  static T Pool<T>() where T : Hint
+  {
+    T hint = new GameObject(typeof(T).Name).AddComponent<T>();
+    ((Dictionary<System.Type, List<Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<Hint> { hint };
+    return hint;
+  }
+
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
   static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
 
-  [Fact] // CP1: the prep opens with a slot for each of the mission's requirements
+  [Fact] // CP1: the prep opens with a slot for each of the mission's requirements, on the location's backdrop, its challenge
+  // kept for a return; the unlocked ponies come first on the shelf
   public void Prep_opens_with_the_missions_slots()
   {
-    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
-    ChallengePrepView view = Open();
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
+    ChallengePrepView view = Open(challenge);
+    Transform backdrop = ((Component)view.Get("m_AssetSwapper")).transform;
+    Assert.Equal(3, PonySlots(view).NumberOfEquippableSlots);
+    Assert.Same(challenge, ChallengePrepView.SaveState.Challenge);
+    Assert.Equal(ePocketPonyId.SCOOTALOO, view.ItemControllers.OrderedPonies[0]);
+    Assert.True(backdrop.Find("HALLWAY_1").gameObject.activeSelf);
+    Assert.False(backdrop.Find("MAP").gameObject.activeSelf);
+  }
+
+  [Fact] // CP1, CP5, CP6: a one-pony Discord challenge opens one slot (the middle one, the others under the other lock), tells
+  // its rule once the shelf settles; before the boosts' intro mission is done its pony goes straight to the Discord challenge
+  public void One_pony_Discord_challenge_takes_its_single_pony_to_the_Discord_challenge()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    ChallengePrepView view = Open(PocketPonies.Discord.Challenge.ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1,
+      MissionDataManager.Instance.GetMissionData("DISCORD_2"), new List<string>(), new List<string>()));
     PocketPoniesSlotObserver slots = PonySlots(view);
-    Assert.Equal(3, slots.NumberOfEquippableSlots);
+    Assert.Equal(1, slots.NumberOfEquippableSlots);
+    Assert.Equal(ChallengePrepItemSlot.eLockState.OTHER_LOCK, slots.GetSlot(1).LockState);
+    Assert.False(slots.GetSlot(0).IsLocked);
+    GameObject rule = (GameObject)view.Get("m_SinglePonyContext").Get("m_Panel");
+    Assert.True(Wiring.RunUntil(() => rule.activeSelf));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal("GO_TO_DISCORD_CHALLENGE", Flow.LastUsedActionKey);
+    Assert.Equal(new[] { "SCOOTALOO", "NONE", "NONE" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+  }
+
+  [Fact] // CP2: a slot takes the unlocked ponies of its element and of its lowest level; those fitting some slot lead the shelf,
+  // and a pony dropped on a slot it does not fit goes back
+  public void Slots_take_only_the_ponies_meeting_their_requirements()
+  {
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    Assert.Equal(new[] { "FLUTTERSHY" }, view.AvailablePoniesPerSlot[0].Select(pony => (string)pony));
+    Assert.Equal(new[] { "PINKIE_PIE" }, view.AvailablePoniesPerSlot[1].Select(pony => (string)pony));
+    Assert.Equal(3, view.AvailablePoniesPerSlot[2].Count);
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "SCOOTALOO" }, view.ItemControllers.OrderedPonies.Take(3).Select(pony => (string)pony));
+
+    Drag(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent, Slot(1));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedPonies);
+    Assert.False(ShelfPony(view, ePocketPonyId.SCOOTALOO).TouchableComponent.IsSelected);
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(1));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(0));
+    Assert.Equal(new[] { "FLUTTERSHY", "PINKIE_PIE", "NONE" }, view.ItemControllers.SelectedPonies);
+  }
+
+  [Fact] // CP3: slots 0/1/2 (left, middle, right) are stored at 1/0/2; a pony moved onto a taken slot swaps places, one dropped
+  // off the slots is back on the shelf and can be taken again; past the three slots nothing is stored
+  public void Team_slots_are_stored_middle_left_right_and_swap_or_return_their_ponies()
+  {
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, 3 }.Select(ChallengePrepSelectedPonies.MapToSelected));
+    Assert.Equal(new[] { 1, 0, 2, -1 }, new[] { 0, 1, 2, -1 }.Select(ChallengePrepSelectedPonies.ReverseMapIndex));
+    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
+    ChallengePrepView view = Open();
+    ChallengePrepSelectedPonies selection = (ChallengePrepSelectedPonies)view.ItemControllers.Get("m_ChallengePrepSelectedPonies");
+    selection.AddPony(ePocketPonyId.SCOOTALOO, 3, false);
+    Assert.Equal(0, view.SelectedPonyCount);
+
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(2));
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), Slot(0));
+    Assert.Equal(new[] { "NONE", "PINKIE_PIE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, selection.GetPonyAtSlot(2));
+    Assert.Equal(0, selection.IndexOf(ePocketPonyId.PINKIE_PIE));
+
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE), new Vector3(0, 300, 0));
+    Assert.Equal(new[] { "NONE", "NONE", "FLUTTERSHY" }, view.ItemControllers.SelectedPonies);
+    Assert.Null(PonySlots(view).GetPonyAtSlot(ePocketPonyId.PINKIE_PIE));
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.Equal(2, view.SelectedPonyCount);
   }
 
   [Fact] // CP3-CP6: ponies dragged onto the slots (stored middle, left, right), the boost panel once they are full, a boost
@@ -88,8 +197,8 @@ public class PrepTests : GameTest
   public void Ponies_and_boosts_chosen_on_the_slots_go_into_the_challenge()
   {
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
-    foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
-    BoostCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, "BoostPack_HP", eBoostType.HP);
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
     ChallengePrepView view = Open();
     Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
     Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
@@ -110,5 +219,239 @@ public class PrepTests : GameTest
     Assert.True(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).LastEquipped > 0);
     Assert.Equal(2, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
     Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.POWER));
+  }
+
+  [Fact] // CP4: a shelf boost counts its funds less those on the slots; one dropped off the slots or replaced goes back to its
+  // count, and an empty one makes no clone (the empty boost event instead)
+  public void Boost_counts_follow_the_boosts_on_the_slots()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    GiveBoosts(eBoostType.POWER);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(0));
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    Assert.Equal(1, Count(view, "HP"));
+    Drag(ShelfBoost(view, "POWER"), Slot(1));
+    Assert.Equal(new[] { "POWER", "HP", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(2, Count(view, "HP"));
+    Assert.Equal(2, ((CPSaddlebagBoost)ShelfBoost(view, "HP").Get("m_SaddlebagBoost")).GetAmount());
+    Drag(view.GetComponentsInChildren<ChallengePrepBoostSlot>()[0].ItemInSlot, new Vector3(0, 300, 0));
+    Assert.Equal(3, Count(view, "HP"));
+
+    int emptyTaps = 0;
+    GameEvents.Register(GameEvent.OnEmptyBoostTapped, (GameEvents.Handler)((sender, args) => emptyTaps++));
+    BoostCPTouchableComponent projectile = ShelfBoost(view, "PROJECTILE");
+    Assert.False(projectile.OnTouchBegan(new TouchEvent { position = OnScreen(projectile.transform.position) }));
+    Assert.Equal(1, emptyTaps);
+  }
+
+  [Fact] // CP4, CP6: while the boost tutorial is to come, the shelf gives one free health boost only; it is not spent and the
+  // tutorial is done once the prep closes
+  public void Boost_tutorial_gives_one_free_health_boost_not_spent()
+  {
+    Unlock(TEAM);
+    ChallengePrepView view = Open();
+    Assert.Equal(new[] { 1, 0, 0 }, PrepScene.BOOSTS.Select(boost => Count(view, boost)));
+    FillTeam(view, TEAM);
+    Assert.True(view.GetComponentInChildren<PocketPonies.ChallengePrep.FTUX.BoostSelectionPrompt>().IsStarted);
+    Drag(ShelfBoost(view, "HP"), Slot(2));
+    ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+    Assert.Equal(new[] { "PINKIE_PIE", "FLUTTERSHY", "SCOOTALOO" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedPonies);
+    Assert.Equal(new[] { "NONE", "NONE", "HP" }, ((ChallengeDefinition)Flow.CurrentView.Get("m_ChallengeDefinition")).SelectedBoosts);
+    Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
+    Assert.False(SaveManager.Instance.ChallengePrepBoostFTUX);
+  }
+
+  [Fact] // CP5, CP7: back on the boost panel takes the boosts off (back to their counts) and empties the team on the way back to
+  // the ponies; back there leaves for the overworld
+  public void Back_from_the_boosts_empties_the_slots_then_back_goes_to_the_overworld()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Drag(ShelfBoost(view, "HP"), Slot(1));
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
+    Assert.Equal(new[] { "NONE", "NONE", "NONE" }, view.ItemControllers.SelectedBoosts);
+    Assert.Equal(3, Count(view, "HP"));
+    Assert.Empty(view.GetComponentsInChildren<BaseCPTouchableComponent>().Where(item => item.Original != item));
+    Assert.False(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent.IsSelected);
+
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+    Assert.Null(ChallengePrepView.SaveState);
+  }
+
+  [Fact] // CP8: idle on the pony panel, a drag hint shows a pony on screen that fits going onto the first open slot, stopped by a
+  // touch on the shelf; idle on the boost panel, a boost goes onto a pony without one, then the next idle time ripples Next
+  public void Idle_hints_show_the_next_move()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    GiveBoosts(eBoostType.HP);
+    DragHint drag = Pool<DragHint>();
+    RippleHint ripple = Pool<RippleHint>();
+    ChallengePrepView view = Open();
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 300));
+    Assert.Equal(PonySlots(view).GetSlot(0).ItemTransform.position, drag.Get("m_EndPosition"));
+    Assert.Contains(drag.Get("m_StartPosition"), TEAM.Select(pony => (object)ShelfPony(view, pony).PonyVisualPosition));
+    ScrollTouchController shelf = ((List<ScrollTouchController>)view.Get("m_ScrollTouchControllers"))[0];
+    TouchEvent touch = new TouchEvent { position = OnScreen(shelf.transform.position) };
+    Assert.True(shelf.OnTouchBegan(touch));
+    Assert.False(drag.IsPlayingHint);
+    shelf.OnTouchEnded(touch);
+
+    FillTeam(view, TEAM);
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 200));
+    Assert.Equal(ShelfBoost(view, "HP").transform.position, drag.Get("m_StartPosition"));
+    Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 400));
+    Assert.Equal(((Component)view.Get("m_NextButton")).transform.position, ripple.transform.position);
+  }
+
+  [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
+  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once; back with a
+  // mystery box to open, the prep keeps its pony and goes to the box
+  public void Special_buttons_open_the_info_popup_and_the_prep_takes_the_focus_back()
+  {
+    SaveManager.Instance.Hallway1FTUX = false;
+    Unlock(TEAM);
+    RippleHint ripple = Pool<RippleHint>();
+    ChallengePrepView view = Open();
+    Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
+    DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
+    Assert.Equal(pony.SpecialButton.transform.position, ripple.transform.position);
+    pony.SpecialButton.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
+    Assert.False(ripple.IsPlayingHint);
+    LocalizedText description = (LocalizedText)Flow.CurrentView.Get("m_PonyInfo").Get("m_SpecialDesc");
+    Assert.Equal("SPECIAL_DESC_" + pony.PonyId + "\n\nMOST_EFFECTIVE_" + PocketPonyDataManager.Instance.GetPonyData(pony.PonyId).Element, description.CurrentText);
+    int purchases = 0;
+    CallbackWrapper purchase = new CallbackWrapper();
+    purchase.Callback += () => purchases++;
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "PURCHASE_CALLBACK", purchase } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+    Assert.False(SaveManager.Instance.ChallengePrepSpecialInfoFTUX);
+    Assert.Equal(1, purchases);
+
+    ((UIButton)((CPSaddlebagBoost)ShelfBoost(view, "POWER").Get("m_SaddlebagBoost")).SpecialButton).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
+    Assert.Equal("BOOST_DESC_POWER", Flow.CurrentView.Get("m_BoostInfo").Get("m_SpecialDesc").Get("m_Key"));
+
+    // Back with a pony bought from a mystery box: the prep remembers it for its return and leaves for the box sequence,
+    // whose saddlebag comes back to the prep.
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "OPEN_MYSTERY_BOX_POP_UP", null }, { "PonyId", "GABBY" } }));
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "OPEN_SADDLEBAG_PONIES" && !Flow.IsBusy));
+    Assert.Equal(ePocketPonyId.GABBY, ChallengePrepView.SaveState.RedirectPony);
+    Assert.Equal(FlowConstants.GO_TO_CHALLENGE_PREP, Flow.SavedBackAction);
+  }
+
+  [Fact] // CP12: the shelf lays a pony entry per pony between shelves (half shelves at the ends); a pony's display comes from
+  // the pool when its entry shows and goes back when it hides; a pony that fits no slot shows as unavailable; the sort
+  // button turns the shelf to the rainbow ponies
+  public void Pony_shelf_lays_out_the_ponies_between_shelves()
+  {
+    Unlock(ePocketPonyId.FLUTTERSHY);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    List<ScrollDataItem> items = view.ItemControllers.PonyScrollItemController.ScrollData.ComponentList;
+    int ponies = PocketPonyProgressionManager.Instance.SortedPonyCount;
+    Assert.Equal(2 * ponies + 1, items.Count);
+    Assert.True(items.Where((item, i) => i % 2 == 0).All(item => item.ItemId == "SHELF"));
+    Assert.Equal(items[0].transform.localScale.x * 2, items[2].transform.localScale.x, 3);
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, ((CPScrollDataItemPony)items[1]).PonyVisuals.PonyId);
+    Assert.True(((CPScrollDataItemPony)items[1]).PonyVisuals.IsAvailable);
+    Assert.False(((CPScrollDataItemPony)items[3]).PonyVisuals.IsAvailable);
+
+    PonyShelfVisualsController second = ((CPScrollDataItemPony)items[3]).PonyVisuals;
+    DisplayPonyPrep display = second.Visual;
+    second.gameObject.SetActive(false);
+    Assert.Null(second.Visual);
+    Assert.Same(display, ((PonyShelfBuilder)view.ItemControllers.Get("m_PonyShelfBuilder")).PonyPool.Get());
+    second.gameObject.SetActive(true);
+
+    // The sort button turns the shelf to the rainbow ponies, each in its classic form's place; a rainbow pony fits any element.
+    Unlock(ePocketPonyId.RBW_PINKIE_PIE);
+    ((UIButton)view.Get("m_SortButton").Get("m_Button")).OnButtonFire();
+    Assert.True(RainbowMode.IsEnabled(RainbowMode.eLocation.CHALLENGE_PREP));
+    Assert.Equal(ePocketPonyId.RBW_PINKIE_PIE, ((CPScrollDataItemPony)items[1]).PonyVisuals.PonyId);
+    Assert.Contains(ePocketPonyId.RBW_PINKIE_PIE, view.AvailablePoniesPerSlot[0]);
+  }
+
+  [Fact] // CP13: the prep's tutorial events ask for their lines
+  public void Prep_tutorial_events_ask_for_their_lines()
+  {
+    List<string> asked = new List<string>();
+    Application.LogCallback onLog = (message, trace, type) => { if (message.EndsWith(" voiceover resources was not found.")) asked.Add(message.Split(' ')[0]); };
+    Application.logMessageReceived += onLog;
+    try
+    {
+      new GameObject("Prep").AddComponent<PocketPonies.ChallengePrep.VoiceOvers.ChallengePrepVOEventHandler>();
+      GameEvents.Fire(GameEvent.FTUX_SlotColor1, this);
+      GameEvents.Fire(GameEvent.FTUX_SlotColor2, this);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this, false);
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this, null, "POWER");
+      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this);
+      GameEvents.Fire(GameEvent.FTUX_BoostEquip, this);
+      GameEvents.Fire(GameEvent.FTUX_TapStorePony, this, new PackDefinitionData(PackDefinitionData.BOOSTER_PACK));
+      UpsellUtilities.UpsellType = eUpsellType.DISCOUNT.ToString();
+      GameEvents.Fire(GameEvent.OnChallengePrepUpsell, this);
+      GameEvents.Fire(GameEvent.OnFaintFtuxFirstPanel, this);
+    }
+    finally
+    {
+      Application.logMessageReceived -= onLog;
+    }
+    Assert.Equal(new[] { "FTUX_SLOT_COLOR1", "FTUX_SLOT_COLOR2", "FTUX_SPECIAL_INFO_BUTTON", "FTUX_BOOST_INFO_BUTTON", "BOOST_INFO_POWER",
+      "FTUX_SPECIAL_INFO_POPUP", "FTUX_BOOST_EQUIP", "PONIES_SCREEN_TAP_BOOSTER", "UPSELL_COLLECTION_1", "FTUX_FAINTED_SINGLE_PONY" }, asked);
+  }
+
+  [Fact] // CP5, CP7: the tutorial challenge's prep (an FTUX entity) has no way back, shows its drag hint without waiting, and once
+  // its team is full goes straight to the challenge, a second later
+  public void Tutorial_prep_has_no_back_and_goes_straight_to_the_challenge()
+  {
+    Unlock(TEAM);
+    DragHint drag = Pool<DragHint>();
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RARITY,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>()));
+    Assert.True(view.IsFTUX);
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 5));
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.Equal("GO_TO_CHALLENGE_PREP", Flow.LastUsedActionKey);
+
+    for (int i = 0; i < TEAM.Length; i++) Drag(ShelfPony(view, TEAM[i]).TouchableComponent, Slot(i));
+    Assert.Equal("GO_TO_CHALLENGE", Flow.LastUsedActionKey);
+    Frames(25);
+    Assert.Same(view, Flow.CurrentView);
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengeBaseView, 600));
+  }
+
+  [Fact] // CP5: a pony on offer and a slot left empty that none of the player's ponies can fill: the team is done, the offer
+  // comes up (once), and Later moves on to the boosts over the filled slots
+  public void A_slot_left_empty_brings_the_pony_offer_then_the_boosts()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE);
+    SaveManager.Instance.SavePonyUpsell("SCOOTALOO", "NONE", 0, default(System.DateTime), 0, UpsellUtilities.eLocation.None);
+    UpsellUtilities.Instance.ReloadUpsell();
+    ChallengePrepView view = Open();
+    UpsellPonyChallengePrepPopup offer = (UpsellPonyChallengePrepPopup)view.Get("m_PonyUpsell");
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(0));
+    Assert.False(offer.gameObject.activeSelf);
+    Drag(ShelfPony(view, ePocketPonyId.PINKIE_PIE).TouchableComponent, Slot(1));
+    Assert.True(offer.gameObject.activeSelf);
+    Assert.True(SaveManager.Instance.HasSeenInitialSlotUpsell);
+    Assert.True(Wiring.RunUntil(() => ((GameObject)offer.Get("m_Arrow")).activeSelf, 30));
+
+    offer.LaterButton.OnButtonFire();
+    ChallengePrepBoostSlot[] boostSlots = view.GetComponentsInChildren<ChallengePrepBoostSlot>();
+    Assert.True(Wiring.RunUntil(() => !offer.gameObject.activeSelf && boostSlots[0].IsEquippable, 60));
+    Assert.Equal(new[] { true, true, false }, boostSlots.Select(slot => slot.IsEquippable));
   }
 }
