@@ -11,7 +11,8 @@ using UnityEngine.SceneManagement;
 /// door templates, entities from x 0 600 apart, the player starting at x -600), the player, the navigation icons (screen
 /// edges, an icon template), the quest tray, its camera and the flow context with its FTUX and grinding states. The
 /// dialog: its context with the three states, the bubbles (a template, the bubble anchor), the NPC and player pictures,
-/// the mission scroller (panel templates 1000 apart, its buffers), the board and its reveal, the name plate, the tray.
+/// the mission scroller (panel templates 1000 apart, its buffers), the board and its reveal, the name plate, the tray and
+/// its voice-overs. The rank card popup; and the prep, challenge and payoff scenes of their own builders.
 /// </summary>
 static class OverworldScenes
 {
@@ -20,6 +21,21 @@ static class OverworldScenes
     GameObject root = scene.GetRootGameObjects()[0];
     if (scene.name == "OverworldView") Overworld(root.GetComponent<OverworldView>());
     if (scene.name == "CharacterDialogView") Dialog(root.GetComponent<CharacterDialogView>());
+    if (scene.name == "RankUpPayoffView") RankUp(root.GetComponent<RankUpPayoffView>());
+    if (scene.name == "ChallengePrepView") PrepScene.Build(root.GetComponent<PocketPonies.ChallengePrep.ChallengePrepView>());
+    if (scene.name == "ChallengeBaseView") ChallengeScene.Build(root.GetComponent<PocketPonies.Challenge.ChallengeBaseView>());
+    if (scene.name == "PayoffView") ScreensScene.Payoff(root.GetComponent<PocketPonies.Challenge.Payoff.PayoffView>());
+  }
+
+  /// <summary>The rank card (its rank number and prefix, progress bar) and the button closing it.</summary>
+  static void RankUp(RankUpPayoffView view)
+  {
+    AvatarProgressionCard card = Child<AvatarProgressionCard>(view.transform, "Card");
+    Transform rank = Child<Transform>(card.transform, "Rank");
+    card.Set("m_RankAnchor", rank).Set("m_RankPrefix", Child<LocalizedText>(rank, "Prefix")).Set("m_RankNumber", Child<TMPro.TextMeshPro>(rank, "Number"));
+    Wiring.Fill(card);
+    view.Set("m_Card", card);
+    Wiring.Fill(view);
   }
 
   static T Child<T>(Transform parent, string name, float x = 0) where T : Component
@@ -103,6 +119,7 @@ static class OverworldScenes
   public static void Dialog(CharacterDialogView view)
   {
     Transform t = view.transform, templates = Templates(t);
+    Child<CharacterDialogVoiceoverEventHandler>(t, "Voiceovers");
     CharacterDialogContext context = Child<CharacterDialogContext>(t, "Context").Set("m_StartStateId", "DIALOG_STATE");
     State<CharacterDialogLinesState>(context.transform, "m_StateId", "DIALOG_STATE", "m_NextStateId", "PANEL_SLIDE_IN_STATE");
     State<CharacterDialogPanelSlideInState>(context.transform, "m_StateId", "PANEL_SLIDE_IN_STATE", "m_NextStateId", null);

@@ -58,12 +58,13 @@ namespace PocketPonies.Overworld
         public List<PonyRequirementData> SlotRequirements { get { return m_SlotRequirements; } }
 
         /// <summary>
-        /// Whether the player's unlocked ponies can fill each of the mission's slots.
+        /// Whether the player has a pony to play the mission with, and unlocked ponies that can fill each of its
+        /// slots.
         /// </summary>
         public bool AreRequirementsAchievable()
         {
             List<ePocketPonyId> ponies = StoreUtilities.GetUnlockedPonies();
-            return m_SlotRequirements.TrueForAll(slot => slot.IsAchievableWith(ponies));
+            return ponies.Count > 0 && m_SlotRequirements.TrueForAll(slot => slot.IsAchievableWith(ponies));
         }
 
         /// <summary>
