@@ -37,19 +37,30 @@ public class MainMenuMapLocation : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades the location's icon out and hides it, then calls onDone.
+    /// Fades the location's icon out and hides it (at once when it shows none), then calls onDone.
     /// </summary>
     public void HideIcon(Action onDone)
     {
         HintIcon icon = NavHint;
         NavHint = null;
-        icon.FadeIcon(m_IconFadeTime, 0f, delegate
+        Action onHidden = delegate
         {
-            icon.gameObject.SetActive(false);
             if (onDone != null)
             {
                 onDone();
             }
+        };
+
+        if (icon == null)
+        {
+            onHidden();
+            return;
+        }
+
+        icon.FadeIcon(m_IconFadeTime, 0f, delegate
+        {
+            icon.gameObject.SetActive(false);
+            onHidden();
         });
     }
 

@@ -287,7 +287,7 @@ public class MapTests : GameTest
       .Set("m_IntroTimeline", Timeline(view, "Intro"));
   }
 
-  static void WireMap(GameObject view)
+  internal static void WireMap(GameObject view)
   {
     GameObject map = Child(view, "Map");
     MapCameraScrollController controller = map.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map.AddComponent<MeshRenderer>());

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 /// edges, an icon template), the quest tray, its camera and the flow context with its FTUX and grinding states. The
 /// dialog: its context with the three states, the bubbles (a template, the bubble anchor), the NPC and player pictures,
 /// the mission scroller (panel templates 1000 apart, its buffers), the board and its reveal, the name plate, the tray and
-/// its voice-overs. The rank card popup; and the prep, challenge and payoff scenes of their own builders.
+/// its voice-overs. The rank card popup; and the map, prep, challenge, revive and payoff scenes of their own builders.
 /// </summary>
 static class OverworldScenes
 {
@@ -21,9 +21,11 @@ static class OverworldScenes
     GameObject root = scene.GetRootGameObjects()[0];
     if (scene.name == "OverworldView") Overworld(root.GetComponent<OverworldView>());
     if (scene.name == "CharacterDialogView") Dialog(root.GetComponent<CharacterDialogView>());
+    if (scene.name == "MapView") MapTests.WireMap(root);
     if (scene.name == "RankUpPayoffView") RankUp(root.GetComponent<RankUpPayoffView>());
     if (scene.name == "ChallengePrepView") PrepScene.Build(root.GetComponent<PocketPonies.ChallengePrep.ChallengePrepView>());
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(root.GetComponent<PocketPonies.Challenge.ChallengeBaseView>());
+    if (scene.name == "ReviveConfirmationPopupView") ScreensScene.Revive(root.GetComponent<ReviveConfirmationPopupView>());
     if (scene.name == "PayoffView") ScreensScene.Payoff(root.GetComponent<PocketPonies.Challenge.Payoff.PayoffView>());
   }
 

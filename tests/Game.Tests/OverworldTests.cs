@@ -136,4 +136,195 @@ public class OverworldTests : GameTest
     Tap(rank, "m_NextButton");
     Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "OPEN_SADDLEBAG_PONIES"));
   }
+
+  [Fact] // F14: the dialog (the tutorial's challenge dialog, once) shows the character's lines one by one, each voiced, then the
+  // mission panels slide in on the next mission (one whose turn has not come is locked); its play button starts the prep
+  public void The_dialog_shows_its_lines_then_the_missions_and_a_mission_starts_the_prep()
+  {
+    AssetBundle bundle = new AssetBundle("voiceovers", AudioClip.Create("FTUX_TWILIGHT_DIALOG_SO_WHAT", 100, 1, 100, false));
+    try
+    {
+      StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+      CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+      AudioSource voice = SingletonComponent<VoiceoverManager>.Instance.GetComponent<AudioSource>();
+      Assert.True(Wiring.RunUntil(() => voice.isPlaying, 30));
+      Assert.Equal("FTUX_TWILIGHT_DIALOG_SO_WHAT", voice.clip.name);
+      Assert.Equal(new[] { "TWILIGHT_INGAMEFTUX_START_LINE1", "TWILIGHT_INGAMEFTUX_START_LINE2" }, ReadLines(dialog));
+      Assert.True(SaveManager.Instance.Load("TWILIGHT_SPARKLE_StageIngameFTUX_Start", false));
+      Assert.False(SaveManager.Instance.TwilightSparkleChallengeDialogFTUX);
+
+      Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState && !dialog.MissionItemController.IsScrolling));
+      Assert.Equal(new[] { false, true }, dialog.MissionScrollData.MissionItems.Select(item => item.Panel.IsLocked));
+      Assert.Equal("MISSION_1", dialog.MissionItemController.GetSelectedComponent().ItemId);
+      Tap(dialog.MissionScrollData.MissionItems[1].Panel, "m_PlayButton");
+      Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
+      Assert.Equal("GO_TO_CHALLENGE_PREP", Flow.LastUsedActionKey);
+      ChallengeDefinition challenge = (ChallengeDefinition)Top<PocketPonies.ChallengePrep.ChallengePrepView>().Get("m_ChallengeDefinition");
+      Assert.Equal(("MISSION_1", "TWILIGHT_SPARKLE", "HALLWAY_1"), (challenge.MissionId, (string)challenge.NPCId, (string)challenge.LocationId));
+    }
+    finally
+    {
+      bundle.Unload(true);
+    }
+  }
+
+  [Fact] // F14: back on the mission panels slides them out and the dialog ends in the overworld; a seen dialog does not come again
+  public void Back_from_the_missions_ends_the_dialog_and_a_seen_dialog_is_not_shown_again()
+  {
+    PastTutorialDialogs();
+    CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+    Assert.Equal(new[] { "TWILIGHT_STAGE1_START_LINE1" }, ReadLines(dialog));
+    Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState));
+    Flow.OnBackButtonPressed();
+    Top<OverworldView>();
+
+    dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+    Assert.Null(dialog.BubbleController.GetCurrentDialogueBubble());
+    Assert.IsType<CharacterDialogPanelSlideInState>(dialog.Get("m_CurrentState"));
+  }
+
+  [Fact] // F14: the dialog's stage follows the character's completed missions (none to start once all are done); after a payoff the
+  // end dialog reaches the payoff's dialog moment and the dialog ends in the overworld, where the rank card follows
+  public void Dialog_stages_follow_the_missions_and_a_payoffs_end_dialog_goes_back_to_the_overworld()
+  {
+    PastTutorialDialogs();
+    DialogObjectLoader loader = new GameObject("Loader").AddComponent<DialogObjectLoader>();
+    List<MissionData> missions = LocationManager.Instance.GetLocation(eLocationId.HALLWAY_1).AllChallengeEntityDatas[0].MissionDatas;
+    Assert.True(loader.LoadDialogObject(missions, eOverworldNPCId.TWILIGHT_SPARKLE));
+    Assert.Equal("TWILIGHT_SPARKLE_Stage1_Start", loader.DialogObject.name);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
+    Assert.True(loader.LoadDialogObject(missions, eOverworldNPCId.TWILIGHT_SPARKLE));
+    Assert.Equal("TWILIGHT_SPARKLE_Stage2_Start", loader.DialogObject.name);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_2").IsCompleted = true;
+    Assert.False(loader.LoadDialogObject(missions, eOverworldNPCId.TWILIGHT_SPARKLE));
+
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_2").IsNewlyCompleted = true;
+    PayoffWrapper.Instance.OnMissionCompleted("MISSION_2", true, new List<PonySlot>(), eOverworldNPCId.TWILIGHT_SPARKLE);
+    CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+    Assert.Equal(new[] { "TWILIGHT_STAGE2_END_LINE1", "TWILIGHT_STAGE2_END_LINE2" }, ReadLines(dialog));
+    Assert.True(PayoffWrapper.Instance.HasSeenDialog);
+    Top<RankUpPayoffView>();
+    Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
+  }
+
+  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
+  static void Pool<T>() where T : TelraTia.GUIControl.Hint
+  {
+    ((Dictionary<System.Type, List<TelraTia.GUIControl.Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<TelraTia.GUIControl.Hint> { new GameObject(typeof(T).Name).AddComponent<T>() };
+  }
+
+  /// <summary>The narrator's line of the event, as its voice-over handler would play it: its callback, for the line's end.</summary>
+  static System.Func<System.Action> Narrator(GameEvent gameEvent)
+  {
+    System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
+    GameEvents.Register(gameEvent, new Listener(args => lineDone = (System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource>)args[0]));
+    return () => lineDone == null ? null : (System.Action)(() => lineDone(null));
+  }
+
+  class Listener
+  {
+    readonly System.Action<object[]> m_Heard;
+    public Listener(System.Action<object[]> heard) { m_Heard = heard; }
+    void OnFaintFtuxFirstPanel(object sender, object[] args) { m_Heard(args); }
+    void OnReplayHintShown(object sender, object[] args) { m_Heard(args); }
+    void OnMapFTUXEnd(object sender, object[] args) { m_Heard(args); }
+  }
+
+  [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel, then a
+  // second letting only the button's touches through; the button's tap ends it and opens the revive popup in tutorial mode
+  public void A_fainted_pony_starts_the_revive_tutorial_which_opens_the_revive_popup()
+  {
+    Pool<TelraTia.GUIControl.CircleHint>();
+    Pool<TelraTia.GUIControl.RippleHint>();
+    System.Func<System.Action> firstPanel = Narrator(GameEvent.OnFaintFtuxFirstPanel);
+    Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
+    Assert.True(Settled(() => true));
+    new GameObject("FaintedFtux").AddComponent<FaintedFtuxController>();
+    DisplayPony pony = PlayerDataScenes.CollectionPony();
+    pony.ReviveButton.Initialize(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO));
+
+    GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, this, pony);
+    Assert.False(TouchManager.Instance.IsHandlingTouches);
+    Assert.True(Wiring.RunUntil(() => firstPanel() != null, 60));
+    Assert.True(TouchManager.Instance.IsHandlingTouches);
+    firstPanel()();
+    Assert.Single((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
+
+    pony.ReviveButton.GetComponentInChildren<GemUIButton>().OnButtonFire();
+    Assert.Empty((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_REVIVE_CONFIRMATION_POPUP", 60));
+    Assert.True((bool)Top<ReviveConfirmationPopupView>().Get("m_IsFtux"));
+  }
+
+  [Fact] // F15: the grinding tutorial's replay step: the overworld's icon to the last mission done follows the player, and the
+  // narrator's panel over it (touches off) moves the tutorial on once its line ends; the dialog's replay step circles the panel
+  public void The_grinding_tutorial_points_at_the_challenge_to_replay()
+  {
+    PastTutorialDialogs();
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
+    SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_REPLAY_CIRCLE_HINT);
+    System.Func<System.Action> navigation = Narrator(GameEvent.OnReplayHintShown);
+    Flow.Launch("XML/Flow", "OVERWORLD", false);
+    OverworldView view = Top<OverworldView>();
+    HintIcon replay = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
+    Assert.Same(Location(view).AllChallengeEntities[0], replay.Entity);
+    Assert.NotNull(navigation());
+    Assert.False(TouchManager.Instance.IsHandlingTouches);
+    navigation()();
+    Assert.True(TouchManager.Instance.IsHandlingTouches);
+    Assert.Equal((int)SaveManager.eGrindingFTUXSteps.PLAY_CHARACTER_DIALOG_CIRCLE_HINT, SaveManager.Instance.GrindingFTUXCount);
+
+    Pool<TelraTia.GUIControl.CircleHint>();
+    CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+    ReadLines(dialog);
+    Assert.True(Wiring.RunUntil(() => !TouchManager.Instance.IsHandlingTouches, 60));
+    Assert.True(VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>().gameObject.activeSelf);
+  }
+
+  [Fact] // F15: the map tour (its arrival state) scrolls to each location showing its icon, back again hiding them, reveals the
+  // start area, and once its closing line ends is saved as seen and the map goes on
+  public void The_map_tour_shows_each_location_and_back_then_is_seen()
+  {
+    System.Func<System.Action> lastLine = Narrator(GameEvent.OnMapFTUXEnd);
+    MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
+    map.bounds = new Bounds(Vector3.zero, new Vector3(60f, 10f, 0f));
+    MapCameraScrollController camera = map.gameObject.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map).Set("m_AutoScrollSpeed", 20f);
+    camera.Initialize();
+    PocketPonies.Map.FTUX.MapFTUXController tour = new GameObject("Tour").AddComponent<PocketPonies.Map.FTUX.MapFTUXController>();
+    Transform templates = new GameObject("Templates").transform;
+    templates.gameObject.SetActive(false);
+    HintIcon icon = new GameObject("HintIcon").AddComponent<HintIcon>();
+    icon.transform.SetParent(templates);
+    Wiring.Fill(icon);
+    NavigationHintIconController icons = new GameObject("Icons").AddComponent<NavigationHintIconController>().Set("m_HintIconPrefab", icon);
+    Wiring.Fill(icons);
+    tour.Set("m_MapScroller", camera).Set("m_NavigationHintController", icons).Set("m_Path", new GameObject("Path").AddComponent<BezierPath>())
+      .Set("m_EaseTypes", Enumerable.Repeat(InterpolateValue.EaseType.Linear, 6).ToList());
+    List<MainMenuMapLocation> locations = new List<MainMenuMapLocation>();
+    for (int i = 0; i < 3; i++)
+    {
+      MainMenuMapLocation location = new GameObject("Location" + i).AddComponent<MainMenuMapLocation>();
+      Wiring.Fill(location, 3);
+      location.transform.position = new Vector3(i * 10, 0, 0);
+      locations.Add(location);
+    }
+    tour.Set("m_MapLocations", locations);
+    GameObject states = new GameObject("States");
+    MainMenuMapContext context = states.AddComponent<MainMenuMapContext>();
+    states.AddComponent<MainMenuMapShowAllLocationFTUXState>().Set("m_FlowStateId", "SHOW_ALL_LOCATION_FTUX_STATE").Set("m_NextFlowStateId", "END_STATE").Set("m_MapFTUXController", tour);
+    states.AddComponent<MainMenuMapEndState>().Set("m_FlowStateId", "END_STATE");
+    bool mapDone = false;
+    context.Set("m_StartStateId", "SHOW_ALL_LOCATION_FTUX_STATE").StartFlow(() => mapDone = true);
+
+    Assert.False(TouchManager.Instance.IsHandlingTouches);
+    Assert.True(Wiring.RunUntil(() => locations.All(location => location.NavHint != null), 300));
+    Assert.True(Wiring.RunUntil(() => lastLine() != null, 600));
+    Assert.Equal(new[] { true, false, false }, locations.Select(location => location.NavHint != null));
+    Assert.Equal(1, SaveManager.Instance.UnlockedMapLocation);
+    lastLine()();
+    Assert.True(SaveManager.Instance.IsMapFTUXComplete);
+    Assert.True(Wiring.RunUntil(() => mapDone, 5));
+    Assert.True(TouchManager.Instance.IsHandlingTouches);
+  }
 }

@@ -7,13 +7,13 @@ namespace PocketPonies.CharacterDialog
   /// <summary>
   /// The mission panels slide in with the board and scroll to the character's next mission (else its last
   /// playable one). Once the scroller settles, the grinding tutorial's dialog steps play where they are due
-  /// (a locked panel, then the replay panel); the idle hint points at the panel. The player then picks a
+  /// (a locked panel: the ponies cannot do it yet; then the panel to replay); the idle hint points at the panel. The player then picks a
   /// mission (the context starts it) or goes back (the panels slide out).
   /// </summary>
   public class CharacterDialogPanelSlideInState : CharacterDialogState
   {
     private const float SCROLL_SPEED = 1200f;
-    private const string LOCKED_PANEL_VO = "FTUX_GRINDING_LOCKED_MISSION";
+    private const string GRINDING_VO = "FTUX_GRINDING_INGAME";
 
     public override void OnBegin()
     {
@@ -49,7 +49,7 @@ namespace PocketPonies.CharacterDialog
       if (centred != null && ((step == (int)SaveManager.eGrindingFTUXSteps.PLAY_LOCKED_MISSION_CIRCLE_HINT && centred.Panel.IsLocked)
         || (step == (int)SaveManager.eGrindingFTUXSteps.PLAY_CHARACTER_DIALOG_CIRCLE_HINT && context.GrindingFTUXController.CanPlayReplayIconFTUX())))
       {
-        context.GrindingFTUXController.StartFTUX(centred.Panel.PlayButtonPosition, null, context.RestartInactivityHint, LOCKED_PANEL_VO);
+        context.GrindingFTUXController.StartFTUX(centred.Panel.PlayButtonPosition, null, context.RestartInactivityHint, GRINDING_VO);
       }
       else
       {

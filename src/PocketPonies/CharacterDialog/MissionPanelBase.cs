@@ -6,7 +6,7 @@ namespace PocketPonies.CharacterDialog
 {
   /// <summary>
   /// A mission's panel in the character dialog: its stage title, a lock while the mission cannot be played
-  /// yet, and the play button. A panel away from the centre of the scroller is drawn smaller.
+  /// (its turn has not come, or the player's ponies cannot fill its slots), and the play button. A panel away from the centre of the scroller is drawn smaller.
   /// </summary>
   public class MissionPanelBase : MonoBehaviour
   {
@@ -33,7 +33,7 @@ namespace PocketPonies.CharacterDialog
     public void Initialize(MissionData missionData, int group)
     {
       m_Title.SetKey(string.Format(TITLE_KEY_FORMAT, group));
-      IsLocked = !MissionProgressionManager.Instance.GetMissionProgression(missionData.MissionId).IsUnlocked;
+      IsLocked = !MissionProgressionManager.Instance.GetMissionProgression(missionData.MissionId).IsUnlocked || !missionData.AreRequirementsAchievable();
       m_Lock.SetActive(IsLocked);
       m_PlayButton.SetEnabled(!IsLocked);
       m_PlayButton.ButtonFiredResponse += FirePlayButton;
