@@ -327,4 +327,58 @@ public class OverworldTests : GameTest
     Assert.True(Wiring.RunUntil(() => mapDone, 5));
     Assert.True(TouchManager.Instance.IsHandlingTouches);
   }
+
+  /// <summary>A finger takes the prep's pony from its shelf and lets it go on the team slot (0 left, 1 middle, 2 right).</summary>
+  static void DragOntoSlot(PocketPonies.ChallengePrep.ChallengePrepView prep, ePocketPonyId pony, int slot)
+  {
+    PocketPonies.ChallengePrep.BaseCPTouchableComponent item = prep.ItemControllers.PonyScrollItemController.ItemContainersParent
+      .GetComponentsInChildren<PocketPonies.ChallengePrep.DisplayPonyPrep>().First(display => display.PonyId == pony).TouchableComponent;
+    System.Func<Vector3, TouchEvent> at = world => new TouchEvent { position = CameraManager.Instance.MainCamera.WorldToScreenPoint(world) };
+    Assert.True(item.OnTouchBegan(at(item.transform.position)));
+    item.OnTouchMoved(at(new Vector3((slot - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0)));
+    item.OnTouchEnded(at(new Vector3((slot - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0)));
+  }
+
+  [Fact] // Done when: map -> overworld -> character dialog -> challenge prep -> challenge -> payoff -> dialog -> overworld (rank
+  // card) -> overworld, each step taken through the flow as the player would
+  public void A_mission_from_the_map_through_its_challenge_and_payoff_back_to_the_overworld()
+  {
+    PocketPonies.Challenge.ChallengeBaseView.RemoveSave();
+    PocketPonies.ChallengePrep.ChallengePrepView.RemoveSave();
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    ePocketPonyId[] team = { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO };
+    foreach (ePocketPonyId pony in team) StoreUtilities.UnlockPony(pony);
+    CameraManager.Instance.MainCamera.orthographicSize = 960;
+    CameraManager.Instance.MainCamera.transform.position = new Vector3(0, 0, -100);
+
+    Flow.Launch("XML/Flow", MapView.NAME, false);
+    Top<MapView>();
+    Assert.True(Flow.TriggerAction("GO_TO_OVERWORLD"));
+    Tap(Location(Top<OverworldView>()).AllChallengeEntities[0]);
+    CharacterDialogContext dialog = Top<CharacterDialogView>().GetComponentInChildren<CharacterDialogContext>();
+    ReadLines(dialog);
+    Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState));
+    Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
+
+    PocketPonies.ChallengePrep.ChallengePrepView prep = Top<PocketPonies.ChallengePrep.ChallengePrepView>();
+    for (int i = 0; i < team.Length; i++) DragOntoSlot(prep, team[i], i);
+    Assert.True(Wiring.RunUntil(() => prep.GetComponentsInChildren<PocketPonies.ChallengePrep.ChallengePrepBoostSlot>().All(slot => slot.IsEquippable), 60));
+    Tap(prep, "m_NextButton");
+    Top<ChallengeBaseView>();
+    Assert.True(Wiring.RunUntil(() => Object.FindObjectOfType<TurnContext>().Get("m_CurrentState") is PocketPonies.Challenge.GamePieces.States.PlayerTurnState));
+    Object.FindObjectOfType<GameBoard>().GoToSuccessPayoff();
+
+    PocketPonies.Challenge.Payoff.StateMachine.PayoffContext payoff = Top<PayoffView>().GetComponentInChildren<PocketPonies.Challenge.Payoff.StateMachine.PayoffContext>();
+    Assert.True(Wiring.RunUntil(() => payoff.Get("m_CurrentState") is PocketPonies.Challenge.Payoff.StateMachine.PayoffEndState, 120));
+    Tap(payoff, "m_NextButton");
+    dialog = Top<CharacterDialogView>().GetComponentInChildren<CharacterDialogContext>();
+    Assert.Equal(new[] { "TWILIGHT_INGAMEFTUX_END_LINE1" }, ReadLines(dialog));
+    RankUpPayoffView rank = Top<RankUpPayoffView>();
+    Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
+    Tap(rank, "m_NextButton");
+    Top<OverworldView>();
+    Assert.False(PayoffWrapper.Instance.HasPayoff);
+    Assert.True(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted);
+    Assert.Equal(1, AvatarProgression.Instance.NumCompletedLevels);
+  }
 }
