@@ -168,6 +168,25 @@ public class OverworldTests : GameTest
     }
   }
 
+  [Fact] // F14: Discord's missions (his event's own panels, centred on the last) go to the wheel game mode with a Discord challenge;
+  // a tap on a panel off the centre first scrolls to it
+  public void A_Discord_mission_goes_to_the_wheel_game_mode()
+  {
+    PastTutorialDialogs();
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
+    CharacterDialogContext dialog = Open<CharacterDialogView>("GO_TO_CHARACTER_DIALOG", new Dictionary<string, object> { { "LocationId", "HALLWAY_1" }, { "NPCId", "DISCORD" } })
+      .GetComponentInChildren<CharacterDialogContext>();
+    Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState));
+    Assert.Equal(new[] { "DISCORD_1", "DISCORD_2" }, dialog.MissionScrollData.MissionItems.Select(item => item.ItemId));
+    Assert.Equal("DISCORD_2", dialog.MissionItemController.GetSelectedComponent().ItemId);
+    Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
+    Assert.True(Wiring.RunUntil(() => !dialog.MissionItemController.IsScrolling));
+    Assert.Equal("DISCORD_1", dialog.MissionItemController.GetSelectedComponent().ItemId);
+    Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
+    Assert.Equal("GO_TO_WHEEL_GAME_MODE", Flow.LastUsedActionKey);
+    Assert.IsType<PocketPonies.Discord.Challenge.ChallengeDefinition>(Top<ChallengeBaseView>().Get("m_ChallengeDefinition"));
+  }
+
   [Fact] // F14: back on the mission panels slides them out and the dialog ends in the overworld; a seen dialog does not come again
   public void Back_from_the_missions_ends_the_dialog_and_a_seen_dialog_is_not_shown_again()
   {
