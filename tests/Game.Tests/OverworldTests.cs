@@ -74,7 +74,8 @@ public class OverworldTests : GameTest
   }
 
   [Fact] // F13: the overworld (the first view) places the location's characters in order and the player at its start, the next
-  // mission's character followed by an icon (none for a character whose missions the player's ponies cannot do); a tap on a character walks the player there and opens its dialog
+  // mission's character followed by an icon (none for a character whose missions the player's ponies cannot do); idle for
+  // 15 s, a hint shows the way to it; a tap on a character walks the player there and opens its dialog
   public void The_overworld_places_the_location_and_a_tap_on_a_character_opens_its_dialog()
   {
     PastTutorialDialogs();
@@ -87,6 +88,12 @@ public class OverworldTests : GameTest
     HintIcon icon = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(location.AllChallengeEntities[0], icon.Entity);
     Assert.Same(icon, Assert.Single(view.NavigationHintController.AllNavigationHints));
+    Pool<TelraTia.GUIControl.TapHoldHint>();
+    ((Transform)view.Get("m_HintRightAnchor")).position = new Vector3(300, 0, 0);
+    Frames(15 * 30 + 5);
+    TelraTia.GUIControl.TapHoldHint idle = Object.FindObjectOfType<TelraTia.GUIControl.TapHoldHint>();
+    Assert.True(idle.IsPlayingHint);
+    Assert.Equal(300, idle.transform.position.x);
 
     Tap(location.AllChallengeEntities[0]);
     Frames(1);
