@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -25,6 +26,12 @@ public class ScrollItemController : BaseItemController
     private bool m_IsNotifying = true;
     private float m_ScrollVelocity;
     private ScrollTouchController m_DraggingTouch;
+    private ScrollBehaviour m_ScrollBehaviour = new ScrollBehaviour();
+
+    /// <summary>
+    /// The entries' places, in order.
+    /// </summary>
+    protected List<Transform> m_ItemContainers = new List<Transform>();
 
     public ScrollData ScrollData
     {
@@ -40,6 +47,11 @@ public class ScrollItemController : BaseItemController
     public bool IsScrolling
     {
         get { return m_IsScrolling; }
+    }
+
+    public ScrollBehaviour ScrollBehaviour
+    {
+        get { return m_ScrollBehaviour; }
     }
 
     /// <summary>
@@ -65,14 +77,24 @@ public class ScrollItemController : BaseItemController
     /// </summary>
     public void ResetScrollController()
     {
-        for (int i = 0; i < m_ScrollData.ComponentList.Count; i++)
-        {
-            Transform item = m_ScrollData.ComponentList[i].transform;
-            item.SetParent(m_ItemContainersParent, false);
-            item.localPosition = new Vector3(i * m_ItemSpacing, 0f, 0f);
-        }
-
+        AdjustNbItemContainer(-1);
         SnapToItem(0);
+    }
+
+    /// <summary>
+    /// The entry before this one, the last before the first.
+    /// </summary>
+    public virtual int GetPreviousIndex(int index)
+    {
+        return index > 0 ? index - 1 : m_ItemContainers.Count - 1;
+    }
+
+    /// <summary>
+    /// The entry after this one, the first after the last.
+    /// </summary>
+    public virtual int GetNextIndex(int index)
+    {
+        return index + 1 < m_ItemContainers.Count ? index + 1 : 0;
     }
 
     public virtual void SnapToItem(int index)
@@ -128,6 +150,23 @@ public class ScrollItemController : BaseItemController
     public void ScrollTo(float velocity, string itemId, bool notify, bool snap)
     {
         ScrollTo(velocity, m_ScrollData.GetIndex(itemId), notify, snap);
+    }
+
+    /// <summary>
+    /// Lays the first entries out in order, one place each, m_ItemSpacing apart: as many as asked, or (-1) all
+    /// of them (after entries were added or taken away).
+    /// </summary>
+    protected void AdjustNbItemContainer(int nbContainers)
+    {
+        int count = nbContainers < 0 ? m_ScrollData.ComponentList.Count : Mathf.Min(nbContainers, m_ScrollData.ComponentList.Count);
+        m_ItemContainers.Clear();
+        for (int i = 0; i < count; i++)
+        {
+            Transform item = m_ScrollData.ComponentList[i].transform;
+            item.SetParent(m_ItemContainersParent, false);
+            item.localPosition = new Vector3(i * m_ItemSpacing, 0f, 0f);
+            m_ItemContainers.Add(item);
+        }
     }
 
     #region Touches
