@@ -12,6 +12,11 @@ namespace PocketPonies.Overworld
     {
         private const float WALK_SPEED = 600f;
 
+        /// <summary>
+        /// What the player does once it arrives where it walks, kept so that a walk to another entity replaces it.
+        /// </summary>
+        private static Action s_OnArrived;
+
         [SerializeField]
         protected UIButton m_Button;
 
@@ -38,7 +43,8 @@ namespace PocketPonies.Overworld
         }
 
         /// <summary>
-        /// The player walks along its walking line to the entity, then the entity acts.
+        /// The player walks along its walking line to the entity (rather than where it was going), then the entity
+        /// acts.
         /// </summary>
         public void WalkPlayerTo()
         {
@@ -46,14 +52,14 @@ namespace PocketPonies.Overworld
             Vector3 target = player.transform.position;
             target.x = transform.position.x;
 
-            Action onArrived = null;
-            onArrived = delegate
+            player.Stop();
+            player.OnPonyMoveEnd -= s_OnArrived;
+            s_OnArrived = delegate
             {
-                player.OnPonyMoveEnd -= onArrived;
+                player.OnPonyMoveEnd -= s_OnArrived;
                 OnPlayerArrived();
             };
-            player.Stop();
-            player.OnPonyMoveEnd += onArrived;
+            player.OnPonyMoveEnd += s_OnArrived;
             player.MoveToSpeed(target, WALK_SPEED, true);
         }
 

@@ -75,6 +75,7 @@ namespace PocketPonies.Overworld
         private StoppableCoroutine m_PopInCoroutine;
         private float m_Scale = 1f;
         private bool m_IsInCenter;
+        private bool m_IsPoppingIn;
 
         #region Properties
         public Collider2D Collider { get { return m_Collider; } }
@@ -133,7 +134,7 @@ namespace PocketPonies.Overworld
 
         public void FadeIcon(float fadeTime, float targetAlpha, Action onDone)
         {
-            StopCoroutine(ref m_FadeCoroutine);
+            Stop(ref m_FadeCoroutine);
             m_FadeCoroutine = this.StartStoppableCoroutine(FadeUtilities.FadeRenderer(new List<Renderer>(GetComponentsInChildren<Renderer>(true)), targetAlpha, fadeTime, onDone));
         }
 
@@ -142,9 +143,10 @@ namespace PocketPonies.Overworld
         /// </summary>
         public void PopInIcon(Action onDone, bool isInstant)
         {
-            StopCoroutine(ref m_FadeCoroutine);
-            StopCoroutine(ref m_PopInCoroutine);
+            Stop(ref m_FadeCoroutine);
+            Stop(ref m_PopInCoroutine);
             SetAlpha(1f);
+            m_IsPoppingIn = true;
             m_PopInCoroutine = this.StartStoppableCoroutine(PopIn(isInstant ? 0f : m_PopInTime, onDone));
         }
 
@@ -172,7 +174,7 @@ namespace PocketPonies.Overworld
         public void ScaleIcon(Vector3 from)
         {
             m_Scale = Mathf.Lerp(1f, m_MinScale, Mathf.Abs(EntityPosition.x - from.x) / m_ScaleDistance);
-            if (m_PopInCoroutine == null)
+            if (!m_IsPoppingIn)
             {
                 transform.localScale = Vector3.one * m_Scale;
             }
@@ -196,14 +198,14 @@ namespace PocketPonies.Overworld
             }
 
             transform.localScale = Vector3.one * m_Scale;
-            m_PopInCoroutine = null;
+            m_IsPoppingIn = false;
             if (onDone != null)
             {
                 onDone();
             }
         }
 
-        private static void StopCoroutine(ref StoppableCoroutine coroutine)
+        private static void Stop(ref StoppableCoroutine coroutine)
         {
             if (coroutine != null)
             {
