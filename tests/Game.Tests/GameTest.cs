@@ -38,13 +38,19 @@ public abstract class GameTest : IDisposable
     ForgetSingletons();
   }
 
-  /// <summary>Drops the plain singletons (Singleton&lt;T&gt;), the game event listeners and SaveManager's loaded flag, as a new process would have them.</summary>
+  /// <summary>Drops the plain singletons (Singleton&lt;T&gt;), the game event listeners, SaveManager's loaded flag and the ponies' lock
+  /// state, as a new process would have them.</summary>
   static void ForgetSingletons()
   {
     SaveManager.m_Loaded = false;
     ((System.Collections.IDictionary)typeof(GameEvents).GetField("s_Listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     foreach (Type type in typeof(AppLauncher).Assembly.GetTypes().Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>)))
       type.BaseType.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    foreach (string lockState in new[] { "m_PonyUnlockedState", "m_UnlockedFTUXPonies" })
+    {
+      object table = typeof(PocketPonies.Utilities.StoreUtilities).GetField(lockState, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+      table.GetType().GetMethod("Clear").Invoke(table, null);
+    }
   }
 
   public virtual void Dispose()
