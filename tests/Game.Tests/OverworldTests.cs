@@ -194,13 +194,22 @@ public class OverworldTests : GameTest
     Assert.IsType<PocketPonies.Discord.Challenge.ChallengeDefinition>(Top<ChallengeBaseView>().Get("m_ChallengeDefinition"));
   }
 
-  [Fact] // F14: back on the mission panels slides them out and the dialog ends in the overworld; a seen dialog does not come again
+  [Fact] // F14: idle on the mission panels, a hint shows the play button; back slides them out and the dialog ends in the overworld;
+  // a seen dialog does not come again
   public void Back_from_the_missions_ends_the_dialog_and_a_seen_dialog_is_not_shown_again()
   {
     PastTutorialDialogs();
+    StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
     CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
     Assert.Equal(new[] { "TWILIGHT_STAGE1_START_LINE1" }, ReadLines(dialog));
     Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState));
+    Assert.True(Wiring.RunUntil(() => !dialog.MissionItemController.IsScrolling));
+    Pool<TelraTia.GUIControl.RippleHint>();
+    TelraTia.GUIControl.RippleHint idle = Object.FindObjectOfType<TelraTia.GUIControl.RippleHint>();
+    Frames(14 * 30);
+    Assert.False(idle.IsPlayingHint);
+    Assert.True(Wiring.RunUntil(() => idle.IsPlayingHint, 2 * 30));
+    Assert.Equal(dialog.MissionScrollData.MissionItems[0].Panel.PlayButtonPosition.x, idle.transform.position.x);
     Flow.OnBackButtonPressed();
     Top<OverworldView>();
 

@@ -21,6 +21,7 @@ namespace PocketPonies.CharacterDialog
       base.OnBegin();
 
       CharacterDialogContext context = DialogContext;
+      context.InactivityTimer.StartTime = ConfigurationManager.Instance.GetFloatValue(OverworldView.INACTIVITY_HINT_TIME_CONFIG_KEY, OverworldView.DEFAULT_HINT_INACTIVITY_TIME);
       if (!context.DialogLoader.LoadDialogObject(context.ChallengeEntityData.MissionDatas, context.NPCId))
       {
         OnDialogDone();
