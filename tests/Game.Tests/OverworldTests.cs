@@ -103,6 +103,19 @@ public class OverworldTests : GameTest
     Assert.Equal(Vector3.zero, AvatarProgression.Instance.Position);
   }
 
+  [Fact] // F13, F14: in the first hallway's tutorial the pony walks to Twilight Sparkle on its own; her welcome reveals the board
+  // on its board line before showing it
+  public void The_first_tutorial_walks_to_Twilight_whose_welcome_reveals_the_board()
+  {
+    SaveManager.Instance.Hallway1FTUX = true;
+    CharacterDialogContext dialog = Open<CharacterDialogView>("GO_TO_CHARACTER_CONFIRMATION").GetComponentInChildren<CharacterDialogContext>();
+    Assert.Equal(0f, AvatarProgression.Instance.Position.x);
+    GameObject board = ((AlriLix)dialog.BoardReveal.Get("m_TimelineSprite")).gameObject;
+    Assert.False(board.activeSelf);
+    Assert.Equal(new[] { "TWILIGHT_FTUX_STAGE1_START_LINE1", "TWILIGHT_FTUX_STAGE1_START_LINE2", "TWILIGHT_FTUX_STAGE1_START_LINE3" }, ReadLines(dialog));
+    Assert.True(board.activeSelf);
+  }
+
   [Fact] // F13: the location's tutorial characters are there only during its tutorial (no icons then); after it, with no pony to
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()
