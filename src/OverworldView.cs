@@ -284,6 +284,10 @@ public class OverworldView : SavedView
         parameters.Add("IS_QUEST_NOTIFICATION_ACTIVE", TopHUDController.Instance.IsQuestNotificationShown);
         FlowManager.Instance.ReturningFromCharacterDialog = false;
 
+        // A RELOAD closes through the door the action names, not the one this view was entered by.
+        if (parameters.ContainsKey(FlowConstants.PARAMETER_DOOR_DATA))
+            m_Parameters[FlowConstants.PARAMETER_DOOR_DATA] = parameters[FlowConstants.PARAMETER_DOOR_DATA];
+
         m_OverworldFlowContext.CloseView(parameters);
         base.CloseView(parameters);
     }
