@@ -11,6 +11,8 @@ public class State : MonoBehaviour
   protected bool m_IsDone;
   #endregion
 
+  private string m_NextStateId;
+
   #region Public_Properties
   public string StateId { get; set; }
 
@@ -49,9 +51,21 @@ public class State : MonoBehaviour
   {
   }
 
+  /// <summary>
+  /// The state set by GoTo, if any.
+  /// </summary>
   public virtual string GetNextStateId()
   {
-    return null;
+    return m_NextStateId;
   }
   #endregion
+
+  /// <summary>
+  /// The state is done: the context goes on to the named state.
+  /// </summary>
+  protected void GoTo(string nextStateId)
+  {
+    m_NextStateId = nextStateId;
+    m_IsDone = true;
+  }
 }

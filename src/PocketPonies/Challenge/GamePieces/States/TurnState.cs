@@ -1,13 +1,11 @@
 namespace PocketPonies.Challenge.GamePieces.States
 {
     /// <summary>
-    /// A state of the challenge's TurnContext, under the context's object; it goes on to the state it
-    /// names when done.
+    /// A state of the challenge's TurnContext, under the context's object.
     /// </summary>
     public abstract class TurnState : State
     {
         protected TurnContext m_TurnContext;
-        protected string m_NextStateId;
 
         protected abstract eTurnStateId Id { get; }
 
@@ -20,20 +18,6 @@ namespace PocketPonies.Challenge.GamePieces.States
         {
             m_TurnContext = (TurnContext)context;
             StateId = Id;
-        }
-
-        public override string GetNextStateId()
-        {
-            return m_NextStateId;
-        }
-
-        /// <summary>
-        /// The state is done: the context goes on to that state.
-        /// </summary>
-        protected void GoTo(eTurnStateId nextStateId)
-        {
-            m_NextStateId = nextStateId;
-            m_IsDone = true;
         }
     }
 }

@@ -1,13 +1,11 @@
 namespace PocketPonies.Challenge.Payoff.StateMachine
 {
     /// <summary>
-    /// A state of the payoff screen's PayoffContext, under the context's object; it goes on to the state it
-    /// names when done.
+    /// A state of the payoff screen's PayoffContext, under the context's object.
     /// </summary>
     public abstract class PayoffState : FlowState
     {
         protected PayoffContext m_PayoffContext;
-        private string m_NextStateId;
 
         protected abstract ePayoffStateId Id { get; }
 
@@ -20,17 +18,6 @@ namespace PocketPonies.Challenge.Payoff.StateMachine
         {
             m_PayoffContext = (PayoffContext)context;
             StateId = Id;
-        }
-
-        public override string GetNextStateId()
-        {
-            return m_NextStateId;
-        }
-
-        protected void GoTo(ePayoffStateId nextStateId)
-        {
-            m_NextStateId = nextStateId;
-            m_IsDone = true;
         }
     }
 }
