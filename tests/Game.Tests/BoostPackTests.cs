@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// CP11: the boost pack on the challenge prep's health bottle (a BoostCPPack, its bit button and bounces, added to the
+/// CP11: the boost packs on the challenge prep's bottles (a BoostCPPack each, its bit button and bounces, added to the
 /// prep scene of PrepScene), bought with bits through the purchase confirmation popup; short of bits, the bit upsell.
 /// </summary>
 public class BoostPackTests : GameTest
@@ -46,46 +46,51 @@ public class BoostPackTests : GameTest
     }
     ChallengePrepView view = scene.GetRootGameObjects()[0].GetComponent<ChallengePrepView>();
     PrepScene.Build(view);
-    GameObject go = new GameObject("BoostPack_HP");
-    go.SetActive(false);
-    go.transform.SetParent(view.GetComponentsInChildren<CPSaddlebagBoost>(true).First(bottle => bottle.Key == eBoostType.HP).transform, false);
-    BoostCPPack pack = go.AddComponent<BoostCPPack>().Set("m_PackName", "BoostPack_HP").Set("m_BoostType", "HP");
-    foreach (string bounce in new[] { "m_MainBounceIn", "m_MainBounceOut" })
+    foreach (CPSaddlebagBoost bottle in view.GetComponentsInChildren<CPSaddlebagBoost>(true))
     {
-      BouncyScale scale = DioramaScenes.Child<BouncyScale>(go.transform, bounce);
-      pack.Set(bounce, scale.Set("m_ItemToScale", scale.gameObject));
+      GameObject go = new GameObject("BoostPack_" + bottle.Key.Value);
+      go.SetActive(false);
+      go.transform.SetParent(bottle.transform, false);
+      BoostCPPack pack = go.AddComponent<BoostCPPack>().Set("m_PackName", go.name).Set("m_BoostType", bottle.Key.Value);
+      foreach (string bounce in new[] { "m_MainBounceIn", "m_MainBounceOut" })
+      {
+        BouncyScale scale = DioramaScenes.Child<BouncyScale>(go.transform, bounce);
+        pack.Set(bounce, scale.Set("m_ItemToScale", scale.gameObject));
+      }
+      BitPurchaseButton button = DioramaScenes.Child<BitPurchaseButton>(go.transform, "BitButton");
+      DioramaScenes.Child<BoundedText>(button.transform, "Cost");
+      pack.Set("m_BitButton", button);
+      go.SetActive(true);
     }
-    BitPurchaseButton button = DioramaScenes.Child<BitPurchaseButton>(go.transform, "BitButton");
-    DioramaScenes.Child<BoundedText>(button.transform, "Cost");
-    pack.Set("m_BitButton", button);
-    go.SetActive(true);
   }
 
-  [Fact] // CP11: the pack (shown while the bottle is empty) bought with bits: 240 bits spent, 3 health boosts given and shown, the boost sequence flies them in; short of bits, the bit upsell
+  [Fact] // CP11: each bottle's pack (shown while the bottle is empty) bought with bits: 240 bits spent, 3 boosts of its kind given and shown, the boost sequence flies them in; short of bits, the bit upsell
   public void Boost_pack_bought_with_bits_raises_the_boost_count()
   {
-    BitCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 300);
+    BitCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 780);
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
     ChallengeDefinition challenge = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.TWILIGHT_SPARKLE,
       MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>());
     Assert.True(Flow.TriggerAction("GO_TO_CHALLENGE_PREP", new Dictionary<string, object> { { "ChallengeDefinition", challenge } }));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepView && ChallengePrepView.SaveState != null));
     ChallengePrepView view = (ChallengePrepView)Flow.CurrentView;
-    BoostCPPack pack = view.GetComponentInChildren<BoostCPPack>(true);
-    CPSaddlebagBoost bottle = pack.GetComponentInParent<CPSaddlebagBoost>();
-    BitPurchaseButton button = (BitPurchaseButton)pack.Get("m_BitButton");
-    Assert.True(pack.IsShowingPurchaseButton);
-
-    button.OnButtonFire();
-    Assert.True(Wiring.RunUntil(() => Top == "PURCHASE_CONFIRMATION_POPUP" && !Flow.IsBusy));
-    ((UIButton)Flow.CurrentView.Get("m_PurchaseButton")).OnButtonFire();
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view && BoostCurrencyManager.GetFundsAmount(eBoostType.HP) == 3));
-    Assert.Equal(60, BitCurrencyManager.GetFundsAmount());
-    Assert.Equal(3, bottle.CurrentBoostAmount);
-    Assert.False(pack.IsShowingPurchaseButton);
+    int bits = 780;
+    foreach (BoostCPPack pack in view.GetComponentsInChildren<BoostCPPack>(true))
+    {
+      CPSaddlebagBoost bottle = pack.GetComponentInParent<CPSaddlebagBoost>();
+      Assert.True(pack.IsShowingPurchaseButton);
+      ((BitPurchaseButton)pack.Get("m_BitButton")).OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => Top == "PURCHASE_CONFIRMATION_POPUP" && !Flow.IsBusy));
+      ((UIButton)Flow.CurrentView.Get("m_PurchaseButton")).OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view && BoostCurrencyManager.GetFundsAmount(bottle.Key) == 3), bottle.Key.Value);
+      Assert.Equal(bits -= 240, BitCurrencyManager.GetFundsAmount());
+      Assert.Equal(3, bottle.CurrentBoostAmount);
+      Assert.False(pack.IsShowingPurchaseButton);
+    }
+    Assert.Equal(60, bits);
     Assert.NotNull(CurrencyVFXManager.Instance.GetComponentInChildren<BoostSequence>());
 
-    button.OnButtonFire(); // 60 bits left
+    ((BitPurchaseButton)view.GetComponentInChildren<BoostCPPack>(true).Get("m_BitButton")).OnButtonFire(); // 60 bits left
     Assert.True(Wiring.RunUntil(() => Top == "UPSELL_POPUP" && !Flow.IsBusy));
     Assert.Equal(3, BoostCurrencyManager.GetFundsAmount(eBoostType.HP));
   }
