@@ -31,6 +31,9 @@ public class DevSettingsTests : GameTest
   {
     Assert.Equal("ERROR_DOWNLOAD_TIMEOUT", ErrorMessages.GetErrorMessageKey(eFailReason.TIME_OUT));
     Assert.Equal("ERROR_UNEXPECTED", ErrorMessages.GetErrorMessageKey(eFailReason.INVALID_REQUEST));
-    Assert.Equal(LocalizationManager.Instance.GetLocalizedString("ERROR_DISK_FULL"), ErrorMessages.GetDownloadFailureErrorMessage(eFailReason.DISK_FULL));
+    foreach (eFailReason reason in new[] { eFailReason.NONE, eFailReason.CANCELLED, eFailReason.CANNOT_CONNECT_TO_INTERNET,
+      eFailReason.DISK_FULL, eFailReason.INVALID_RESPONSE, eFailReason.TIME_OUT })
+      Assert.NotEqual(ErrorMessages.GetErrorMessageKey(reason), ErrorMessages.GetDownloadFailureErrorMessage(reason)); // a text, not its key
+    Assert.Equal("Not enough space on this device. Free some space and try again.", ErrorMessages.GetDownloadFailureErrorMessage(eFailReason.DISK_FULL));
   }
 }
