@@ -383,35 +383,6 @@ public class PrepTests : GameTest
     Assert.Contains(ePocketPonyId.RBW_PINKIE_PIE, view.AvailablePoniesPerSlot[0]);
   }
 
-  [Fact] // CP13: the prep's tutorial events ask for their lines
-  public void Prep_tutorial_events_ask_for_their_lines()
-  {
-    List<string> asked = new List<string>();
-    Application.LogCallback onLog = (message, trace, type) => { if (message.EndsWith(" voiceover resources was not found.")) asked.Add(message.Split(' ')[0]); };
-    Application.logMessageReceived += onLog;
-    try
-    {
-      new GameObject("Prep").AddComponent<PocketPonies.ChallengePrep.VoiceOvers.ChallengePrepVOEventHandler>();
-      GameEvents.Fire(GameEvent.FTUX_SlotColor1, this);
-      GameEvents.Fire(GameEvent.FTUX_SlotColor2, this);
-      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this);
-      GameEvents.Fire(GameEvent.FTUX_SpecialInfoButton, this, false);
-      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this, null, "POWER");
-      GameEvents.Fire(GameEvent.FTUX_SpecialInfoPopup, this);
-      GameEvents.Fire(GameEvent.FTUX_BoostEquip, this);
-      GameEvents.Fire(GameEvent.FTUX_TapStorePony, this, new PackDefinitionData(PackDefinitionData.BOOSTER_PACK));
-      UpsellUtilities.UpsellType = eUpsellType.DISCOUNT.ToString();
-      GameEvents.Fire(GameEvent.OnChallengePrepUpsell, this);
-      GameEvents.Fire(GameEvent.OnFaintFtuxFirstPanel, this);
-    }
-    finally
-    {
-      Application.logMessageReceived -= onLog;
-    }
-    Assert.Equal(new[] { "FTUX_SLOT_COLOR1", "FTUX_SLOT_COLOR2", "FTUX_SPECIAL_INFO_BUTTON", "FTUX_BOOST_INFO_BUTTON", "BOOST_INFO_POWER",
-      "FTUX_SPECIAL_INFO_POPUP", "FTUX_BOOST_EQUIP", "PONIES_SCREEN_TAP_BOOSTER", "UPSELL_COLLECTION_1", "FTUX_FAINTED_SINGLE_PONY" }, asked);
-  }
-
   [Fact] // CP5, CP7: the tutorial challenge's prep (an FTUX entity) has no way back, shows its drag hint without waiting, and once
   // its team is full goes straight to the challenge, a second later
   public void Tutorial_prep_has_no_back_and_goes_straight_to_the_challenge()

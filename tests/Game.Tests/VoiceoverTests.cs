@@ -80,6 +80,60 @@ public class VoiceoverTests : GameTest
     }
   }
 
+  [Fact] // C17, CP13, F14, P9: each line the voice-over handlers ask for by name is found and played
+  public void EachLineTheHandlersAskForIsFoundAndPlayed()
+  {
+    GameObject handlers = new GameObject("Voiceovers");
+    handlers.AddComponent<PocketPonies.Challenge.ChallengeVoiceoverEventHandler>();
+    handlers.AddComponent<PocketPonies.ChallengePrep.VoiceOvers.ChallengePrepVOEventHandler>();
+    handlers.AddComponent<CharacterDialogVoiceoverEventHandler>();
+    handlers.AddComponent<EventQuestsVOEventHandler>();
+    VoiceoverManager manager = SingletonComponent<VoiceoverManager>.Instance;
+    List<string> expected = new List<string>(), played = new List<string>();
+    Action<string, GameEvent, object[]> fire = (line, gameEvent, args) =>
+    {
+      GameEvents.Fire(gameEvent, this, args);
+      object current = manager.Get("m_Current");
+      expected.Add(line);
+      played.Add(current == null ? null : ((VoiceoverResource)current.Get("m_Resource")).Name);
+      manager.StopCurrent();
+    };
+    fire("FTUX_11_PONY_POSTION", GameEvent.OnPonyIntroFtux, new object[0]);
+    Dictionary<string, string> pieces = (Dictionary<string, string>)typeof(PocketPonies.Challenge.ChallengeVoiceoverEventHandler)
+      .GetField("NEW_GAME_PIECE_VOS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+    foreach (KeyValuePair<string, string> piece in pieces)
+      fire(piece.Value, GameEvent.OnNewGamePieceFtux, new object[] { piece.Key });
+    fire("FTUX_26_SELECT_OTHER_PONY", GameEvent.On2ndPonyFtux, new object[0]);
+    fire("FTUX_12_AIM_FIRE", GameEvent.OnAimFtux, new object[0]);
+    fire("FTUX_SPECIAL_USE", GameEvent.OnSpecialButtonFtux, new object[0]);
+    fire("FTUX_CLOCK_TIMER", GameEvent.OnClockIntroFtux, new object[0]);
+    fire("FTUX_22_ENEMY_COLORS1", GameEvent.OnSameElementEnemyFtux, new object[0]);
+    fire("FTUX_SPECIAL_FILL", GameEvent.OnSameElementPonyFtux, new object[0]);
+    fire("FTUX_24_ENEMY_ATTACK", GameEvent.OnFrontLineAttackFtux, new object[0]);
+    fire("FTUX_GRINDING_INGAME", GameEvent.OnGrindingReminderFTUX, new object[0]);
+    fire("FTUX_LEVELING_LOWER_PONIES", GameEvent.OnLevelingFtux, new object[0]);
+    fire("FTUX_SLOT_COLOR1", GameEvent.FTUX_SlotColor1, new object[0]);
+    fire("FTUX_SLOT_COLOR2", GameEvent.FTUX_SlotColor2, new object[0]);
+    fire("FTUX_SPECIAL_INFO_BUTTON", GameEvent.FTUX_SpecialInfoButton, new object[0]);
+    fire("FTUX_BOOST_INFO_BUTTON", GameEvent.FTUX_SpecialInfoButton, new object[] { false });
+    fire("BOOST_INFO_HEALTH", GameEvent.FTUX_SpecialInfoPopup, new object[] { null, "HP" });
+    fire("BOOST_INFO_POWER", GameEvent.FTUX_SpecialInfoPopup, new object[] { null, "POWER" });
+    fire("BOOST_INFO_PROJECTILE", GameEvent.FTUX_SpecialInfoPopup, new object[] { null, "PROJECTILE" });
+    fire("FTUX_SPECIAL_INFO_POPUP", GameEvent.FTUX_SpecialInfoPopup, new object[0]);
+    fire("FTUX_BOOST_EQUIP", GameEvent.FTUX_BoostEquip, new object[0]);
+    foreach (string pack in new[] { PackDefinitionData.STARTER_PACK, PackDefinitionData.BOOSTER_PACK, PackDefinitionData.MASTER_PACK })
+      fire("PONIES_SCREEN_TAP_" + pack.Split('_')[0], GameEvent.FTUX_TapStorePony, new object[] { new PackDefinitionData(pack) });
+    UpsellUtilities.UpsellType = eUpsellType.DISCOUNT.ToString(); // as the prep's pony upsell sets it
+    fire("UPSELL_COLLECTION_1", GameEvent.OnChallengePrepUpsell, new object[0]);
+    fire("FTUX_FAINTED_SINGLE_PONY", GameEvent.OnFaintFtuxFirstPanel, new object[0]);
+    fire("FTUX_GOLD_STAR_MYSTERY_BOX", GameEvent.OnEarnEnoughGoldStarsFTUX, new object[0]);
+    fire("FTUX_POCKET_PONY_MASTERS", GameEvent.OnFirstMasterPanelRevealFTUX, new object[0]);
+    fire("FTUX_RANK_UP_MASTER", GameEvent.OnRankUpForMasterFTUX, new object[0]);
+    fire("FTUX_GRINDING_REWARDS", GameEvent.OnShowGrindingPanelFTUX, new object[0]);
+    fire("UPSELL_COLLECTION_2", GameEvent.FTUX_ThemedEventButtonFired, new object[0]);
+    Assert.Equal(expected, played);
+  }
+
   [Fact]
   public void ForcedOrHigherLinesCutTheCurrentQueueableOnesWaitByPriorityOthersAreDropped()
   {
