@@ -63,6 +63,21 @@ public class CurrencyTests : GameTest
     Assert.Equal(25, GemCurrencyManager.GetFundsAmount());
   }
 
+  [Fact] // E2: a few coins given pop one coin in on the counter (from its start scale past full size, settling at full size), then fly in and tally
+  public void FewCoinsGivenBounceACoinIn()
+  {
+    StartGame();
+    BitUIController bits = TopHUDController.Instance.BitUIController;
+    BouncyScale bounce = bits.transform.Find("BounceAnchor/Bounce").GetComponent<BouncyScale>();
+    Transform coin = bounce.ItemToScale.transform;
+    bits.GiveCurrency(Loc.QuestReward, 3);
+    float largest = 0;
+    Assert.True(Wiring.RunUntil(() => { largest = Math.Max(largest, coin.localScale.x); return !bounce.IsUpdating; }, 60));
+    Assert.True(largest > 1, "largest scale " + largest);
+    Assert.Equal(Vector3.one, coin.localScale);
+    Assert.True(Wiring.RunUntil(() => Shown(bits) == "3"));
+  }
+
   [Fact] // pack amounts and prices, by the price prefixes; unknown packs and kinds read 0
   public void PackAmountAndCostLookups()
   {
