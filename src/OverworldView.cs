@@ -100,7 +100,7 @@ public class OverworldView : SavedView
 
         // Only reset the camera when leaving for something other than another overworld view or
         // the map, so a map trip keeps the current camera position.
-        if (!(FlowManager.Instance.CurrentView is OverworldView) && string.Compare(FlowManager.Instance.LastUsedActionKey, FlowConstants.FLOW_ACTION_GO_TO_MAP) != 0)
+        if (!(FlowManager.Instance.CurrentView is OverworldView) && FlowManager.Instance.LastUsedActionKey.CompareTo(FlowConstants.FLOW_ACTION_GO_TO_MAP) != 0)
         {
             m_CameraController.ResetCameraPosition();
             m_CameraController.ShouldUpdate = false;
@@ -133,7 +133,7 @@ public class OverworldView : SavedView
 
         // Only directly to the map view is considered to be "RELOAD" otherwise we should remove this parameter, so that
         // whenever the user comes back to the map it's not ignored accidentally
-        if (string.Compare(FlowManager.Instance.LastUsedActionKey, FLOW_ACTION_RELOAD) != 0 && FlowManager.Instance.LastActiveViewKey.CompareTo(MapView.NAME) != 0)
+        if (FlowManager.Instance.LastUsedActionKey.CompareTo(FLOW_ACTION_RELOAD) != 0 && FlowManager.Instance.LastActiveViewKey.CompareTo(MapView.NAME) != 0)
         {
             m_Parameters.Remove(FlowConstants.PARAMETER_LOCATION_ID);
         }

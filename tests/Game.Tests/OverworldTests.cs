@@ -73,14 +73,13 @@ public class OverworldTests : GameTest
     return lines;
   }
 
-  [Fact] // F13: the overworld (the first view) places the location's characters in order and the player at its start, the next
+  [Fact] // F13: the overworld places the location's characters in order and the player at its start, the next
   // mission's character followed by an icon (none for a character whose missions the player's ponies cannot do); idle for
   // 15 s, a hint shows the way to it; a tap on a character walks the player there and opens its dialog
   public void The_overworld_places_the_location_and_a_tap_on_a_character_opens_its_dialog()
   {
     PastTutorialDialogs();
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     Location location = Location(view);
     Assert.Equal(new[] { "TWILIGHT_SPARKLE", "RAINBOW_DASH" }, location.AllChallengeEntities.Select(entity => (string)entity.Data.NPCId));
     Assert.Equal(new[] { 0f, 600f }, location.AllChallengeEntities.Select(entity => entity.transform.localPosition.x));
@@ -120,8 +119,7 @@ public class OverworldTests : GameTest
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()
   {
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     Assert.Equal(3, Location(view).AllChallengeEntities.Count);
     Assert.Empty(view.NavigationHintController.AllNavigationHints);
 
@@ -313,8 +311,7 @@ public class OverworldTests : GameTest
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_REPLAY_CIRCLE_HINT);
     System.Func<System.Action> navigation = Narrator(GameEvent.OnReplayHintShown);
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     HintIcon replay = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(Location(view).AllChallengeEntities[0], replay.Entity);
     Assert.NotNull(navigation());
