@@ -86,7 +86,8 @@ public class OverworldTests : GameTest
     Assert.Equal(new Vector3(-600, 0, 0), AvatarProgression.Instance.Position);
     HintIcon icon = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(location.AllChallengeEntities[0], icon.Entity);
-    Assert.Same(icon, Assert.Single(view.NavigationHintController.AllNavigationHints));
+    Assert.Equal(new EntityBase[] { icon.Entity, location.AllEntities.OfType<DoorEntity>().Single() }, // the open door's own icon, none on Rainbow Dash
+      view.NavigationHintController.AllNavigationHints.Select(hint => hint.Entity));
     Pool<TelraTia.GUIControl.TapHoldHint>();
     ((Transform)view.Get("m_HintRightAnchor")).position = new Vector3(300, 0, 0);
     Frames(15 * 30 + 5);
@@ -100,6 +101,24 @@ public class OverworldTests : GameTest
     CharacterDialogView dialog = Top<CharacterDialogView>();
     Assert.Equal("TWILIGHT_SPARKLE", dialog.GetComponentInChildren<CharacterDialogContext>().NPCId);
     Assert.Equal(Vector3.zero, AvatarProgression.Instance.Position);
+  }
+
+  [Fact] // F13: the hallway's door (from the location's data) walks the player to it on a tap and reloads the overworld through it:
+  // the pony comes out at the door and walks on to where the door leaves it
+  public void A_tap_on_the_door_reloads_the_overworld_through_it()
+  {
+    PastTutorialDialogs();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
+    DoorEntity door = Location(view).AllEntities.OfType<DoorEntity>().Single();
+    DoorEntityData data = door.Data;
+    Assert.Equal("HALLWAY_1", data.NextLocationId);
+    Tap(door);
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "RELOAD"));
+    OverworldView reloaded = Top<OverworldView>();
+    Assert.NotSame(view, reloaded);
+    Assert.Same(data, reloaded.Get("m_InitialDoorData"));
+    Assert.True(Wiring.RunUntil(() => Location(reloaded).Player.transform.position == data.TransitionEndTargetPosition));
+    Assert.Equal(data.TransitionEndTargetPosition, AvatarProgression.Instance.Position);
   }
 
   [Fact] // F13, F14: in the first hallway's tutorial the pony walks to Twilight Sparkle on its own; her welcome reveals the board

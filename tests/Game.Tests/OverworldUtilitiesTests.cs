@@ -107,7 +107,7 @@ public class OverworldUtilitiesTests : GameTest
     Assert.Equal(anchor, discord.transform.parent);
     Assert.Equal(anchor.position, discord.transform.position);
     Assert.Equal("Challenge(Clone)", OverworldUtilities.CreateEntity(new ChallengeEntityData(new Hashtable()), templates, anchor).name);
-    Assert.Equal("Door(Clone)", OverworldUtilities.CreateEntity(new DoorEntityData(), templates, anchor).name);
+    Assert.Equal("Door(Clone)", OverworldUtilities.CreateEntity(new DoorEntityData(new Hashtable()), templates, anchor).name);
     Assert.Null(OverworldUtilities.CreateEntity(new HiddenItemEntityData(), templates, anchor));
   }
 }

@@ -11,6 +11,7 @@ namespace PocketPonies.Overworld
     {
         private const string KEY_LOCATION_ID = "LocationId";
         private const string KEY_CHALLENGE_ENTITIES = "ChallengeEntities";
+        private const string KEY_DOOR_ENTITIES = "DoorEntities";
 
         private string m_LocationId = eLocationId.NONE;
         private List<EntityData> m_AllEntitiesDatas = new List<EntityData>();
@@ -28,6 +29,14 @@ namespace PocketPonies.Overworld
                 }
             }
             m_AllEntitiesDatas.AddRange(m_AllChallengeEntityDatas);
+            ArrayList doorEntities = table[KEY_DOOR_ENTITIES] as ArrayList;
+            if (doorEntities != null)
+            {
+                foreach (Hashtable doorEntity in doorEntities)
+                {
+                    m_AllEntitiesDatas.Add(new DoorEntityData(doorEntity));
+                }
+            }
         }
 
         public string LocationId { get { return m_LocationId; } }
