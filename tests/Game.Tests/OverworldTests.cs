@@ -73,21 +73,21 @@ public class OverworldTests : GameTest
     return lines;
   }
 
-  [Fact] // F13: the overworld (the first view) places the location's characters in order and the player at its start, the next
+  [Fact] // F13: the overworld places the location's characters in order and the player at its start, the next
   // mission's character followed by an icon (none for a character whose missions the player's ponies cannot do); idle for
   // 15 s, a hint shows the way to it; a tap on a character walks the player there and opens its dialog
   public void The_overworld_places_the_location_and_a_tap_on_a_character_opens_its_dialog()
   {
     PastTutorialDialogs();
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     Location location = Location(view);
     Assert.Equal(new[] { "TWILIGHT_SPARKLE", "RAINBOW_DASH" }, location.AllChallengeEntities.Select(entity => (string)entity.Data.NPCId));
     Assert.Equal(new[] { 0f, 600f }, location.AllChallengeEntities.Select(entity => entity.transform.localPosition.x));
     Assert.Equal(new Vector3(-600, 0, 0), AvatarProgression.Instance.Position);
     HintIcon icon = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(location.AllChallengeEntities[0], icon.Entity);
-    Assert.Same(icon, Assert.Single(view.NavigationHintController.AllNavigationHints));
+    Assert.Equal(new EntityBase[] { icon.Entity, location.AllEntities.OfType<DoorEntity>().Single() }, // the open door's own icon, none on Rainbow Dash
+      view.NavigationHintController.AllNavigationHints.Select(hint => hint.Entity));
     Pool<TelraTia.GUIControl.TapHoldHint>();
     ((Transform)view.Get("m_HintRightAnchor")).position = new Vector3(300, 0, 0);
     Frames(15 * 30 + 5);
@@ -101,6 +101,24 @@ public class OverworldTests : GameTest
     CharacterDialogView dialog = Top<CharacterDialogView>();
     Assert.Equal("TWILIGHT_SPARKLE", dialog.GetComponentInChildren<CharacterDialogContext>().NPCId);
     Assert.Equal(Vector3.zero, AvatarProgression.Instance.Position);
+  }
+
+  [Fact] // F13: the hallway's door (from the location's data) walks the player to it on a tap and reloads the overworld through it:
+  // the pony comes out at the door and walks on to where the door leaves it
+  public void A_tap_on_the_door_reloads_the_overworld_through_it()
+  {
+    PastTutorialDialogs();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
+    DoorEntity door = Location(view).AllEntities.OfType<DoorEntity>().Single();
+    DoorEntityData data = door.Data;
+    Assert.Equal("HALLWAY_1", data.NextLocationId);
+    Tap(door);
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "RELOAD"));
+    OverworldView reloaded = Top<OverworldView>();
+    Assert.NotSame(view, reloaded);
+    Assert.Same(data, reloaded.Get("m_InitialDoorData"));
+    Assert.True(Wiring.RunUntil(() => Location(reloaded).Player.transform.position == data.TransitionEndTargetPosition));
+    Assert.Equal(data.TransitionEndTargetPosition, AvatarProgression.Instance.Position);
   }
 
   [Fact] // F13, F14: in the first hallway's tutorial the pony walks to Twilight Sparkle on its own; her welcome reveals the board
@@ -120,8 +138,7 @@ public class OverworldTests : GameTest
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()
   {
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     Assert.Equal(3, Location(view).AllChallengeEntities.Count);
     Assert.Empty(view.NavigationHintController.AllNavigationHints);
 
@@ -313,8 +330,7 @@ public class OverworldTests : GameTest
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_REPLAY_CIRCLE_HINT);
     System.Func<System.Action> navigation = Narrator(GameEvent.OnReplayHintShown);
-    Flow.Launch("XML/Flow", "OVERWORLD", false);
-    OverworldView view = Top<OverworldView>();
+    OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     HintIcon replay = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(Location(view).AllChallengeEntities[0], replay.Entity);
     Assert.NotNull(navigation());
