@@ -8,8 +8,8 @@ using TelraTia.AssetDownloader.Requests;
 namespace TelraTia.AssetDownloader
 {
 	/// <summary>
-	/// Runs download requests as coroutines and keeps them by relative path (bulk requests by tag),
-	/// so a request for a path already asked for is shared.
+	/// Runs download requests as coroutines and keeps them by relative path (bulk requests by tag)
+	/// until they complete, so a request for a path being fetched is shared.
 	/// </summary>
 	public class AssetDownloader : SingletonComponent<AssetDownloader>
 	{
@@ -38,6 +38,27 @@ namespace TelraTia.AssetDownloader
 			assetRequest.Routine = StartCoroutine(assetRequest.ProcessRequest());
 		}
 
+		/// <summary>
+		/// Lets a completed request go, so its path's state is answered from the disk and a new
+		/// request fetches it again.
+		/// </summary>
+		public void OnRequestCompleted(AssetDownloadRequest request)
+		{
+			// Only the request kept for the path (or tag) goes; a newer one asked for since stays.
+			var bulkRequest = request as BulkRequest;
+			if (bulkRequest != null)
+			{
+				if (ReferenceEquals(GetBulkDownloadRequest(bulkRequest.Tag), request))
+				{
+					m_BulkRequests.Remove(bulkRequest.Tag);
+				}
+			}
+			else if (ReferenceEquals(GetRequest(request.RelativePath), request))
+			{
+				m_Requests.Remove(request.RelativePath);
+			}
+		}
+
 		public IAssetRequest GetRequest(string relativePath)
 		{
 			AssetDownloadRequest request;
@@ -46,8 +67,8 @@ namespace TelraTia.AssetDownloader
 		}
 
 		/// <summary>
-		/// CACHED for a path whose request has completed, or that is on disk with no request;
-		/// DOWNLOADING while its request runs, else QUEUED or NOT_STARTED.
+		/// DOWNLOADING while a path's request runs, QUEUED before it starts (CACHED for a kept request
+		/// that has completed); with no request, CACHED for a path on disk, else NOT_STARTED.
 		/// </summary>
 		public AssetDownloadRequest.eState GetRequestState(string relativePath)
 		{

@@ -121,6 +121,26 @@ public class ManifestTests : GameTest
   }
 
   [Fact]
+  public void A2_a_file_deleted_or_changed_after_its_sync_is_fetched_again_in_the_same_run()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "a"));
+    WriteLocal(Md5("old a"), "Data/a.json");
+    Launch();
+    Assert.True(Synchronized());
+
+    File.Delete(Disk("Data/a.json"));
+    ManifestManager.UpdateFile("Data/a.json");
+    Assert.True(Synchronized());
+    Assert.Equal("a", File.ReadAllText(Disk("Data/a.json")));
+
+    m_Server.ServeWithManifest(("Data/a.json", "changed a"));
+    ManifestManager.InitializeManifest();
+    Assert.True(AssetServer.RunUntil(() => !ManifestManager.IsInitializing));
+    Assert.True(Synchronized());
+    Assert.Equal("changed a", File.ReadAllText(Disk("Data/a.json")));
+  }
+
+  [Fact]
   public void A2_a_bulk_counts_files_already_fetched_and_does_not_mark_failed_ones()
   {
     m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/b.json", "b"), ("Data/c.json", "c"));

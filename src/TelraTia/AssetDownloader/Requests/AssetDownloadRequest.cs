@@ -696,6 +696,7 @@ namespace TelraTia.AssetDownloader.Requests
 
         protected virtual void OnComplete()
         {
+            SingletonComponent<AssetDownloader>.Instance.OnRequestCompleted(this);
             m_IsDownloading = false;
             // Disposing clears all four delegates, so handlers added before this point never fire
             // again. A request that is sent again needs fresh subscriptions.
