@@ -27,6 +27,12 @@ public sealed class AssetServer : IDisposable
     m_Listener.Start();
     m_Listener.BeginGetContext(Serve, null);
     Environment.SetEnvironmentVariable("GAME_REMOTE_ORIGIN", $"http://127.0.0.1:{port}");
+    ForgetManifests();
+  }
+
+  /// <summary>Clears ManifestManager's static state, as a new process has it.</summary>
+  public static void ForgetManifests()
+  {
     foreach (string field in new[] { "m_IsInitialized", "m_IsInitializing", "m_BulkRequest" })
       typeof(ManifestManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
   }

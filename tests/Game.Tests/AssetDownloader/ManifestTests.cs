@@ -141,6 +141,27 @@ public class ManifestTests : GameTest
   }
 
   [Fact]
+  public void A2_the_flags_are_saved_and_a_file_that_failed_is_asked_for_at_the_next_start()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/c.json", "c"));
+    m_Server.Served.Remove("Data/c.json");
+    WriteLocal(Md5("old a"), "Data/a.json");
+    Launch();
+    Assert.True(Synchronized());
+    Assert.False(Manifest.CreateOrLoad<LocalManifest>()["Data/a.json"].Downloading);
+
+    ManifestManager.LocalManifest.AddFromServerManifest("Data/c.json");
+    ManifestManager.UpdateFile("Data/c.json");
+    Assert.True(Synchronized());
+    Assert.False(Manifest.CreateOrLoad<LocalManifest>()["Data/c.json"].Downloading);
+
+    Restart(AssetServer.ForgetManifests);
+    Launch();
+    Assert.True(Synchronized());
+    Assert.Equal(2, m_Server.Received.Count(r => r == "GET Data/c.json"));
+  }
+
+  [Fact]
   public void A2_a_bulk_counts_files_already_fetched_and_does_not_mark_failed_ones()
   {
     m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/b.json", "b"), ("Data/c.json", "c"));

@@ -154,6 +154,14 @@ namespace TelraTia.AssetDownloader.Manifest
 		}
 
 		/// <summary>
+		/// Marks the cache changed after an entry's flags were set in place, so Save writes them.
+		/// </summary>
+		public void SetChanged()
+		{
+			m_CacheChanged = true;
+		}
+
+		/// <summary>
 		/// Save this instance.
 		/// </summary>
 		public void Save()

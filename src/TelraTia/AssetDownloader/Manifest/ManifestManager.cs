@@ -490,6 +490,7 @@ namespace TelraTia.AssetDownloader.Manifest
 			{
 				localData.Downloading = false;
 				localData.Exists = true;
+				m_LocalManifest.SetChanged();
 			}
 
 			m_LocalManifest.Save();
@@ -515,6 +516,17 @@ namespace TelraTia.AssetDownloader.Manifest
 
 		private static void OnBulkRequestCompleted(AssetDownloadRequest request)
 		{
+			// A file still marked downloading has failed (a failure deletes it): it is no longer
+			// downloading, so the next start asks for it again.
+			foreach (string path in (BulkRequest)request)
+			{
+				if (m_LocalManifest[path] != null && m_LocalManifest[path].Downloading)
+				{
+					m_LocalManifest[path].Downloading = false;
+					m_LocalManifest.SetChanged();
+				}
+			}
+
 			if (m_DownloadComplete != null)
 			{
 				m_DownloadComplete.Invoke();
