@@ -86,8 +86,14 @@ public class AssetDownloaderTests : GameTest
   [Fact]
   public void A3_a_missing_file_and_no_server_fail_with_their_reasons()
   {
-    ServeWithManifest("Data/there.json", new byte[] { 1 });
+    ServeWithManifest("Data/missing.json", new byte[] { 1, 2 });
+    m_Served.Remove("Data/missing.json");
     Assert.Equal(eFailReason.INVALID_RESPONSE, Download("Data/missing.json").FailReason);
+    // The error page is not taken for the file: nothing is recorded, and once the file is back it comes whole.
+    Assert.False(ManifestManager.LocalManifest.Contains("Data/missing.json"));
+    m_Served["Data/missing.json"] = new byte[] { 1, 2 };
+    Assert.True(Download("Data/missing.json").IsComplete);
+    Assert.Equal(new byte[] { 1, 2 }, Files.PersistentAssets.ReadAllBytes("Data/missing.json"));
 
     m_Server.Stop();
     // With no answer the response code is 0 and progress never reaches 1: the request times out.

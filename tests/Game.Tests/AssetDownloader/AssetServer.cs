@@ -10,7 +10,7 @@ using TelraTia.AssetDownloader.Manifest;
 using UnityEngine;
 
 /// <summary>
-/// A file server on 127.0.0.1 at a free port; GAME_REMOTE_ORIGIN points the configured remote host at it.
+/// A file server on 127.0.0.1 at a free port (a missing file gets a 404 with an error page); GAME_REMOTE_ORIGIN points the configured remote host at it.
 /// It also clears ManifestManager's static state, as a new process would have it.
 /// </summary>
 public sealed class AssetServer : IDisposable
@@ -63,10 +63,12 @@ public sealed class AssetServer : IDisposable
     m_Listener.BeginGetContext(Serve, null);
     string path = context.Request.Url.AbsolutePath.Substring($"/{Application.version}/dev/".Length);
     Received.Enqueue(context.Request.HttpMethod + " " + path);
-    if (!Served.TryGetValue(path, out byte[] body)) { context.Response.StatusCode = 404; context.Response.Close(); return; }
-    context.Response.AddHeader("ETag", "\"" + Md5(body) + "\"");
+    // A missing file is answered as web servers do: 404 with an error page.
+    bool found = Served.TryGetValue(path, out byte[] body);
+    if (!found) { context.Response.StatusCode = 404; body = Encoding.UTF8.GetBytes("<html><body>404 Not Found</body></html>"); }
+    else context.Response.AddHeader("ETag", "\"" + Md5(body) + "\"");
     string range = context.Request.Headers["Range"];
-    if (range != null)
+    if (range != null && found)
     {
       body = body.Skip(int.Parse(range.Substring(6).TrimEnd('-'))).ToArray();
       context.Response.StatusCode = 206;

@@ -636,6 +636,13 @@ namespace TelraTia.AssetDownloader.Requests
 
         protected virtual void OnDownloadHandlerMoveAsset(string source, string destination)
         {
+            // Only a 200 or 206 answer is the file: the body of any other (an error page) is dropped.
+            if (m_UnityWebRequest.responseCode != ResponseCodes.HTTP_OK && m_UnityWebRequest.responseCode != ResponseCodes.PARTIAL_CONTENT)
+            {
+                File.Delete(source);
+                return;
+            }
+
             // The manifest is updated before the file is moved, so the local manifest records the
             // server entry even if the move below throws.
             UpdateManifests(destination);
