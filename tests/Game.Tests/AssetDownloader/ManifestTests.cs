@@ -8,6 +8,7 @@ using TelraTia.AssetDownloader.AssetBundles;
 using TelraTia.AssetDownloader.FileIO;
 using TelraTia.AssetDownloader.Manifest;
 using TelraTia.AssetDownloader.Requests;
+using TelraTia.Telemetry;
 using UnityEngine;
 using Xunit;
 
@@ -92,9 +93,11 @@ public class ManifestTests : GameTest
     Assert.DoesNotContain("GET Manifest.json", m_Server.Received);
 
     m_Server.Stop();
+    EllaRix.Events.Clear();
     ManifestManager.InitializeManifest();
     Assert.True(AssetServer.RunUntil(() => !ManifestManager.IsInitializing));
     Assert.True(ManifestManager.ServerManifest.Contains("Data/a.json"));
+    Assert.Contains(EllaRix.Events, e => e.Name == "SERVER_NOT_AVAILABLE" && e.Parameters.ContainsKey("RemoteUri"));
 
     Application.internetReachability = NetworkReachability.NotReachable;
     ManifestManager.InitializeManifest();

@@ -1,19 +1,16 @@
 using System.Collections.Generic;
-using System.Linq;
+using TelraTia.Telemetry;
 
 namespace TelraTia.AssetDownloader.Telemetry
 {
 	/// <summary>
-	/// Reports downloader issues; here they go to the log.
+	/// Reports downloader issues to the analytics service (EllaRix).
 	/// </summary>
 	public static class AssetDownloaderTelemetry
 	{
-		private const string DEBUDGE_TAG = "AssetDownloaderTelemetry";
-
-		public static void LogEvent(string eventName, IDictionary<string, string> parameters)
+		public static void LogEvent(string eventName, Dictionary<string, string> parameters)
 		{
-			string details = parameters == null ? string.Empty : string.Join(", ", parameters.Select(pair => pair.Key + "=" + pair.Value));
-			Debudge.LogFormat(DEBUDGE_TAG, "{0} {1}", eventName, details);
+			EllaRix.LogEvent(eventName, parameters, true);
 		}
 	}
 }
