@@ -191,9 +191,10 @@ public class PonyCollectionTests : GameTest
     Assert.Equal(4, StoreUtilities.GetUnlockedPonies().Count);
   }
 
-  [Fact] // E4: nothing is paid unless a test pays; a paid pack unlocks its ponies and completes their diorama once, a restore grants nothing again
+  [Fact] // E4: nothing is paid unless a test pays (a receipts file written by hand buys nothing); a paid pack unlocks its ponies and completes their diorama once, a restore grants nothing again
   public void PurchaseUnlocksPackAndGrantsOnce()
   {
+    System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "IAPReceipts.txt"), "STARTER_PACK\n");
     Launch();
     Frames(1);
     Assert.DoesNotContain(Store.Instance.Products, p => p.IsPurchased);

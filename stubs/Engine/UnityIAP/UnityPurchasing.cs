@@ -1,9 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the billing service: outside code, not rebuilt.
 // Nothing is paid here: the account owns nothing and no purchase completes unless a test calls
-// CompletePurchase itself. A non-consumable bought so stays owned on this data folder (the store
-// account), and the next Initialize reports it with a receipt, as the real store does after a reinstall.
+// CompletePurchase itself. A non-consumable bought so stays owned for this data folder (the store
+// account) in this stand-in's memory only, and the next Initialize in the same process reports it with a
+// receipt, as the real store does after a reinstall; no file is read, so none can make an owner.
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine.Purchasing
 {
@@ -31,15 +31,24 @@ namespace UnityEngine.Purchasing
     private static IStoreListener s_Listener;
     private static IList<Product> s_Products = new List<Product>();
 
-    private static string ReceiptsPath { get { return Path.Combine(Application.persistentDataPath, "IAPReceipts.txt"); } }
+    /// <summary>The non-consumables CompletePurchase bought, by data folder (the store account).</summary>
+    private static readonly Dictionary<string, HashSet<string>> s_Owned = new Dictionary<string, HashSet<string>>();
+
+    private static HashSet<string> Owned
+    {
+      get
+      {
+        if (!s_Owned.TryGetValue(Application.persistentDataPath, out HashSet<string> owned)) s_Owned[Application.persistentDataPath] = owned = new HashSet<string>();
+        return owned;
+      }
+    }
 
     /// <summary>Connects the listener; the products the account owns come back with a receipt.</summary>
     public static void Initialize(IStoreListener listener, IList<Product> products)
     {
       s_Listener = listener;
       s_Products = products;
-      HashSet<string> owned = new HashSet<string>(File.Exists(ReceiptsPath) ? File.ReadAllLines(ReceiptsPath) : new string[0]);
-      foreach (Product product in products) product.hasReceipt = owned.Contains(product.id);
+      foreach (Product product in products) product.hasReceipt = Owned.Contains(product.id);
       listener.OnInitialized(products);
     }
 
@@ -57,7 +66,7 @@ namespace UnityEngine.Purchasing
         if (product.type != ProductType.Consumable)
         {
           product.hasReceipt = true;
-          File.AppendAllText(ReceiptsPath, productId + "\n");
+          Owned.Add(productId);
         }
         s_Listener.ProcessPurchase(product);
       }
