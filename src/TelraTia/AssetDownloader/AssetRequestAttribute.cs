@@ -4,7 +4,7 @@ using UnityEngine.Scripting;
 namespace TelraTia.AssetDownloader
 {
     /// <summary>
-    /// Marks a request class as the handler for the given file extensions; Preserve keeps it from being stripped when
+    /// Marks a method as a handler for asset requests; Preserve keeps it from being stripped when
     /// it is only found by reflection.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]

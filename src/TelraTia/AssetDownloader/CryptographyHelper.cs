@@ -50,7 +50,7 @@ namespace TelraTia.AssetDownloader
                 MethodInfo[] methodInfos = typeof(T).GetMethods();
                 // The method must be declared on T itself rather than inherited, so T has to be a
                 // type that declares its own Create.
-                MethodInfo methodInfo = methodInfos.FirstOrDefault(arg => arg.Name == METHOD_INFO_ARG_NAME && arg.DeclaringType == typeof(T));
+                MethodInfo methodInfo = methodInfos.First(arg => arg.Name == METHOD_INFO_ARG_NAME && arg.DeclaringType == typeof(T));
                 if(methodInfo == null)
                 {
                     Debug.Log(METHOD_INFO_NULL_MESSAGE);

@@ -392,7 +392,7 @@ namespace TelraTia.AssetDownloader.Requests
             // This waits for the manifest to initialize, because ServerManifest is read
             // immediately afterwards.
             yield return ManifestManager.WaitForInitialization;
-            var hashInManifest = ManifestManager.ServerManifest?.GetHash(relativePath);
+            var hashInManifest = ManifestManager.ServerManifest.GetHash(relativePath);
             m_ServerHash = hashInManifest;
         }
 

@@ -102,16 +102,13 @@ namespace TelraTia.AssetDownloader.Requests
                 int contentSize = 0;
                 // Sizes from requests that fail are not counted, so the size check can
                 // underestimate what is needed.
-                foreach( string relativePath in this )
+                yield return RequestContentLength( ( success, size ) =>
                 {
-                    yield return RequestFactory.CreateRequest( relativePath ).RequestContentLength( ( success, size ) =>
+                    if( success )
                     {
-                        if( success )
-                        {
-                            contentSize += size;
-                        }
-                    } );
-                }
+                        contentSize += size;
+                    }
+                } );
 
                 // From here the value is never negative, so the wait loop below exits right away.
                 m_SizeInMegabytes = Utils.ConvertBytesToMegabytes( contentSize );
@@ -134,6 +131,18 @@ namespace TelraTia.AssetDownloader.Requests
                 {
                     yield return SingletonComponent<AssetDownloader>.Instance.StartCoroutine( base.Send() );
                 }
+            }
+        }
+
+        /// <summary>
+        /// A bulk request has no path of its own: the callback is given the content length of each of
+        /// its paths in turn.
+        /// </summary>
+        private new IEnumerator RequestContentLength( System.Action<bool, int> callback )
+        {
+            foreach( string relativePath in this )
+            {
+                yield return RequestFactory.CreateRequest( relativePath ).RequestContentLength( callback );
             }
         }
 

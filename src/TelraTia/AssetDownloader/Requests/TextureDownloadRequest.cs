@@ -76,7 +76,7 @@ namespace TelraTia.AssetDownloader.Requests
         private void LoadTextureFromDisk()
         {
             string localPath = GetPersistentUri();
-            string localStreamingPath = RelativePath;
+            string localStreamingPath = GetStreamingUri();
 
             // A persistent file takes priority. An invalid persistent file is deleted and
             // streaming assets are not tried on that call.
