@@ -8,6 +8,7 @@ using TelraTia.AssetDownloader.AssetBundles;
 using TelraTia.AssetDownloader.FileIO;
 using TelraTia.AssetDownloader.Manifest;
 using TelraTia.AssetDownloader.Requests;
+using TelraTia.Telemetry;
 using UnityEngine;
 using Xunit;
 
@@ -92,9 +93,11 @@ public class ManifestTests : GameTest
     Assert.DoesNotContain("GET Manifest.json", m_Server.Received);
 
     m_Server.Stop();
+    EllaRix.Events.Clear();
     ManifestManager.InitializeManifest();
     Assert.True(AssetServer.RunUntil(() => !ManifestManager.IsInitializing));
     Assert.True(ManifestManager.ServerManifest.Contains("Data/a.json"));
+    Assert.Contains(EllaRix.Events, e => e.Name == "SERVER_NOT_AVAILABLE" && e.Parameters.ContainsKey("RemoteUri"));
 
     Application.internetReachability = NetworkReachability.NotReachable;
     ManifestManager.InitializeManifest();
@@ -118,6 +121,47 @@ public class ManifestTests : GameTest
     Assert.True(b.Exists && !b.Downloading);
     Assert.Equal(Md5("new b"), b.Hash);
     Assert.Empty(ManifestManager.OutdatedFiles);
+  }
+
+  [Fact]
+  public void A2_a_file_deleted_or_changed_after_its_sync_is_fetched_again_in_the_same_run()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "a"));
+    WriteLocal(Md5("old a"), "Data/a.json");
+    Launch();
+    Assert.True(Synchronized());
+
+    File.Delete(Disk("Data/a.json"));
+    ManifestManager.UpdateFile("Data/a.json");
+    Assert.True(Synchronized());
+    Assert.Equal("a", File.ReadAllText(Disk("Data/a.json")));
+
+    m_Server.ServeWithManifest(("Data/a.json", "changed a"));
+    ManifestManager.InitializeManifest();
+    Assert.True(AssetServer.RunUntil(() => !ManifestManager.IsInitializing));
+    Assert.True(Synchronized());
+    Assert.Equal("changed a", File.ReadAllText(Disk("Data/a.json")));
+  }
+
+  [Fact]
+  public void A2_the_flags_are_saved_and_a_file_that_failed_is_asked_for_at_the_next_start()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/c.json", "c"));
+    m_Server.Served.Remove("Data/c.json");
+    WriteLocal(Md5("old a"), "Data/a.json");
+    Launch();
+    Assert.True(Synchronized());
+    Assert.False(Manifest.CreateOrLoad<LocalManifest>()["Data/a.json"].Downloading);
+
+    ManifestManager.LocalManifest.AddFromServerManifest("Data/c.json");
+    ManifestManager.UpdateFile("Data/c.json");
+    Assert.True(Synchronized());
+    Assert.False(Manifest.CreateOrLoad<LocalManifest>()["Data/c.json"].Downloading);
+
+    Restart(AssetServer.ForgetManifests);
+    Launch();
+    Assert.True(Synchronized());
+    Assert.Equal(2, m_Server.Received.Count(r => r == "GET Data/c.json"));
   }
 
   [Fact]

@@ -392,7 +392,7 @@ namespace TelraTia.AssetDownloader.Requests
             // This waits for the manifest to initialize, because ServerManifest is read
             // immediately afterwards.
             yield return ManifestManager.WaitForInitialization;
-            var hashInManifest = ManifestManager.ServerManifest?.GetHash(relativePath);
+            var hashInManifest = ManifestManager.ServerManifest.GetHash(relativePath);
             m_ServerHash = hashInManifest;
         }
 
@@ -636,6 +636,13 @@ namespace TelraTia.AssetDownloader.Requests
 
         protected virtual void OnDownloadHandlerMoveAsset(string source, string destination)
         {
+            // Only a 200 or 206 answer is the file: the body of any other (an error page) is dropped.
+            if (m_UnityWebRequest.responseCode != ResponseCodes.HTTP_OK && m_UnityWebRequest.responseCode != ResponseCodes.PARTIAL_CONTENT)
+            {
+                File.Delete(source);
+                return;
+            }
+
             // The manifest is updated before the file is moved, so the local manifest records the
             // server entry even if the move below throws.
             UpdateManifests(destination);
@@ -696,6 +703,7 @@ namespace TelraTia.AssetDownloader.Requests
 
         protected virtual void OnComplete()
         {
+            SingletonComponent<AssetDownloader>.Instance.OnRequestCompleted(this);
             m_IsDownloading = false;
             // Disposing clears all four delegates, so handlers added before this point never fire
             // again. A request that is sent again needs fresh subscriptions.
