@@ -90,6 +90,18 @@ public class BoxTests : GameTest
     Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 900)); // both revealed on their dioramas
   }
 
+  [Fact] // E8, CP15: a pony of the Mane Six past their common ones, given in a box, is revealed onto its own pony of the game's diorama
+  public void Given_pony_is_revealed_onto_its_pony_of_the_game_diorama()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", ePocketPonyId.RARITY } });
+    OpenBox();
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.PonyRewards.ContainsKey(ePocketPonyId.RARITY)));
+    DioramaPonyRevealContext reveal = ((SaddlebagPoniesTabView)Flow.CurrentView).Get<DioramaPonyRevealContext>("m_DioramaPonyRevealContext");
+    Assert.True(Wiring.RunUntil(() => reveal.TargetPony != null && reveal.TargetPony.PonyId == ePocketPonyId.RARITY, 300));
+    Assert.Equal("MANE_SIX", reveal.SelectedDiorama.ItemId);
+  }
+
   [Fact] // E8: the ponies screen opens on the asked diorama with the pony tap hint; a pony bought there opens its box over it, and the box closes to the pony's reveal on the screen
   public void Ponies_screen_opens_its_dioramas_and_a_pony_bought_there_is_opened_and_revealed()
   {
