@@ -102,6 +102,32 @@ public class BoxTests : GameTest
     Assert.Equal("MANE_SIX", reveal.SelectedDiorama.ItemId);
   }
 
+  [Fact] // E8, E11: on the game's own dioramas on show, the ponies screen loads each with a slot for each of its ponies, and each of those ponies can be offered in the pony upsell
+  public void Every_diorama_on_show_loads_and_each_of_its_ponies_can_be_offered()
+  {
+    SceneManager.sceneLoaded += StoreTests.Scenes.Wire;
+    ConfigurationManager.Instance.Initialize();
+    eSaddlebagDiorama.Refresh();
+    Assert.True(Go("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 0 } }));
+    SaddlebagPonyItemManager dioramas = ((SaddlebagPoniesTabView)Flow.CurrentView).Get<SaddlebagPonyItemManager>("m_SaddlebagPonyItemManager");
+    for (int index = 0; index < eSaddlebagDiorama.DioramaOrderList.Count; index++)
+    {
+      if (index > 0) dioramas.Get<UIButton>("m_RightArrow").OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == index, 30));
+      PonyScrollDataItem diorama = (PonyScrollDataItem)dioramas.Get<ScrollItemController>("ast").GetSelectedComponent();
+      Assert.Equal(eSaddlebagDiorama.DioramaOrderList[index], diorama.ItemId);
+      Assert.Equal(PocketPonyDataManager.Instance.GetPoniesFromDiorama(diorama.ItemId), diorama.Ponies.ConvertAll(pony => pony.PonyId));
+    }
+    foreach (ePocketPonyId pony in ePocketPonyId.ALL_AVAILABLE.FindAll(ePocketPonyId.ALL_CLASSIC.Contains))
+    {
+      SaveManager.Instance.SavePonyUpsell((string)pony, (string)ePocketPonyId.NONE, 0, default(System.DateTime), 0, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp);
+      UpsellUtilities.Instance.ReloadUpsell();
+      Assert.True(Go("GO_TO_PONY_UPSELL"), pony);
+      Assert.True(Go("CLOSE"));
+    }
+    SceneManager.sceneLoaded -= StoreTests.Scenes.Wire;
+  }
+
   [Fact] // E8: the ponies screen opens on the asked diorama with the pony tap hint; a pony bought there opens its box over it, and the box closes to the pony's reveal on the screen
   public void Ponies_screen_opens_its_dioramas_and_a_pony_bought_there_is_opened_and_revealed()
   {
