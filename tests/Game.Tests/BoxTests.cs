@@ -43,14 +43,6 @@ public class BoxTests : GameTest
     return Flow.TriggerAction(action, parameters, () => displayed = true) && Wiring.RunUntil(() => displayed && !Flow.IsBusy);
   }
 
-  static RippleHint PooledRipple()
-  {
-    var pool = (Dictionary<System.Type, List<Hint>>)typeof(HintManager).GetField("m_Hints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(HintManager.Instance);
-    RippleHint ripple = new GameObject("Ripple").AddComponent<RippleHint>();
-    pool[typeof(RippleHint)] = new List<Hint> { ripple };
-    return ripple;
-  }
-
   static string BoxStep()
   {
     MysterBoxRevealContext box = Object.FindObjectOfType<MysterBoxRevealContext>();
@@ -132,7 +124,7 @@ public class BoxTests : GameTest
   public void Ponies_screen_opens_its_dioramas_and_a_pony_bought_there_is_opened_and_revealed()
   {
     SceneManager.sceneLoaded += StoreTests.Scenes.Wire;
-    RippleHint ripple = PooledRipple();
+    RippleHint ripple = LoadedHint<RippleHint>();
     StoreUtilities.UnlockPony(ePocketPonyId.RARITY);
     Assert.True(Go("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 1 } }));
     SaddlebagPoniesTabView tab = (SaddlebagPoniesTabView)Flow.CurrentView;
@@ -157,7 +149,7 @@ public class BoxTests : GameTest
   [Fact] // E9 rules: a box already on screen does not slide in; idle at its tap a ripple hints at it, the tap (or back) stops it; the first pony owned leads on to Twilight's dialog
   public void First_box_skips_its_slide_in_hints_when_idle_and_leads_to_the_character_dialog()
   {
-    RippleHint ripple = PooledRipple();
+    RippleHint ripple = LoadedHint<RippleHint>();
     MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 1, eMysteryBoxType.RARE);
     FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "IsSlidingIn", false } });
     Assert.True(Wiring.RunUntil(() => BoxStep() == "TAP", 60));

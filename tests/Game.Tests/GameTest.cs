@@ -27,6 +27,13 @@ public abstract class GameTest : IDisposable
 
   protected static void Frames(int count) { EngineLoop.RunFrames(count); }
 
+  /// <summary>The hint manager's hint of the type, made from its prefab (Prefabs/Common/Hints) as the manager loads it.</summary>
+  protected static T LoadedHint<T>() where T : TelraTia.GUIControl.Hint
+  {
+    HintManager.Instance.LoadPrefabs();
+    return HintManager.Instance.GetComponentInChildren<T>(true);
+  }
+
   /// <summary>The app quits (flushing as the Player does) and its process ends: a new start finds only the saved data.</summary>
   protected static void Restart(Action whileStopped = null)
   {

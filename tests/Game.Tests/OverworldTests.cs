@@ -88,7 +88,6 @@ public class OverworldTests : GameTest
     HintIcon icon = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(location.AllChallengeEntities[0], icon.Entity);
     Assert.Same(icon, Assert.Single(view.NavigationHintController.AllNavigationHints));
-    Pool<TelraTia.GUIControl.TapHoldHint>();
     ((Transform)view.Get("m_HintRightAnchor")).position = new Vector3(300, 0, 0);
     Frames(15 * 30 + 5);
     TelraTia.GUIControl.TapHoldHint idle = Object.FindObjectOfType<TelraTia.GUIControl.TapHoldHint>();
@@ -217,8 +216,7 @@ public class OverworldTests : GameTest
     Assert.Equal(new[] { "TWILIGHT_STAGE1_START_LINE1" }, ReadLines(dialog));
     Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState));
     Assert.True(Wiring.RunUntil(() => !dialog.MissionItemController.IsScrolling));
-    Pool<TelraTia.GUIControl.RippleHint>();
-    TelraTia.GUIControl.RippleHint idle = Object.FindObjectOfType<TelraTia.GUIControl.RippleHint>();
+    TelraTia.GUIControl.RippleHint idle = LoadedHint<TelraTia.GUIControl.RippleHint>();
     Frames(14 * 30);
     Assert.False(idle.IsPlayingHint);
     Assert.True(Wiring.RunUntil(() => idle.IsPlayingHint, 2 * 30));
@@ -255,12 +253,6 @@ public class OverworldTests : GameTest
     Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
   }
 
-  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
-  static void Pool<T>() where T : TelraTia.GUIControl.Hint
-  {
-    ((Dictionary<System.Type, List<TelraTia.GUIControl.Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<TelraTia.GUIControl.Hint> { new GameObject(typeof(T).Name).AddComponent<T>() };
-  }
-
   /// <summary>The narrator's line of the event, as its voice-over handler would play it: its callback, for the line's end.</summary>
   static System.Func<System.Action> Narrator(GameEvent gameEvent)
   {
@@ -282,8 +274,6 @@ public class OverworldTests : GameTest
   // second letting only the button's touches through; the button's tap ends it and opens the revive popup in tutorial mode
   public void A_fainted_pony_starts_the_revive_tutorial_which_opens_the_revive_popup()
   {
-    Pool<TelraTia.GUIControl.CircleHint>();
-    Pool<TelraTia.GUIControl.RippleHint>();
     System.Func<System.Action> firstPanel = Narrator(GameEvent.OnFaintFtuxFirstPanel);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled(() => true));
@@ -323,7 +313,6 @@ public class OverworldTests : GameTest
     Assert.True(TouchManager.Instance.IsHandlingTouches);
     Assert.Equal((int)SaveManager.eGrindingFTUXSteps.PLAY_CHARACTER_DIALOG_CIRCLE_HINT, SaveManager.Instance.GrindingFTUXCount);
 
-    Pool<TelraTia.GUIControl.CircleHint>();
     CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
     ReadLines(dialog);
     Assert.True(Wiring.RunUntil(() => !TouchManager.Instance.IsHandlingTouches, 60));

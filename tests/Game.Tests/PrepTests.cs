@@ -98,14 +98,6 @@ public class PrepTests : GameTest
     PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
   }
 
-  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
-  static T Pool<T>() where T : Hint
-  {
-    T hint = new GameObject(typeof(T).Name).AddComponent<T>();
-    ((Dictionary<System.Type, List<Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<Hint> { hint };
-    return hint;
-  }
-
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
   static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
 
@@ -295,8 +287,8 @@ public class PrepTests : GameTest
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
     Unlock(TEAM);
     GiveBoosts(eBoostType.HP);
-    DragHint drag = Pool<DragHint>();
-    RippleHint ripple = Pool<RippleHint>();
+    DragHint drag = LoadedHint<DragHint>();
+    RippleHint ripple = LoadedHint<RippleHint>();
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 300));
     Assert.Equal(PonySlots(view).GetSlot(0).ItemTransform.position, drag.Get("m_EndPosition"));
@@ -321,7 +313,7 @@ public class PrepTests : GameTest
   {
     SaveManager.Instance.Hallway1FTUX = false;
     Unlock(TEAM);
-    RippleHint ripple = Pool<RippleHint>();
+    RippleHint ripple = LoadedHint<RippleHint>();
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
     DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
@@ -417,7 +409,7 @@ public class PrepTests : GameTest
   public void Tutorial_prep_has_no_back_and_goes_straight_to_the_challenge()
   {
     Unlock(TEAM);
-    DragHint drag = Pool<DragHint>();
+    DragHint drag = LoadedHint<DragHint>();
     ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RARITY,
       MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>()));
     Assert.True(view.IsFTUX);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources (Unity engine): text data from Resources/<path>.{xml,json,txt,bytes}
 // beside the game assembly; a ScriptableObject from <path>.json; art as a blank placeholder; prefabs from <path>.json
-// (Prefabs), or a component of a prefab's root; an async load is done at the next frame.
+// (Prefabs), or a component of a prefab's root (an untyped load of a prefab's file gives the prefab, as Unity gives the
+// asset at the path); an async load is done at the next frame.
 using System;
 using System.IO;
 using System.Linq;
@@ -43,6 +44,8 @@ namespace UnityEngine
       if (type == typeof(Object) || type == typeof(TextAsset))
       {
         string file = FindFile(path, TEXT_EXTENSIONS);
+        // Untyped, the asset at the path: a prefab's file gives the prefab.
+        if (type == typeof(Object) && Prefabs.IsPrefab(file)) return Prefabs.Load(path);
         if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
         if (type == typeof(TextAsset)) return null;
       }
