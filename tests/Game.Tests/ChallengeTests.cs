@@ -353,6 +353,31 @@ public class ChallengeTests : GameTest
     Assert.False(pickup.IsActive);
   }
 
+  [Fact] // C12, C15: a chest's XP orb shot by a pony pays its pack's XP to that pony, which has it once the challenge ends
+  public void A_chests_XP_orb_shot_by_a_pony_raises_the_ponys_XP()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    PickupProbabilityManager draws = PickupProbabilityManager.Instance;
+    int before = 0; // the draws before the next XP orb are spent, so the chest holds it
+    draws.Reset();
+    while (draws.GetNextPickup().CurrencyType != typeof(XPCurrency)) before++;
+    draws.Reset();
+    for (int i = 0; i < before; i++) draws.GetNextPickup();
+    GamePieceBase chest = Spawn(board, "TreasureChest", 3, 2);
+    Frames(1);
+    Fire(board, chest.transform.position);
+    Assert.True(Wiring.RunUntil(() => board.TurnContext.ActiveGamePieces.Any(piece => piece is Pickup), 300));
+    Pickup orb = (Pickup)board.TurnContext.ActiveGamePieces.First(piece => piece is Pickup);
+    Assert.Equal(typeof(XPCurrency), orb.Get("m_CurrencyType"));
+    Assert.True(orb.Value > 0);
+    Assert.True(Wiring.RunUntil(() => State(board.TurnContext) is PlayerTurnState, 600));
+    Fire(board, orb.transform.position);
+    Assert.True(Wiring.RunUntil(() => !orb.IsActive, 300));
+    board.GoToSuccessPayoff();
+    Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_SUCCESS_PAYOFF", 60));
+    Assert.Equal(orb.Value, PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).TotalExp);
+  }
+
   [Fact] // C17: a challenge tutorial event plays its line and calls back when done (at once for a piece with no line); RainbowTextEffect renders its text once into a texture and gives the chosen shadows the rainbow
   public void Challenge_tutorial_events_play_their_lines_and_rainbow_text_is_drawn_once()
   {
