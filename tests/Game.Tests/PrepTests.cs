@@ -213,6 +213,27 @@ public class PrepTests : GameTest
     Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.POWER));
   }
 
+  [Fact] // CP1, C4: each mission the location data lists for its characters opens its prep with its slots, and the team put on
+  // them plays its challenge's board
+  public void Every_mission_listed_for_the_characters_is_prepared_and_played()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true; // each prep then has its boost panel
+    foreach (PocketPonies.Overworld.ChallengeEntityData entity in LocationManager.Instance.GetLocation(eLocationId.HALLWAY_1).AllChallengeEntityDatas
+      .Where(entity => entity.Lifetime == PocketPonies.Overworld.EntityData.eEntityLifetime.ALL))
+      foreach (MissionData mission in entity.MissionDatas)
+      {
+        ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, entity.NPCId, mission, new List<string>(), new List<string>()));
+        Assert.Equal(3, PonySlots(view).NumberOfEquippableSlots);
+        FillTeam(view, ePocketPonyId.PINKIE_PIE, ePocketPonyId.FLUTTERSHY, ePocketPonyId.SCOOTALOO); // MISSION_3: level 3 left, HEAL middle
+        ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+        Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Object.FindObjectOfType<TurnContext>() is TurnContext turns
+          && turns.Get("m_CurrentState") is PocketPonies.Challenge.GamePieces.States.PlayerTurnState && turns.ActiveGamePieces.Count > 0, 600), mission.MissionId);
+      }
+  }
+
   [Fact] // CP4: a shelf boost counts its funds less those on the slots; one dropped off the slots or replaced goes back to its
   // count, and an empty one makes no clone (the empty boost event instead)
   public void Boost_counts_follow_the_boosts_on_the_slots()
