@@ -328,13 +328,16 @@ public class PrepTests : GameTest
   }
 
   [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
-  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once; back with a
-  // mystery box to open, the prep keeps its pony and goes to the box
+  // ends once back; the popup's own ripple, after its narrator's line, plays until it closes), a boost's on the boost; back
+  // from a popup with a purchase, the purchase callback runs once; back with a mystery box to open, the prep keeps its pony
+  // and goes to the box
   public void Special_buttons_open_the_info_popup_and_the_prep_takes_the_focus_back()
   {
     SaveManager.Instance.Hallway1FTUX = false;
     Unlock(TEAM);
     RippleHint ripple = LoadedHint<RippleHint>();
+    System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
+    GameEvents.Register(GameEvent.FTUX_SpecialInfoPopup, (GameEvents.Handler)((sender, args) => lineDone = (System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource>)args[0]));
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
     DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
@@ -342,6 +345,10 @@ public class PrepTests : GameTest
     pony.SpecialButton.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
     Assert.False(ripple.IsPlayingHint);
+    lineDone(null); // the narrator's line on the popup ends: a ripple on it, played until the popup closes
+    Frames(30 * 30);
+    Assert.True(ripple.IsPlayingHint);
+    Assert.Equal("InfoBoxRippleHint", ripple.HintID);
     LocalizedText description = (LocalizedText)Flow.CurrentView.Get("m_PonyInfo").Get("m_SpecialDesc");
     Assert.Equal("SPECIAL_DESC_" + pony.PonyId + "\n\nMOST_EFFECTIVE_" + PocketPonyDataManager.Instance.GetPonyData(pony.PonyId).Element, description.CurrentText);
     int purchases = 0;
@@ -349,6 +356,7 @@ public class PrepTests : GameTest
     purchase.Callback += () => purchases++;
     Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "PURCHASE_CALLBACK", purchase } }));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+    Assert.False(ripple.IsPlayingHint);
     Assert.False(SaveManager.Instance.ChallengePrepSpecialInfoFTUX);
     Assert.Equal(1, purchases);
 

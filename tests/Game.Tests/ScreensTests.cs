@@ -218,8 +218,13 @@ public class ScreensTests : GameTest
 
     UIButton next = (UIButton)Payoff.Get("m_NextButton");
     Assert.True(next.gameObject.activeSelf);
+    Frames(90 * 30); // a ripple on Next from 15 s on, played until Next is pressed
+    TelraTia.GUIControl.RippleHint ripple = Object.FindObjectOfType<TelraTia.GUIControl.RippleHint>();
+    Assert.True(ripple.IsPlayingHint);
+    Assert.Equal(next.transform.position, ripple.transform.position);
     next.OnButtonFire();
     Assert.Equal("GO_TO_CHARACTER_DIALOG", Flow.LastUsedActionKey);
+    Assert.True(Wiring.RunUntil(() => !ripple.IsPlayingHint, 60));
   }
 
   [Fact] // C15: past the first level-up, a lost challenge's payoff skips to its end (rewards at once) and its Next goes to the overworld; the mission stays to do

@@ -111,7 +111,7 @@ namespace PocketPonies.ChallengePrep {
 			// destroyed, and then nothing is done.
 			if (this != null) {
 				SingletonComponent<TouchManager>.Instance.IsHandlingTouches = true;
-				SingletonComponent<HintManager>.Instance.PlayRippleHint(FTUX_RIPPLE_HINT, Vector3.zero, 0, 5f, null, "GUI");
+				SingletonComponent<HintManager>.Instance.PlayRippleHint(FTUX_RIPPLE_HINT, Vector3.zero, HintRippleController.RippleLayers.GUI_ABOVE, 5f, null, "GUI");
 			}
 		}
 	}

@@ -473,7 +473,7 @@ namespace PocketPonies.Challenge.Payoff.StateMachine
             {
                 HintManager.Instance.PlayRippleHint(NEXT_BTN_RIPPLE_HINT,
                         m_NextButton.transform.position,
-                        0,
+                        RippleHintDefinition.eHintAnchor.MiddleCenter,
                         isFTUX ? 5f : 15f,
                         null,
                         "GUI",
