@@ -43,14 +43,6 @@ public class BoxTests : GameTest
     return Flow.TriggerAction(action, parameters, () => displayed = true) && Wiring.RunUntil(() => displayed && !Flow.IsBusy);
   }
 
-  static RippleHint PooledRipple()
-  {
-    var pool = (Dictionary<System.Type, List<Hint>>)typeof(HintManager).GetField("m_Hints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(HintManager.Instance);
-    RippleHint ripple = new GameObject("Ripple").AddComponent<RippleHint>();
-    pool[typeof(RippleHint)] = new List<Hint> { ripple };
-    return ripple;
-  }
-
   static string BoxStep()
   {
     MysterBoxRevealContext box = Object.FindObjectOfType<MysterBoxRevealContext>();
@@ -90,11 +82,49 @@ public class BoxTests : GameTest
     Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 900)); // both revealed on their dioramas
   }
 
+  [Fact] // E8, CP15: a pony of the Mane Six past their common ones, given in a box, is revealed onto its own pony of the game's diorama
+  public void Given_pony_is_revealed_onto_its_pony_of_the_game_diorama()
+  {
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", ePocketPonyId.RARITY } });
+    OpenBox();
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.PonyRewards.ContainsKey(ePocketPonyId.RARITY)));
+    DioramaPonyRevealContext reveal = ((SaddlebagPoniesTabView)Flow.CurrentView).Get<DioramaPonyRevealContext>("m_DioramaPonyRevealContext");
+    Assert.True(Wiring.RunUntil(() => reveal.TargetPony != null && reveal.TargetPony.PonyId == ePocketPonyId.RARITY, 300));
+    Assert.Equal("MANE_SIX", reveal.SelectedDiorama.ItemId);
+  }
+
+  [Fact] // E8, E11: on the game's own dioramas on show, the ponies screen loads each with a slot for each of its ponies, and each of those ponies can be offered in the pony upsell
+  public void Every_diorama_on_show_loads_and_each_of_its_ponies_can_be_offered()
+  {
+    SceneManager.sceneLoaded += StoreTests.Scenes.Wire;
+    ConfigurationManager.Instance.Initialize();
+    eSaddlebagDiorama.Refresh();
+    Assert.True(Go("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 0 } }));
+    SaddlebagPonyItemManager dioramas = ((SaddlebagPoniesTabView)Flow.CurrentView).Get<SaddlebagPonyItemManager>("m_SaddlebagPonyItemManager");
+    for (int index = 0; index < eSaddlebagDiorama.DioramaOrderList.Count; index++)
+    {
+      if (index > 0) dioramas.Get<UIButton>("m_RightArrow").OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => dioramas.CurrentDioramaIndex == index, 30));
+      PonyScrollDataItem diorama = (PonyScrollDataItem)dioramas.Get<ScrollItemController>("ast").GetSelectedComponent();
+      Assert.Equal(eSaddlebagDiorama.DioramaOrderList[index], diorama.ItemId);
+      Assert.Equal(PocketPonyDataManager.Instance.GetPoniesFromDiorama(diorama.ItemId), diorama.Ponies.ConvertAll(pony => pony.PonyId));
+    }
+    foreach (ePocketPonyId pony in ePocketPonyId.ALL_AVAILABLE.FindAll(ePocketPonyId.ALL_CLASSIC.Contains))
+    {
+      SaveManager.Instance.SavePonyUpsell((string)pony, (string)ePocketPonyId.NONE, 0, default(System.DateTime), 0, UpsellUtilities.eLocation.SuccessPayoff_BitsAndXp);
+      UpsellUtilities.Instance.ReloadUpsell();
+      Assert.True(Go("GO_TO_PONY_UPSELL"), pony);
+      Assert.True(Go("CLOSE"));
+    }
+    SceneManager.sceneLoaded -= StoreTests.Scenes.Wire;
+  }
+
   [Fact] // E8: the ponies screen opens on the asked diorama with the pony tap hint; a pony bought there opens its box over it, and the box closes to the pony's reveal on the screen
   public void Ponies_screen_opens_its_dioramas_and_a_pony_bought_there_is_opened_and_revealed()
   {
     SceneManager.sceneLoaded += StoreTests.Scenes.Wire;
-    RippleHint ripple = PooledRipple();
+    RippleHint ripple = LoadedHint<RippleHint>();
     StoreUtilities.UnlockPony(ePocketPonyId.RARITY);
     Assert.True(Go("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 1 } }));
     SaddlebagPoniesTabView tab = (SaddlebagPoniesTabView)Flow.CurrentView;
@@ -119,7 +149,7 @@ public class BoxTests : GameTest
   [Fact] // E9 rules: a box already on screen does not slide in; idle at its tap a ripple hints at it, the tap (or back) stops it; the first pony owned leads on to Twilight's dialog
   public void First_box_skips_its_slide_in_hints_when_idle_and_leads_to_the_character_dialog()
   {
-    RippleHint ripple = PooledRipple();
+    RippleHint ripple = LoadedHint<RippleHint>();
     MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 1, eMysteryBoxType.RARE);
     FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "IsSlidingIn", false } });
     Assert.True(Wiring.RunUntil(() => BoxStep() == "TAP", 60));

@@ -98,14 +98,6 @@ public class PrepTests : GameTest
     PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 3, BoostCurrencyManager.CURRENCY_DICTIONARY[boost]);
   }
 
-  /// <summary>Puts a hint in the manager's pool, as loading its prefab would.</summary>
-  static T Pool<T>() where T : Hint
-  {
-    T hint = new GameObject(typeof(T).Name).AddComponent<T>();
-    ((Dictionary<System.Type, List<Hint>>)HintManager.Instance.Get("m_Hints"))[typeof(T)] = new List<Hint> { hint };
-    return hint;
-  }
-
   /// <summary>The place of the slot (0 left, 1 middle, 2 right).</summary>
   static Vector3 Slot(int index) { return new Vector3((index - 1) * PrepScene.SLOT_X, PrepScene.SLOT_Y, 0); }
 
@@ -221,6 +213,27 @@ public class PrepTests : GameTest
     Assert.Equal(0, BoostCurrencyManager.GetFundsAmount(eBoostType.POWER));
   }
 
+  [Fact] // CP1, C4: each mission the location data lists for its characters opens its prep with its slots, and the team put on
+  // them plays its challenge's board
+  public void Every_mission_listed_for_the_characters_is_prepared_and_played()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true; // each prep then has its boost panel
+    foreach (PocketPonies.Overworld.ChallengeEntityData entity in LocationManager.Instance.GetLocation(eLocationId.HALLWAY_1).AllChallengeEntityDatas
+      .Where(entity => entity.Lifetime == PocketPonies.Overworld.EntityData.eEntityLifetime.ALL))
+      foreach (MissionData mission in entity.MissionDatas)
+      {
+        ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, entity.NPCId, mission, new List<string>(), new List<string>()));
+        Assert.Equal(3, PonySlots(view).NumberOfEquippableSlots);
+        FillTeam(view, ePocketPonyId.PINKIE_PIE, ePocketPonyId.FLUTTERSHY, ePocketPonyId.SCOOTALOO); // MISSION_3: level 3 left, HEAL middle
+        ((UIButton)view.Get("m_NextButton")).OnButtonFire();
+        Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Object.FindObjectOfType<TurnContext>() is TurnContext turns
+          && turns.Get("m_CurrentState") is PocketPonies.Challenge.GamePieces.States.PlayerTurnState && turns.ActiveGamePieces.Count > 0, 600), mission.MissionId);
+      }
+  }
+
   [Fact] // CP4: a shelf boost counts its funds less those on the slots; one dropped off the slots or replaced goes back to its
   // count, and an empty one makes no clone (the empty boost event instead)
   public void Boost_counts_follow_the_boosts_on_the_slots()
@@ -295,8 +308,8 @@ public class PrepTests : GameTest
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
     Unlock(TEAM);
     GiveBoosts(eBoostType.HP);
-    DragHint drag = Pool<DragHint>();
-    RippleHint ripple = Pool<RippleHint>();
+    DragHint drag = LoadedHint<DragHint>();
+    RippleHint ripple = LoadedHint<RippleHint>();
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint, 300));
     Assert.Equal(PonySlots(view).GetSlot(0).ItemTransform.position, drag.Get("m_EndPosition"));
@@ -315,13 +328,16 @@ public class PrepTests : GameTest
   }
 
   [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
-  // ends once back), a boost's on the boost; back from a popup with a purchase, the purchase callback runs once; back with a
-  // mystery box to open, the prep keeps its pony and goes to the box
+  // ends once back; the popup's own ripple, after its narrator's line, plays until it closes), a boost's on the boost; back
+  // from a popup with a purchase, the purchase callback runs once; back with a mystery box to open, the prep keeps its pony
+  // and goes to the box
   public void Special_buttons_open_the_info_popup_and_the_prep_takes_the_focus_back()
   {
     SaveManager.Instance.Hallway1FTUX = false;
     Unlock(TEAM);
-    RippleHint ripple = Pool<RippleHint>();
+    RippleHint ripple = LoadedHint<RippleHint>();
+    System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
+    GameEvents.Register(GameEvent.FTUX_SpecialInfoPopup, (GameEvents.Handler)((sender, args) => lineDone = (System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource>)args[0]));
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
     DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
@@ -329,6 +345,10 @@ public class PrepTests : GameTest
     pony.SpecialButton.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
     Assert.False(ripple.IsPlayingHint);
+    lineDone(null); // the narrator's line on the popup ends: a ripple on it, played until the popup closes
+    Frames(30 * 30);
+    Assert.True(ripple.IsPlayingHint);
+    Assert.Equal("InfoBoxRippleHint", ripple.HintID);
     LocalizedText description = (LocalizedText)Flow.CurrentView.Get("m_PonyInfo").Get("m_SpecialDesc");
     Assert.Equal("SPECIAL_DESC_" + pony.PonyId + "\n\nMOST_EFFECTIVE_" + PocketPonyDataManager.Instance.GetPonyData(pony.PonyId).Element, description.CurrentText);
     int purchases = 0;
@@ -336,6 +356,7 @@ public class PrepTests : GameTest
     purchase.Callback += () => purchases++;
     Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "PURCHASE_CALLBACK", purchase } }));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+    Assert.False(ripple.IsPlayingHint);
     Assert.False(SaveManager.Instance.ChallengePrepSpecialInfoFTUX);
     Assert.Equal(1, purchases);
 
@@ -388,7 +409,7 @@ public class PrepTests : GameTest
   public void Tutorial_prep_has_no_back_and_goes_straight_to_the_challenge()
   {
     Unlock(TEAM);
-    DragHint drag = Pool<DragHint>();
+    DragHint drag = LoadedHint<DragHint>();
     ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RARITY,
       MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>()));
     Assert.True(view.IsFTUX);
