@@ -77,14 +77,13 @@ public class CharacterDialogVoiceoverEventHandler : VoiceoverEventHandler
     }
 
     /// <summary>
-    /// The voiceover key comes from the caller as a string, after the panel's callback, and nothing plays
-    /// without it.
+    /// The voiceover key comes from the caller as a string, and nothing plays without it.
     /// </summary>
     private void OnLockedPanelButtonFire(object sender, params object[] args)
     {
-        if (args.Length > 1)
+        if (args.Length > 0)
         {
-            PlayVO(GetVoiceoverResource((string)args[1]), null, GetVOCallback(args[0]));
+            PlayVO(GetVoiceoverResource((string)args[0]), null, null);
         }
     }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using TelraTia.Voiceovers;
 using TelraTia.Voiceovers.VoiceoverResources;
 using UnityEngine;
 
@@ -25,6 +27,10 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
     /// Counts the panels shown, so a voiceover that ends after its panel was replaced completes nothing.
     /// </summary>
     private int m_ShowCount;
+    /// <summary>
+    /// The completion of the panel shown last.
+    /// </summary>
+    private Action<VoiceoverResource> m_OnLineDone;
 
     protected override void Initialize()
     {
@@ -42,14 +48,24 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
     }
 
     /// <summary>
-    /// The panel goes to the half of the screen that the circle around the target leaves free.
+    /// The panel goes to the half of the screen that the circle around the target leaves free. A message argument is
+    /// the key of the line the listener plays: the event is fired with the key alone, and the panel completes once the
+    /// voice-overs are done.
     /// </summary>
     public void Show(VisualFtuxPanel.ePanelType type, string textKey, Vector3 target, float radius, Action onShowing = null, Action onStarted = null,
         Action onComplete = null, GameEvent? msgCompleteEvent = null, object msgCompleteSender = null,
         VisualFtuxPanel.ePanelNarrator narrator = VisualFtuxPanel.ePanelNarrator.TWILIGHT, string msgArg = null)
     {
-        Show(type, textKey, target.y - radius < 0f ? TOP_HEIGHT : BOTTOM_HEIGHT, onShowing, onStarted, onComplete, msgCompleteEvent, msgCompleteSender,
-            narrator, null, msgArg);
+        float height = target.y - radius < 0f ? TOP_HEIGHT : BOTTOM_HEIGHT;
+        if (msgArg == null)
+        {
+            Show(type, textKey, height, onShowing, onStarted, onComplete, msgCompleteEvent, msgCompleteSender, narrator);
+            return;
+        }
+
+        Show(type, textKey, height, onShowing, onStarted, onComplete, null, null, narrator);
+        GameEvents.Fire(msgCompleteEvent.Value, msgCompleteSender, msgArg);
+        StartCoroutine(CompleteAfterVoiceovers(m_OnLineDone));
     }
 
     public void Show(VisualFtuxPanel.ePanelType type, string textKey, float height, Action onShowing, Action onStarted, Action onComplete,
@@ -90,10 +106,22 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
             }
         };
 
+        m_OnLineDone = onLineDone;
         if (msgCompleteEvent.HasValue)
         {
             GameEvents.Fire(msgCompleteEvent.Value, msgCompleteSender, onLineDone, msgArg);
         }
+    }
+
+    private IEnumerator CompleteAfterVoiceovers(Action<VoiceoverResource> onLineDone)
+    {
+        do
+        {
+            yield return null;
+        }
+        while (SingletonComponent<VoiceoverManager>.Instance.IsPlaying);
+
+        onLineDone(null);
     }
 
     /// <summary>

@@ -330,6 +330,36 @@ public class OverworldTests : GameTest
     Assert.True(VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>().gameObject.activeSelf);
   }
 
+  [Fact] // F15: the grinding tutorial's locked mission step: the narrator's panel over the dialog's locked panel (touches off) gives
+  // the voice-over handler the line's key; once the line ends the panel closes, touches come back and the tutorial moves on
+  public void The_grinding_tutorials_locked_panel_step_moves_on_once_its_line_ends()
+  {
+    AssetBundle bundle = new AssetBundle("voiceovers", AudioClip.Create("FTUX_GRINDING_INGAME", 100, 1, 100, false));
+    try
+    {
+      PastTutorialDialogs();
+      MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
+      SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_LOCKED_MISSION_CIRCLE_HINT);
+      Pool<TelraTia.GUIControl.CircleHint>();
+      CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
+      ReadLines(dialog);
+      AudioSource voice = SingletonComponent<VoiceoverManager>.Instance.GetComponent<AudioSource>();
+      Assert.True(Wiring.RunUntil(() => !TouchManager.Instance.IsHandlingTouches, 60));
+      Assert.True(Wiring.RunUntil(() => voice.isPlaying, 30));
+      Assert.Equal("FTUX_GRINDING_INGAME", voice.clip.name);
+      GameObject panel = VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>().gameObject;
+      Assert.True(panel.activeSelf);
+      Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
+      Assert.False(voice.isPlaying);
+      Assert.False(panel.activeSelf);
+      Assert.Equal((int)SaveManager.eGrindingFTUXSteps.PLAY_REPLAY_CIRCLE_HINT, SaveManager.Instance.GrindingFTUXCount);
+    }
+    finally
+    {
+      bundle.Unload(true);
+    }
+  }
+
   [Fact] // F15: the map tour (its arrival state) scrolls to each location showing its icon, back again hiding them, reveals the
   // start area, and once its closing line ends is saved as seen and the map goes on
   public void The_map_tour_shows_each_location_and_back_then_is_seen()

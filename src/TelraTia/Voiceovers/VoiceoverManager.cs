@@ -32,6 +32,13 @@ namespace TelraTia.Voiceovers
         private readonly List<VoiceoverRequest> m_Queue = new List<VoiceoverRequest>();
         #endregion
 
+        #region Properties
+        /// <summary>
+        /// Whether a line is playing or waiting out its delays.
+        /// </summary>
+        public bool IsPlaying { get { return m_Current != null; } }
+        #endregion
+
         #region SingletonComponent
         protected override void Initialize()
         {
