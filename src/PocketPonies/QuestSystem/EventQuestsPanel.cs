@@ -223,11 +223,8 @@ namespace PocketPonies.QuestSystem
 			// reward animation.
 			TouchManager.Instance.IsHandlingTouches = false;
 			
-			// The quest is marked collected (and saved) in the event quest that holds it before funds
-			// are given.
-			EventQuest eventQuest = EventQuestManager.Instance.ActiveQuest;
-			eventQuest.CollectQuest(m_Quest);
-			eventQuest.Save();
+			// The quest is marked collected before funds are given.
+			QuestManager.Instance.CollectQuest(m_Quest);
 			
 			GiveRewards();
 			

@@ -67,12 +67,22 @@ namespace PocketPonies.QuestSystem
 
         /// <summary>
         /// Collects an earned quest once: it is saved as collected and leaves the active quests, and its
-        /// reward is paid unless the caller pays it (giveReward false). Anything else is ignored.
+        /// reward is paid unless the caller pays it (giveReward false). A sub-quest of the active event
+        /// quest is collected in its event quest and saved with it; its panel pays it. Anything else is
+        /// ignored.
         /// </summary>
         public void CollectQuest(Quest quest, bool giveReward = true)
         {
             if (!quest.IsEarned || quest.IsCollected)
             {
+                return;
+            }
+
+            EventQuest eventQuest = EventQuestManager.Instance.ActiveQuest;
+            if (eventQuest != null && eventQuest.QuestRequirements.Contains(quest))
+            {
+                eventQuest.CollectQuest(quest);
+                eventQuest.Save();
                 return;
             }
 
