@@ -42,6 +42,19 @@ public class TimelineAnimationStarter : MonoBehaviour
     m_Director.Stop();
   }
 
+  /// <summary>
+  /// Stops the timeline where it is and calls the done callback, as its end would (ForceStop drops it).
+  /// </summary>
+  public void Stop()
+  {
+    Action onDone = m_OnDone;
+    ForceStop();
+    if (onDone != null)
+    {
+      onDone();
+    }
+  }
+
   public void Play(Action onDone = null)
   {
     m_OnDone = onDone;

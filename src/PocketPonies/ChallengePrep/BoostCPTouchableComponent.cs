@@ -104,7 +104,7 @@ namespace PocketPonies.ChallengePrep
                 else
                 {
                     m_BoostWrapper.BottleAnimation.PlayDefaultAnimation();
-                    m_BoostEquipAnimation.ForceStop();
+                    m_BoostEquipAnimation.Stop();
                 }
             }
         }
