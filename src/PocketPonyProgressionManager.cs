@@ -12,11 +12,11 @@ public class PocketPonyProgressionManager : Singleton<PocketPonyProgressionManag
     private List<ePocketPonyId> m_SortedPonies = new List<ePocketPonyId>();
 
     /// <summary>
-    /// The order set by the last UpdatePonyOrderList.
+    /// A copy of the order set by the last UpdatePonyOrderList (its holder may reorder it).
     /// </summary>
     public List<ePocketPonyId> SortedPonies
     {
-        get { return m_SortedPonies; }
+        get { return new List<ePocketPonyId>(m_SortedPonies); }
     }
 
     public int SortedPonyCount

@@ -250,7 +250,7 @@ namespace PocketPonies.ChallengePrep
 
         private void SetPonies(ScrollData scrollData, bool isRefresh = false)
         {
-			m_OrderedPonies = new List<ePocketPonyId>(Singleton<PocketPonyProgressionManager>.Instance.SortedPonies);
+			m_OrderedPonies = Singleton<PocketPonyProgressionManager>.Instance.SortedPonies;
 
             SetAvailablePonies();
 
