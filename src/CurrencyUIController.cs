@@ -182,7 +182,7 @@ public class CurrencyUIController : MonoBehaviour {
         Vector3 spawnPosition = position;
         if (adjustPosition)
         {
-            spawnPosition = position.MainCameraToGUICameraWorldSpace();
+            spawnPosition = OverworldUtilities.MainCameraToGUICameraWorldSpace(position);
         }
 
         // One unit in front of the counter, so the particles draw over it.
