@@ -50,6 +50,14 @@ public class PocketPonyDataManager : Singleton<PocketPonyDataManager>
     }
 
     /// <summary>
+    /// The data of the pony of that index in ePocketPonyId.ALL (a pony id as an int); null for NONE's -1.
+    /// </summary>
+    public PocketPonyData GetPonyData(int ponyIndex)
+    {
+        return ponyIndex < 0 ? null : GetPonyData(ePocketPonyId.ALL[ponyIndex]);
+    }
+
+    /// <summary>
     /// Builds a throwaway dictionary from a local group file without changing the singleton's
     /// state.
     /// </summary>

@@ -220,7 +220,7 @@ public class UpsellPonyPopup : MonoBehaviour
 
         // The pony shown always comes from UpsellUtilities, not from the caller; GetPonyData must
         // return non-null for it.
-        ePocketPonyId currentPonyId = Singleton<UpsellUtilities>.Instance.CurrentUpsellPony;
+        int currentPonyId = Singleton<UpsellUtilities>.Instance.CurrentUpsellPony;
         m_PonyData = Singleton<PocketPonyDataManager>.Instance.GetPonyData(currentPonyId);
 
         m_Pony.Initialize(m_PonyData.PonyId, m_SharedMaterials);

@@ -306,6 +306,14 @@ public class ePocketPonyId : TypeSafeEnum
         return CastedImplicitOperator<ePocketPonyId>(value);
     }
 
+    /// <summary>
+    /// A pony's index in ALL (-1 for NONE); PocketPonyDataManager.GetPonyData takes it back.
+    /// </summary>
+    public static implicit operator int(ePocketPonyId ponyId)
+    {
+        return ALL.IndexOf(ponyId);
+    }
+
     public static implicit operator string(ePocketPonyId typeSafeEnum)
     {
         return typeSafeEnum.Value;
