@@ -594,16 +594,16 @@ namespace PocketPonies.Challenge
                 // and never throws.
                 if (args.Length > 3 && args[0] is int && args[1] is float && args[2] is int && args[3] is float)
                 {
-                    int numProjectiles = (int)args[0];
-                    float speed = (float)args[1];
-                    int power = (int)args[2];
-                    float timeToFreeze = (float)args[3];
+                    int boardX = (int)args[0];
+                    float waveY = (float)args[1];
+                    int damage = (int)args[2];
+                    float speed = (float)args[3];
 
-                    m_ProjectileController.Shoot((GamePieceBase)sender, numProjectiles, speed, power, timeToFreeze);
+                    m_ProjectileController.Shoot((GamePieceBase)sender, boardX, waveY, damage, speed);
                 }
                 else
                 {
-                    Debug.LogWarning("ActionShoot expects 4 arguments (int numProjectiles, float speed, int power, float timeToFreeze)");
+                    Debug.LogWarning("ActionShoot expects 3 arguments (Vector2Int, int, float)");
                 }
             }
         }
