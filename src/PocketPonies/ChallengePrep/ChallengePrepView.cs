@@ -833,8 +833,7 @@ namespace PocketPonies.ChallengePrep
 			foreach (string boostType in selectedBoosts)
 			{
 				// Spend a boost
-				if (boostType != (string)eBoostType.NONE)
-					BoostCurrencyManager.SpendFunds(CHALLENGE_PREP, 1, 1, (eBoostType)boostType);
+				BoostCurrencyManager.SpendFunds(CHALLENGE_PREP, 1, 1, (eBoostType)boostType);
 			}
 		}
 
