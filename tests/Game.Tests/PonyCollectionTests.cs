@@ -59,6 +59,7 @@ public class PonyCollectionTests : GameTest
     Assert.Equal(ePocketPonyRarity.RARE, muffins.Rarity); // a themed rarity levels as RARE
     Assert.Equal(eMysteryBoxType.WINTER, muffins.MysteryBoxRarity);
     Assert.Equal(COMMONS.OrderBy(x => x), data.GetPoniesForBoxType(eMysteryBoxType.COMMON).Select(x => (string)x.PonyId).OrderBy(x => x));
+    Assert.All(eMysteryBoxType.ALL, box => Assert.NotEmpty(data.GetPoniesForBoxType(box))); // each box type the game awards
     Assert.Equal(4, data.GetPoniesForElement(eElementId.HEAL).Count); // FLUTTERSHY, WINTER_MUFFINS and their rainbow forms
     Assert.Equal(12, data.GetAllPoniesFromDiorama(eSaddlebagDiorama.MANE_SIX).Count);
     Assert.Equal(6, data.GetPoniesFromDiorama(eSaddlebagDiorama.MANE_SIX).Count);
@@ -150,10 +151,6 @@ public class PonyCollectionTests : GameTest
     Assert.Equal("SWEETIE_BELLE", Draw(eMysteryBoxType.COMMON)); // HOLD or PROTECT, APPLE_BLOOM owned
     StoreUtilities.UnlockPony(ePocketPonyId.SWEETIE_BELLE);
     Assert.DoesNotContain(Draw(eMysteryBoxType.COMMON), new[] { "APPLE_BLOOM", "SWEETIE_BELLE" }); // no match: any unowned
-    Boxes.OnRewardGiven(eMysteryBoxType.COMMON);
-    Boxes.Set("m_Attempts", null);
-    Boxes.SetNextRewardAsRanking();
-    Assert.NotNull(Boxes.GetNextReward(eMysteryBoxType.COMMON)); // no rules: the uniform pick
   }
 
   [Fact] // E3: purchased boxes give unowned ponies up to the limit of their box type; duplicates pay more at max level
@@ -229,8 +226,6 @@ public class PonyCollectionTests : GameTest
     eSaddlebagDiorama.Refresh();
     Assert.Equal(new[] { "PETS" }, eSaddlebagDiorama.DioramaOrderList);
     Assert.Equal(12, ePocketPonyId.ALL_AVAILABLE.Count);
-    PocketPonyDataManager.Instance.Clear(); // regrouped over the PETS ponies only: no COMMON box, no reward
-    Assert.Null(Boxes.GetNextReward(eMysteryBoxType.COMMON));
     config["ActiveDioramaList"] = new ArrayList { "NOT_A_DIORAMA" };
     eSaddlebagDiorama.Refresh();
     Assert.Equal(eSaddlebagDiorama.DIORAMA_ORDER_LIST, eSaddlebagDiorama.DioramaOrderList);

@@ -113,14 +113,10 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
             // Initialize the random generator for rarity and pony selection.
             UnityEngine.Random.InitState(GameSeed.GetSeed(m_MysteryBoxAttemptCount));
             IList<PocketPonyData> availableRewards = PocketPonyDataManager.Instance.GetPoniesForBoxType(boxType);
-            // A box type with no ponies gives no reward.
-            if (availableRewards == null) {
-                return null;
-            }
 
-            // The ranking path uses the rule for the current rank; without a rule for that rank (or
-            // without rules) it falls to the shared draw below, skipping the purchase path.
-            if (m_RankingRewards > 0 && m_Attempts != null && m_Attempts.ContainsKey(AvatarProgression.Instance.CurrentRank.RankNumber)) {
+            // The ranking path uses the rule for the current rank; without a rule for that rank it
+            // falls to the shared draw below, skipping the purchase path.
+            if (m_RankingRewards > 0 && m_Attempts.ContainsKey(AvatarProgression.Instance.CurrentRank.RankNumber)) {
                 List<PocketPonyData> filteredRewards = new List<PocketPonyData>(availableRewards);
                 m_Attempts[AvatarProgression.Instance.CurrentRank.RankNumber].FilterAvailablePonies(ref filteredRewards);
                 if (filteredRewards.Count > 0) {
@@ -161,7 +157,8 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
                 }
             }
 
-            // Throws if the only pony was removed as the last one unboxed.
+            // Throws if the box type has no ponies, and also if the only pony was removed as the
+            // last one unboxed.
             PocketPonyData ponyData = availableRewards[UnityEngine.Random.Range(0, availableRewards.Count)];
             m_LastPonyIdUnboxed = ponyData.PonyId;
             return ponyData;
