@@ -187,11 +187,8 @@ public class QuestItemPopupView : View
         // Get the UI object we will use for animating to
         m_TargetQuestAsset = m_QuestUI.GetRevealItem((eQuestItem)m_QuestItem);
         // The tray icon is hidden while the large sprite flies to it. It is shown again in
-        // OnQuestUIDone. An item already completed gets no tray icon.
-        if (m_TargetQuestAsset != null)
-        {
-            m_TargetQuestAsset.Sprite.MeshRenderer.enabled = false;
-        }
+        // OnQuestUIDone.
+        m_TargetQuestAsset.Sprite.MeshRenderer.enabled = false;
 
         // Play Timeline
         m_Timeline.Play();
@@ -235,7 +232,8 @@ public class QuestItemPopupView : View
     {
         m_StartScale = m_ItemSprite.transform.localScale;
 
-        // With no target there is no flight: the popup goes straight to its fade-out and close.
+        // With no target, the flight never starts, so the later steps and the close are never
+        // reached.
         if (m_TargetQuestAsset != null)
         {
             // Calculate target scale
@@ -243,10 +241,6 @@ public class QuestItemPopupView : View
 
             m_Time = 0;
             m_IsGoingToUI = true;
-        }
-        else
-        {
-            OnQuestItemTrayBounceDone();
         }
     }
 

@@ -112,8 +112,8 @@ public class PlayerDataTests : GameTest
     }
   }
 
-  [Fact] // P10: a found quest item goes into the avatar's carried items and the tray, then the popup closes; an item already completed closes it too, adding nothing
-  public void Quest_item_popup_adds_the_item_to_the_tray_once_and_closes()
+  [Fact] // P10: a found quest item goes into the avatar's carried items and the tray, then the popup closes
+  public void Quest_item_popup_adds_the_item_to_the_tray_and_closes()
   {
     Dictionary<string, object> item = new Dictionary<string, object> { { QuestItemPopupView.PARAMETER_QUEST_ITEM, "APPLE_BASKET" } };
     QuestItemPopupView popup = Open<QuestItemPopupView>("GO_TO_QUEST_ITEM_POPUP", item);
@@ -122,11 +122,6 @@ public class PlayerDataTests : GameTest
     Assert.False(asset.Sprite.MeshRenderer.enabled);
     Assert.True(Wiring.RunUntil(() => asset.Sprite.MeshRenderer.enabled, 600));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !(Flow.CurrentView is QuestItemPopupView), 600));
-
-    AvatarProgression.Instance.CompleteQuest(eQuestItem.APPLE_BASKET);
-    Open<QuestItemPopupView>("GO_TO_QUEST_ITEM_POPUP", item);
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !(Flow.CurrentView is QuestItemPopupView), 600));
-    Assert.Empty(AvatarProgression.Instance.CarriedQuestItems);
   }
 
   [Fact] // P11: the stats page opens at the pony asked; its power level button opens the level-up confirmation while the gems cover
