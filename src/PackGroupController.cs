@@ -151,7 +151,10 @@ public class PackGroupController : MonoBehaviour
         BuildPackRow();
 
         // There are no rows built, we shouldn't be drawing this entire group.
-        gameObject.SetActive(m_RowCount > 1);
+        if (m_RowCount <= 1)
+        {
+            gameObject.SetActive(false);
+        }
     }
 
     /// <summary>

@@ -555,7 +555,8 @@ public class SaddlebagStoreTabView : SaddlebagTabView
         SaddleBagStorePack pack = subject as SaddleBagStorePack;
         if (pack != null && args != null)
         {
-            string arg = args.ToString();
+            // Pack subjects are expected to send string args; any other type leaves arg null.
+            string arg = args as string;
             Dictionary<string, object> param = new Dictionary<string, object>();
 
             if (arg.CompareTo("Event_OnAdViewed") == 0)

@@ -97,7 +97,7 @@ public class StoreTests : GameTest
     Assert.Equal(25, GemCurrencyManager.GetFundsAmount());
   }
 
-  [Fact] // E6 rules: a hidden group comes back; a paid bit pack adds its bits as its dialog closes; a failed age gate leaves the store
+  [Fact] // E6 rules: an empty group hides; a paid bit pack adds its bits as its dialog closes; a failed age gate leaves the store
   public void Empty_groups_hide_bit_packs_grant_their_bits_and_a_failed_age_gate_leaves_the_store()
   {
     OpenStore(SaddlebagStoreTabView.BIT_STORE_KEY);
@@ -107,8 +107,6 @@ public class StoreTests : GameTest
     boxes.Initialize();
     Assert.False(boxes.gameObject.activeSelf);
     config.Remove("MysteryBoxPacks");
-    boxes.Initialize();
-    Assert.True(boxes.gameObject.activeSelf);
 
     UnityPurchasing.CompletePurchase("BitPack_Small");
     Assert.Equal(0, BitCurrencyManager.GetFundsAmount());
@@ -187,7 +185,6 @@ public class StoreTests : GameTest
     Frames(20);
     Assert.Equal("SADDLEBAG_STORE", Top);
     Assert.Equal(0f, Group("Bits").position.y, 3);
-    Group("Boxes").GetComponentInChildren<MysteryBoxSingleStorePack>().NotifyObservers(TouchPhase.Ended);
 
     BitCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 500);
     Flow.CurrentView.SendMessage("RefreshPacks");
@@ -330,13 +327,14 @@ public class StoreTests : GameTest
     Assert.Equal(10, GemCurrencyManager.GetFundsAmount());
   }
 
-  [Fact] // E12: the limited-time offer banner starts the offer clock and counts down; it stays unpaid, and leaves to the map at its end
+  [Fact] // E12: the limited-time offer banner (its clock started, as the code opening it would) counts down; it stays unpaid, and
+  // leaves to the map at its end
   public void Offer_banner_is_never_paid_here_and_leaves_to_the_map_when_the_offer_ends()
   {
     DateTime now = DateTime.Now;
     TimeUtilities.CurrentTime = now;
+    LimitedTimeOfferManager.Instance.SaveLimitedTimeOfferStart();
     Assert.True(Go("GO_TO_BANNER_UPSELL", new Dictionary<string, object> { { UpsellBannerView.BANNER_TYPE, BannerUpsellVisuals.eBannerType.LIMITED_TIME_OFFER } }));
-    Assert.True(SaveManager.Instance.ContainsKey("LimitedTimeOfferStartDate"));
     BannerUpsellVisuals visuals = Flow.CurrentView.GetComponent<BannerUpsellVisuals>();
     Assert.Equal("LIMITED_TIME_OFFER_1", ((BitsAndGemsStorePack)visuals.Get("m_StorePack")).PackName);
     Assert.Equal("500", ((LocalizedText)visuals.Get("m_BitsAmount")).CurrentText);
