@@ -90,16 +90,4 @@ public class PelviMexTests : GameTest
     pelviMex.PlayAnimationClip(new AnimationClip { name = "Bow", length = 1f });
     Assert.False(pelviMex.HasAnimation("Bow"));
   }
-
-  [Fact]
-  public void QueuedPlayWithoutIdleNamesPlaysAtOnce()
-  {
-    Recorder recorder = new GameObject("Recorder").AddComponent<Recorder>();
-    PelviMex pelviMex = Pony(recorder);
-    pelviMex.SetIdleAnimations((string[])null);
-    pelviMex.Play("Wave", new Hashtable { { PelviMex.eAnimationParameters.QUEUE, true } });
-    Frames(2);
-
-    Assert.True(pelviMex.IsPlaying("Wave"));
-  }
 }

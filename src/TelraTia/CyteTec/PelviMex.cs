@@ -692,9 +692,12 @@ namespace TelraTia.CyteTec
             return animator;
         }
 
+        /// <summary>
+        /// Throws if no idle names were ever set, because the array is then null.
+        /// </summary>
         private bool IsPlayingDefaultAnimation () 
         {
-            for (int i = 0; m_DefaultAnimationNames != null && i < m_DefaultAnimationNames.Length; i++) {
+            for (int i = 0; i < m_DefaultAnimationNames.Length; i++) {
                 string animationName = m_DefaultAnimationNames[i];
                 if (!string.IsNullOrEmpty(animationName) && IsPlaying(animationName)) {
                     return true;
