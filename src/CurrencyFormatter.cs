@@ -35,7 +35,9 @@ public class CurrencyFormatter
         }
         else if (digitCount <= THRESHOLD_2_DIGIT_COUNT)
         {
-            return GetFormating(clampedAmount, THOUSAND_KEY, THOUSAND_TRIALING_ZEROS);
+            // The unclamped amount is passed on, but it is the same as the clamped value within
+            // this range.
+            return GetFormating(amount, THOUSAND_KEY, THOUSAND_TRIALING_ZEROS);
         }
         else if (digitCount <= THRESHOLD_3_DIGIT_COUNT)
         {
@@ -43,11 +45,11 @@ public class CurrencyFormatter
         }
         else if (digitCount <= THRESHOLD_4_DIGIT_COUNT)
         {
-            return GetFormating(clampedAmount, BILLION_KEY, THRESHOLD_3_DIGIT_COUNT);
+            return GetFormating(amount, BILLION_KEY, THRESHOLD_3_DIGIT_COUNT);
         }
         else if (digitCount <= THRESHOLD_5_DIGIT_COUNT)
         {
-            return GetFormating(clampedAmount, TRILLION_KEY, THRESHOLD_4_DIGIT_COUNT);
+            return GetFormating(amount, TRILLION_KEY, THRESHOLD_4_DIGIT_COUNT);
         }
         else
         {
