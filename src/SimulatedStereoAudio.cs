@@ -30,11 +30,11 @@ public class SimulatedStereoAudio : MonoBehaviour
     {
         if (m_IsEnabled)
         {
-            // The first buffer is kept as history and passes through unchanged. Later buffers
+            // The first buffer only allocates history and passes through unchanged. Later buffers
             // are assumed to have the same length.
             if (m_Buffer == null)
             {
-                m_Buffer = (float[])data.Clone();
+                m_Buffer = new float[data.Length];
                 m_TempBuffer = new float[data.Length];
             }
             else

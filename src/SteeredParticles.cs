@@ -145,9 +145,9 @@ public class SteeredParticles : MonoBehaviour
                 
                 m_ParticleLerpRatio[i] += Time.deltaTime;
                 
-                float easedRatio = InterpolationAnimation.GetInterpolationRatio(0, 1, m_ParticleLerpRatio[i], InterpolationAnimation.EaseInOutType.Quad);
+                m_ParticleLerpRatio[i] = InterpolationAnimation.GetInterpolationRatio(0, 1, m_ParticleLerpRatio[i], InterpolationAnimation.EaseInOutType.Quad);
                 
-                m_UpdateVelocity = Vector3.Lerp(m_InitialParticleVelocities[i], Vector3.one * MAX_ABSORB_SPEED, easedRatio);
+                m_UpdateVelocity = Vector3.Lerp(m_InitialParticleVelocities[i], Vector3.one * MAX_ABSORB_SPEED, m_ParticleLerpRatio[i]);
                 
                 // Movement is direct towards the target, with a step size that grows each frame by
                 // ACCELERATION; the target z is forced so particles stay in front.

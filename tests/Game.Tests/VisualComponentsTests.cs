@@ -163,7 +163,9 @@ public class VisualComponentsTests : GameTest
     steered.Emit(Vector3.zero, 3);
     Assert.True(steered.IsPlayingEffect);
     Frames(25);
-    Assert.Equal(3, system.GetParticles(new ParticleSystem.Particle[3]));
+    ParticleSystem.Particle[] particles = new ParticleSystem.Particle[3];
+    Assert.Equal(3, system.GetParticles(particles));
+    Assert.All(particles, particle => Assert.True(Vector3.Distance(particle.position, new Vector3(5, 5, 0)) < 0.05f)); // on the target, not past it
     Assert.Empty(calls);
     Frames(10);
     Assert.Equal(new[] { "first", "one", "one", "one", "all" }, calls);
@@ -180,7 +182,7 @@ public class VisualComponentsTests : GameTest
     read.Invoke(stereo, new object[] { first, 2 });
     read.Invoke(stereo, new object[] { second, 2 });
     Assert.Equal(new float[] { 1, 2, 3, 4 }, first);
-    Assert.Equal(new float[] { 5, 2, 7, 4 }, second);
+    Assert.Equal(new float[] { 5, 0, 7, 0 }, second);
   }
 
   [Fact]
