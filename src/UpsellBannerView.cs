@@ -107,13 +107,10 @@ public class UpsellBannerView : View
         switch (m_BannerType)
         {
             case BannerUpsellVisuals.eBannerType.ONE_TIME_OFFER:
-                // The one-time offer clears its relaunch trigger and records when it was last viewed.
+                // Only the one-time offer clears its relaunch trigger and records when it was last
+                // viewed; other banner types change no saved state here.
                 SaveManager.Instance.TriggerOneTimeUpsellOnRelaunch = false;
                 SaveManager.Instance.SaveOneTimeLastView(TimeUtilities.CurrentTime);
-                break;
-            case BannerUpsellVisuals.eBannerType.LIMITED_TIME_OFFER:
-                // The first showing starts the offer clock (saved once).
-                Singleton<LimitedTimeOfferManager>.Instance.SaveLimitedTimeOfferStart();
                 break;
         }
 
