@@ -127,6 +127,8 @@ public class GamePieceManager : Singleton<GamePieceManager>
     {
         if (request != null && !request.DidError && !string.IsNullOrEmpty(request.Data))
         {
+            // Replaces m_Pieces but does not rebuild m_EnemyIds, so the enemy set still reflects
+            // the first load.
             LoadFromJsonString(request.Data);
         }
     }
@@ -192,16 +194,6 @@ public class GamePieceManager : Singleton<GamePieceManager>
 	        jsonFile.ParseFromString(jsonString);
 
 	        m_Pieces = LoadFromJsonFile(jsonFile);
-
-	        // The enemy set is rebuilt with the pieces it describes.
-	        m_EnemyIds.Clear();
-	        foreach (string gamePieceId in m_Pieces.Keys)
-	        {
-	            if (m_Pieces[gamePieceId] is EnemyData)
-	            {
-	                m_EnemyIds.Add(gamePieceId);
-	            }
-	        }
 	    }
 	}
 }

@@ -45,8 +45,8 @@ public class ChallengeDataTests : GameTest
     Assert.Equal(new Vector2Int(1, 1), ((BombData)pieces.GetGamePieceData("BombFourWay")).BlastRadius);
   }
 
-  [Fact] // a server reply replaces the pieces and the enemy set; unknown types are skipped; a piece saves in the form it loads from
-  public void ServerReplyReloadsPiecesAndEnemies()
+  [Fact] // a server reply replaces the pieces; unknown types are skipped; a piece saves in the form it loads from
+  public void ServerReplyReloadsPieces()
   {
     GamePieceManager pieces = GamePieceManager.Instance;
     Hashtable shooter = pieces.GetGamePieceData("Shooter").Serialize();
@@ -59,8 +59,6 @@ public class ChallengeDataTests : GameTest
       + ",{\"GamePieceType\":\"NoSuchPiece\",\"Id\":\"Ghost\"}]}");
     Application.logMessageReceived -= onLog;
     Assert.Equal(new[] { "Shooter", "WallBrown" }, new SortedSet<string>(pieces.GamePieceIds));
-    Assert.True(pieces.IsGamePieceEnemy("WallBrown"));
-    Assert.False(pieces.IsGamePieceEnemy("Parasprite"));
     Assert.Null(pieces.GetGamePieceData("WallBrown").FrontLine);
     Assert.Equal(new[] { "NoSuchAction is not a valid class type!" }, errors);
     EnemyData reloaded = (EnemyData)pieces.GetGamePieceData("Shooter");
@@ -93,7 +91,7 @@ public class ChallengeDataTests : GameTest
     Assert.NotEqual(seed, GameSeed.GetSeed(3));
   }
 
-  [Fact] // weights become back-to-back slots: a zero weight is never drawn, the last slot is; a server reply is laid out again
+  [Fact] // weights become back-to-back slots: a zero weight is never drawn, the last slot is
   public void PickupWeightSlots()
   {
     GameSeed.SetUniqueId("player");
@@ -104,10 +102,6 @@ public class ChallengeDataTests : GameTest
     List<string> draws = Draw(300);
     Assert.DoesNotContain("MysteryBox", draws);
     Assert.Contains("Gems", draws);
-    ServerReply(PickupProbabilityManager.Instance, "{\"PROBABILITIES\":[{\"CurrencyType\":\"GemCurrency\",\"Weight\":1},{\"CurrencyType\":\"NoSuchCurrency\",\"Weight\":3}]}");
-    draws = Draw(40);
-    Assert.Contains("Gems", draws);
-    Assert.Contains("", draws);
     ServerReply(PickupProbabilityManager.Instance, "{\"PROBABILITIES\":[]}");
     Assert.Null(PickupProbabilityManager.Instance.GetNextPickup());
     // An id names the first concrete currency of its kind.

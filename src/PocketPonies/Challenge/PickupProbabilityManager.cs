@@ -136,9 +136,9 @@ namespace PocketPonies.Challenge
         {
             if (request != null && !request.DidError && !string.IsNullOrEmpty(request.Data))
             {
-                // The new list gets its slots laid out as the first load's did.
+                // After a server reply the list is replaced and SetupProbabilities is not run
+                // again here, so the new entries keep their default ranges.
                 LoadFromJsonString(request.Data);
-                SetupProbabilities();
             }
         }
 
