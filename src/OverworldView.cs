@@ -131,6 +131,10 @@ public class OverworldView : SavedView
     {
         base.OnViewLoaded(parameters);
 
+        // The main menu's Play (GO_TO_CHARACTER_CONFIRMATION) lands here with the chosen character: it becomes the player's (saved).
+        if (m_Parameters.ContainsKey("CHARACTER_SELECTED_KEY"))
+            AvatarProgression.Instance.PlayerId = (string)m_Parameters["CHARACTER_SELECTED_KEY"];
+
         // Only directly to the map view is considered to be "RELOAD" otherwise we should remove this parameter, so that
         // whenever the user comes back to the map it's not ignored accidentally
         if (string.Compare(FlowManager.Instance.LastUsedActionKey, FLOW_ACTION_RELOAD) != 0 && FlowManager.Instance.LastActiveViewKey.CompareTo(MapView.NAME) != 0)

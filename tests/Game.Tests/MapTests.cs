@@ -55,7 +55,8 @@ public class MapTests : GameTest
     Assert.IsType<MapView>(Flow.CurrentView);
   }
 
-  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it
+  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it, where it becomes
+  // the player's (saved: the next start opens the map)
   public void Choosing_a_character_then_play_goes_to_the_character_confirmation()
   {
     Flow.Launch("XML/Flow", "MAIN_MENU", false);
@@ -78,6 +79,10 @@ public class MapTests : GameTest
     Assert.True(Wiring.RunUntil(() => SceneManager.GetSceneByName("OverworldView").isLoaded));
     Assert.Equal("GO_TO_CHARACTER_CONFIRMATION", Flow.LastUsedActionKey);
     Assert.Equal(new[] { "OPENED", "YONA", "STOP" }, m_Heard);
+    Assert.Equal("YONA", (string)AvatarProgression.Instance.PlayerId);
+    Restart();
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
   }
 
   [Fact] // F11: the map's states run in order; a state that opens a popup ends when the map regains focus

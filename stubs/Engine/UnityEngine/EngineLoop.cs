@@ -54,7 +54,9 @@ namespace UnityEngine
     /// <summary>Destroys every object, forgets all scripts and restarts the clocks (tests start from an empty world).</summary>
     public static void Reset()
     {
-      foreach (GameObject go in GameObject.AllObjects.ToArray()) if (go != null && go.transform.parent == null) go.DestroyNow();
+      // Twice: a script's OnDestroy may make a singleton's object anew (FlowManager.Instance), which goes too.
+      for (int pass = 0; pass < 2; pass++)
+        foreach (GameObject go in GameObject.AllObjects.ToArray()) if (go != null && go.transform.parent == null) go.DestroyNow();
       s_DestroyQueue.Clear();
       s_NextFrame.Clear();
       s_Behaviours.Clear();
