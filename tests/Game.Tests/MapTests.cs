@@ -85,6 +85,21 @@ public class MapTests : GameTest
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
   }
 
+  [Fact] // F4, F6: the age gate and settings the flow names (no such screens among the game's files) open over the main menu as plain
+  // popups that back closes, and the menu has the focus and touches back
+  public void Age_gate_and_settings_open_over_the_main_menu_and_back_closes_them()
+  {
+    Flow.Launch("XML/Flow", "MAIN_MENU", false);
+    Assert.True(Wiring.RunUntil(() => m_Heard.Contains("OPENED") && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches, 120));
+    foreach (string popup in new[] { "AGE_GATE", "SETTINGS" })
+    {
+      Assert.True(Flow.TriggerAction("GO_TO_" + popup));
+      Assert.True(Wiring.RunUntil(() => Top == popup && !Flow.IsBusy));
+      Input.Press(KeyCode.Escape);
+      Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches));
+    }
+  }
+
   [Fact] // F11: the map's states run in order; a state that opens a popup ends when the map regains focus
   public void Map_runs_its_arrival_states_in_order_through_a_popup()
   {

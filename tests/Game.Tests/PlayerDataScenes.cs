@@ -202,9 +202,3 @@ static class PlayerDataScenes
     return context;
   }
 }
-
-/// <summary>The level-up confirmation the flow names (LEVEL_UP_CONFIRMATION): the game's files hold no such screen, so a plain
-/// popup stands for it, keeping what it was opened with.</summary>
-public class LevelUpConfirmationView : PopupView
-{
-}

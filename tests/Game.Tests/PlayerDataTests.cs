@@ -147,9 +147,8 @@ public class PlayerDataTests : GameTest
     Assert.Equal("5", ((BoundedText)page.PowerLevelController.Get("m_PowerLevelButtonText")).GetComponent<TextMesh>().text);
 
     page.PowerLevelController.PowerLevelButton.OnButtonFire();
-    LevelUpConfirmationView confirmation = null;
-    Assert.True(Wiring.RunUntil(() => (confirmation = Flow.CurrentView as LevelUpConfirmationView) != null && !Flow.IsBusy));
-    Dictionary<string, object> asked = (Dictionary<string, object>)confirmation.Get("m_Parameters");
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView.Key == "LEVEL_UP_CONFIRMATION"));
+    Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
     Assert.Equal(ePocketPonyId.PINKIE_PIE, asked["PonyToLevel"]);
     Assert.True(asked.ContainsKey("IsPowerupLevel"));
     PocketPonyCurrencyManager.Instance.SpendFunds("LEVEL_UP", 5, 1, typeof(GemCurrency));
@@ -180,7 +179,7 @@ public class PlayerDataTests : GameTest
     Assert.True(Wiring.RunUntil(() => (bool)button.Get("m_IsEnabled"), 120));
 
     button.OnButtonFire();
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is LevelUpConfirmationView));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView.Key == "LEVEL_UP_CONFIRMATION"));
     Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
     Assert.Equal(new object[] { ePocketPonyId.FLUTTERSHY, true }, new[] { asked["PonyToLevel"], asked["ForcePowerLevel"] });
     Assert.True(Flow.TriggerAction("CLOSE"));
