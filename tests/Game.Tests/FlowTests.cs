@@ -74,6 +74,8 @@ public class FlowTests : GameTest
     View first = Flow.CurrentView;
     Assert.True(Go("RELOAD"));
     Assert.Equal("B", Top);
+    Assert.True(Go("RELOAD")); // of the two scenes of one name, the first loaded goes
+    Assert.Equal("B", Top);
     Assert.NotSame(first, Flow.CurrentView);
     Assert.True(first == null);
     Assert.False(Go("NOT_AN_ACTION"));

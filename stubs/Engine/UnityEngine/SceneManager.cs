@@ -33,7 +33,8 @@ namespace UnityEngine.SceneManagement
 
   public static class SceneManager
   {
-    static readonly Dictionary<int, string> s_Scenes = new Dictionary<int, string> { { 1, "Main" } };
+    // In load order (handles only grow), as Unity lists them: of two scenes of one name, GetSceneByName gives the first loaded.
+    static readonly SortedDictionary<int, string> s_Scenes = new SortedDictionary<int, string> { { 1, "Main" } };
     static int s_Active = 1;
     static int s_NextHandle = 2;
 
