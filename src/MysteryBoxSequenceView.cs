@@ -35,6 +35,13 @@ public class MysteryBoxSequenceView : View
         m_MysterBoxRevealContext.Initialize(ponyData, hasBox, isSlidingIn);
     }
 
+    protected override void StartOpeningSequence()
+    {
+        // The explode state hides the screen with a wipe before it RELOADs the sequence for the next box: the screen
+        // shows again as the view opens.
+        SingletonComponent<SceneTransitionManager>.Instance.ShowScreen(base.StartOpeningSequence);
+    }
+
     protected override void OnViewOpened()
     {
         base.OnViewOpened();

@@ -72,22 +72,27 @@ public class BoxTests : GameTest
     return pony;
   }
 
-  [Fact] // E9: two boxes earned: each opened by its taps reveals and unlocks its pony; the first reloads the sequence for the second, which closes to the ponies screen's reveal
+  [Fact] // E9: three boxes earned: each opened by its taps reveals and unlocks its pony; each reloads the sequence for the next (its
+  // wipe shown again), the last closes to the ponies screen's reveal
   public void Earned_boxes_open_one_after_another_then_reveal_their_ponies()
   {
+    GameSeed.SetUniqueId("E9a"); // a player whose three draws are new ponies
     StoreUtilities.UnlockPony(ePocketPonyId.RARITY);
-    MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 2, eMysteryBoxType.COMMON);
+    MysteryBoxCurrencyManager.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.DEBUGGING, 3, eMysteryBoxType.COMMON);
     FlowConstants.TriggerMysteryBoxSequence();
 
-    PocketPonyData first = OpenBox();
-    Assert.Equal(1, MysteryBoxCurrencyManager.NumBoxes);
-    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.ContainsKey(first.PonyId)));
-    PocketPonyData second = OpenBox();
-    Assert.NotEqual(first.PonyId, second.PonyId);
-    Assert.Equal(0, MysteryBoxCurrencyManager.NumBoxes);
-    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.PonyRewards.ContainsKey(second.PonyId)));
-    Assert.Equal(second.PonyId, Rewards.LastRewardToReveal);
-    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 900)); // both revealed on their dioramas
+    List<ePocketPonyId> opened = new List<ePocketPonyId>();
+    for (int held = 2; held >= 0; held--)
+    {
+      PocketPonyData pony = OpenBox();
+      Assert.DoesNotContain(pony.PonyId, opened);
+      opened.Add(pony.PonyId);
+      Assert.Equal(held, MysteryBoxCurrencyManager.NumBoxes);
+      Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.ContainsKey(pony.PonyId)));
+    }
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && !Flow.IsBusy));
+    Assert.Equal(opened[2], Rewards.LastRewardToReveal);
+    Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 1200)); // all revealed on their dioramas
   }
 
   [Fact] // E8: the ponies screen opens on the asked diorama with the pony tap hint; a pony bought there opens its box over it, and the box closes to the pony's reveal on the screen
