@@ -140,7 +140,6 @@ static class DioramaScenes
       icon.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
       TextOutline text = PlayerDataScenes.Outline<TextOutline>(display, "Text");
       text.gameObject.AddComponent<AlignToRenderer>();
-      foreach (Renderer renderer in text.GetComponentsInChildren<Renderer>()) renderer.sharedMaterial ??= new Material(Shader.Find("Sprites/Default"));
       currency.Set("m_" + kind + "Renderer", icon).Set("m_" + kind + "BurstText", text).Set("m_" + kind + "TransformBounce", bounce);
     }
     Wiring.Fill(currency);

@@ -11,7 +11,10 @@ namespace UnityEngine
 
     public bool enabled { get; set; } = true;
 
-    public Material sharedMaterial { get; set; }
+    Material m_SharedMaterial;
+    public Material sharedMaterial { get { return m_SharedMaterial ?? (m_SharedMaterial = DefaultMaterial()); } set { m_SharedMaterial = value; } }
+    /// <summary>The material the renderer has when none was set (a text's: its font's).</summary>
+    internal virtual Material DefaultMaterial() { return null; }
     /// <summary>This renderer's own copy of its material, made from sharedMaterial on first read (named "... (Instance)"), as Unity does.</summary>
     public Material material
     {
