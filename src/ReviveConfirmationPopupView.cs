@@ -158,8 +158,9 @@ public class ReviveConfirmationPopupView : PopupView
 
   protected override void StartClosingSequence()
   {
-    base.StartClosingSequence();
+    // The fade starts first: without a bounce effect the base sequence closes the popup (made inactive) at once.
     this.StartStoppableCoroutine(FadeUtilities.FadeRenderer(this.m_BlackOverlay, 0.0f, 0.5f), true);
+    base.StartClosingSequence();
     SingletonComponent<HintManager>.Instance.StopHint("RevivePopupHint");
   }
 

@@ -139,6 +139,7 @@ public class ScreensTests : GameTest
   static int Gems { get { return GemCurrencyManager.GetFundsAmount(); } }
 
   [Fact] // C14: a revive button costs the level's revive price; pressed, the popup shows it and reviving spends it, rests the pony no more and closes back to the challenge, which revives the pony
+  // (nothing starts on the closed popup)
   public void A_revive_button_opens_the_popup_which_spends_and_revives_the_pony()
   {
     GameBoard board = Open("SCOOTALOO");
@@ -153,8 +154,13 @@ public class ScreensTests : GameTest
     Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView));
     Assert.True(PauseManager.Instance.IsPaused);
 
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Error) errors.Add(text); };
+    Application.logMessageReceived += onLog;
     ((GemUIButton)Flow.CurrentView.Get("m_GemButton")).OnButtonFire();
     Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView));
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
     Assert.Equal(4, Gems);
     Assert.False(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
     Assert.Equal(pony.Health, pony.CurrentHealth);
