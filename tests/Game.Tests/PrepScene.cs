@@ -64,8 +64,8 @@ static class PrepScene
     templates.gameObject.SetActive(false);
     ChallengePrepPonies ponies = view.gameObject.AddComponent<ChallengePrepPonies>();
 
-    // The pony shelf
-    ScrollDataItem shelf = Item<ScrollDataItem>(templates, "Shelf", 100);
+    // The pony shelf (the shelf template is active in the scene: the builders size the shelves by its collider's bounds)
+    ScrollDataItem shelf = Item<ScrollDataItem>(t, "Shelf", 100);
     shelf.ItemId = "SHELF";
     PonyShelfBuilder ponyShelf = Child<PonyShelfBuilder>(t, "PonyShelf");
     ScrollDataItem ponyItem = Item<CPScrollDataItemPony>(templates, "PonyItem", 300);

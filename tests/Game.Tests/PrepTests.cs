@@ -363,6 +363,7 @@ public class PrepTests : GameTest
     int ponies = PocketPonyProgressionManager.Instance.SortedPonyCount;
     Assert.Equal(2 * ponies + 1, items.Count);
     Assert.True(items.Where((item, i) => i % 2 == 0).All(item => item.ItemId == "SHELF"));
+    Assert.True(float.IsFinite(items[2].transform.localScale.x));
     Assert.Equal(items[0].transform.localScale.x * 2, items[2].transform.localScale.x, 3);
     Assert.Equal(ePocketPonyId.FLUTTERSHY, ((CPScrollDataItemPony)items[1]).PonyVisuals.PonyId);
     Assert.True(((CPScrollDataItemPony)items[1]).PonyVisuals.IsAvailable);
