@@ -17,22 +17,18 @@ public class AppLauncher : MonoBehaviour
   private const string TOP_HUD_PREFAB_PATH = "Prefabs/HUD/TopHUD";
 
   /// <summary>
-  /// Whether there is no saved game: no character has been chosen (the save data, cloud included, has none).
+  /// Whether there is no saved game: the avatar has no character (none saved, cloud included). The initial-launch flag
+  /// is not the test: on a new install it stays set while the map's detected-progression popup offers restored progress.
   /// </summary>
-  public static bool IsNewGame { get; private set; } = true;
+  public static bool IsNewGame { get { return Singleton<AvatarProgression>.Instance.PlayerId == eOverworldPlayerId.NONE; } }
 
   private void Start()
   {
-    // SaveManager.Instance loads the save data. The initial-launch flag is not the test: on a new install
-    // it stays set while restored progress is offered by the map's detected-progression popup.
-    IsNewGame = SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, eOverworldPlayerId.NONE) == eOverworldPlayerId.NONE;
     // The diorama order settles the ponies on show before anything groups them; then the store's
     // purchases unlock ponies, and the lock state loads (a purchased pack counts as unlocked).
     eSaddlebagDiorama.Initialize();
     StoreUtilities.InitializeStoreCallbacks();
     StoreUtilities.InitializePonyLockState();
-    // The avatar's rank counts completed missions only for a saved game, so it loads after IsNewGame.
-    Singleton<AvatarProgression>.PrewarmInstance();
     // Syncs the downloaded assets with the server's manifest (the disk copies when it does not answer).
     ManifestManager.InitializeManifest();
     FlowManager.Instance.LoadingScreenPrefab = Resources.Load<GameObject>(LOADING_SCREEN_PREFAB_PATH).GetComponent<LoadingScreen>();

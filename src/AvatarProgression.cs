@@ -12,7 +12,7 @@ using PocketPonies.Utilities;
 /// </summary>
 public class AvatarProgression : Singleton<AvatarProgression>
 {
-    public const string SAVE_KEY_CHARACTERID = "Avatar_CurrentCharacter";
+    private const string SAVE_KEY_CHARACTERID = "Avatar_CurrentCharacter";
     private const string SAVE_KEY_LOCATIONID = "Avatar_CurrentLocation";
     private const string SAVE_KEY_POSITION = "Avatar_CurrentPosition";
     private const string SAVE_KEY_ISFACINGLEFT = "Avatar_IsFacingLeft";

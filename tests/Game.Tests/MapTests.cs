@@ -48,7 +48,7 @@ public class MapTests : GameTest
     Assert.IsType<MainMenuView>(Flow.CurrentView);
     Assert.Equal("MAIN_MENU", Top);
 
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     Restart();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
@@ -242,7 +242,7 @@ public class MapTests : GameTest
     no.OnButtonFire();
     yes.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy));
-    Assert.Equal("NONE", SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, ""));
+    Assert.Equal("NONE", SaveManager.Instance.Load("Avatar_CurrentCharacter", ""));
     Assert.False(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted);
     Assert.Equal(0, AvatarProgression.Instance.NumCompletedLevels);
     Assert.True(SaveManager.Instance.Hallway1FTUX);
@@ -251,7 +251,7 @@ public class MapTests : GameTest
   /// <summary>A game saved with Yona and one mission done starts (on the map) and shows the popup.</summary>
   DetectedProgressionPopup SavedGameStartsOnTheDetectedProgressionPopup()
   {
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     SaveManager.Instance.Hallway1FTUX = false;
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     Restart();

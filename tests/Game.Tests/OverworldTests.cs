@@ -21,7 +21,7 @@ public class OverworldTests : GameTest
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     eSaddlebagDiorama.Initialize();
     StoreUtilities.InitializePonyLockState();
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     SaveManager.Instance.Hallway1FTUX = false;
   }
 

@@ -22,7 +22,7 @@ public class SaveManagerTests : GameTest
     Frames(2);
     Assert.True(AppLauncher.IsNewGame);
     Assert.True(SaveManager.m_Loaded);
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     RestartSave();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Frames(2);
