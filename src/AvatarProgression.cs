@@ -257,7 +257,7 @@ public class AvatarProgression : Singleton<AvatarProgression>
             {
                 for(int i = 0; i < masterList.Count; i++)
                 {
-                    if (rank.Master != masterList[i].NPCId)
+                    if (rank.Master != masterList[i].NPCId || rank.Master != masterList[i].NPCId)
                     {
                         continue;
                     }
