@@ -158,8 +158,9 @@ public class ReviveConfirmationPopupView : PopupView
 
   protected override void StartClosingSequence()
   {
-    base.StartClosingSequence();
+    // The fade starts first: without a bounce effect the base sequence closes the popup (made inactive) at once.
     this.StartStoppableCoroutine(FadeUtilities.FadeRenderer(this.m_BlackOverlay, 0.0f, 0.5f), true);
+    base.StartClosingSequence();
     SingletonComponent<HintManager>.Instance.StopHint("RevivePopupHint");
   }
 
@@ -251,11 +252,9 @@ public class ReviveConfirmationPopupView : PopupView
   {
     SingletonComponent<TouchManager>.Instance.IsHandlingTouches = false;
     // The timeline (whose callback event grants the currency) plays only for costs above 4.
-    // Smaller costs get the revive currency straight away.
+    // Smaller costs get gems straight away, even when the revive currency is bits.
     if (this.m_ReviveCost > 4)
       this.m_FtuxTimeline.Play(new Action(this.OnFtuxTimelineDone));
-    else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
-      this.GiveBits();
     else
       this.GiveGems();
   }

@@ -48,14 +48,15 @@ public class MapTests : GameTest
     Assert.IsType<MainMenuView>(Flow.CurrentView);
     Assert.Equal("MAIN_MENU", Top);
 
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     Restart();
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
     Assert.IsType<MapView>(Flow.CurrentView);
   }
 
-  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it
+  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it, where it becomes
+  // the player's (saved: the next start opens the map)
   public void Choosing_a_character_then_play_goes_to_the_character_confirmation()
   {
     Flow.Launch("XML/Flow", "MAIN_MENU", false);
@@ -78,6 +79,25 @@ public class MapTests : GameTest
     Assert.True(Wiring.RunUntil(() => SceneManager.GetSceneByName("OverworldView").isLoaded));
     Assert.Equal("GO_TO_CHARACTER_CONFIRMATION", Flow.LastUsedActionKey);
     Assert.Equal(new[] { "OPENED", "YONA", "STOP" }, m_Heard);
+    Assert.Equal("YONA", (string)AvatarProgression.Instance.PlayerId);
+    Restart();
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
+  }
+
+  [Fact] // F4, F6: the age gate and settings the flow names (no such screens among the game's files) open over the main menu as plain
+  // popups that back closes, and the menu has the focus and touches back
+  public void Age_gate_and_settings_open_over_the_main_menu_and_back_closes_them()
+  {
+    Flow.Launch("XML/Flow", "MAIN_MENU", false);
+    Assert.True(Wiring.RunUntil(() => m_Heard.Contains("OPENED") && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches, 120));
+    foreach (string popup in new[] { "AGE_GATE", "SETTINGS" })
+    {
+      Assert.True(Flow.TriggerAction("GO_TO_" + popup));
+      Assert.True(Wiring.RunUntil(() => Top == popup && !Flow.IsBusy));
+      Input.Press(KeyCode.Escape);
+      Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches));
+    }
   }
 
   [Fact] // F11: the map's states run in order; a state that opens a popup ends when the map regains focus
@@ -222,7 +242,7 @@ public class MapTests : GameTest
     no.OnButtonFire();
     yes.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy));
-    Assert.Equal("NONE", SaveManager.Instance.Load(AvatarProgression.SAVE_KEY_CHARACTERID, ""));
+    Assert.Equal("NONE", SaveManager.Instance.Load("Avatar_CurrentCharacter", ""));
     Assert.False(MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted);
     Assert.Equal(0, AvatarProgression.Instance.NumCompletedLevels);
     Assert.True(SaveManager.Instance.Hallway1FTUX);
@@ -231,7 +251,7 @@ public class MapTests : GameTest
   /// <summary>A game saved with Yona and one mission done starts (on the map) and shows the popup.</summary>
   DetectedProgressionPopup SavedGameStartsOnTheDetectedProgressionPopup()
   {
-    SaveManager.Instance.Save(AvatarProgression.SAVE_KEY_CHARACTERID, "YONA");
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     SaveManager.Instance.Hallway1FTUX = false;
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     Restart();

@@ -141,6 +141,7 @@ public class ScreensTests : GameTest
   static int Gems { get { return GemCurrencyManager.GetFundsAmount(); } }
 
   [Fact] // C14: a revive button costs the level's revive price; pressed, the popup shows it and reviving spends it, rests the pony no more and closes back to the challenge, which revives the pony
+  // (nothing starts on the closed popup)
   public void A_revive_button_opens_the_popup_which_spends_and_revives_the_pony()
   {
     GameBoard board = Open("SCOOTALOO");
@@ -155,16 +156,22 @@ public class ScreensTests : GameTest
     Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView));
     Assert.True(PauseManager.Instance.IsPaused);
 
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Error) errors.Add(text); };
+    Application.logMessageReceived += onLog;
     ((GemUIButton)Flow.CurrentView.Get("m_GemButton")).OnButtonFire();
     Assert.True(Settled(() => Flow.CurrentView is ChallengeBaseView));
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
     Assert.Equal(4, Gems);
     Assert.False(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
     Assert.Equal(pony.Health, pony.CurrentHealth);
     Assert.False(PauseManager.Instance.IsPaused);
   }
 
-  [Fact] // C14: in the tutorial the popup gives the revive's own currency; short of gems its button goes to the gem upsell and revives nothing
-  public void The_popup_tutorial_gives_the_revive_currency_and_short_of_funds_it_redirects()
+  [Fact] // C14: in the tutorial the popup gives a small revive cost in gems, even for a bits revive; short of gems its button goes to
+  // the gem upsell and revives nothing
+  public void The_popup_tutorial_gives_gems_for_a_small_cost_and_short_of_funds_it_redirects()
   {
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled());
@@ -172,8 +179,8 @@ public class ScreensTests : GameTest
     Dictionary<string, object> popup = new Dictionary<string, object> { { "PonyId", ePocketPonyId.SCOOTALOO }, { "ReviveCurrency", typeof(BitCurrency) }, { "ReviveCost", 3 }, { "IsFTUX", true } };
     Flow.TriggerAction("GO_TO_REVIVE_CONFIRMATION_POPUP", popup);
     Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView)); // the narrator's panel starts the tutorial at once here
-    Assert.Equal(3, (int)TopHUDController.Instance.BitUIController.Get("m_TargetCurrency"));
-    Assert.Equal(0, (int)TopHUDController.Instance.GemUIController.Get("m_TargetCurrency"));
+    Assert.Equal(0, (int)TopHUDController.Instance.BitUIController.Get("m_TargetCurrency"));
+    Assert.Equal(3, (int)TopHUDController.Instance.GemUIController.Get("m_TargetCurrency"));
     Flow.TriggerAction("CLOSE");
     Assert.True(Settled(() => !(Flow.CurrentView is ReviveConfirmationPopupView)));
 
