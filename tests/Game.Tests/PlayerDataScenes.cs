@@ -21,6 +21,7 @@ static class PlayerDataScenes
       case "ProgressionCardPopupView": RankCard(root.GetComponent<ProgressionCardPopupView>()); break;
       case "QuestItemPopupView": QuestItemPopup(root.GetComponent<QuestItemPopupView>()); break;
       case "EventQuestsScreenView": EventQuests(root.GetComponent<EventQuestsScreenView>()); break;
+      case "LevelUpConfirmationView": LevelUpConfirmation(root.GetComponent<LevelUpConfirmationView>()); break;
     }
   }
 
@@ -182,6 +183,14 @@ static class PlayerDataScenes
     return pony.Set("m_ReviveButton", ScreensScene.ReviveButton(t)).Set("m_LevelUpButton", ScreensScene.CostButton<BitLevelUpButton>(t, "LevelUp"))
       .Set("m_PowerLevelUpButton", ScreensScene.CostButton<PowerLevelUpButton>(t, "PowerLevelUp"))
       .Set("m_PurchaseButton", Buy(t)).Set("m_ThemeButton", Child<UIButton>(t, "Theme"));
+  }
+
+  /// <summary>The level-up confirmation with its level-up sequence.</summary>
+  static void LevelUpConfirmation(LevelUpConfirmationView view)
+  {
+    LevelUpSequenceContext sequence = LevelUpSequence(AudioClip.Create("LevelUpJingle", 100, 1, 100, false));
+    sequence.transform.SetParent(view.transform, false);
+    view.Set("m_LevelUpSequence", sequence);
   }
 
   /// <summary>The level-up sequence: its context (level number, badge bounce and shake), the white-out step (its title, star

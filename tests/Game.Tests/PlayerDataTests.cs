@@ -141,12 +141,13 @@ public class PlayerDataTests : GameTest
     Assert.Equal(ePocketPonyId.PINKIE_PIE, page.PonyId);
     Assert.Equal("5", ((BoundedText)page.PowerLevelController.Get("m_PowerLevelButtonText")).GetComponent<TextMesh>().text);
 
+    int level = page.Progression.Level;
     page.PowerLevelController.PowerLevelButton.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView.Key == "LEVEL_UP_CONFIRMATION"));
-    Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
-    Assert.Equal(ePocketPonyId.PINKIE_PIE, asked["PonyToLevel"]);
-    Assert.True(asked.ContainsKey("IsPowerupLevel"));
-    PocketPonyCurrencyManager.Instance.SpendFunds("LEVEL_UP", 5, 1, typeof(GemCurrency));
+    Assert.Equal(level + 1, page.Progression.Level);
+    Assert.Equal(0, GemCurrencyManager.GetFundsAmount());
+    LevelUpSequenceContext sequence = Flow.CurrentView.GetComponentInChildren<LevelUpSequenceContext>();
+    Assert.True(Wiring.RunUntil(() => sequence.LevelNumber.text == (level + 1).ToString(), 60));
     Assert.True(Flow.TriggerAction("CLOSE"));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
 
@@ -177,6 +178,8 @@ public class PlayerDataTests : GameTest
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView.Key == "LEVEL_UP_CONFIRMATION"));
     Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
     Assert.Equal(new object[] { ePocketPonyId.FLUTTERSHY, true }, new[] { asked["PonyToLevel"], asked["ForcePowerLevel"] });
+    Assert.Equal(2, PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.FLUTTERSHY).Level);
+    Assert.Equal(0, GemCurrencyManager.GetFundsAmount());
     Assert.True(Flow.TriggerAction("CLOSE"));
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && SaveManager.Instance.HasSeenPostGrindFTUX && TouchManager.Instance.IsHandlingTouches));
   }

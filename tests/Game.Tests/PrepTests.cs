@@ -44,6 +44,7 @@ public class PrepTests : GameTest
     if (scene.name == "ChallengePrepView") PrepScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepView>());
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());
     if (scene.name == "ChallengePrepInfoView") Wiring.Fill(scene.GetRootGameObjects()[0].GetComponent<ChallengePrepInfoView>());
+    if (scene.name == "LevelUpConfirmationView") PlayerDataScenes.Wire(scene, mode);
   }
 
   /// <summary>The prep of the mission (MISSION_1 by Twilight in the first hallway, or a Discord one), opened through the flow.</summary>
@@ -325,6 +326,27 @@ public class PrepTests : GameTest
     Assert.Equal(ShelfBoost(view, "HP").transform.position, drag.Get("m_StartPosition"));
     Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 400));
     Assert.Equal(((Component)view.Get("m_NextButton")).transform.position, ripple.transform.position);
+  }
+
+  [Fact] // CP9, P12: a pony whose XP reached its next level buys it with bits from its level-up button on the shelf; the
+  // confirmation levels it up, and back on the prep its shelf entry shows the new level
+  public void Level_bought_with_bits_on_the_shelf_shows_there_once_the_confirmation_closes()
+  {
+    Unlock(ePocketPonyId.FLUTTERSHY);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.FLUTTERSHY).SetLevel(1, 100);
+    PocketPonyCurrencyManager.Instance.GiveFunds(PocketPonyCurrencyManager.eCurrencyLocation.STORE, 80, typeof(BitCurrency));
+    ChallengePrepView view = Open();
+    DisplayPonyPrep pony = ShelfPony(view, ePocketPonyId.FLUTTERSHY);
+    BoundedText level = (BoundedText)pony.Get("m_XPBar").Get("m_LevelText");
+    Assert.Equal("1", level.GetComponent<TextMesh>().text);
+
+    ((BitLevelUpButton)pony.Get("m_LevelUpButton")).OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is LevelUpConfirmationView));
+    Assert.Equal(30, BitCurrencyManager.GetFundsAmount());
+    Assert.Equal("1", level.GetComponent<TextMesh>().text);
+    Assert.True(Flow.TriggerAction("CLOSE"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView == view));
+    Assert.Equal("2", level.GetComponent<TextMesh>().text);
   }
 
   [Fact] // CP10, CP9: a pony's special button opens the info popup on its special (the special info tutorial's ripple on it
