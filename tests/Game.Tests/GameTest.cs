@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
     Application.ResetDataPath();
     PlayerPrefs.Reload();
     ForgetSingletons();
+    typeof(PocketPonies.Utilities.TimeUtilities).GetField("m_CurrentTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // the device's clock
   }
 
   protected static void Frames(int count) { EngineLoop.RunFrames(count); }

@@ -120,6 +120,7 @@ public class QuestTests : GameTest
   [Fact] // P7: event quests progress only while the themed event runs, one after the other; each requirement hears only its own kind; a collected sub-quest and the others' progress survive a restart
   public void Event_quests_progress_while_the_themed_event_runs_and_keep_their_progress()
   {
+    TimeUtilities.CurrentTime = new DateTime(2018, 11, 30);
     NewBattle("MISSION_1", "FLUTTERSHY", "SCOOTALOO");
     Specials(FLUTTERSHY);
     Assert.Null(EventQuestManager.Instance.ActiveQuest);
@@ -145,7 +146,7 @@ public class QuestTests : GameTest
     QuestWrapper.UpdateQuests<DestroyedGamePieceRequirement>(Piece("Parasprite"));
     active.CollectQuest(active.QuestRequirements[0]);
     Assert.Equal(ePocketPonyId.WINTER_MUFFINS, EventQuestManager.Instance.ActiveQuest.PonyReward);
-    TimeUtilities.CurrentTime = new DateTime(2019, 1, 15);
+    TimeUtilities.CurrentTime = new DateTime(2100, 1, 15);
     Assert.Null(EventQuestManager.Instance.ActiveQuest);
   }
 
