@@ -125,11 +125,14 @@ public class QuestTests : GameTest
     Specials(FLUTTERSHY);
     Assert.Null(EventQuestManager.Instance.ActiveQuest);
     Assert.False(ThemedEventManager.IsPonyInActiveEvent(ePocketPonyId.WINTER_SCOOTALOO));
+    Assert.False(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.WINTER_COLLECTION));
 
     TimeUtilities.CurrentTime = new DateTime(2018, 12, 24);
     EventQuest active = EventQuestManager.Instance.ActiveQuest;
     Assert.Equal(ePocketPonyId.WINTER_SCOOTALOO, active.PonyReward);
     Assert.True(ThemedEventManager.IsPonyInActiveEvent(ePocketPonyId.WINTER_SCOOTALOO));
+    Assert.True(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.WINTER_COLLECTION)); // its ponies are the rewards
+    Assert.False(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.MANE_SIX));
     Specials(SCOOTALOO);
     QuestWrapper.UpdateQuests<DestroyedGamePieceRequirement>(Piece("Parasprite"));
     Assert.Equal(new[] { 1, 2 }, active.QuestRequirements.Select(quest => quest.CurrentTotal));

@@ -5,8 +5,7 @@ namespace PocketPonies.ThemedEvent
 {
     /// <summary>
     /// The themed event: it runs while a THEMED_EVENT timed event does (TimedEventManager), and its
-    /// ponies are the event quests' rewards. The game names no theme (eEventTheme.ALL is empty), so no
-    /// diorama belongs to an event.
+    /// ponies are the event quests' rewards; a diorama is in the event when one of its ponies is.
     /// </summary>
     public static class ThemedEventManager
     {
@@ -30,7 +29,7 @@ namespace PocketPonies.ThemedEvent
 
         public static bool IsDioramaInActiveEvent(eSaddlebagDiorama diorama)
         {
-            return false;
+            return PocketPonyDataManager.Instance.GetAllPoniesFromDiorama(diorama).Exists(IsPonyInActiveEvent);
         }
     }
 }
