@@ -59,8 +59,8 @@ public class PonyCollectionTests : GameTest
     Assert.Equal(ePocketPonyRarity.RARE, muffins.Rarity); // a themed rarity levels as RARE
     Assert.Equal(eMysteryBoxType.WINTER, muffins.MysteryBoxRarity);
     Assert.Equal(COMMONS.OrderBy(x => x), data.GetPoniesForBoxType(eMysteryBoxType.COMMON).Select(x => (string)x.PonyId).OrderBy(x => x));
-    Assert.All(eMysteryBoxType.ALL.Where(box => box != eMysteryBoxType.WINTER), box => Assert.NotEmpty(data.GetPoniesForBoxType(box))); // each box type the game awards (WINTER only in a themed event)
-    Assert.Equal(2, data.GetPoniesForElement(eElementId.HEAL).Count); // FLUTTERSHY and her rainbow form, the HEAL ponies on show
+    Assert.All(eMysteryBoxType.ALL, box => Assert.NotEmpty(data.GetPoniesForBoxType(box))); // each box type the game awards (WINTER: WINTER_COLLECTION on show)
+    Assert.Equal(4, data.GetPoniesForElement(eElementId.HEAL).Count); // FLUTTERSHY, WINTER_MUFFINS and their rainbow forms, the HEAL ponies on show
     Assert.Equal(12, data.GetAllPoniesFromDiorama(eSaddlebagDiorama.MANE_SIX).Count);
     Assert.Equal(6, data.GetPoniesFromDiorama(eSaddlebagDiorama.MANE_SIX).Count);
     Assert.Equal(7, data.GetDioramaForPony(ePocketPonyId.RBW_GABBY).OrderIndex);

@@ -78,7 +78,7 @@ public class ScreensTests : GameTest
     Assert.True(Settled(() => Flow.CurrentView is CallForBackupView));
 
     List<BackupPanel> panels = (List<BackupPanel>)Flow.CurrentView.Get("m_BackupPanels");
-    Assert.Equal(new[] { "TWILIGHT_SPARKLE" }, panels.Select(panel => (string)panel.PonyId));
+    Assert.Equal(new[] { "TWILIGHT_SPARKLE", "WINTER_SCOOTALOO" }, panels.Select(panel => (string)panel.PonyId));
     Assert.Equal(-1, panels[0].ReviveCost);
     Assert.True(panels[0].GoButton.gameObject.activeSelf);
     panels[0].GoButton.OnButtonFire();
@@ -123,19 +123,20 @@ public class ScreensTests : GameTest
   {
     CallForBackupView view = new GameObject("Backup").AddComponent<CallForBackupView>().Set("m_ElementId", "POWER");
     System.Func<string[]> offered = () => ((List<PocketPonyData>)Call(view, "GetPonyDatas")).Select(pony => (string)pony.PonyId).ToArray();
-    Assert.Equal(new[] { "SCOOTALOO", "TWILIGHT_SPARKLE" }, offered());
+    PocketPonyLevellingManager.Instance.SetPonyLevel(ePocketPonyId.WINTER_SCOOTALOO, 3);
+    Assert.Equal(new[] { "SCOOTALOO", "WINTER_SCOOTALOO", "TWILIGHT_SPARKLE" }, offered()); // a RARE of level 3 before one of its start level
     StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
     PocketPonyLevellingManager.Instance.SetPonyLevel(ePocketPonyId.SCOOTALOO, 3);
     StoreUtilities.UnlockPony(ePocketPonyId.RBW_TWILIGHT_SPARKLE);
-    Assert.Equal(new[] { "RBW_TWILIGHT_SPARKLE", "SCOOTALOO", "TWILIGHT_SPARKLE" }, offered());
+    Assert.Equal(new[] { "RBW_TWILIGHT_SPARKLE", "SCOOTALOO", "WINTER_SCOOTALOO", "TWILIGHT_SPARKLE" }, offered());
 
     StoreUtilities.UnlockPony(ePocketPonyId.RBW_SCOOTALOO);
     PocketPonyLevellingManager.Instance.SetPonyLevel(ePocketPonyId.RBW_SCOOTALOO, 6);
-    Assert.Equal(new[] { "RBW_SCOOTALOO", "RBW_TWILIGHT_SPARKLE", "TWILIGHT_SPARKLE" }, offered()); // two owned at most beside locked ones
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "RBW_TWILIGHT_SPARKLE", "WINTER_SCOOTALOO", "TWILIGHT_SPARKLE" }, offered()); // two owned at most beside locked ones
     PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.RBW_TWILIGHT_SPARKLE).SetFatigue();
-    Assert.Equal(new[] { "RBW_SCOOTALOO", "SCOOTALOO", "TWILIGHT_SPARKLE", "RBW_TWILIGHT_SPARKLE" }, offered());
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "SCOOTALOO", "WINTER_SCOOTALOO", "TWILIGHT_SPARKLE", "RBW_TWILIGHT_SPARKLE" }, offered());
     view.Set("m_ActivePonies", new List<string> { "SCOOTALOO", "TWILIGHT_SPARKLE" });
-    Assert.Equal(new[] { "RBW_SCOOTALOO", "RBW_TWILIGHT_SPARKLE" }, offered());
+    Assert.Equal(new[] { "RBW_SCOOTALOO", "WINTER_SCOOTALOO", "RBW_TWILIGHT_SPARKLE" }, offered());
   }
 
   static int Gems { get { return GemCurrencyManager.GetFundsAmount(); } }
