@@ -51,7 +51,7 @@ public class BoxTests : GameTest
   }
 
   /// <summary>The box of the sequence on screen: slid in, each tap sent to its button (as the Player's send), then burst open.</summary>
-  static PocketPonyData OpenBox()
+  internal static PocketPonyData OpenBox()
   {
     Assert.True(Wiring.RunUntil(() => Top == "MYSTERY_BOX_SEQUENCE" && BoxStep() == "TAP"));
     PocketPonyData pony = Object.FindObjectOfType<MysterBoxRevealContext>().PonyData;

@@ -112,6 +112,33 @@ public class PlayerDataTests : GameTest
     }
   }
 
+  [Fact] // P7, P9, E8: at the present clock the event runs; an event quest's sub-quests collected on its screen open its pony in the
+  // saddlebag, revealed on WINTER_COLLECTION, and the screen opens again on the next event quest
+  public void Event_quest_done_reveals_its_pony_on_its_diorama_then_the_next_quest()
+  {
+    SceneManager.sceneLoaded += BoxScenes.Wire;
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializePonyLockState();
+    StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
+    EventQuest done = EventQuestManager.Instance.ActiveQuest;
+    done.QuestRequirements.ForEach(quest => quest.Set("m_IsEarned", true));
+    Open<EventQuestsScreenView>("GO_TO_THEMED_QUESTS_SCREEN");
+    foreach (EventQuestsPanel panel in Object.FindObjectsOfType<EventQuestsPanel>())
+    {
+      panel.CollectButton.OnButtonFire();
+      Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 600));
+    }
+    Assert.Equal(done.PonyReward, BoxTests.OpenBox().PonyId);
+    Assert.True(Wiring.RunUntil(() => Flow.CurrentView is SaddlebagPoniesTabView, 600));
+    DioramaPonyRevealContext reveal = Flow.CurrentView.Get<DioramaPonyRevealContext>("m_DioramaPonyRevealContext");
+    Assert.True(Wiring.RunUntil(() => reveal.TargetPony != null, 300));
+    Assert.Equal(done.PonyReward, reveal.TargetPony.PonyId);
+    Assert.Equal("WINTER_COLLECTION", reveal.SelectedDiorama.ItemId);
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is EventQuestsScreenView, 1200));
+    Assert.Same(EventQuestManager.Instance.EventQuests[1], Flow.CurrentView.Get("m_ItemManager").Get("m_EventQuest"));
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+  }
+
   [Fact] // P10: a found quest item goes into the avatar's carried items and the tray, then the popup closes
   public void Quest_item_popup_adds_the_item_to_the_tray_and_closes()
   {
