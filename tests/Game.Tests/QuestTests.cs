@@ -120,15 +120,19 @@ public class QuestTests : GameTest
   [Fact] // P7: event quests progress only while the themed event runs, one after the other; each requirement hears only its own kind; a collected sub-quest and the others' progress survive a restart
   public void Event_quests_progress_while_the_themed_event_runs_and_keep_their_progress()
   {
+    TimeUtilities.CurrentTime = new DateTime(2018, 11, 30);
     NewBattle("MISSION_1", "FLUTTERSHY", "SCOOTALOO");
     Specials(FLUTTERSHY);
     Assert.Null(EventQuestManager.Instance.ActiveQuest);
     Assert.False(ThemedEventManager.IsPonyInActiveEvent(ePocketPonyId.WINTER_SCOOTALOO));
+    Assert.False(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.WINTER_COLLECTION));
 
     TimeUtilities.CurrentTime = new DateTime(2018, 12, 24);
     EventQuest active = EventQuestManager.Instance.ActiveQuest;
     Assert.Equal(ePocketPonyId.WINTER_SCOOTALOO, active.PonyReward);
     Assert.True(ThemedEventManager.IsPonyInActiveEvent(ePocketPonyId.WINTER_SCOOTALOO));
+    Assert.True(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.WINTER_COLLECTION)); // its ponies are the rewards
+    Assert.False(ThemedEventManager.IsDioramaInActiveEvent(eSaddlebagDiorama.MANE_SIX));
     Specials(SCOOTALOO);
     QuestWrapper.UpdateQuests<DestroyedGamePieceRequirement>(Piece("Parasprite"));
     Assert.Equal(new[] { 1, 2 }, active.QuestRequirements.Select(quest => quest.CurrentTotal));
@@ -145,7 +149,7 @@ public class QuestTests : GameTest
     QuestWrapper.UpdateQuests<DestroyedGamePieceRequirement>(Piece("Parasprite"));
     active.CollectQuest(active.QuestRequirements[0]);
     Assert.Equal(ePocketPonyId.WINTER_MUFFINS, EventQuestManager.Instance.ActiveQuest.PonyReward);
-    TimeUtilities.CurrentTime = new DateTime(2019, 1, 15);
+    TimeUtilities.CurrentTime = new DateTime(2100, 1, 15);
     Assert.Null(EventQuestManager.Instance.ActiveQuest);
   }
 
