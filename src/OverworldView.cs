@@ -131,9 +131,12 @@ public class OverworldView : SavedView
     {
         base.OnViewLoaded(parameters);
 
-        // The main menu's Play (GO_TO_CHARACTER_CONFIRMATION) lands here with the chosen character: it becomes the player's (saved).
+        // The main menu's Play (GO_TO_CHARACTER_CONFIRMATION) lands here with the chosen character:
+        // it becomes the player's (saved).
         if (m_Parameters.ContainsKey("CHARACTER_SELECTED_KEY"))
+        {
             AvatarProgression.Instance.PlayerId = (string)m_Parameters["CHARACTER_SELECTED_KEY"];
+        }
 
         // Only directly to the map view is considered to be "RELOAD" otherwise we should remove this parameter, so that
         // whenever the user comes back to the map it's not ignored accidentally
@@ -290,7 +293,9 @@ public class OverworldView : SavedView
 
         // A RELOAD closes through the door the action names, not the one this view was entered by.
         if (parameters.ContainsKey(FlowConstants.PARAMETER_DOOR_DATA))
+        {
             m_Parameters[FlowConstants.PARAMETER_DOOR_DATA] = parameters[FlowConstants.PARAMETER_DOOR_DATA];
+        }
 
         m_OverworldFlowContext.CloseView(parameters);
         base.CloseView(parameters);

@@ -2,7 +2,7 @@
 // Nothing is paid here: the account owns nothing and no purchase completes unless a test calls
 // CompletePurchase itself. A non-consumable bought so stays owned for this data folder (the store
 // account) in this stand-in's memory only, and the next Initialize in the same process reports it with a
-// receipt, as the real store does after a reinstall; no file is read, so none can make an owner.
+// receipt; no file is read, so none can make an owner.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
