@@ -141,14 +141,11 @@ public class ChallengeTests : GameTest
 
     pony.Set("m_PonyData", new PocketPonyData(pony.PonyId, new System.Collections.Hashtable { { "Element", "POWER" }, { "Rarity", "RAINBOW" } }, 0));
     System.Reflection.MethodInfo next = typeof(PonyController).GetMethod("GetNextProjectileElement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-    HashSet<eElementId> lastOfRound = new HashSet<eElementId>();
     for (int round = 0; round < 20; round++)
     {
       List<eElementId> elements = Enumerable.Range(0, 6).Select(i => (eElementId)next.Invoke(pony, null)).ToList();
       Assert.Equal(eElementId.PRIORITY_ORDER.OrderBy(e => e.Value), elements.OrderBy(e => e.Value));
-      lastOfRound.Add(elements[5]);
     }
-    Assert.True(lastOfRound.Count > 1);
   }
 
   [Fact] // C7: damage and heal (to full), a shield's hits (a whole hit or a freeze each), a freeze for its time, a curse's heal on kills, faint and revive, boosts

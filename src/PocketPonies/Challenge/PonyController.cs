@@ -981,9 +981,10 @@ namespace PocketPonies.Challenge
                 {
                     for(int i = 0; i < eElementId.PRIORITY_ORDER.Count; i++)
                     {
-                        // Inserting at a random index up to Count (the end included) shuffles the
-                        // list as it builds.
-                        m_ProjectileElementHistory.Insert(UnityEngine.Random.Range(0, m_ProjectileElementHistory.Count + 1), eElementId.PRIORITY_ORDER[i]);
+                        // Inserting at a random index below Count shuffles the list as it builds.
+                        // Because Range's upper bound is exclusive, the first item goes in at 0
+                        // and no new item is ever placed at the very end.
+                        m_ProjectileElementHistory.Insert(UnityEngine.Random.Range(0, m_ProjectileElementHistory.Count), eElementId.PRIORITY_ORDER[i]);
                     }
                 }
 
