@@ -106,8 +106,7 @@ public class PonyStatsView : View
     if (!(subject is StatPageItemManager) || string.Compare((string) args, "ScrollEnded") != 0)
       return;
     StatPage centredStatPage = this.m_ScrollItemController.CentredStatPage;
-    if ((Object) centredStatPage != (Object) null)
-      Telemetry.Pony_Stats_Selected(EnumExtensions.EnumToAssetName(centredStatPage.PonyId.Value));
+    Telemetry.Pony_Stats_Selected(EnumExtensions.EnumToAssetName(centredStatPage.PonyId.Value));
     if ((Object) centredStatPage != (Object) null && centredStatPage.Progression != null && StoreUtilities.IsPonyUnlocked(centredStatPage.PonyId))
     {
       centredStatPage.Progression.HasBeenSelected = true;
