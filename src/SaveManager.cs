@@ -1758,7 +1758,7 @@ public class SaveManager : MonoBehaviour
         // Drops empty entries, so an empty stored string adds nothing.
         saveList.RemoveAll(string.IsNullOrEmpty);
 
-        m_StatFTUXVOList.Clear();
+        // Entries are appended to whatever the list already holds.
         for (int i = 0; i < saveList.Count; ++i)
         {
             m_StatFTUXVOList.Add(saveList[i]);
@@ -2126,7 +2126,6 @@ public class SaveManager : MonoBehaviour
         saveList = SaveUtilities.StringToList(stringList);
         saveList.RemoveAll(string.IsNullOrEmpty);
 
-        m_EnemyFTUXList.Clear();
         for (int i = 0; i < saveList.Count; ++i)
         {
             m_EnemyFTUXList.Add(saveList[i]);

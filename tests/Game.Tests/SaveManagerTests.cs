@@ -80,7 +80,7 @@ public class SaveManagerTests : GameTest
     Assert.True(save.Load("B", false));
   }
 
-  [Fact] // S4: FTUX, map and door flags persist; the timer flag has its own key; resets and Reset() reload without duplicates
+  [Fact] // S4: FTUX, map and door flags persist; the timer flag has its own key; resets persist and Reset() reloads the cloud's values
   public void FlagsPersistAndReset()
   {
     SaveManager save = SaveManager.Instance;
