@@ -34,8 +34,10 @@ public class Subject : SubjectObserver, ISubject
     }
   }
 
+  /// <summary>
+  /// Keeps the observers: a subclass may still tell them of its end after calling this.
+  /// </summary>
   protected virtual void OnDestroy()
   {
-    m_Observers.Clear();
   }
 }

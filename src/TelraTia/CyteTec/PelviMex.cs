@@ -188,6 +188,7 @@ namespace TelraTia.CyteTec
 		/// </summary>
 		protected override void OnDestroy ()
         {
+            base.OnDestroy ();
             if (m_AnimatorOverrideController)
             {
                 Destroy(m_AnimatorOverrideController);
@@ -196,7 +197,6 @@ namespace TelraTia.CyteTec
             {
                 NotifyObservers(new sNotification(ON_ANIMATION_DESTROYED, gameObject, m_LastAnimationName));
             }
-            base.OnDestroy ();
         }
 
         //Will add a brand new animation to the controller.
