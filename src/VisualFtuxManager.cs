@@ -6,9 +6,10 @@ using UnityEngine;
 
 /// <summary>
 /// Shows the FTUX narrator panel (VisualFtuxPanel) at a height, at the top or bottom of the screen, or
-/// clear of a circled target. Once shown it fires its message event with a callback and its argument:
-/// the listener (a voiceover handler) plays the line and calls back when it ends; the panel then hides
-/// and the completion callbacks run. A panel swallows the touches under it unless told otherwise.
+/// clear of a circled target. Once shown it fires its message event with a callback and its argument
+/// (none when not given): the listener (a voiceover handler) plays the line and calls back when it
+/// ends; the panel then hides and the completion callbacks run. A panel swallows the touches under it
+/// unless told otherwise.
 /// </summary>
 public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
 {
@@ -109,7 +110,7 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
         m_OnLineDone = onLineDone;
         if (msgCompleteEvent.HasValue)
         {
-            GameEvents.Fire(msgCompleteEvent.Value, msgCompleteSender, onLineDone, msgArg);
+            GameEvents.Fire(msgCompleteEvent.Value, msgCompleteSender, msgArg == null ? new object[] { onLineDone } : new object[] { onLineDone, msgArg });
         }
     }
 

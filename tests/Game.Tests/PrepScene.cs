@@ -1,6 +1,7 @@
 using System;
 using PocketPonies.ChallengePrep;
 using PocketPonies.ChallengePrep.FTUX;
+using PocketPonies.ChallengePrep.VoiceOvers;
 using TelraTia.CyteTec;
 using TMPro;
 using UnityEngine;
@@ -9,7 +10,8 @@ using UnityEngine;
 /// The challenge prep scene as its file lays it out: the pony shelf (shelf, pony entry and display pony templates,
 /// 300 apart, all shown) with its touch area, the boost shelf (health, power and projectile bottles with their counters,
 /// banners and touchables), the three team slots at y -400 (x -300, 0, 300) each with its pony and boost slots, the panel moved
-/// in 0.1 s, the next button, the boost tutorial, the slot's pony offer and a backdrop for the first hallway and the map.
+/// in 0.1 s, the next button, the boost tutorial, the slot's pony offer, a backdrop for the first hallway and the map, and
+/// the prep's voice-overs.
 /// </summary>
 static class PrepScene
 {
@@ -144,6 +146,7 @@ static class PrepScene
     offer.gameObject.SetActive(false);
     view.Set("m_PonyUpsell", offer);
     Child<BoostSelectionPrompt>(t, "BoostTutorial");
+    Child<ChallengePrepVOEventHandler>(t, "Voiceovers");
     view.Set("m_AssetSwapper", backdrop).Set("m_PoniesSlotObserver", ponySlots).Set("m_BoostSlotObserver", boostSlots).Set("m_Transitionner", panel)
       .Set("m_NextButton", Child<UIButton>(t, "Next", 0, -800)).AddTo("m_ScrollTouchControllers", touchArea);
     Wiring.Fill(view);

@@ -336,8 +336,6 @@ public class PrepTests : GameTest
     SaveManager.Instance.Hallway1FTUX = false;
     Unlock(TEAM);
     RippleHint ripple = LoadedHint<RippleHint>();
-    System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
-    GameEvents.Register(GameEvent.FTUX_SpecialInfoPopup, (GameEvents.Handler)((sender, args) => lineDone = (System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource>)args[0]));
     ChallengePrepView view = Open();
     Assert.True(Wiring.RunUntil(() => ripple.IsPlayingHint, 30));
     DisplayPonyPrep pony = view.ItemControllers.GetUnlockedVisiblePonies()[0];
@@ -345,8 +343,7 @@ public class PrepTests : GameTest
     pony.SpecialButton.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ChallengePrepInfoView));
     Assert.False(ripple.IsPlayingHint);
-    lineDone(null); // the narrator's line on the popup ends: a ripple on it, played until the popup closes
-    Frames(30 * 30);
+    Frames(30 * 30); // the narrator's line on the popup (its voice-over) ends: a ripple on it, played until the popup closes
     Assert.True(ripple.IsPlayingHint);
     Assert.Equal("InfoBoxRippleHint", ripple.HintID);
     LocalizedText description = (LocalizedText)Flow.CurrentView.Get("m_PonyInfo").Get("m_SpecialDesc");
