@@ -158,9 +158,8 @@ public class ReviveConfirmationPopupView : PopupView
 
   protected override void StartClosingSequence()
   {
-    // The fade starts first: without a bounce effect the base sequence closes the popup (made inactive) at once.
-    this.StartStoppableCoroutine(FadeUtilities.FadeRenderer(this.m_BlackOverlay, 0.0f, 0.5f), true);
     base.StartClosingSequence();
+    this.StartStoppableCoroutine(FadeUtilities.FadeRenderer(this.m_BlackOverlay, 0.0f, 0.5f), true);
     SingletonComponent<HintManager>.Instance.StopHint("RevivePopupHint");
   }
 

@@ -58,9 +58,17 @@ static class ScreensScene
     Wiring.Fill(view);
   }
 
+  /// <summary>The revive popup and its bounce (in and out, unpaused: the popup pauses the game).</summary>
   public static void Revive(ReviveConfirmationPopupView view)
   {
     Transform t = view.transform;
+    PopupBounceEffect effect = Child<PopupBounceEffect>(t, "Content").Set("m_Root", t);
+    foreach (float to in new[] { 1f, 0f })
+    {
+      BouncyScale bounce = effect.gameObject.AddComponent<BouncyScale>().Set("m_ItemToScale", effect.gameObject).Set("m_IsHandlingPauseManager", false);
+      bounce.Set("m_StartScale", (1 - to) * Vector3.one).AddTo("m_BounceValues", Wiring.Make(typeof(BouncyScale), "BounceValue", "TimeToBounce", 0.2f, "Scale", to * Vector3.one));
+      effect.AddTo(to > 0 ? "m_BounceIn" : "m_BounceOut", bounce);
+    }
     view.Set("m_GemButton", CostButton<GemUIButton>(t, "Gems")).Set("m_BitButton", CostButton<BitUIButton>(t, "Bits"))
       .Set("m_PonySprite", Wiring.Make(typeof(ReviveConfirmationPopupView), "sPonySprite", "Root", new GameObject("PonyRoot"), "PonySprite", Sprite(t, "Pony"), "BaseSprite", Sprite(t, "Base")));
     Wiring.Fill(view);
