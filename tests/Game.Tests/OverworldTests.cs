@@ -288,7 +288,8 @@ public class OverworldTests : GameTest
   }
 
   [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel, then a
-  // second letting only the button's touches through; the button's tap ends it and opens the revive popup in tutorial mode
+  // second letting only the button's touches through; the button's tap ends it and opens the revive popup in tutorial mode,
+  // which pauses the game and gives its gems to the top bar; once they tally, a circle on its button, whose tap revives the pony
   public void A_fainted_pony_starts_the_revive_tutorial_which_opens_the_revive_popup()
   {
     System.Func<System.Action> firstPanel = Narrator(GameEvent.OnFaintFtuxFirstPanel);
@@ -308,7 +309,15 @@ public class OverworldTests : GameTest
     pony.ReviveButton.GetComponentInChildren<GemUIButton>().OnButtonFire();
     Assert.Empty((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
     Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_REVIVE_CONFIRMATION_POPUP", 60));
-    Assert.True((bool)Top<ReviveConfirmationPopupView>().Get("m_IsFtux"));
+    ReviveConfirmationPopupView popup = Top<ReviveConfirmationPopupView>();
+    Assert.True((bool)popup.Get("m_IsFtux"));
+    Assert.True(PauseManager.Instance.IsPaused);
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches
+      && HintManager.Instance.GetComponentsInChildren<TelraTia.GUIControl.CircleHint>().Any(hint => hint.IsPlayingHint && hint.HintID == "RevivePopupCircleHint"), 300));
+    ((UIButton)popup.Get("m_ActiveButton")).OnButtonFire();
+    Assert.True(Settled(() => !(Flow.CurrentView is ReviveConfirmationPopupView)));
+    Assert.False(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
+    Assert.False(PauseManager.Instance.IsPaused);
   }
 
   [Fact] // F15: the grinding tutorial's replay step: the overworld's icon to the last mission done follows the player, and the
