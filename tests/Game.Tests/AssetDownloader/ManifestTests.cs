@@ -203,9 +203,8 @@ public class ManifestTests : GameTest
   public void A6_a_language_switch_fetches_the_other_languages_bundles()
   {
     m_Server.ServeWithManifest((EN, "en"), (FR, "fr"));
-    Write(EN, "en");
-    WriteLocal(Md5("en"), EN);
     Launch();
+    Assert.True(Fetch(EN));
     Assert.NotNull(AssetBundleCollection.Load(EN));
 
     var request = new LanguageChangeRequest("fr");
@@ -216,6 +215,8 @@ public class ManifestTests : GameTest
     Assert.Equal("fr", File.ReadAllText(Disk(FR)));
     request.ReplaceAssets();
     Assert.Null(AssetBundleCollection.GetLoadedBundle(EN));
+    // Fetched bundles are listed as on disk, so the next switch (from FR) finds them.
+    Assert.Contains(FR, AssetBundleCollection.DownloadedBundles);
     request.DeleteNewBundles();
     Assert.False(File.Exists(Disk(FR)));
   }

@@ -799,6 +799,8 @@ namespace TelraTia.AssetDownloader.Requests
                             else
                             {
                                 ManifestManager.LocalManifest.AddFromServerManifest(relativePath, true);
+                                // The new entry is not yet marked as on disk: Update marks it, as above.
+                                ManifestManager.LocalManifest.Update(relativePath, ManifestManager.LocalManifest[relativePath], true);
                             }
                         }
                     }
