@@ -58,7 +58,7 @@ public class AssetDownloaderTests : GameTest
   }
 
   [Fact]
-  public void A3_a_partial_download_resumes_from_its_temp_file()
+  public void A3_a_partial_file_with_no_local_json_entry_is_dropped_and_the_file_comes_whole()
   {
     byte[] content = Encoding.UTF8.GetBytes("0123456789abcdefghij");
     ServeWithManifest("Data/resume.json", content);

@@ -16,7 +16,7 @@ using UnityEngine;
 public sealed class AssetServer : IDisposable
 {
   public readonly Dictionary<string, byte[]> Served = new Dictionary<string, byte[]>();
-  /// <summary>"METHOD path" of each request received.</summary>
+  /// <summary>"METHOD path" of each request received, then its Range if it has one.</summary>
   public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
   readonly HttpListener m_Listener = new HttpListener();
 
@@ -62,12 +62,12 @@ public sealed class AssetServer : IDisposable
     HttpListenerContext context = m_Listener.EndGetContext(result);
     m_Listener.BeginGetContext(Serve, null);
     string path = context.Request.Url.AbsolutePath.Substring($"/{Application.version}/dev/".Length);
-    Received.Enqueue(context.Request.HttpMethod + " " + path);
+    string range = context.Request.Headers["Range"];
+    Received.Enqueue(context.Request.HttpMethod + " " + path + (range != null ? " " + range : ""));
     // A missing file is answered as web servers do: 404 with an error page.
     bool found = Served.TryGetValue(path, out byte[] body);
     if (!found) { context.Response.StatusCode = 404; body = Encoding.UTF8.GetBytes("<html><body>404 Not Found</body></html>"); }
     else context.Response.AddHeader("ETag", "\"" + Md5(body) + "\"");
-    string range = context.Request.Headers["Range"];
     if (range != null && found)
     {
       body = body.Skip(int.Parse(range.Substring(6).TrimEnd('-'))).ToArray();

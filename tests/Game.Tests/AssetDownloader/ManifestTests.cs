@@ -165,6 +165,20 @@ public class ManifestTests : GameTest
   }
 
   [Fact]
+  public void A2_an_interrupted_sync_download_resumes_from_its_partial_file_with_a_range()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "0123456789"));
+    Write("Local.json", $"{{\"Data/a.json\": {{\"hash\": \"{Md5("old a")}\", \"downloading\": \"True\"}}}}");
+    Write("Temp/Data/a.json", "0123");
+
+    Launch();
+
+    Assert.True(Synchronized());
+    Assert.Contains("GET Data/a.json bytes=4-", m_Server.Received);
+    Assert.Equal("0123456789", File.ReadAllText(Disk("Data/a.json")));
+  }
+
+  [Fact]
   public void A2_a_bulk_counts_files_already_fetched_and_does_not_mark_failed_ones()
   {
     m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/b.json", "b"), ("Data/c.json", "c"));

@@ -121,9 +121,9 @@ namespace TelraTia.AssetDownloader.Handlers
 
 				string relativePath = GetRelativePath(m_WorkingPath);
 				
-				// A partial file whose local manifest entry is still marked as downloading is
-				// deleted, and no resume is attempted; any other partial file is resumed.
-				if (Manifest.ManifestManager.LocalManifest.Contains(relativePath) && Manifest.ManifestManager.LocalManifest[relativePath].Downloading)
+				// A partial file whose path is not in the local manifest is deleted if its entry
+				// is still marked as downloading, and no resume is attempted.
+				if (!Manifest.ManifestManager.LocalManifest.Contains(relativePath))
 				{
 					Manifest.LocalManifestData localManifestData = Manifest.ManifestManager.LocalManifest[relativePath];
 
@@ -132,6 +132,10 @@ namespace TelraTia.AssetDownloader.Handlers
 						localFileInfo.Delete();
 						localManifestData.Downloading = false;
 					}
+
+					// With no entry the check above never holds; the whole file is asked for, so
+					// the partial file is deleted rather than have the whole body appended to it.
+					localFileInfo.Delete();
 				}
 				else
 				{
