@@ -165,6 +165,20 @@ public class ManifestTests : GameTest
   }
 
   [Fact]
+  public void A2_an_interrupted_sync_download_resumes_from_its_partial_file_with_a_range()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "0123456789"));
+    Write("Local.json", $"{{\"Data/a.json\": {{\"hash\": \"{Md5("old a")}\", \"downloading\": \"True\"}}}}");
+    Write("Temp/Data/a.json", "0123");
+
+    Launch();
+
+    Assert.True(Synchronized());
+    Assert.Contains("GET Data/a.json bytes=4-", m_Server.Received);
+    Assert.Equal("0123456789", File.ReadAllText(Disk("Data/a.json")));
+  }
+
+  [Fact]
   public void A2_a_bulk_counts_files_already_fetched_and_does_not_mark_failed_ones()
   {
     m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/b.json", "b"), ("Data/c.json", "c"));
@@ -203,9 +217,8 @@ public class ManifestTests : GameTest
   public void A6_a_language_switch_fetches_the_other_languages_bundles()
   {
     m_Server.ServeWithManifest((EN, "en"), (FR, "fr"));
-    Write(EN, "en");
-    WriteLocal(Md5("en"), EN);
     Launch();
+    Assert.True(Fetch(EN));
     Assert.NotNull(AssetBundleCollection.Load(EN));
 
     var request = new LanguageChangeRequest("fr");
@@ -216,6 +229,8 @@ public class ManifestTests : GameTest
     Assert.Equal("fr", File.ReadAllText(Disk(FR)));
     request.ReplaceAssets();
     Assert.Null(AssetBundleCollection.GetLoadedBundle(EN));
+    // Fetched bundles are listed as on disk, so the next switch (from FR) finds them.
+    Assert.Contains(FR, AssetBundleCollection.DownloadedBundles);
     request.DeleteNewBundles();
     Assert.False(File.Exists(Disk(FR)));
   }
