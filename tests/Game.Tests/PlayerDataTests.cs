@@ -108,7 +108,6 @@ public class PlayerDataTests : GameTest
     finally
     {
       bundle.Unload(true);
-      typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
   }
 
@@ -253,15 +252,8 @@ public class PlayerDataTests : GameTest
     Assert.Equal("", shown());
 
     TimeUtilities.CurrentTime = new System.DateTime(2018, 12, 24);
-    try
-    {
-      pony.Initialize(ePocketPonyId.WINTER_SCOOTALOO, materials);
-      Assert.Equal("m_ThemeButton", shown());
-    }
-    finally
-    {
-      typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-    }
+    pony.Initialize(ePocketPonyId.WINTER_SCOOTALOO, materials);
+    Assert.Equal("m_ThemeButton", shown());
   }
 
   [Fact] // P12: the level-up white-out: the badge bounces and shakes, the screen goes white, the level and title swap to the new

@@ -12,8 +12,6 @@ public class ProgressionTests : GameTest
 
   public ProgressionTests() { TimeUtilities.CurrentTime = T0; }
 
-  public override void Dispose() { typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); base.Dispose(); }
-
   static void Launch() { new GameObject("AppLauncher").AddComponent<AppLauncher>(); Frames(2); }
 
   [Fact] // P3: the start loads the avatar; character, place and quest items are saved; rank counts completed missions

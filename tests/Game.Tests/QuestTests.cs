@@ -20,8 +20,6 @@ public class QuestTests : GameTest
 
   public QuestTests() { EllaRix.Events.Clear(); ChallengeBaseView.RemoveSave(); }
 
-  public override void Dispose() { typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); base.Dispose(); }
-
   static void Wire(Scene scene, LoadSceneMode mode)
   {
     if (scene.name == "ChallengeBaseView") ChallengeScene.Build(scene.GetRootGameObjects()[0].GetComponent<ChallengeBaseView>());

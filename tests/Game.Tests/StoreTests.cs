@@ -36,7 +36,6 @@ public class StoreTests : GameTest
   public override void Dispose()
   {
     SceneManager.sceneLoaded -= Scenes.Wire;
-    RealTime();
     base.Dispose();
   }
 
@@ -63,8 +62,6 @@ public class StoreTests : GameTest
     if (confirm) dialog.OnConfirmButton(); else dialog.OnCancelButton();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Top != "DIALOG_PROMPT"));
   }
-
-  static void RealTime() { typeof(TimeUtilities).GetField("m_CurrentTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); }
 
   static string Shown(CurrencyUIController counter) { return counter.transform.Find("Display").GetComponent<TextMesh>().text; }
 
