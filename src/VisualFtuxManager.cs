@@ -8,8 +8,8 @@ using UnityEngine;
 /// Shows the FTUX narrator panel (VisualFtuxPanel) at a height, at the top or bottom of the screen, or
 /// clear of a circled target. Once shown it fires its message event with a callback and its argument
 /// (none when not given): the listener (a voiceover handler) plays the line and calls back when it
-/// ends; the panel then hides and the completion callbacks run. A panel swallows the touches under it
-/// unless told otherwise.
+/// ends, and the panel completes once the voice-overs are done if none calls back; the panel then
+/// hides and the completion callbacks run. A panel swallows the touches under it unless told otherwise.
 /// </summary>
 public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
 {
@@ -111,6 +111,7 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
         if (msgCompleteEvent.HasValue)
         {
             GameEvents.Fire(msgCompleteEvent.Value, msgCompleteSender, msgArg == null ? new object[] { onLineDone } : new object[] { onLineDone, msgArg });
+            StartCoroutine(CompleteAfterVoiceovers(onLineDone));
         }
     }
 

@@ -270,7 +270,8 @@ public class OverworldTests : GameTest
     Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
   }
 
-  /// <summary>The narrator's line of the event, as its voice-over handler would play it: its callback, for the line's end.</summary>
+  /// <summary>The narrator's line of the event, which no voice-over handler among the game's files voices (the map tour fires it
+  /// itself, not through a panel): its callback, for the line's end.</summary>
   static System.Func<System.Action> Narrator(GameEvent gameEvent)
   {
     System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
@@ -282,29 +283,30 @@ public class OverworldTests : GameTest
   {
     readonly System.Action<object[]> m_Heard;
     public Listener(System.Action<object[]> heard) { m_Heard = heard; }
-    void OnFaintFtuxFirstPanel(object sender, object[] args) { m_Heard(args); }
-    void OnReplayHintShown(object sender, object[] args) { m_Heard(args); }
     void OnMapFTUXEnd(object sender, object[] args) { m_Heard(args); }
   }
 
-  [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel, then a
-  // second letting only the button's touches through; the button's tap ends it and opens the revive popup in tutorial mode,
-  // which pauses the game and gives its gems to the top bar; once they tally, a circle on its button, whose tap revives the pony
+  [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel (the prep's
+  // voice-over handler plays its line), then once the line ends a second letting only the button's touches through; the button's
+  // tap ends it and opens the revive popup in tutorial mode, which pauses the game and gives its gems to the top bar under its
+  // own panel; once they tally, a circle on its button, whose tap revives the pony, the popup's panel gone
   public void A_fainted_pony_starts_the_revive_tutorial_which_opens_the_revive_popup()
   {
-    System.Func<System.Action> firstPanel = Narrator(GameEvent.OnFaintFtuxFirstPanel);
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled(() => true));
     new GameObject("FaintedFtux").AddComponent<FaintedFtuxController>();
+    new GameObject("Voiceovers").AddComponent<PocketPonies.ChallengePrep.VoiceOvers.ChallengePrepVOEventHandler>();
+    GameObject panel = VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>(true).gameObject;
     DisplayPony pony = PlayerDataScenes.CollectionPony();
     pony.ReviveButton.Initialize(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO));
 
     GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, this, pony);
     Assert.False(TouchManager.Instance.IsHandlingTouches);
-    Assert.True(Wiring.RunUntil(() => firstPanel() != null, 60));
+    Assert.True(Wiring.RunUntil(() => panel.activeSelf, 60));
     Assert.True(TouchManager.Instance.IsHandlingTouches);
-    firstPanel()();
-    Assert.Single((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
+    Assert.True(SingletonComponent<VoiceoverManager>.Instance.IsPlaying);
+    Assert.True(Wiring.RunUntil(() => ((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches")).Count == 1, 120));
+    Assert.False(SingletonComponent<VoiceoverManager>.Instance.IsPlaying);
 
     pony.ReviveButton.GetComponentInChildren<GemUIButton>().OnButtonFire();
     Assert.Empty((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
@@ -318,24 +320,22 @@ public class OverworldTests : GameTest
     Assert.True(Settled(() => !(Flow.CurrentView is ReviveConfirmationPopupView)));
     Assert.False(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).IsFatigued);
     Assert.False(PauseManager.Instance.IsPaused);
+    Assert.False(panel.activeSelf);
   }
 
   [Fact] // F15: the grinding tutorial's replay step: the overworld's icon to the last mission done follows the player, and the
-  // narrator's panel over it (touches off) moves the tutorial on once its line ends; the dialog's replay step circles the panel
+  // narrator's panel over it (touches off, no line voiced) moves the tutorial on once the voice-overs are done; the dialog's
+  // replay step circles the panel
   public void The_grinding_tutorial_points_at_the_challenge_to_replay()
   {
     PastTutorialDialogs();
     StoreUtilities.UnlockPony(ePocketPonyId.FLUTTERSHY);
     MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
     SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_REPLAY_CIRCLE_HINT);
-    System.Func<System.Action> navigation = Narrator(GameEvent.OnReplayHintShown);
     OverworldView view = Open<OverworldView>("GO_TO_OVERWORLD");
     HintIcon replay = Assert.Single(view.NavigationHintController.OffscreenNavigationHints);
     Assert.Same(Location(view).AllChallengeEntities[0], replay.Entity);
-    Assert.NotNull(navigation());
-    Assert.False(TouchManager.Instance.IsHandlingTouches);
-    navigation()();
-    Assert.True(TouchManager.Instance.IsHandlingTouches);
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 5));
     Assert.Equal((int)SaveManager.eGrindingFTUXSteps.PLAY_CHARACTER_DIALOG_CIRCLE_HINT, SaveManager.Instance.GrindingFTUXCount);
 
     CharacterDialogContext dialog = OpenDialog().GetComponentInChildren<CharacterDialogContext>();
