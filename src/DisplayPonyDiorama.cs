@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using PocketPonies.QuestSystem;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A pony on its diorama in the ponies screen: shown owned or locked, made ready for a reveal (hidden
@@ -49,5 +52,17 @@ public class DisplayPonyDiorama : DisplayPony
     {
         m_Progression.ForceFatigue = false;
         RefreshButtons();
+    }
+
+    /// <summary>
+    /// The theme button of a locked event reward pony opens the event quests screen on its quest; back comes to the
+    /// ponies screen.
+    /// </summary>
+    protected override void GoToThemedQuestsScreen()
+    {
+        Dictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add(EventQuestsScreenView.BACK_ACTION_KEY, "OPEN_SADDLEBAG_PONIES");
+        parameters.Add(EventQuestsScreenView.PONY_ID_KEY, PonyId);
+        FlowManager.Instance.TriggerAction(SaddlebagPoniesTabView.GO_TO_THEMED_QUESTS_SCREEN, parameters, null, LoadSceneMode.Additive);
     }
 }

@@ -138,6 +138,24 @@ public class PlayerDataTests : GameTest
     SceneManager.sceneLoaded -= BoxScenes.Wire;
   }
 
+  [Fact] // P9: at the present clock the ponies screen's locked event reward pony shows its theme button, whose tap opens the event
+  // quests screen on that pony's quest, back going to the ponies screen
+  public void A_locked_event_ponys_theme_button_opens_the_event_quests_screen_on_its_quest()
+  {
+    SceneManager.sceneLoaded += BoxScenes.Wire;
+    eSaddlebagDiorama.Initialize();
+    SaveManager.Instance.HasSeenDioramaPonyRevealFTUX = true;
+    EventQuest quest = EventQuestManager.Instance.EventQuests[1];
+    Open<SaddlebagPoniesTabView>("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.LAST_VIEWED_PONY_ID_KEY, quest.PonyReward } });
+    UIButton theme = Object.FindObjectsOfType<DisplayPonyDiorama>().Single(pony => pony.PonyId == quest.PonyReward).Get<UIButton>("m_ThemeButton");
+    Assert.True(theme.gameObject.activeSelf);
+    theme.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is EventQuestsScreenView));
+    Assert.Same(quest, Flow.CurrentView.Get("m_ItemManager").Get("m_EventQuest"));
+    Assert.Equal("OPEN_SADDLEBAG_PONIES", TopHUDController.Instance.CurrentBackButtonAction);
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+  }
+
   [Fact] // P10: a found quest item goes into the avatar's carried items and the tray, then the popup closes
   public void Quest_item_popup_adds_the_item_to_the_tray_and_closes()
   {
