@@ -78,6 +78,24 @@ public class CurrencyTests : GameTest
     Assert.True(Wiring.RunUntil(() => Shown(bits) == "3"));
   }
 
+  [Fact] // E2: two small gives in a row each fly in and tally with no error, and the coin burst, which does not loop, ends
+  public void Two_small_gives_in_a_row_tally_and_the_burst_ends()
+  {
+    StartGame();
+    GemUIController gems = TopHUDController.Instance.GemUIController;
+    SteeredParticles burst = gems.transform.Find("StackedBurst").GetComponent<SteeredParticles>();
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    gems.GiveCurrency(Loc.QuestReward, 3);
+    Assert.True(Wiring.RunUntil(() => Shown(gems) == "3", 600));
+    gems.GiveCurrency(Loc.QuestReward, 2);
+    Assert.True(Wiring.RunUntil(() => Shown(gems) == "5", 600));
+    Assert.True(Wiring.RunUntil(() => !burst.IsPlayingEffect, 600));
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
+  }
+
   [Fact] // pack amounts and prices, by the price prefixes; unknown packs and kinds read 0
   public void PackAmountAndCostLookups()
   {
