@@ -294,7 +294,7 @@ public class SaddlebagPoniesTabView : SaddlebagTabView {
         // Reset the flag assuring the FTUX shows on going to the diorama screen
         if (ThemedEventManager.IsActive &&
             Singleton<EventQuestManager>.Instance.ActiveQuest != null &&
-            ThemedEventManager.IsPonyInActiveEvent(m_DioramaPonyRevealContext.TargetPony.PonyId)) {
+            Singleton<EventQuestManager>.Instance.ActiveQuest.PonyReward == m_DioramaPonyRevealContext.TargetPony.PonyId) {
             // Waits REVEAL_NEXT_EVENT_QUEST_DELAY_TIME seconds (1) before RevealNextEventQuest.
             // Update drives the timer.
             m_RevealNextEventQuestDelayTimer = new Timer(REVEAL_NEXT_EVENT_QUEST_DELAY_TIME);

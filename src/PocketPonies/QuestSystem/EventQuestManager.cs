@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TelraTia.JsonUtilities;
 using UnityEngine;
+using PocketPonies.MysteryBoxes;
 using PocketPonies.ThemedEvent;
 
 namespace PocketPonies.QuestSystem
@@ -9,7 +10,8 @@ namespace PocketPonies.QuestSystem
     /// <summary>
     /// The themed event's quests, read from Configs/EventQuests (an "EVENT_QUESTS" list), played one
     /// after the other: while the event runs, the active one is the first with a sub-quest not yet
-    /// collected, and only its sub-quests progress.
+    /// collected or whose reward pony's reveal is not over (the reward manager still keeps the pony), and
+    /// only its sub-quests progress.
     /// </summary>
     public class EventQuestManager : Singleton<EventQuestManager>
     {
@@ -32,7 +34,7 @@ namespace PocketPonies.QuestSystem
         }
 
         /// <summary>
-        /// Null while no themed event runs, or once every event quest is collected.
+        /// Null while no themed event runs, or once every event quest is collected and its pony revealed.
         /// </summary>
         public EventQuest ActiveQuest
         {
@@ -42,7 +44,8 @@ namespace PocketPonies.QuestSystem
                 {
                     return null;
                 }
-                return m_EventQuests.Find(eventQuest => !eventQuest.QuestRequirements.TrueForAll(quest => quest.IsCollected));
+                return m_EventQuests.Find(eventQuest => !eventQuest.QuestRequirements.TrueForAll(quest => quest.IsCollected) ||
+                    MysteryBoxRewardManager.Instance.PonyRewards.ContainsKey(eventQuest.PonyReward));
             }
         }
 
