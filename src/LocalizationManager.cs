@@ -9,12 +9,15 @@ public class LocalizationManager : SingletonComponent<LocalizationManager>
 {
   private const string STRINGS_PATH = "Localization/English";
   private const string LANGUAGE_CODE = "en";
+  private const string LANGUAGE_KEY = "LocalizationManager_Language";
 
   private Dictionary<string, string> m_Strings = new Dictionary<string, string>();
+  private string m_Language;
 
   protected override void Initialize()
   {
     base.Initialize();
+    InitWithSavedLanguage();
 
     TextAsset strings = Resources.Load<TextAsset>(STRINGS_PATH);
     if (strings != null)
@@ -24,18 +27,25 @@ public class LocalizationManager : SingletonComponent<LocalizationManager>
   }
 
   /// <summary>
-  /// The code of the language the strings are in.
+  /// The code of the player's language, kept in PlayerPrefs; a language switch sets it once its bundles are replaced.
   /// </summary>
   public string Language
   {
-    get { return LANGUAGE_CODE; }
+    get { return m_Language; }
+    set
+    {
+      m_Language = value;
+      PlayerPrefs.SetString(LANGUAGE_KEY, value);
+    }
   }
 
   /// <summary>
-  /// Loads the strings of the language the player chose; English is the only one here, loaded with the manager.
+  /// Reads back the language the player chose (English until one is set); English strings are the only ones here,
+  /// loaded with the manager.
   /// </summary>
   public void InitWithSavedLanguage()
   {
+    m_Language = PlayerPrefs.GetString(LANGUAGE_KEY, LANGUAGE_CODE);
   }
 
   public string GetLocalizedString(string key)

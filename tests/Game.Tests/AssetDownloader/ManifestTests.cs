@@ -17,7 +17,7 @@ using Xunit;
 /// </summary>
 public class ManifestTests : GameTest
 {
-  const string EN = "Bundles/Android/ui_en.unity3d", FR = "Bundles/Android/ui_fr.unity3d";
+  const string EN = "Bundles/Android/ui_en.unity3d", FR = "Bundles/Android/ui_fr.unity3d", DE = "Bundles/Android/ui_de.unity3d";
   readonly AssetServer m_Server = new AssetServer();
 
   public override void Dispose()
@@ -233,6 +233,28 @@ public class ManifestTests : GameTest
     Assert.Contains(FR, AssetBundleCollection.DownloadedBundles);
     request.DeleteNewBundles();
     Assert.False(File.Exists(Disk(FR)));
+  }
+
+  [Fact]
+  public void A6_a_second_switch_starts_from_the_language_the_first_set()
+  {
+    m_Server.ServeWithManifest((EN, "en"), (FR, "fr"), (DE, "de"));
+    Launch();
+    Assert.True(Fetch(EN));
+    var toFr = new LanguageChangeRequest("fr");
+    toFr.StartDownload();
+    Assert.True(AssetServer.RunUntil(() => !toFr.keepWaiting));
+    toFr.ReplaceAssets();
+    LocalizationManager.Instance.Language = toFr.TargetLangaugeCode;
+    Assert.NotNull(AssetBundleCollection.Load(FR));
+
+    var toDe = new LanguageChangeRequest("de");
+    toDe.StartDownload();
+    Assert.True(AssetServer.RunUntil(() => !toDe.keepWaiting));
+    toDe.ReplaceAssets();
+
+    Assert.Equal("fr", toDe.StartingLanguageCode);
+    Assert.Null(AssetBundleCollection.GetLoadedBundle(FR));
   }
 
   [Fact]
