@@ -214,9 +214,9 @@ public class ManifestTests : GameTest
   }
 
   [Fact]
-  public void A6_a_language_switch_fetches_the_other_languages_bundles()
+  public void A6_a_language_switch_fetches_the_other_languages_bundles_and_the_next_starts_from_it()
   {
-    m_Server.ServeWithManifest((EN, "en"), (FR, "fr"));
+    m_Server.ServeWithManifest((EN, "en"), (FR, "fr"), (DE, "de"));
     Launch();
     Assert.True(Fetch(EN));
     Assert.NotNull(AssetBundleCollection.Load(EN));
@@ -229,32 +229,18 @@ public class ManifestTests : GameTest
     Assert.Equal("fr", File.ReadAllText(Disk(FR)));
     request.ReplaceAssets();
     Assert.Null(AssetBundleCollection.GetLoadedBundle(EN));
-    // Fetched bundles are listed as on disk, so the next switch (from FR) finds them.
+    // Fetched bundles are listed as on disk, so the next switch (from FR, the language the switch's caller sets) finds them.
     Assert.Contains(FR, AssetBundleCollection.DownloadedBundles);
-    request.DeleteNewBundles();
-    Assert.False(File.Exists(Disk(FR)));
-  }
-
-  [Fact]
-  public void A6_a_second_switch_starts_from_the_language_the_first_set()
-  {
-    m_Server.ServeWithManifest((EN, "en"), (FR, "fr"), (DE, "de"));
-    Launch();
-    Assert.True(Fetch(EN));
-    var toFr = new LanguageChangeRequest("fr");
-    toFr.StartDownload();
-    Assert.True(AssetServer.RunUntil(() => !toFr.keepWaiting));
-    toFr.ReplaceAssets();
-    LocalizationManager.Instance.Language = toFr.TargetLangaugeCode;
+    LocalizationManager.Instance.Language = request.TargetLangaugeCode;
     Assert.NotNull(AssetBundleCollection.Load(FR));
-
     var toDe = new LanguageChangeRequest("de");
     toDe.StartDownload();
     Assert.True(AssetServer.RunUntil(() => !toDe.keepWaiting));
     toDe.ReplaceAssets();
-
     Assert.Equal("fr", toDe.StartingLanguageCode);
     Assert.Null(AssetBundleCollection.GetLoadedBundle(FR));
+    request.DeleteNewBundles();
+    Assert.False(File.Exists(Disk(FR)));
   }
 
   [Fact]
