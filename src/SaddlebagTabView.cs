@@ -12,11 +12,6 @@ public class SaddlebagTabView : View
     public const string BACK_ACTION_KEY = "BACK_ACTION_KEY";
     public const string PARAM_RESTRICT_BOTTOM_HUD = "RESTRICT_BOTTOM_HUD";
 
-    /// <summary>
-    /// The answer a popup hands back when it closes over the tab (an AgeGate.eResult).
-    /// </summary>
-    public const string PARAM_RESULT = "RESULT";
-
     #endregion
 
     #region Fields
@@ -43,21 +38,6 @@ public class SaddlebagTabView : View
         }
 
         ShowHUDs(m_Parameters);
-    }
-
-    /// <summary>
-    /// The tab reads the answer of the popup it comes back from with its own parameters; an answer
-    /// counts for this return only.
-    /// </summary>
-    public override void GainFocus(Dictionary<string, object> parameters)
-    {
-        m_Parameters.Remove(PARAM_RESULT);
-        if (parameters != null && parameters.ContainsKey(PARAM_RESULT))
-        {
-            m_Parameters.Add(PARAM_RESULT, parameters[PARAM_RESULT]);
-        }
-
-        base.GainFocus(parameters);
     }
 
     #endregion

@@ -10,6 +10,11 @@ using UnityEngine;
 public class View : SubjectObserver
 {
   /// <summary>
+  /// The answer a popup hands back when it closes over the view (an AgeGate.eResult).
+  /// </summary>
+  public const string PARAM_RESULT = "RESULT";
+
+  /// <summary>
   /// The parameters the view was loaded with.
   /// </summary>
   protected Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
@@ -73,8 +78,18 @@ public class View : SubjectObserver
     StartFocusLosingSequence();
   }
 
+  /// <summary>
+  /// The view reads the answer of the popup it comes back from with its own parameters; an answer
+  /// counts for this return only.
+  /// </summary>
   public virtual void GainFocus(Dictionary<string, object> parameters)
   {
+    m_Parameters.Remove(PARAM_RESULT);
+    if (parameters != null && parameters.ContainsKey(PARAM_RESULT))
+    {
+      m_Parameters.Add(PARAM_RESULT, parameters[PARAM_RESULT]);
+    }
+
     StartFocusGainingSequence();
   }
 

@@ -369,6 +369,17 @@ public class StoreTests : GameTest
     Assert.Equal("GO_TO_MAP", Flow.LastUsedActionKey);
   }
 
+  [Fact] // E12 rules: an age gate cancelled over the banner closes the banner
+  public void A_cancelled_age_gate_closes_the_offer_banner()
+  {
+    SaveManager.Instance.TriggerOneTimeUpsellOnRelaunch = true;
+    Assert.True(Go("GO_TO_BANNER_UPSELL"));
+    Flow.CurrentView.GetComponentInChildren<PocketPoniesStorePackController>().OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => Top == "DIALOG_PROMPT" && !Flow.IsBusy));
+    AnswerDialog(false);
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Top != "DIALOG_PROMPT" && Top != "UPSELL_BANNER_POPUP"));
+  }
+
   [Fact] // E13: a boost pack bought with bits flies its boost to the bottle with touches held until the overlay fades out
   public void Boost_purchase_plays_its_sequence_and_gives_touches_back()
   {
