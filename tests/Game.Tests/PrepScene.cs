@@ -74,9 +74,10 @@ static class PrepScene
     Child<PonyShelfVisualsController>(ponyItem.transform, "Visuals").Set("m_ShelfBuilder", ponyShelf);
     DisplayPonyPrep display = ScreensScene.Pony<DisplayPonyPrep>(templates);
     Box(Child<PocketPonyCPTouchableComponent>(display.transform, "Touch"), 200);
-    display.Set("m_LevelUpButton", ScreensScene.CostButton<BitLevelUpButton>(display.transform, "LevelUp"));
+    display.Set("m_LevelUpButton", ScreensScene.CostButton<BitLevelUpButton>(display.transform, "LevelUp"))
+      .Set("m_ReviveButton", ScreensScene.ReviveButton(display.transform));
     Wiring.Fill(display);
-    foreach (string button in new[] { "m_ReviveButton", "m_PowerLevelUpButton", "m_PurchaseButton" })
+    foreach (string button in new[] { "m_PowerLevelUpButton", "m_PurchaseButton" })
     {
       UnityEngine.Object.DestroyImmediate(((Component)display.Get(button)).gameObject);
       display.Set(button, null);

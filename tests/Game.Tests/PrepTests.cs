@@ -340,7 +340,9 @@ public class PrepTests : GameTest
     BoundedText level = (BoundedText)pony.Get("m_XPBar").Get("m_LevelText");
     Assert.Equal("1", level.GetComponent<TextMesh>().text);
 
-    ((BitLevelUpButton)pony.Get("m_LevelUpButton")).OnButtonFire();
+    BitLevelUpButton levelUp = (BitLevelUpButton)pony.Get("m_LevelUpButton");
+    Assert.True(levelUp.gameObject.activeSelf);
+    levelUp.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is LevelUpConfirmationView));
     Assert.Equal(30, BitCurrencyManager.GetFundsAmount());
     Assert.Equal("1", level.GetComponent<TextMesh>().text);
