@@ -112,7 +112,8 @@ public class PlayerDataTests : GameTest
   }
 
   [Fact] // P7, P9, E8: at the present clock the event runs; an event quest's sub-quests collected on its screen open its pony in the
-  // saddlebag, revealed on WINTER_COLLECTION, and the screen opens again on the next event quest
+  // saddlebag, revealed on WINTER_COLLECTION, and the screen opens again on the next event quest; the last one's pony is revealed
+  // with no error and the screen does not open again
   public void Event_quest_done_reveals_its_pony_on_its_diorama_then_the_next_quest()
   {
     SceneManager.sceneLoaded += BoxScenes.Wire;
@@ -120,7 +121,7 @@ public class PlayerDataTests : GameTest
     StoreUtilities.InitializePonyLockState();
     StoreUtilities.UnlockPony(ePocketPonyId.SCOOTALOO);
     EventQuest done = EventQuestManager.Instance.ActiveQuest;
-    done.QuestRequirements.ForEach(quest => quest.Set("m_IsEarned", true));
+    EventQuestManager.Instance.EventQuests.ForEach(eventQuest => eventQuest.QuestRequirements.ForEach(quest => quest.Set("m_IsEarned", true)));
     Open<EventQuestsScreenView>("GO_TO_THEMED_QUESTS_SCREEN");
     foreach (EventQuestsPanel panel in Object.FindObjectsOfType<EventQuestsPanel>())
     {
@@ -135,6 +136,24 @@ public class PlayerDataTests : GameTest
     Assert.Equal("WINTER_COLLECTION", reveal.SelectedDiorama.ItemId);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is EventQuestsScreenView, 1200));
     Assert.Same(EventQuestManager.Instance.EventQuests[1], Flow.CurrentView.Get("m_ItemManager").Get("m_EventQuest"));
+
+    EventQuest last = EventQuestManager.Instance.EventQuests[1];
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    Object.FindObjectOfType<EventQuestsPanel>().CollectButton.OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 600));
+    Assert.Equal(last.PonyReward, BoxTests.OpenBox().PonyId);
+    Assert.True(Wiring.RunUntil(() => Flow.CurrentView is SaddlebagPoniesTabView, 600));
+    reveal = Flow.CurrentView.Get<DioramaPonyRevealContext>("m_DioramaPonyRevealContext");
+    Assert.True(Wiring.RunUntil(() => reveal.TargetPony != null, 300));
+    Assert.Equal(last.PonyReward, reveal.TargetPony.PonyId);
+    Assert.True(Wiring.RunUntil(() => reveal.TargetPony == null, 1200));
+    Frames(90);
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
+    Assert.Null(EventQuestManager.Instance.ActiveQuest);
+    Assert.IsType<SaddlebagPoniesTabView>(Flow.CurrentView);
     SceneManager.sceneLoaded -= BoxScenes.Wire;
   }
 

@@ -10,8 +10,8 @@ namespace PocketPonies.QuestSystem
     /// <summary>
     /// The themed event's quests, read from Configs/EventQuests (an "EVENT_QUESTS" list), played one
     /// after the other: while the event runs, the active one is the first with a sub-quest not yet
-    /// collected or whose reward pony's reveal is not over (the reward manager still keeps the pony), and
-    /// only its sub-quests progress.
+    /// collected or, when another event quest follows it, whose reward pony's reveal is not over (the
+    /// reward manager still keeps the pony), and only its sub-quests progress.
     /// </summary>
     public class EventQuestManager : Singleton<EventQuestManager>
     {
@@ -34,7 +34,8 @@ namespace PocketPonies.QuestSystem
         }
 
         /// <summary>
-        /// Null while no themed event runs, or once every event quest is collected and its pony revealed.
+        /// Null while no themed event runs, or once every event quest is collected (and, but for the last,
+        /// its pony revealed).
         /// </summary>
         public EventQuest ActiveQuest
         {
@@ -45,7 +46,7 @@ namespace PocketPonies.QuestSystem
                     return null;
                 }
                 return m_EventQuests.Find(eventQuest => !eventQuest.QuestRequirements.TrueForAll(quest => quest.IsCollected) ||
-                    MysteryBoxRewardManager.Instance.PonyRewards.ContainsKey(eventQuest.PonyReward));
+                    (eventQuest != m_EventQuests[m_EventQuests.Count - 1] && MysteryBoxRewardManager.Instance.PonyRewards.ContainsKey(eventQuest.PonyReward)));
             }
         }
 
