@@ -270,22 +270,6 @@ public class OverworldTests : GameTest
     Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
   }
 
-  /// <summary>The narrator's line of the event, which no voice-over handler among the game's files voices (the map tour fires it
-  /// itself, not through a panel): its callback, for the line's end.</summary>
-  static System.Func<System.Action> Narrator(GameEvent gameEvent)
-  {
-    System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource> lineDone = null;
-    GameEvents.Register(gameEvent, new Listener(args => lineDone = (System.Action<TelraTia.Voiceovers.VoiceoverResources.VoiceoverResource>)args[0]));
-    return () => lineDone == null ? null : (System.Action)(() => lineDone(null));
-  }
-
-  class Listener
-  {
-    readonly System.Action<object[]> m_Heard;
-    public Listener(System.Action<object[]> heard) { m_Heard = heard; }
-    void OnMapFTUXEnd(object sender, object[] args) { m_Heard(args); }
-  }
-
   [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel (the prep's
   // voice-over handler plays its line), then once the line ends a second letting only the button's touches through; the button's
   // tap ends it and opens the revive popup in tutorial mode, which pauses the game and gives its gems to the top bar under its
@@ -374,10 +358,11 @@ public class OverworldTests : GameTest
   }
 
   [Fact] // F15: the map tour (its arrival state) scrolls to each location showing its icon, back again hiding them, reveals the
-  // start area, and once its closing line ends is saved as seen and the map goes on
+  // start area, and once its closing line (the map's voice-over handler) ends is saved as seen and the map goes on
   public void The_map_tour_shows_each_location_and_back_then_is_seen()
   {
-    System.Func<System.Action> lastLine = Narrator(GameEvent.OnMapFTUXEnd);
+    new GameObject("Voiceovers").AddComponent<PocketPonies.Map.FTUX.MapFTUXVOEventHandler>();
+    VoiceoverManager voiceovers = SingletonComponent<VoiceoverManager>.Instance;
     MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
     map.bounds = new Bounds(Vector3.zero, new Vector3(60f, 10f, 0f));
     MapCameraScrollController camera = map.gameObject.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map).Set("m_AutoScrollSpeed", 20f);
@@ -410,11 +395,12 @@ public class OverworldTests : GameTest
 
     Assert.False(TouchManager.Instance.IsHandlingTouches);
     Assert.True(Wiring.RunUntil(() => locations.All(location => location.NavHint != null), 300));
-    Assert.True(Wiring.RunUntil(() => lastLine() != null, 600));
+    Assert.True(Wiring.RunUntil(() => voiceovers.IsPlaying, 600));
     Assert.Equal(new[] { true, false, false }, locations.Select(location => location.NavHint != null));
     Assert.Equal(1, SaveManager.Instance.UnlockedMapLocation);
-    lastLine()();
-    Assert.True(SaveManager.Instance.IsMapFTUXComplete);
+    Assert.False(SaveManager.Instance.IsMapFTUXComplete);
+    Assert.True(Wiring.RunUntil(() => SaveManager.Instance.IsMapFTUXComplete, 120));
+    Assert.False(voiceovers.IsPlaying);
     Assert.True(Wiring.RunUntil(() => mapDone, 5));
     Assert.True(TouchManager.Instance.IsHandlingTouches);
   }
