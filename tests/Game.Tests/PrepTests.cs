@@ -328,6 +328,44 @@ public class PrepTests : GameTest
     Assert.Equal(((Component)view.Get("m_NextButton")).transform.position, ripple.transform.position);
   }
 
+  [Fact] // CP12, C14: with a fainted pony, a mission whose slot asks an element: the coloured slot tutorial goes first and the faint
+  // tutorial waits, a drag of the shelf meanwhile scrolling with no error; the next visit starts the faint tutorial on the pony
+  public void A_tutorial_going_first_holds_the_faint_tutorial_back_to_the_next_visit()
+  {
+    Unlock(TEAM);
+    PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).SetFatigue();
+    List<object[]> fainted = new List<object[]>();
+    GameEvents.Register(GameEvent.OnFaintedPonyOnScreen, (GameEvents.Handler)((sender, args) => fainted.Add(args)));
+    ChallengeDefinition mission = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>());
+    ChallengePrepView view = Open(mission);
+    Assert.True(Wiring.RunUntil(() => SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.IsPlaying, 60));
+    Assert.True(SaveManager.Instance.Load("ColouredSlotFTUX", false));
+
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    ScrollTouchController shelf = ((List<ScrollTouchController>)view.Get("m_ScrollTouchControllers"))[0];
+    TouchEvent touch = new TouchEvent { position = OnScreen(shelf.transform.position) };
+    Assert.True(shelf.OnTouchBegan(touch));
+    shelf.OnTouchMoved(new TouchEvent { position = touch.position - new Vector2(400, 0) });
+    shelf.OnTouchEnded(new TouchEvent { position = touch.position - new Vector2(400, 0) });
+    Assert.True(Wiring.RunUntil(() => !(bool)view.ItemControllers.PonyScrollItemController.Get("m_IsScrolling"), 120));
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
+    Assert.Empty(fainted);
+
+    SceneManager.sceneLoaded += OverworldScenes.Wire;
+    FlowManager.Instance.OnBackButtonPressed();
+    Assert.True(Wiring.RunUntil(() => view == null && !Flow.IsBusy && Flow.CurrentView is OverworldView));
+    Frames(10); // the overworld opens
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy));
+    Open(mission);
+    Assert.True(Wiring.RunUntil(() => fainted.Count == 1, 300));
+    Assert.Equal(ePocketPonyId.SCOOTALOO, ((PocketPony)fainted[0][0]).PonyId);
+    SceneManager.sceneLoaded -= OverworldScenes.Wire;
+  }
+
   [Fact] // CP9, P12: a pony whose XP reached its next level buys it with bits from its level-up button on the shelf; the
   // confirmation levels it up, and back on the prep its shelf entry shows the new level
   public void Level_bought_with_bits_on_the_shelf_shows_there_once_the_confirmation_closes()

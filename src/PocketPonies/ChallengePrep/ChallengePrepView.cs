@@ -614,6 +614,8 @@ namespace PocketPonies.ChallengePrep
 			shouldWait |= m_FTUX_PonySelection.TryStart();
 			shouldWait |= m_FTUX_InfoBoxPopup.TryStart();
 			shouldWait |= m_FTUX_ColouredSlotPrompt.TryStart(m_ItemControllers.AvailableDisplayPonies, m_PoniesSlotObserver);
+			// Another tutorial going first holds the faint tutorial back until the next visit.
+			m_WillDoFaintFtux &= !shouldWait;
 			if (shouldWait == false)
 			{
 				if (m_WillDoFaintFtux && m_ItemControllers.PonyScrollItemController.ScrollData != null)
