@@ -111,6 +111,18 @@ public class PlayerDataTests : GameTest
     }
   }
 
+  [Fact] // P9: the event quests screen open as the themed event ends: once the game's clock passes the end, the time left reads 00:00
+  public void Event_quests_screen_shows_the_event_over_once_its_end_passes()
+  {
+    System.DateTime end = new System.DateTime(2100, 1, 15);
+    TimeUtilities.CurrentTime = end.AddSeconds(-3);
+    TextMesh time = ((Component)Open<EventQuestsScreenView>("GO_TO_THEMED_QUESTS_SCREEN").Get("m_TimeText")).GetComponent<TextMesh>();
+    Assert.EndsWith("00:00:03", time.text);
+    TimeUtilities.CurrentTime = end.AddSeconds(1);
+    Frames(2);
+    Assert.Equal(LocalizationManager.Instance.GetLocalizedString("INCENTIVIZED_ADS_TIME_LEFT") + " 00:00", time.text);
+  }
+
   [Fact] // P7, P9, E8: at the present clock the event runs; an event quest's sub-quests collected on its screen open its pony in the
   // saddlebag, revealed on WINTER_COLLECTION, and the screen opens again on the next event quest; the last one's pony is revealed
   // with no error and the screen does not open again
