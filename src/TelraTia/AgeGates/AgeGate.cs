@@ -24,7 +24,6 @@ namespace TelraTia.AgeGates
 
         #region Constants
 
-        private const string PARAM_RESULT = "RESULT";
         private const string TITLE_KEY = "AGE_GATE_TITLE";
         private const string MESSAGE_KEY = "AGE_GATE_MSG";
         private const string CONFIRM_KEY = "CONFIRM_BUTTON_MSG";
@@ -87,7 +86,7 @@ namespace TelraTia.AgeGates
             m_OnPassed = null;
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
-            parameters.Add(PARAM_RESULT, eResult.FAILED);
+            parameters.Add(View.PARAM_RESULT, eResult.FAILED);
             FlowManager.Instance.TriggerAction("CLOSE", parameters, null, LoadSceneMode.Additive);
         }
 
