@@ -49,10 +49,12 @@ public class TimedEventManager : SingletonComponent<TimedEventManager>
     private void Update()
     {
         DateTime now = TimeUtilities.CurrentTime;
-        foreach (TimedEvent timedEvent in m_TimedEvents.FindAll(timedEvent => timedEvent.StartDate <= m_LastCheckTime &&
-            m_LastCheckTime < timedEvent.EndDate && timedEvent.EndDate <= now))
+        foreach (TimedEvent timedEvent in m_TimedEvents)
         {
-            GameEvents.Fire(GameEvent.TimedEventComplete, this, timedEvent.Type);
+            if (timedEvent.StartDate <= m_LastCheckTime && m_LastCheckTime < timedEvent.EndDate && timedEvent.EndDate <= now)
+            {
+                GameEvents.Fire(GameEvent.TimedEventComplete, this, timedEvent.Type);
+            }
         }
         m_LastCheckTime = now;
     }
