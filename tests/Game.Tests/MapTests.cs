@@ -181,7 +181,7 @@ public class MapTests : GameTest
   {
     MapCameraScrollController camera = Map().Set("m_ScrollSpeed", 3f).Set("m_ScrollVelocityDampeningFactor", 0.01f);
     Transform view = CameraManager.Instance.MainCamera.transform;
-    float half = 10f - CameraManager.Instance.MainCamera.aspect * 5f;
+    float half = 1920f - CameraManager.Instance.MainCamera.aspect * 960f;
 
     camera.OnTouchBegan(Touch(0.5f));
     camera.OnTouchMoved(Touch(0.4f));
@@ -199,11 +199,11 @@ public class MapTests : GameTest
     Assert.Equal(glided, view.position.x);
 
     camera.OnTouchBegan(Touch(0.5f));
-    camera.OnTouchMoved(Touch(-10f));
+    camera.OnTouchMoved(Touch(-1000f));
     Assert.Equal(half, view.position.x, 3);
 
     bool arrived = false;
-    camera.AutoScrollTo(new Vector3(-100f, 50f, 0f), () => arrived = true);
+    camera.AutoScrollTo(new Vector3(-5000f, 500f, 0f), () => arrived = true);
     Assert.True(Wiring.RunUntil(() => arrived, 10));
     Assert.Equal(-half, view.position.x, 3);
   }
@@ -264,7 +264,7 @@ public class MapTests : GameTest
   static MapCameraScrollController Map()
   {
     MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
-    map.bounds = new Bounds(Vector3.zero, new Vector3(20f, 10f, 0f));
+    map.bounds = new Bounds(Vector3.zero, new Vector3(3840f, 1920f, 0f));
     MapCameraScrollController camera = map.gameObject.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map);
     camera.Initialize();
     return camera;

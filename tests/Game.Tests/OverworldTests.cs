@@ -364,7 +364,7 @@ public class OverworldTests : GameTest
     new GameObject("Voiceovers").AddComponent<PocketPonies.Map.FTUX.MapFTUXVOEventHandler>();
     VoiceoverManager voiceovers = SingletonComponent<VoiceoverManager>.Instance;
     MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
-    map.bounds = new Bounds(Vector3.zero, new Vector3(60f, 10f, 0f));
+    map.bounds = new Bounds(Vector3.zero, new Vector3(11520f, 1920f, 0f));
     MapCameraScrollController camera = map.gameObject.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map).Set("m_AutoScrollSpeed", 20f);
     camera.Initialize();
     PocketPonies.Map.FTUX.MapFTUXController tour = new GameObject("Tour").AddComponent<PocketPonies.Map.FTUX.MapFTUXController>();
@@ -382,7 +382,7 @@ public class OverworldTests : GameTest
     {
       MainMenuMapLocation location = new GameObject("Location" + i).AddComponent<MainMenuMapLocation>();
       Wiring.Fill(location, 3);
-      location.transform.position = new Vector3(i * 10, 0, 0);
+      location.transform.position = new Vector3(i * 1920, 0, 0);
       locations.Add(location);
     }
     tour.Set("m_MapLocations", locations);
@@ -425,8 +425,6 @@ public class OverworldTests : GameTest
     SaveManager.Instance.ChallengePrepBoostFTUX = false;
     ePocketPonyId[] team = { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO };
     foreach (ePocketPonyId pony in team) StoreUtilities.UnlockPony(pony);
-    CameraManager.Instance.MainCamera.orthographicSize = 960;
-    CameraManager.Instance.MainCamera.transform.position = new Vector3(0, 0, -100);
 
     Flow.Launch("XML/Flow", MapView.NAME, false);
     Top<MapView>();
@@ -438,6 +436,8 @@ public class OverworldTests : GameTest
     Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
 
     PocketPonies.ChallengePrep.ChallengePrepView prep = Top<PocketPonies.ChallengePrep.ChallengePrepView>();
+    // The game's camera, put back at its rest place by the overworld, sees the prep's ponies: the special info tutorial starts.
+    Assert.True(((PocketPonies.ChallengePrep.FTUX.SpecialInfoPrompt)prep.Get("m_FTUX_InfoBoxPopup")).IsStarted);
     for (int i = 0; i < team.Length; i++) DragOntoSlot(prep, team[i], i);
     Assert.True(Wiring.RunUntil(() => prep.GetComponentsInChildren<PocketPonies.ChallengePrep.ChallengePrepBoostSlot>().All(slot => slot.IsEquippable), 60));
     Tap(prep, "m_NextButton");

@@ -72,21 +72,21 @@ public class OverworldUtilitiesTests : GameTest
   {
     Camera main = CameraManager.Instance.MainCamera, gui = CameraManager.Instance.GUICamera;
     main.aspect = gui.aspect = 2f;
-    main.transform.position = new Vector3(10f, 0f, -10f);
+    main.transform.position = new Vector3(1920f, 0f, -100f);
     gui.orthographicSize = 10f;
 
-    Assert.True(OverworldUtilities.IsOnScreen(main, 20f));
+    Assert.True(OverworldUtilities.IsOnScreen(main, 3840f));
     Assert.True(OverworldUtilities.IsOnScreen(main, 0f));
-    Assert.False(OverworldUtilities.IsOnScreen(main, 20.1f));
-    Assert.False(OverworldUtilities.IsOnScreen(main, 19.5f, 1f));
-    Assert.True(OverworldUtilities.IsOnScreen(main, 18.9f, 1f));
+    Assert.False(OverworldUtilities.IsOnScreen(main, 3840.5f));
+    Assert.False(OverworldUtilities.IsOnScreen(main, 3839.5f, 1f));
+    Assert.True(OverworldUtilities.IsOnScreen(main, 3838.5f, 1f));
 
-    Vector2 onGui = new Vector3(12f, 2f, 0f).MainCameraToGUICameraWorldSpace();
+    Vector2 onGui = new Vector3(2304f, 384f, 0f).MainCameraToGUICameraWorldSpace();
     Assert.Equal(4f, onGui.x, 3);
     Assert.Equal(4f, onGui.y, 3);
     Vector3 back = new Vector3(4f, 4f, 0f).GUICameraToMainCameraWorldSpace();
-    Assert.Equal(12f, back.x, 3);
-    Assert.Equal(2f, back.y, 3);
+    Assert.Equal(2304f, back.x, 1);
+    Assert.Equal(384f, back.y, 1);
   }
 
   [Fact] // an entity is made from the template named for its data (Discord's challenge has its own) and sits on the anchor; no template, no entity

@@ -26,9 +26,6 @@ public class PrepTests : GameTest
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
     eSaddlebagDiorama.Initialize();
     StoreUtilities.InitializePonyLockState();
-    // As the game's camera stands: a screen's height of units in view, in front of the scenes.
-    CameraManager.Instance.MainCamera.orthographicSize = 960;
-    CameraManager.Instance.MainCamera.transform.position = new Vector3(0, 0, -100);
     Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
