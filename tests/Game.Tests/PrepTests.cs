@@ -363,6 +363,33 @@ public class PrepTests : GameTest
     SceneManager.sceneLoaded -= OverworldScenes.Wire;
   }
 
+  [Fact] // CP13: a first visit to a mission whose slot asks an element, the special info tutorial still to come: its line plays,
+  // then the coloured slot tutorial's two lines, queued behind it
+  public void Coloured_slot_lines_queue_behind_the_special_info_line()
+  {
+    SaveManager.Instance.Hallway1FTUX = false;
+    Unlock(TEAM);
+    string[] expected = { "FTUX_SPECIAL_INFO_BUTTON", "FTUX_SLOT_COLOR1", "FTUX_SLOT_COLOR2" };
+    AssetBundle bundle = new AssetBundle("voiceovers", expected.Select(line => (Object)AudioClip.Create(line, 100, 1, 100, false)).ToArray());
+    try
+    {
+      AudioSource voice = SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.GetComponent<AudioSource>();
+      List<string> lines = new List<string>();
+      Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+        MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+      Wiring.RunUntil(() =>
+      {
+        if (voice.isPlaying && (lines.Count == 0 || lines[lines.Count - 1] != voice.clip.name)) lines.Add(voice.clip.name);
+        return false;
+      }, 300);
+      Assert.Equal(expected, lines);
+    }
+    finally
+    {
+      bundle.Unload(true);
+    }
+  }
+
   [Fact] // CP9, P12: a pony whose XP reached its next level buys it with bits from its level-up button on the shelf; the
   // confirmation levels it up, and back on the prep its shelf entry shows the new level
   public void Level_bought_with_bits_on_the_shelf_shows_there_once_the_confirmation_closes()
