@@ -223,6 +223,23 @@ public class OverworldTests : GameTest
     Assert.IsType<PocketPonies.Discord.Challenge.ChallengeDefinition>(Top<ChallengeBaseView>().Get("m_ChallengeDefinition"));
   }
 
+  [Fact] // F14: each character the location data names has its expression rig in its dialog, its neutral expression among its clips
+  public void Each_characters_dialog_loads_its_expression_rig()
+  {
+    PastTutorialDialogs();
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (text.Contains("DialogExpressions")) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    foreach (ChallengeEntityData character in LocationManager.Instance.GetLocation(eLocationId.HALLWAY_1).AllChallengeEntityDatas)
+    {
+      CharacterDialogContext dialog = Open<CharacterDialogView>("GO_TO_CHARACTER_DIALOG", new Dictionary<string, object> { { "LocationId", "HALLWAY_1" }, { "NPCId", (string)character.NPCId } })
+        .GetComponentInChildren<CharacterDialogContext>();
+      Assert.True(dialog.DialogNPC.Animation.HasAnimation(OverworldCharacterDictionary.NPCBaseExpressions[character.NPCId]), character.NPCId);
+    }
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
+  }
+
   [Fact] // F14: idle on the mission panels, a hint shows the play button; back slides them out and the dialog ends in the overworld;
   // a seen dialog does not come again
   public void Back_from_the_missions_ends_the_dialog_and_a_seen_dialog_is_not_shown_again()
