@@ -352,6 +352,8 @@ public class PrepTests : GameTest
     Assert.Empty(errors);
     Assert.Empty(fainted);
 
+    // The overworld's wiring builds the prep too: it takes over from the class's own.
+    SceneManager.sceneLoaded -= Wire;
     SceneManager.sceneLoaded += OverworldScenes.Wire;
     FlowManager.Instance.OnBackButtonPressed();
     Assert.True(Wiring.RunUntil(() => view == null && !Flow.IsBusy && Flow.CurrentView is OverworldView));
