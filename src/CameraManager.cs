@@ -7,6 +7,7 @@ public class CameraManager : SingletonComponent<CameraManager>
 {
   private const string MAIN_CAMERA_NAME = "MainCamera";
   private const string GUI_CAMERA_NAME = "GUICamera";
+
   /// <summary>Half the height in view, in units: the art is made in pixels for a 1920-high screen.</summary>
   private const float MAIN_CAMERA_SIZE = 960f;
 

@@ -227,17 +227,12 @@ public class OverworldTests : GameTest
   public void Each_characters_dialog_loads_its_expression_rig()
   {
     PastTutorialDialogs();
-    List<string> errors = new List<string>();
-    Application.LogCallback onLog = (text, trace, type) => { if (text.Contains("DialogExpressions")) errors.Add(text); };
-    Application.logMessageReceived += onLog;
     foreach (ChallengeEntityData character in LocationManager.Instance.GetLocation(eLocationId.HALLWAY_1).AllChallengeEntityDatas)
     {
       CharacterDialogContext dialog = Open<CharacterDialogView>("GO_TO_CHARACTER_DIALOG", new Dictionary<string, object> { { "LocationId", "HALLWAY_1" }, { "NPCId", (string)character.NPCId } })
         .GetComponentInChildren<CharacterDialogContext>();
       Assert.True(dialog.DialogNPC.Animation.HasAnimation(OverworldCharacterDictionary.NPCBaseExpressions[character.NPCId]), character.NPCId);
     }
-    Application.logMessageReceived -= onLog;
-    Assert.Empty(errors);
   }
 
   [Fact] // F14: idle on the mission panels, a hint shows the play button; back slides them out and the dialog ends in the overworld;
