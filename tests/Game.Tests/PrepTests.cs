@@ -55,6 +55,13 @@ public class PrepTests : GameTest
     return (ChallengePrepView)Flow.CurrentView;
   }
 
+  /// <summary>Rainbow Dash's mission in the first hallway, MISSION_3: a level 3 slot on the left, a HEAL one in the middle.</summary>
+  static ChallengeDefinition Mission3()
+  {
+    return ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
+      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>());
+  }
+
   static PocketPoniesSlotObserver PonySlots(ChallengePrepView view) { return (PocketPoniesSlotObserver)view.Get("m_PoniesSlotObserver"); }
 
   static Vector2 OnScreen(Vector3 world) { return CameraManager.Instance.MainCamera.WorldToScreenPoint(world); }
@@ -141,8 +148,7 @@ public class PrepTests : GameTest
   {
     foreach (ePocketPonyId pony in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO }) StoreUtilities.UnlockPony(pony);
     PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.PINKIE_PIE).SetLevel(3, 0);
-    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
-      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    ChallengePrepView view = Open(Mission3());
     Assert.Equal(new[] { "FLUTTERSHY" }, view.AvailablePoniesPerSlot[0].Select(pony => (string)pony));
     Assert.Equal(new[] { "PINKIE_PIE" }, view.AvailablePoniesPerSlot[1].Select(pony => (string)pony));
     Assert.Equal(3, view.AvailablePoniesPerSlot[2].Count);
@@ -333,8 +339,7 @@ public class PrepTests : GameTest
     PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO).SetFatigue();
     List<object[]> fainted = new List<object[]>();
     GameEvents.Register(GameEvent.OnFaintedPonyOnScreen, (GameEvents.Handler)((sender, args) => fainted.Add(args)));
-    ChallengeDefinition mission = ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
-      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>());
+    ChallengeDefinition mission = Mission3();
     ChallengePrepView view = Open(mission);
     Assert.True(Wiring.RunUntil(() => SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.IsPlaying, 60));
     Assert.True(SaveManager.Instance.Load("ColouredSlotFTUX", false));
@@ -377,8 +382,7 @@ public class PrepTests : GameTest
     {
       AudioSource voice = SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.GetComponent<AudioSource>();
       List<string> lines = new List<string>();
-      Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
-        MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+      Open(Mission3());
       Wiring.RunUntil(() =>
       {
         if (voice.isPlaying && (lines.Count == 0 || lines[lines.Count - 1] != voice.clip.name)) lines.Add(voice.clip.name);
@@ -463,8 +467,7 @@ public class PrepTests : GameTest
   public void Pony_shelf_lays_out_the_ponies_between_shelves()
   {
     Unlock(ePocketPonyId.FLUTTERSHY);
-    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, eOverworldNPCId.RAINBOW_DASH,
-      MissionDataManager.Instance.GetMissionData("MISSION_3"), new List<string>(), new List<string>()));
+    ChallengePrepView view = Open(Mission3());
     List<ScrollDataItem> items = view.ItemControllers.PonyScrollItemController.ScrollData.ComponentList;
     int ponies = PocketPonyProgressionManager.Instance.SortedPonyCount;
     Assert.Equal(2 * ponies + 1, items.Count);
