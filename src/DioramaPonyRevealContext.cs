@@ -236,7 +236,7 @@ public class DioramaPonyRevealContext : Context
         MysteryBoxRewardManager.Instance.OnRewardRevealed();
 
         // A completed diorama celebrates once no later reveal is on it.
-        bool isLastOnDiorama = MysteryBoxRewardManager.Instance.RemainingRewardReveals == 0 || FindDioramaIndex(MysteryBoxRewardManager.Instance.CurrentRewardId) != FindDioramaIndex(ponyId);
+        bool isLastOnDiorama = !MysteryBoxRewardManager.Instance.HasRewardReveal(rewardId => FindDioramaIndex(rewardId) == FindDioramaIndex(ponyId));
         if (SelectedDiorama != null && m_CompletedDioramaIds.Contains(SelectedDiorama.ItemId) && isLastOnDiorama)
         {
             m_DioramaCompleteContext.StartContext(SelectedDiorama, m_RevealedPonyIds, StartNextReveal);

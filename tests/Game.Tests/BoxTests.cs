@@ -87,6 +87,33 @@ public class BoxTests : GameTest
     Assert.True(Wiring.RunUntil(() => Rewards.PonyRewards.Count == 0, 1200)); // all revealed on their dioramas
   }
 
+  [Fact] // E9, CP16: ponies won GABBY (completing CUTIE_MARK_CRUSADERS), FLUTTERSHY, GABBY are revealed in that order, all three; the
+  // completed diorama celebrates once, after the last reveal on it
+  public void A_diorama_completed_among_rewards_won_twice_celebrates_once_after_its_last_reveal()
+  {
+    foreach (ePocketPonyId owned in new[] { ePocketPonyId.FLUTTERSHY, ePocketPonyId.PINKIE_PIE, ePocketPonyId.SCOOTALOO, ePocketPonyId.SWEETIE_BELLE, ePocketPonyId.APPLE_BLOOM, ePocketPonyId.GABBY })
+      StoreUtilities.UnlockPony(owned);
+    DioramaScenes.Reward(ePocketPonyId.GABBY, false); // the first two boxes' ponies
+    DioramaScenes.Reward(ePocketPonyId.FLUTTERSHY, false);
+    FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", ePocketPonyId.GABBY } });
+    Assert.True(Wiring.RunUntil(() => Top == "MYSTERY_BOX_SEQUENCE" && BoxStep() == "TAP"));
+    GameObject.Find("BoxTap").SendMessage("OnButtonFire");
+    Frames(1);
+    GameObject.Find("BoxTensionTap").SendMessage("OnButtonFire");
+    Assert.True(Wiring.RunUntil(() => Top == "SADDLEBAG_PONIES" && Rewards.RemainingRewardReveals == 3, 600));
+
+    DioramaCompleteContext complete = Object.FindObjectOfType<DioramaCompleteContext>();
+    int celebrations = 0;
+    bool celebrating = false;
+    Assert.True(Wiring.RunUntil(() =>
+    {
+      if (!celebrating && complete.Get<State>("m_CurrentState") != null) celebrations++;
+      celebrating = complete.Get<State>("m_CurrentState") != null;
+      return Rewards.PonyRewards.Count == 0;
+    }, 1500));
+    Assert.Equal(1, celebrations);
+  }
+
   [Fact] // E8, CP15: a pony of the Mane Six past their common ones, given in a box, is revealed onto its own pony of the game's diorama
   public void Given_pony_is_revealed_onto_its_pony_of_the_game_diorama()
   {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using PocketPonies.MysteryBoxes.Probabilities;
 using UnityEngine;
@@ -13,13 +14,17 @@ namespace PocketPonies.MysteryBoxes
         #region Variables
 
         private Dictionary<ePocketPonyId, DioramaPonyRevealReward> m_PonyRewards = new Dictionary<ePocketPonyId, DioramaPonyRevealReward>();
-        private List<ePocketPonyId> m_RewardReveals = new List<ePocketPonyId>();
+        private List<KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>> m_WonRewards = new List<KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>>();
+        private List<KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>> m_RewardReveals = new List<KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>>();
         private ePocketPonyId m_LastRewardToReveal;
 
         #endregion
 
         #region Properties
 
+        /// <summary>
+        /// The last reward object won for each pony.
+        /// </summary>
         public Dictionary<ePocketPonyId, DioramaPonyRevealReward> PonyRewards { get { return m_PonyRewards; } }
 
         /// <summary>
@@ -32,9 +37,17 @@ namespace PocketPonies.MysteryBoxes
         /// </summary>
         public int RemainingRewardReveals { get { return m_RewardReveals.Count; } }
 
-        public ePocketPonyId CurrentRewardId { get { return m_RewardReveals.Count > 0 ? m_RewardReveals[0] : ePocketPonyId.NONE; } }
+        public ePocketPonyId CurrentRewardId { get { return m_RewardReveals.Count > 0 ? m_RewardReveals[0].Key : ePocketPonyId.NONE; } }
 
-        public DioramaPonyRevealReward CurrentReward { get { return m_RewardReveals.Count > 0 ? m_PonyRewards[m_RewardReveals[0]] : null; } }
+        public DioramaPonyRevealReward CurrentReward { get { return m_RewardReveals.Count > 0 ? m_RewardReveals[0].Value : null; } }
+
+        /// <summary>
+        /// Whether a reveal left, the current one included, is of a pony that matches.
+        /// </summary>
+        public bool HasRewardReveal(Predicate<ePocketPonyId> match)
+        {
+            return m_RewardReveals.Exists(reveal => match(reveal.Key));
+        }
 
         /// <summary>
         /// The pony of the last box opened, revealed last: the ponies screen opens on its diorama.
@@ -79,6 +92,7 @@ namespace PocketPonies.MysteryBoxes
         {
             reward.transform.parent = transform;
             m_PonyRewards[ponyId] = reward;
+            m_WonRewards.Add(new KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>(ponyId, reward));
 
             if (isLastReward)
             {
@@ -87,11 +101,12 @@ namespace PocketPonies.MysteryBoxes
         }
 
         /// <summary>
-        /// Lines up the kept rewards for their reveals, in the order they were won.
+        /// Lines up the kept rewards for their reveals, in the order they were won (a pony won twice
+        /// is revealed twice).
         /// </summary>
         public void InitializeRewardReveals()
         {
-            m_RewardReveals = new List<ePocketPonyId>(m_PonyRewards.Keys);
+            m_RewardReveals = new List<KeyValuePair<ePocketPonyId, DioramaPonyRevealReward>>(m_WonRewards);
         }
 
         /// <summary>
@@ -115,12 +130,13 @@ namespace PocketPonies.MysteryBoxes
         /// </summary>
         public void ClearRewards()
         {
-            foreach (DioramaPonyRevealReward reward in m_PonyRewards.Values)
+            foreach (KeyValuePair<ePocketPonyId, DioramaPonyRevealReward> reward in m_WonRewards)
             {
-                Destroy(reward.gameObject);
+                Destroy(reward.Value.gameObject);
             }
 
             m_PonyRewards.Clear();
+            m_WonRewards.Clear();
             m_RewardReveals.Clear();
         }
 
