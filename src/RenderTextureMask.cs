@@ -3,12 +3,12 @@ using UnityEngine;
 /// <summary>
 /// Masks this object's picture with a render texture of what lies around the mask anchor.
 /// CreateMask makes the texture (sized from the renderer's bounds, or from m_TextureSize when
-/// overridden) and hands it to the material; Refresh renders it again, each frame when
-/// m_UpdateWorldSpaceMask is set. The picture itself needs a device: here the texture stays blank.
+/// overridden, in the pixels they cover on the screen) and hands it to the material; Refresh
+/// renders it again, each frame when m_UpdateWorldSpaceMask is set. The picture itself needs a
+/// device: here the texture stays blank.
 /// </summary>
 public class RenderTextureMask : MonoBehaviour
 {
-    private const int PIXELS_PER_UNIT = 100;
     private const string MASK_TEXTURE_PROPERTY = "_MaskTex";
 
     [Header("Mask")]
@@ -40,7 +40,9 @@ public class RenderTextureMask : MonoBehaviour
 
         Renderer maskRenderer = GetComponent<Renderer>();
         Vector3 size = m_OverrideTextureSize || maskRenderer == null ? m_TextureSize : maskRenderer.bounds.size;
-        m_MaskTexture = new RenderTexture(Mathf.Max(1, Mathf.CeilToInt(size.x * PIXELS_PER_UNIT)), Mathf.Max(1, Mathf.CeilToInt(size.y * PIXELS_PER_UNIT)), 0);
+        // The pixels a unit covers on the screen, as the main camera sees the world.
+        float pixelsPerUnit = Screen.height / (2f * CameraManager.Instance.MainCamera.orthographicSize);
+        m_MaskTexture = new RenderTexture(Mathf.Max(1, Mathf.CeilToInt(size.x * pixelsPerUnit)), Mathf.Max(1, Mathf.CeilToInt(size.y * pixelsPerUnit)), 0);
         m_MaskTexture.Create();
         Refresh();
     }

@@ -124,13 +124,19 @@ public class VisualComponentsTests : GameTest
   public void MaskedShineSweepsAfterTheDelaySparklesAndReportsDone()
   {
     MaskedShineEffect shine = new GameObject("Shine").AddComponent<MaskedShineEffect>();
+    MeshRenderer sprite = shine.gameObject.AddComponent<MeshRenderer>();
+    sprite.sharedMaterial = new Material(Shader.Find("Standard"));
+    sprite.bounds = new Bounds(Vector3.zero, new Vector3(240, 120, 0));
     ParticleSystem sparkle = new GameObject("Sparkle").AddComponent<ParticleSystem>();
     ParticleSystem.MainModule sparkleMain = sparkle.main;
     sparkleMain.playOnAwake = false;
     Wiring.Set(shine, "m_Sparkle", sparkle);
     Wiring.Set(shine, "m_StartPos", new Vector3(-3, 0, 0));
     Wiring.Set(shine, "m_EndPos", new Vector3(3, 0, 0));
+    Wiring.Set(shine, "m_MaskAnchor", shine.transform);
     shine.Initialize(false, false, 0f, false, true);
+    Texture mask = sprite.material.GetTexture("_MaskTex"); // the pixels the sprite covers on the 1080x1920 screen
+    Assert.Equal((240, 120), (mask.width, mask.height));
     int done = 0;
 
     shine.Play(true, 0.1f, () => done++);
