@@ -96,6 +96,28 @@ public class CurrencyTests : GameTest
     Assert.Empty(errors);
   }
 
+  [Fact] // E2, V13: coins given from a place away from the counter fly to it (the bursts simulate in world space)
+  public void Coins_given_away_from_the_counter_reach_it()
+  {
+    StartGame();
+    GemUIController gems = TopHUDController.Instance.GemUIController;
+    ParticleSystem burst = gems.transform.Find("StackedBurst").GetComponent<ParticleSystem>();
+    Vector3 target = gems.transform.Find("Target").position;
+    ParticleSystem.Particle[] particles = new ParticleSystem.Particle[10];
+    float closest = float.MaxValue;
+    gems.GiveCurrency(Loc.QuestReward, 3, true, new Vector3(400f, -600f, 0f), false);
+    Assert.True(Wiring.RunUntil(() =>
+    {
+      for (int i = burst.GetParticles(particles) - 1; i >= 0; i--)
+      {
+        Vector3 world = burst.main.simulationSpace == ParticleSystemSimulationSpace.World ? particles[i].position : burst.transform.position + particles[i].position;
+        closest = Math.Min(closest, Vector2.Distance(world, target));
+      }
+      return Shown(gems) == "3";
+    }, 600));
+    Assert.True(closest < 1f, "closest " + closest);
+  }
+
   [Fact] // pack amounts and prices, by the price prefixes; unknown packs and kinds read 0
   public void PackAmountAndCostLookups()
   {
