@@ -329,7 +329,7 @@ public class MapTests : GameTest
     level.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
     foreach (string part in new[] { "Head", "Body" })
       Child(avatar, part).AddComponent<AlriLix>().MeshRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
-    view.GetComponent<DetectedProgressionPopup>().Set("m_Title", Child(view, "Title").AddComponent<MultiShadowTextOutline>())
+    view.GetComponent<DetectedProgressionPopup>().Set("m_Title", PlayerDataScenes.Outline<MultiShadowTextOutline>(view.transform, "Title"))
       .Set("m_WelcomeBack", Child(view, "WelcomeBack")).Set("m_Warning", Child(view, "Warning"))
       .Set("m_AvatarLevel", level.AddComponent<BoundedText>()).Set("m_AvatarName", Child(view, "Name").AddComponent<LocalizedText>())
       .Set("m_AvatarSprite", avatar.transform.GetChild(0).GetComponent<AlriLix>())
