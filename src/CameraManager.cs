@@ -8,11 +8,11 @@ public class CameraManager : SingletonComponent<CameraManager>
   private const string MAIN_CAMERA_NAME = "MainCamera";
   private const string GUI_CAMERA_NAME = "GUICamera";
 
-  /// <summary>Half the height in view, in units: the art is made in pixels for a 1920-high screen.</summary>
-  private const float MAIN_CAMERA_SIZE = 960f;
+  /// <summary>Half the height in view of both cameras, in units: the art is made in pixels for a 1920-high screen.</summary>
+  private const float CAMERA_SIZE = 960f;
 
-  /// <summary>Where the main camera rests: in front of the scenes, which stand at z 0.</summary>
-  public static readonly Vector3 MAIN_CAMERA_REST_POSITION = new Vector3(0f, 0f, -100f);
+  /// <summary>Where both cameras rest: in front of what they show, which stands at z 0.</summary>
+  public static readonly Vector3 CAMERA_REST_POSITION = new Vector3(0f, 0f, -100f);
 
   public Camera MainCamera { get; private set; }
   public Camera GUICamera { get; private set; }
@@ -22,8 +22,6 @@ public class CameraManager : SingletonComponent<CameraManager>
     base.Initialize();
     DontDestroyOnLoad(gameObject);
     MainCamera = CreateCamera(MAIN_CAMERA_NAME);
-    MainCamera.orthographicSize = MAIN_CAMERA_SIZE;
-    MainCamera.transform.localPosition = MAIN_CAMERA_REST_POSITION;
     GUICamera = CreateCamera(GUI_CAMERA_NAME);
   }
 
@@ -31,8 +29,10 @@ public class CameraManager : SingletonComponent<CameraManager>
   {
     GameObject cameraObject = new GameObject(cameraName);
     cameraObject.transform.SetParent(transform, false);
+    cameraObject.transform.localPosition = CAMERA_REST_POSITION;
     Camera createdCamera = cameraObject.AddComponent<Camera>();
     createdCamera.orthographic = true;
+    createdCamera.orthographicSize = CAMERA_SIZE;
     return createdCamera;
   }
 }

@@ -179,7 +179,7 @@ public class MapTests : GameTest
   [Fact] // F12: drags move the camera against the finger inside the map's bounds; a release glides on and stops; auto-scroll ends on the clamped target
   public void Map_camera_drags_within_bounds_glides_on_and_auto_scrolls()
   {
-    MapCameraScrollController camera = Map().Set("m_ScrollSpeed", 3f).Set("m_ScrollVelocityDampeningFactor", 0.01f);
+    MapCameraScrollController camera = Map().Set("m_ScrollSpeed", 600f).Set("m_ScrollVelocityDampeningFactor", 0.01f);
     Transform view = CameraManager.Instance.MainCamera.transform;
     float half = 1920f - CameraManager.Instance.MainCamera.aspect * 960f;
 
@@ -198,8 +198,11 @@ public class MapTests : GameTest
     Frames(5);
     Assert.Equal(glided, view.position.x);
 
-    camera.OnTouchBegan(Touch(0.5f));
-    camera.OnTouchMoved(Touch(-1000f));
+    for (int swipe = 0; swipe < 2; swipe++) // the finger's width of the screen moves the map as far
+    {
+      camera.OnTouchBegan(Touch(0.9f));
+      camera.OnTouchMoved(Touch(0.1f));
+    }
     Assert.Equal(half, view.position.x, 3);
 
     bool arrived = false;
@@ -260,7 +263,7 @@ public class MapTests : GameTest
     return Assert.IsType<DetectedProgressionPopup>(Flow.CurrentView);
   }
 
-  /// <summary>A map 20 units wide and 10 high (the camera's view is 10 high) with its camera.</summary>
+  /// <summary>A map 3840 units wide and 1920 high (the camera's view is 1920 high) with its camera.</summary>
   static MapCameraScrollController Map()
   {
     MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();

@@ -116,7 +116,7 @@ namespace PocketPonies.Utilities
     /// </summary>
     public static void ResetCamera()
     {
-      CameraManager.Instance.MainCamera.transform.localPosition = CameraManager.MAIN_CAMERA_REST_POSITION;
+      CameraManager.Instance.MainCamera.transform.localPosition = CameraManager.CAMERA_REST_POSITION;
     }
   }
 }
