@@ -4,7 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The game's touch input: each frame the device touches go to the registered handlers (began, moved,
 /// ended); while IsHandlingTouches is false, touches are ignored. Cancelled touches are told to no
-/// handler until they end. While some handlers are allowed (a tutorial's), only they are told.
+/// handler until they end. While some handlers are allowed (a tutorial's), only they are told. A
+/// handler whose touchable is destroyed is told no more; one registered while a touch is told (a view
+/// opened by a tap) is told from the next touch on.
 /// </summary>
 public class TouchManager : SingletonComponent<TouchManager>
 {
@@ -58,6 +60,7 @@ public class TouchManager : SingletonComponent<TouchManager>
       return;
     }
 
+    m_Handlers.RemoveAll(handler => handler.Touchable is Object touchable && touchable == null);
     foreach (Touch touch in Input.touches)
     {
       if (m_CancelledTouches.Contains(touch.fingerId))
@@ -70,7 +73,7 @@ public class TouchManager : SingletonComponent<TouchManager>
       }
 
       TouchEvent evt = new TouchEvent { position = touch.position, deltaPosition = touch.deltaPosition };
-      foreach (TouchHandler handler in m_Handlers)
+      foreach (TouchHandler handler in m_Handlers.ToArray())
       {
         if (m_AllowableTouches.Count > 0 && !m_AllowableTouches.Contains(handler))
         {

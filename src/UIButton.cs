@@ -36,19 +36,29 @@ public class UIButton : Subject, ITouchable
   private bool m_IsTouched;
 
   /// <summary>
-  /// The handler the button receives its touches through, registered at the TouchManager when first
-  /// asked for.
+  /// The handler the button receives its touches through, registered at the TouchManager as the
+  /// button starts (or when asked for before).
   /// </summary>
   public TouchHandler TouchHandler
   {
     get
     {
-      if (m_TouchableComponent == null)
-      {
-        m_TouchableComponent = new TouchableComponent(this, false);
-        m_TouchableComponent.RegisterTouchComponent(TouchHandler.Priority.Interface6);
-      }
+      RegisterTouchHandler();
       return m_TouchableComponent.getTouchHandler();
+    }
+  }
+
+  protected virtual void Start()
+  {
+    RegisterTouchHandler();
+  }
+
+  private void RegisterTouchHandler()
+  {
+    if (m_TouchableComponent == null)
+    {
+      m_TouchableComponent = new TouchableComponent(this, false);
+      m_TouchableComponent.RegisterTouchComponent(TouchHandler.Priority.Interface6);
     }
   }
 

@@ -123,10 +123,10 @@ public class ChallengeTests : GameTest
     GameBoard board = Open("SCOOTALOO", "TWILIGHT_SPARKLE");
     PonyController pony = board.PonyControllers[1];
     Assert.Same(pony, TurnContext.CurrentSelectedPony);
-    foreach (PonyController touched in new[] { board.PonyControllers[0], pony })
+    foreach (PonyController touched in new[] { board.PonyControllers[0], pony }) // a finger on the screen, through TouchManager
     {
-      TouchEvent touch = new TouchEvent { position = CameraManager.Instance.MainCamera.WorldToScreenPoint(touched.transform.position) };
-      touched.SelectionButtonTouchHandler.Touchable.OnTouchBegan(touch);
+      Input.GiveTouch(new Touch { phase = TouchPhase.Began, position = CameraManager.Instance.MainCamera.WorldToScreenPoint(touched.transform.position) });
+      Frames(1);
       Assert.Same(touched, TurnContext.CurrentSelectedPony);
     }
     Transform flying = GameObject.Find("ActiveShots").transform;

@@ -58,8 +58,9 @@ namespace TelraTia.StoreFront
 
         #region Unity Methods
 
-        protected virtual void Start()
+        protected override void Start()
         {
+            base.Start();
             SingletonComponent<Store>.Instance.PurchaseSucceeded += OnPurchaseSucceeded;
             UpdatePackVisual();
         }

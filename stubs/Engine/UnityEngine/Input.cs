@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input, Screen and SystemInfo (Unity engine). The device back button is the Escape
-// key: Input.Press(KeyCode.Escape) holds it for the next frame (the Player's `back` command).
+// key: Input.Press(KeyCode.Escape) holds it for the next frame (the Player's `back` command). A finger on the
+// screen is a touch given to Input.GiveTouch, held for the next frame in the same way.
 using System;
 using System.Collections.Generic;
 
@@ -23,9 +24,14 @@ namespace UnityEngine
     static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
     static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
     static readonly HashSet<KeyCode> s_PressedNext = new HashSet<KeyCode>();
+    static readonly List<Touch> s_Touches = new List<Touch>();
+    static readonly List<Touch> s_TouchesNext = new List<Touch>();
 
     /// <summary>Presses a key (for the Escape key: the device back button) for the next frame: down in it, up after it.</summary>
     public static void Press(KeyCode key) { s_PressedNext.Add(key); }
+
+    /// <summary>Gives a touch (its finger id, phase and screen position) for the next frame.</summary>
+    public static void GiveTouch(Touch touch) { s_TouchesNext.Add(touch); }
 
     internal static void BeginFrame()
     {
@@ -33,6 +39,9 @@ namespace UnityEngine
       s_Down.UnionWith(s_PressedNext);
       s_Up.UnionWith(s_PressedNext);
       s_PressedNext.Clear();
+      s_Touches.Clear();
+      s_Touches.AddRange(s_TouchesNext);
+      s_TouchesNext.Clear();
     }
 
     public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
@@ -42,9 +51,9 @@ namespace UnityEngine
     public static bool GetMouseButtonDown(int button) { return false; }
     public static bool GetMouseButtonUp(int button) { return false; }
     public static Vector3 mousePosition { get { return Vector3.zero; } }
-    public static int touchCount { get { return 0; } }
-    public static Touch[] touches { get { return new Touch[0]; } }
-    public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
+    public static int touchCount { get { return s_Touches.Count; } }
+    public static Touch[] touches { get { return s_Touches.ToArray(); } }
+    public static Touch GetTouch(int index) { return s_Touches[index]; }
     public static bool multiTouchEnabled { get; set; } = true;
   }
 
