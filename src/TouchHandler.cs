@@ -10,6 +10,10 @@ public class TouchHandler
 
   public bool m_HandleMultipleTouch;
   public bool m_CancelPreviousTouches;
+  /// <summary>
+  /// A touch this handler takes is offered to no handler behind it.
+  /// </summary>
+  public bool m_SwallowsTouches;
 
   public TouchHandler(ITouchable touchable, Priority priority)
   {

@@ -1,18 +1,22 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The game's touch input: each frame the device touches go to the registered handlers (began, moved,
-/// ended); while IsHandlingTouches is false, touches are ignored. Cancelled touches are told to no
-/// handler until they end. While some handlers are allowed (a tutorial's), only they are told. A
-/// handler whose touchable is destroyed is told no more; one registered while a touch is told (a view
-/// opened by a tap) is told from the next touch on.
+/// The game's touch input: each frame the device touches go to the registered handlers; while
+/// IsHandlingTouches is false, touches are ignored. A touch's beginning is offered to the handlers
+/// nearest the camera first (their touchable's z); each that takes it (OnTouchBegan answers true) is
+/// told its moves and end, and one that takes it and swallows touches keeps it from those behind.
+/// Cancelled touches are told to no handler until they end. While some handlers are allowed (a
+/// tutorial's), only they are told. A handler whose touchable is destroyed is told no more; one
+/// registered while a touch is told (a view opened by a tap) is told from the next touch on.
 /// </summary>
 public class TouchManager : SingletonComponent<TouchManager>
 {
   private List<TouchHandler> m_Handlers = new List<TouchHandler>();
   private HashSet<int> m_CancelledTouches = new HashSet<int>();
   private List<TouchHandler> m_AllowableTouches = new List<TouchHandler>();
+  private Dictionary<int, List<TouchHandler>> m_TouchTakers = new Dictionary<int, List<TouchHandler>>();
 
   public bool IsHandlingTouches { get; set; } = true;
 
@@ -73,17 +77,24 @@ public class TouchManager : SingletonComponent<TouchManager>
       }
 
       TouchEvent evt = new TouchEvent { position = touch.position, deltaPosition = touch.deltaPosition };
-      foreach (TouchHandler handler in m_Handlers.ToArray())
+      if (touch.phase == TouchPhase.Began)
       {
-        if (m_AllowableTouches.Count > 0 && !m_AllowableTouches.Contains(handler))
+        m_TouchTakers[touch.fingerId] = Take(evt);
+        continue;
+      }
+
+      List<TouchHandler> takers;
+      if (!m_TouchTakers.TryGetValue(touch.fingerId, out takers))
+      {
+        continue;
+      }
+      foreach (TouchHandler handler in takers)
+      {
+        if (!m_Handlers.Contains(handler) || !IsAllowed(handler))
         {
           continue;
         }
-        if (touch.phase == TouchPhase.Began)
-        {
-          handler.Touchable.OnTouchBegan(evt);
-        }
-        else if (touch.phase == TouchPhase.Moved)
+        if (touch.phase == TouchPhase.Moved)
         {
           handler.Touchable.OnTouchMoved(evt);
         }
@@ -92,6 +103,45 @@ public class TouchManager : SingletonComponent<TouchManager>
           handler.Touchable.OnTouchEnded(evt);
         }
       }
+      if (touch.phase == TouchPhase.Ended)
+      {
+        m_TouchTakers.Remove(touch.fingerId);
+      }
     }
+  }
+
+  /// <summary>
+  /// The handlers that take a touch's beginning, offered it nearest the camera first until one that
+  /// swallows touches takes it.
+  /// </summary>
+  private List<TouchHandler> Take(TouchEvent evt)
+  {
+    List<TouchHandler> takers = new List<TouchHandler>();
+    foreach (TouchHandler handler in m_Handlers.OrderBy(Depth).ToArray())
+    {
+      if (IsAllowed(handler) && handler.Touchable.OnTouchBegan(evt))
+      {
+        takers.Add(handler);
+        if (handler.m_SwallowsTouches)
+        {
+          break;
+        }
+      }
+    }
+    return takers;
+  }
+
+  private bool IsAllowed(TouchHandler handler)
+  {
+    return m_AllowableTouches.Count == 0 || m_AllowableTouches.Contains(handler);
+  }
+
+  /// <summary>
+  /// How far the handler's touchable lies from the camera, which looks along z.
+  /// </summary>
+  private static float Depth(TouchHandler handler)
+  {
+    Component touchable = handler.Touchable as Component;
+    return touchable == null ? 0f : touchable.transform.position.z;
   }
 }

@@ -60,6 +60,7 @@ public class UIButton : Subject, ITouchable
       m_TouchableComponent = new TouchableComponent(this, false);
       m_TouchableComponent.RegisterTouchComponent(TouchHandler.Priority.Interface6);
     }
+    m_TouchableComponent.getTouchHandler().m_SwallowsTouches = m_SwallowsTouches;
   }
 
   public event UIButtonResponse ButtonDownResponse;
@@ -89,6 +90,7 @@ public class UIButton : Subject, ITouchable
   public void SetSwallowsTouches(bool swallowsTouches)
   {
     m_SwallowsTouches = swallowsTouches;
+    RegisterTouchHandler();
   }
 
   public virtual void SetEnabled(bool isEnabled)

@@ -86,10 +86,11 @@ public class MapTests : GameTest
   }
 
   [Fact] // F4, F6: the age gate and settings the flow names (no such screens among the game's files) open over the main menu as plain
-  // popups that back closes, and the menu has the focus and touches back
+  // popups that back closes, and the menu has the focus and touches back; F3: an open popup holds the touches its own buttons
+  // don't take (a finger on Play, a character chosen, does nothing), and a finger on its close button closes it
   public void Age_gate_and_settings_open_over_the_main_menu_and_back_closes_them()
   {
-    Flow.Launch("XML/Flow", "MAIN_MENU", false);
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Assert.True(Wiring.RunUntil(() => m_Heard.Contains("OPENED") && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches, 120));
     foreach (string popup in new[] { "AGE_GATE", "SETTINGS" })
     {
@@ -98,6 +99,18 @@ public class MapTests : GameTest
       Input.Press(KeyCode.Escape);
       Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy && TouchManager.Instance.IsHandlingTouches));
     }
+
+    Object.FindObjectOfType<ChooseYourPonyToggle>().OnButtonFire();
+    Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
+    Vector3 play = ((UIButton)Flow.CurrentView.Get("m_PlayButton")).transform.position;
+    Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));
+    Assert.True(Wiring.RunUntil(() => Top == "SETTINGS" && !Flow.IsBusy));
+    Wiring.Tap(play);
+    Frames(5);
+    Assert.Equal("SETTINGS", Top);
+    Assert.Equal("GO_TO_SETTINGS", Flow.LastUsedActionKey);
+    Wiring.Tap(Flow.CurrentView.transform.Find("Close").position);
+    Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy));
   }
 
   [Fact] // F11: the map's states run in order; a state that opens a popup ends when the map regains focus
@@ -283,6 +296,16 @@ public class MapTests : GameTest
     if (scene.name == "MainMenuView") WireMainMenu(view);
     if (scene.name == "MapView") WireMap(view);
     if (scene.name == "DetectedProgressionPopup") WireDetectedProgression(view);
+    if (scene.name == "PopupView") Button<TwoSpriteUIButton>(view, "Close", new Vector3(400, 700, 0)).Set("m_UseAction", true).Set("m_ActionKey", "CLOSE");
+  }
+
+  /// <summary>A button with its collider, 200 units square, at that place in the view.</summary>
+  static T Button<T>(GameObject view, string name, Vector3 place) where T : Component
+  {
+    GameObject button = Child(view, name);
+    button.transform.localPosition = place;
+    button.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
+    return button.AddComponent<T>();
   }
 
   static void WireMainMenu(GameObject view)
@@ -304,8 +327,8 @@ public class MapTests : GameTest
       .Set("m_Glow", glow).Set("m_PlayButtonBounce", Child(view, "PlayBounce").AddComponent<BouncyScale>())
       .Set("m_PlayButtonRevealTimeline", Timeline(view, "PlayReveal"))
       .Set("m_IphonesCharacterButtons", Child(view, "NarrowButtons")).Set("m_OtherResolutionsCharacterButtons", buttons);
-    Child(buttons, "Yona").AddComponent<ChooseYourPonyToggle>().Set("m_Character", (string)eOverworldPlayerId.YONA).AddTo("m_Listeners", select);
-    view.GetComponent<MainMenuView>().Set("m_CharacterSelectController", select).Set("m_PlayButton", Child(view, "Play").AddComponent<UIButton>())
+    Button<ChooseYourPonyToggle>(buttons, "Yona", new Vector3(-300, -300, 0)).Set("m_Character", (string)eOverworldPlayerId.YONA).AddTo("m_Listeners", select);
+    view.GetComponent<MainMenuView>().Set("m_CharacterSelectController", select).Set("m_PlayButton", Button<UIButton>(view, "Play", new Vector3(0, -700, 0)))
       .Set("m_Title", outline).Set("m_PlayButtonShine", Child(view, "Shine").AddComponent<RenderTextureMask>())
       .Set("m_IntroTimeline", Timeline(view, "Intro"));
   }

@@ -49,6 +49,16 @@ public static class Wiring
     return condition();
   }
 
+  /// <summary>A finger on the screen point of a world position, as the main camera sees it: it begins in one frame and ends in the next.</summary>
+  public static void Tap(Vector3 world)
+  {
+    Vector2 point = CameraManager.Instance.MainCamera.WorldToScreenPoint(world);
+    Input.GiveTouch(new Touch { phase = TouchPhase.Began, position = point });
+    EngineLoop.RunFrame();
+    Input.GiveTouch(new Touch { phase = TouchPhase.Ended, position = point });
+    EngineLoop.RunFrame();
+  }
+
   /// <summary>Each unset serialized field of the component holding a scene part (a component or an object) gets an object of
   /// its own under it, as a scene gives each part; so do the parts' own fields, to the depth given.</summary>
   public static void Fill(Component component, int depth = 2)

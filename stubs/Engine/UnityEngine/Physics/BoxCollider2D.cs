@@ -4,7 +4,8 @@ namespace UnityEngine
 {
   public class BoxCollider2D : Collider2D
   {
-    public Vector2 size { get; set; } = Vector2.one;
+    Vector2 m_Size = Vector2.one;
+    public Vector2 size { get { return m_Size; } set { m_Size = value; } }
 
     /// <summary>The world rectangle: centre, unit axes and half sizes along them.</summary>
     internal void WorldBox(out Vector2 center, out Vector2 axisX, out Vector2 axisY, out Vector2 half)
