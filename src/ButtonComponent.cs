@@ -3,9 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// A button that tells its observers of its state: the observers the scene lists register on Start,
-/// and each fire notifies them with ButtonState.ButtonFire.
+/// and each fire notifies them with ButtonState.ButtonFire. A finger fires it as it fires a UIButton:
+/// a touch that begins on its collider and ends without moving off it.
 /// </summary>
-public class ButtonComponent : Subject
+public class ButtonComponent : Subject, ITouchable
 {
     public enum ButtonState
     {
@@ -15,6 +16,9 @@ public class ButtonComponent : Subject
 
     [SerializeField] private List<SubjectObserver> m_Listeners = new List<SubjectObserver>();
 
+    private TouchableComponent m_TouchableComponent;
+    private bool m_IsTouched;
+
     public ButtonState State { get; private set; }
 
     protected virtual void Start()
@@ -23,6 +27,8 @@ public class ButtonComponent : Subject
         {
             RegisterObserver(listener);
         }
+        m_TouchableComponent = new TouchableComponent(this, false);
+        m_TouchableComponent.RegisterTouchComponent(TouchHandler.Priority.Interface6);
     }
 
     /// <summary>
@@ -33,4 +39,26 @@ public class ButtonComponent : Subject
         State = ButtonState.ButtonFire;
         NotifyObservers(State);
     }
+
+    #region ITouchable
+    public bool OnTouchBegan(TouchEvent evt)
+    {
+        m_IsTouched = UIButton.IsTouchedBy(this, evt);
+        return m_IsTouched;
+    }
+
+    public void OnTouchMoved(TouchEvent evt)
+    {
+        m_IsTouched = m_IsTouched && UIButton.IsTouchedBy(this, evt);
+    }
+
+    public void OnTouchEnded(TouchEvent evt)
+    {
+        if (m_IsTouched)
+        {
+            m_IsTouched = false;
+            OnButtonFire();
+        }
+    }
+    #endregion
 }

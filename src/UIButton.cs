@@ -191,13 +191,13 @@ public class UIButton : Subject, ITouchable
   #region ITouchable
   public bool OnTouchBegan(TouchEvent evt)
   {
-    m_IsTouched = IsTouchedBy(evt) && OnButtonDown();
+    m_IsTouched = IsTouchedBy(this, evt) && OnButtonDown();
     return m_IsTouched;
   }
 
   public void OnTouchMoved(TouchEvent evt)
   {
-    if (m_IsTouched && !IsTouchedBy(evt))
+    if (m_IsTouched && !IsTouchedBy(this, evt))
     {
       m_IsTouched = false;
       OnButtonCancel();
@@ -216,10 +216,10 @@ public class UIButton : Subject, ITouchable
   /// <summary>
   /// Whether the touch lies on the button's collider, as the main camera sees it.
   /// </summary>
-  private bool IsTouchedBy(TouchEvent evt)
+  public static bool IsTouchedBy(Behaviour button, TouchEvent evt)
   {
-    Collider2D buttonCollider = GetComponent<Collider2D>();
-    if (buttonCollider == null || !isActiveAndEnabled)
+    Collider2D buttonCollider = button.GetComponent<Collider2D>();
+    if (buttonCollider == null || !button.isActiveAndEnabled)
     {
       return false;
     }

@@ -55,7 +55,7 @@ public class MapTests : GameTest
     Assert.IsType<MapView>(Flow.CurrentView);
   }
 
-  [Fact] // F10: a character chosen on the main menu walks on; Play goes to the character confirmation with it, where it becomes
+  [Fact] // F10: a character chosen by finger on the main menu walks on; Play goes to the character confirmation with it, where it becomes
   // the player's (saved: the next start opens the map)
   public void Choosing_a_character_then_play_goes_to_the_character_confirmation()
   {
@@ -65,17 +65,17 @@ public class MapTests : GameTest
     CharacterSelectScrollerController select = menu.GetComponentInChildren<CharacterSelectScrollerController>();
     UIButton play = (UIButton)menu.Get("m_PlayButton");
 
-    play.OnButtonFire();
+    Wiring.Tap(play.transform.position);
     Frames(2);
     Assert.Equal("MAIN_MENU", Top);
 
-    Object.FindObjectOfType<ChooseYourPonyToggle>().OnButtonFire();
+    Wiring.Tap(Object.FindObjectOfType<ChooseYourPonyToggle>().transform.position);
     Assert.Equal("YONA", select.SelectedCharacter);
     Assert.False(TouchManager.Instance.IsHandlingTouches);
     Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
     Assert.Equal("Yona_Animations(Clone)", ((Transform)select.Get("m_CharacterAnchor")).GetChild(0).name);
 
-    play.OnButtonFire();
+    Wiring.Tap(play.transform.position);
     Assert.True(Wiring.RunUntil(() => SceneManager.GetSceneByName("OverworldView").isLoaded));
     Assert.Equal("GO_TO_CHARACTER_CONFIRMATION", Flow.LastUsedActionKey);
     Assert.Equal(new[] { "OPENED", "YONA", "STOP" }, m_Heard);
