@@ -55,17 +55,18 @@ public class StoreTests : GameTest
 
   static Transform Group(string name) { return GameObject.Find(name).transform; }
 
-  /// <summary>Presses the dialog's confirm (true) or cancel button, then runs frames until the flow settles.</summary>
+  /// <summary>A finger on the dialog's confirm (true) or cancel button, then frames until the flow settles.</summary>
   static void AnswerDialog(bool confirm)
   {
     DialogPromptView dialog = Assert.IsType<DialogPromptView>(Flow.CurrentView);
-    if (confirm) dialog.OnConfirmButton(); else dialog.OnCancelButton();
+    Wiring.Tap(((GameObject)dialog.Get(confirm ? "m_ConfirmButton" : "m_CancelButton")).transform.position);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Top != "DIALOG_PROMPT"));
   }
 
   static string Shown(CurrencyUIController counter) { return counter.transform.Find("Display").GetComponent<TextMesh>().text; }
 
-  [Fact] // E6: sections, rows, the tallies' scroll, and a paid real-money pack granted as its thank-you dialog closes
+  [Fact] // E6: sections, rows, the tallies' scroll, a real-money pack's age gate passed by a finger on confirm, and the paid pack granted as
+  // its thank-you dialog closes
   public void Store_opens_at_a_section_in_rows_and_grants_a_paid_pack_when_focus_returns()
   {
     OpenStore(SaddlebagStoreTabView.GEM_STORE_KEY);
@@ -408,7 +409,17 @@ public class StoreTests : GameTest
         case "UpsellView": Upsell(root.GetComponent<UpsellView>()); break;
         case "UpsellBannerView": Banner(root.GetComponent<UpsellBannerView>()); break;
         case "UpsellPonyPopupView": PonyPopup(root.GetComponent<UpsellPonyPopupView>()); break;
+        case "DialogPromptView": root.GetComponent<View>().Set("m_ConfirmButton", Button(root.transform, "Confirm", -200)).Set("m_CancelButton", Button(root.transform, "Cancel", 200)); break;
       }
+    }
+
+    /// <summary>A dialog's button: its collider, 200 units square, that far along x.</summary>
+    static GameObject Button(Transform dialog, string name, float x)
+    {
+      UIButton button = Child<UIButton>(dialog, name);
+      button.transform.localPosition = new Vector3(x, 0, 0);
+      button.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
+      return button.gameObject;
     }
 
     static T Child<T>(Transform parent, string name) where T : Component

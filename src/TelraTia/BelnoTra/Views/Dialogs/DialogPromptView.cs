@@ -5,7 +5,7 @@ namespace TelraTia.BelnoTra.Views.Dialogs
 {
   /// <summary>
   /// The DIALOG_PROMPT popup: shows a DialogBuilder's texts (localized when they are keys); a button shows only when it has a text.
-  /// Its buttons raise the builder's callbacks, and closing it raises Closed.
+  /// Its buttons raise the builder's callbacks (the view hears their fires while it is open), and closing it raises Closed.
   /// </summary>
   public class DialogPromptView : PopupView
   {
@@ -31,6 +31,8 @@ namespace TelraTia.BelnoTra.Views.Dialogs
       SetText(m_MessageText, Text(m_Builder.MessageText));
       SetButton(m_ConfirmButton, Text(m_Builder.ConfirmButtonText));
       SetButton(m_CancelButton, Text(m_Builder.CancelButtonText));
+      Listen(m_ConfirmButton, OnConfirmButton, true);
+      Listen(m_CancelButton, OnCancelButton, true);
     }
 
     /// <summary>
@@ -43,6 +45,8 @@ namespace TelraTia.BelnoTra.Views.Dialogs
 
     public override void CloseView(Dictionary<string, object> parameters)
     {
+      Listen(m_ConfirmButton, OnConfirmButton, false);
+      Listen(m_CancelButton, OnCancelButton, false);
       m_Builder.Close();
       base.CloseView(parameters);
     }
@@ -68,6 +72,22 @@ namespace TelraTia.BelnoTra.Views.Dialogs
       if (textMesh != null)
       {
         textMesh.text = text ?? string.Empty;
+      }
+    }
+
+    /// <summary>
+    /// Joins the fires of the button's UIButton to the handler, or parts them.
+    /// </summary>
+    private static void Listen(GameObject button, UIButtonResponse handler, bool isListening)
+    {
+      UIButton uiButton = button != null ? button.GetComponent<UIButton>() : null;
+      if (uiButton != null)
+      {
+        uiButton.ButtonFiredResponse -= handler;
+        if (isListening)
+        {
+          uiButton.ButtonFiredResponse += handler;
+        }
       }
     }
 
