@@ -49,7 +49,7 @@ public class PlayerDataTests : GameTest
     QuestWrapper.UpdateQuests<SpecialRequirement>(true);
   }
 
-  [Fact] // P8: an earned quest's collect pays its reward once; its panel goes and the next quest slides in
+  [Fact] // P8: an earned quest's collect pays its reward once; its panel goes and the next quest slides in; a finger on the top bar's back button goes back
   public void Quest_list_collect_pays_once_and_the_next_quest_takes_the_place()
   {
     EarnSpecialsQuest();
@@ -70,6 +70,9 @@ public class PlayerDataTests : GameTest
     Assert.Equal(new[] { "DEFEAT_PARASPRITES", "CLEAR_FIRST_MISSION", "SPECIALS_OF_TWO_PONIES" }, panels.Select(panel => panel.Quest.Id));
     Assert.Equal(5, Gems);
     Assert.True(SaveManager.Instance.HasSeenQuestsCollectFtux);
+
+    Wiring.Tap(TopHUDController.Instance.BackButtonPosition);
+    Assert.Equal("GO_TO_MAP", Flow.LastUsedActionKey);
   }
 
   [Fact] // P9: while the themed event runs, the event quests screen lists the active event quest's sub-quests; a collect pays once, tallies on the top bar and gives touches back; the first visit voices its line
