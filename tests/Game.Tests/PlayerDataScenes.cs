@@ -74,10 +74,11 @@ static class PlayerDataScenes
     return starter;
   }
 
-  /// <summary>The screen with its list (a panel template whose 1 s collect timeline calls its four callbacks) and voice-overs.</summary>
+  /// <summary>The screen with its list (a panel template, its collect button's collider, its 1 s collect timeline calling its four callbacks) and voice-overs.</summary>
   static void EventQuests(EventQuestsScreenView view)
   {
     EventQuestsPanel panel = Template<EventQuestsPanel>(view.transform);
+    panel.CollectButton.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200f, 100f);
     Timeline(panel.Director, 1, (TimelineBaseEvent)panel.Get("m_SetColorCallback"), (TimelineBaseEvent)panel.Get("m_GiveCurrencyCallback"),
       (TimelineBaseEvent)panel.Get("m_PauseTimelineCallback"), (TimelineBaseEvent)panel.Get("m_ProgressBarCallback"));
     EventQuestsItemManager list = Child<EventQuestsItemManager>(view.transform, "List").Set("m_PanelPrefab", panel);

@@ -114,6 +114,30 @@ public class PlayerDataTests : GameTest
     }
   }
 
+  [Fact] // P9: at the present clock both sub-quests' collects tapped on the event quests screen (10 gems, then 300 bits) each give
+  // once: their tallies end on the top bar with no error, and touches come back
+  public void Event_quests_tapped_collects_each_give_once()
+  {
+    SceneManager.sceneLoaded += BoxScenes.Wire; // the event quest done opens its box
+    eSaddlebagDiorama.Initialize();
+    StoreUtilities.InitializePonyLockState();
+    EventQuestManager.Instance.ActiveQuest.QuestRequirements.ForEach(quest => quest.Set("m_IsEarned", true));
+    Open<EventQuestsScreenView>("GO_TO_THEMED_QUESTS_SCREEN");
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    foreach (EventQuestsPanel panel in Object.FindObjectsOfType<EventQuestsPanel>())
+    {
+      Wiring.Tap(panel.CollectButton.transform.position);
+      Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 600));
+    }
+    Application.logMessageReceived -= onLog;
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+    Assert.Empty(errors);
+    CurrencyUIController[] counters = { TopHUDController.Instance.GemUIController, TopHUDController.Instance.BitUIController };
+    Assert.Equal(new[] { "10", "300" }, counters.Select(counter => counter.transform.Find("Display").GetComponent<TextMesh>().text));
+  }
+
   [Fact] // P9: the event quests screen open as the themed event ends: once the game's clock passes the end, the time left reads 00:00
   public void Event_quests_screen_shows_the_event_over_once_its_end_passes()
   {
