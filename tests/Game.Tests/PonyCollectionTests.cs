@@ -15,7 +15,8 @@ using Xunit;
 /// </summary>
 public class PonyCollectionTests : GameTest
 {
-  static readonly string[] COMMONS = { "FLUTTERSHY", "PINKIE_PIE", "SCOOTALOO", "SWEETIE_BELLE", "APPLE_BLOOM", "GABBY" };
+  /// <summary>The COMMON box's ponies, in the order of their data's table (one order on every run).</summary>
+  static readonly string[] COMMONS = { "PINKIE_PIE", "GABBY", "APPLE_BLOOM", "SWEETIE_BELLE", "FLUTTERSHY", "SCOOTALOO" };
 
   public override void Dispose() { ConfigurationManager.Instance.Initialize(); base.Dispose(); }
 
@@ -58,7 +59,7 @@ public class PonyCollectionTests : GameTest
     PocketPonyData muffins = data.GetPonyData(ePocketPonyId.WINTER_MUFFINS);
     Assert.Equal(ePocketPonyRarity.RARE, muffins.Rarity); // a themed rarity levels as RARE
     Assert.Equal(eMysteryBoxType.WINTER, muffins.MysteryBoxRarity);
-    Assert.Equal(COMMONS.OrderBy(x => x), data.GetPoniesForBoxType(eMysteryBoxType.COMMON).Select(x => (string)x.PonyId).OrderBy(x => x));
+    Assert.Equal(COMMONS, data.GetPoniesForBoxType(eMysteryBoxType.COMMON).Select(x => (string)x.PonyId));
     Assert.All(eMysteryBoxType.ALL, box => Assert.NotEmpty(data.GetPoniesForBoxType(box))); // each box type the game awards (WINTER: WINTER_COLLECTION on show)
     Assert.Equal(4, data.GetPoniesForElement(eElementId.HEAL).Count); // FLUTTERSHY, WINTER_MUFFINS and their rainbow forms, the HEAL ponies on show
     Assert.Equal(12, data.GetAllPoniesFromDiorama(eSaddlebagDiorama.MANE_SIX).Count);
@@ -158,7 +159,7 @@ public class PonyCollectionTests : GameTest
   {
     Launch();
     LeaveFtux();
-    foreach (string pony in COMMONS.Skip(1)) StoreUtilities.UnlockPony(pony);
+    foreach (string pony in COMMONS.Where(pony => pony != "FLUTTERSHY")) StoreUtilities.UnlockPony(pony);
     Boxes.SetAsPendingPurchase(3);
     for (int i = 0; i < 2; i++) { Assert.Equal("FLUTTERSHY", Draw(eMysteryBoxType.COMMON)); Boxes.OnRewardGiven(eMysteryBoxType.COMMON); }
     // COMMON's limit (2) is reached: the uniform pick, which never gives the same pony twice running

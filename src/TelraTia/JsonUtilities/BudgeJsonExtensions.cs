@@ -8,10 +8,13 @@ namespace TelraTia.JsonUtilities
 {
     /// <summary>
     /// JSON for the game's Hashtables: objects read back as Hashtable, arrays as ArrayList, numbers as
-    /// double, as the game's JSON reader gives them.
+    /// double, as the game's JSON reader gives them. A table read enumerates its keys in one order on every
+    /// run: it hashes a text key by its characters (a string's own hash code changes with each process).
     /// </summary>
     public static class BudgeJsonExtensions
     {
+        private static readonly IEqualityComparer KEY_COMPARER = new StableKeyComparer();
+
         #region FUNCTIONS
 
         public static string toJson(this Hashtable table, bool prettyPrint = false)
@@ -66,7 +69,7 @@ namespace TelraTia.JsonUtilities
             switch (token.Type)
             {
                 case JTokenType.Object:
-                    Hashtable table = new Hashtable();
+                    Hashtable table = new Hashtable(KEY_COMPARER);
                     foreach (JProperty property in ((JObject)token).Properties())
                     {
                         table[property.Name] = FromToken(property.Value);
@@ -92,5 +95,28 @@ namespace TelraTia.JsonUtilities
         }
 
         #endregion
+
+        private sealed class StableKeyComparer : IEqualityComparer
+        {
+            public new bool Equals(object x, object y)
+            {
+                return object.Equals(x, y);
+            }
+
+            public int GetHashCode(object key)
+            {
+                string text = key as string;
+                if (text == null)
+                {
+                    return key.GetHashCode();
+                }
+                int hash = 17;
+                foreach (char c in text)
+                {
+                    hash = unchecked(hash * 31 + c);
+                }
+                return hash;
+            }
+        }
     }
 }
