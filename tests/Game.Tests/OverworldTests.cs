@@ -120,10 +120,12 @@ public class OverworldTests : GameTest
     Assert.Equal(data.TransitionEndTargetPosition, AvatarProgression.Instance.Position);
   }
 
-  [Fact] // F13, F14: in the first hallway's tutorial the pony walks to Twilight Sparkle on its own; her welcome reveals the board
-  // on its board line before showing it
-  public void The_first_tutorial_walks_to_Twilight_whose_welcome_reveals_the_board()
+  [Fact] // F13, F14, E9: a new player's first hallway: the pony walks to Twilight Sparkle on its own; her welcome reveals the board
+  // on its board line, then (no missions shown) opens the first mystery box, the ranking draw; its pony brings the player back to
+  // her last tutorial dialog, which ends the tutorial; her next dialog offers MISSION_1, played with that pony
+  public void A_new_players_first_tutorial_leads_from_Twilights_welcome_to_a_pony_and_the_first_mission()
   {
+    SceneManager.sceneLoaded += BoxScenes.Wire;
     SaveManager.Instance.Hallway1FTUX = true;
     CharacterDialogContext dialog = Open<CharacterDialogView>("GO_TO_CHARACTER_CONFIRMATION").GetComponentInChildren<CharacterDialogContext>();
     Assert.Equal(0f, AvatarProgression.Instance.Position.x);
@@ -131,6 +133,24 @@ public class OverworldTests : GameTest
     Assert.False(board.activeSelf);
     Assert.Equal(new[] { "TWILIGHT_FTUX_STAGE1_START_LINE1", "TWILIGHT_FTUX_STAGE1_START_LINE2", "TWILIGHT_FTUX_STAGE1_START_LINE3" }, ReadLines(dialog));
     Assert.True(board.activeSelf);
+
+    Assert.Equal(ePocketPonyId.FLUTTERSHY, BoxTests.OpenBox().PonyId);
+    dialog = Top<CharacterDialogView>().GetComponentInChildren<CharacterDialogContext>();
+    Assert.Equal(new[] { "TWILIGHT_STAGE1FTUX_START_LINE1" }, ReadLines(dialog));
+    OverworldView view = Top<OverworldView>();
+    Assert.False(SaveManager.Instance.Hallway1FTUX);
+    Assert.Empty(dialog.MissionScrollData.MissionItems.FindAll(item => item.Panel.gameObject.activeSelf));
+
+    Tap(Location(view).AllChallengeEntities[0]);
+    dialog = Top<CharacterDialogView>().GetComponentInChildren<CharacterDialogContext>();
+    ReadLines(dialog);
+    Assert.True(Wiring.RunUntil(() => dialog.Get("m_CurrentState") is CharacterDialogPanelSlideInState && !dialog.MissionItemController.IsScrolling));
+    Assert.False(dialog.MissionScrollData.MissionItems[0].Panel.IsLocked);
+    Tap(dialog.MissionScrollData.MissionItems[0].Panel, "m_PlayButton");
+    PocketPonies.ChallengePrep.ChallengePrepView prep = Top<PocketPonies.ChallengePrep.ChallengePrepView>();
+    Assert.Contains(prep.ItemControllers.PonyScrollItemController.ItemContainersParent.GetComponentsInChildren<PocketPonies.ChallengePrep.DisplayPonyPrep>(),
+      pony => pony.PonyId == ePocketPonyId.FLUTTERSHY && pony.IsUnlocked);
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
   }
 
   [Fact] // F13: the location's tutorial characters are there only during its tutorial (no icons then); after it, with no pony to

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using PocketPonies.Challenge.Payoff;
+using PocketPonies.MysteryBoxes.Probabilities;
 using PocketPonies.Overworld;
 using UnityEngine;
 
@@ -8,8 +10,10 @@ namespace PocketPonies.CharacterDialog
   /// The character's dialog for this visit (none when it was already seen): the character fades in and the
   /// lines show one by one, the board revealing itself on the tutorial's board line. A seen dialog is saved
   /// under its name; after the first hallway, the tutorial's challenge dialog, then its after-challenge
-  /// dialog, play once each. After a payoff's dialog, the payoff's dialog moment is reached (with its quest item
-  /// added and revealed, when the mission gives one) and the dialog ends; otherwise the mission panels come.
+  /// dialog, play once each. In the first hallway's tutorial the missions stay hidden: the welcome leads to the
+  /// first mystery box (the ranking draw), whose pony brings the player back here, and the dialog after it is the
+  /// tutorial's last, which ends it. After a payoff's dialog, the payoff's dialog moment is reached (with its quest
+  /// item added and revealed, when the mission gives one) and the dialog ends; otherwise the mission panels come.
   /// </summary>
   public class CharacterDialogLinesState : CharacterDialogState
   {
@@ -37,7 +41,7 @@ namespace PocketPonies.CharacterDialog
 
     public override string GetNextStateId()
     {
-      return DialogContext.HasPayoff ? (string)eCharacterDialogStateId.PANEL_SLIDE_OUT_STATE : base.GetNextStateId();
+      return DialogContext.HasPayoff || !SaveManager.Instance.ShowMissionsForLocation(DialogContext.LocationId) ? (string)eCharacterDialogStateId.PANEL_SLIDE_OUT_STATE : base.GetNextStateId();
     }
 
     private void OnDialogDone()
@@ -55,6 +59,17 @@ namespace PocketPonies.CharacterDialog
         {
           SaveManager.Instance.TwilightSparklePostChallengeFTUX = false;
         }
+      }
+
+      if (SaveManager.Instance.Hallway1FTUX)
+      {
+        if (MysteryBoxProbabilityManager.Instance.MysteryBoxAttemptCount == 0)
+        {
+          MysteryBoxProbabilityManager.Instance.SetNextRewardAsRanking();
+          FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", MysteryBoxProbabilityManager.Instance.GetNextReward(eMysteryBoxType.COMMON).PonyId } });
+          return;
+        }
+        SaveManager.Instance.HasSeenLastNpcDialogFTUX = true;
       }
 
       if (!context.HasPayoff)
