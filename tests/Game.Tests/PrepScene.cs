@@ -77,6 +77,7 @@ static class PrepScene
     display.Set("m_LevelUpButton", ScreensScene.CostButton<BitLevelUpButton>(display.transform, "LevelUp"))
       .Set("m_ReviveButton", ScreensScene.ReviveButton(display.transform));
     Wiring.Fill(display);
+    display.AddTo("m_ObjectsToHide", ((Component)display.Get("m_PonySprite")).gameObject); // the pony asset, hidden while its clone is out
     foreach (string button in new[] { "m_PowerLevelUpButton", "m_PurchaseButton" })
     {
       UnityEngine.Object.DestroyImmediate(((Component)display.Get(button)).gameObject);

@@ -331,6 +331,30 @@ public class PrepTests : GameTest
     Assert.Equal(((Component)view.Get("m_NextButton")).transform.position, ripple.transform.position);
   }
 
+  [Fact] // CP8: on MISSION_3's prep, with FLUTTERSHY and PINKIE_PIE on screen, FLUTTERSHY dropped on the middle slot, taken off
+  // it and dropped again hides on the shelf, so the idle drag hint shows PINKIE_PIE going to the right slot
+  public void Drag_hint_shows_another_pony_once_one_is_dropped_again()
+  {
+    SaveManager.Instance.Save("ColouredSlotFTUX", true); // the coloured slot tutorial's own hint would come first
+    Unlock(TEAM);
+    DragHint drag = LoadedHint<DragHint>();
+    ChallengePrepView view = Open(Mission3());
+    Assert.True(Wiring.RunUntil(() => !(bool)view.ItemControllers.PonyScrollItemController.Get("m_IsScrolling")));
+    ScrollTouchController shelf = ((List<ScrollTouchController>)view.Get("m_ScrollTouchControllers"))[0];
+    TouchEvent touch = new TouchEvent { position = OnScreen(shelf.transform.position) };
+    Assert.True(shelf.OnTouchBegan(touch));
+    shelf.OnTouchMoved(new TouchEvent { position = touch.position - new Vector2(300, 0) });
+    shelf.OnTouchEnded(new TouchEvent { position = touch.position - new Vector2(300, 0) });
+    Assert.True(Wiring.RunUntil(() => !(bool)view.ItemControllers.PonyScrollItemController.Get("m_IsScrolling")));
+
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(1));
+    Drag(PonySlots(view).GetPonyAtSlot(ePocketPonyId.FLUTTERSHY), new Vector3(0, 300, 0));
+    Drag(ShelfPony(view, ePocketPonyId.FLUTTERSHY).TouchableComponent, Slot(1));
+    Assert.True(Wiring.RunUntil(() => drag.IsPlayingHint));
+    Assert.Equal(PonySlots(view).GetSlot(2).ItemTransform.position, drag.Get("m_EndPosition"));
+    Assert.Equal(ShelfPony(view, ePocketPonyId.PINKIE_PIE).PonyVisualPosition, drag.Get("m_StartPosition"));
+  }
+
   [Fact] // CP12, C14: with a fainted pony, a mission whose slot asks an element: the coloured slot tutorial goes first and the faint
   // tutorial waits, a drag of the shelf meanwhile scrolling with no error; the next visit starts the faint tutorial on the pony
   public void A_tutorial_going_first_holds_the_faint_tutorial_back_to_the_next_visit()
