@@ -32,7 +32,7 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
     public bool OnTouchBegan(TouchEvent evt)
     {
         Collider2D area = GetComponent<Collider2D>();
-        Vector3 point = CameraManager.Instance.MainCamera.ScreenToWorldPoint(evt.position);
+        Vector3 point = UIButton.ShowingCamera(this).ScreenToWorldPoint(evt.position);
         if (!isActiveAndEnabled || area == null || !area.bounds.Contains(new Vector3(point.x, point.y, area.bounds.center.z)))
         {
             return false;
@@ -52,7 +52,7 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
     {
         if (TouchState == TouchStates.TouchBegin)
         {
-            float x = CameraManager.Instance.MainCamera.ScreenToWorldPoint(evt.position).x;
+            float x = UIButton.ShowingCamera(this).ScreenToWorldPoint(evt.position).x;
             m_ItemController.OnTouchMove(x - m_LastTouchX);
             m_LastTouchX = x;
         }

@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class UIButton : Subject, ITouchable
 {
+  private const string UI_LAYER = "UI";
+
   [SerializeField]
   protected bool m_IsEnabled = true;
 
@@ -214,7 +216,7 @@ public class UIButton : Subject, ITouchable
   }
 
   /// <summary>
-  /// Whether the touch lies on the button's collider, as the main camera sees it.
+  /// Whether the touch lies on the button's collider, as the camera that shows the button sees it.
   /// </summary>
   public static bool IsTouchedBy(Behaviour button, TouchEvent evt)
   {
@@ -224,9 +226,18 @@ public class UIButton : Subject, ITouchable
       return false;
     }
 
-    Vector3 point = CameraManager.Instance.MainCamera.ScreenToWorldPoint(evt.position);
+    Vector3 point = ShowingCamera(button).ScreenToWorldPoint(evt.position);
     point.z = buttonCollider.bounds.center.z;
     return buttonCollider.bounds.Contains(point);
+  }
+
+  /// <summary>
+  /// The camera that shows the object: the GUI camera for one on the UI layer (the interface, which stays
+  /// at rest), else the main camera (the world, which the map moves).
+  /// </summary>
+  public static Camera ShowingCamera(Component shown)
+  {
+    return shown.gameObject.layer == LayerMask.NameToLayer(UI_LAYER) ? CameraManager.Instance.GUICamera : CameraManager.Instance.MainCamera;
   }
   #endregion
 }

@@ -65,17 +65,17 @@ public class MapTests : GameTest
     CharacterSelectScrollerController select = menu.GetComponentInChildren<CharacterSelectScrollerController>();
     UIButton play = (UIButton)menu.Get("m_PlayButton");
 
-    Wiring.Tap(play.transform.position);
+    Wiring.Tap(play);
     Frames(2);
     Assert.Equal("MAIN_MENU", Top);
 
-    Wiring.Tap(Object.FindObjectOfType<ChooseYourPonyToggle>().transform.position);
+    Wiring.Tap(Object.FindObjectOfType<ChooseYourPonyToggle>());
     Assert.Equal("YONA", select.SelectedCharacter);
     Assert.False(TouchManager.Instance.IsHandlingTouches);
     Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
     Assert.Equal("Yona_Animations(Clone)", ((Transform)select.Get("m_CharacterAnchor")).GetChild(0).name);
 
-    Wiring.Tap(play.transform.position);
+    Wiring.Tap(play);
     Assert.True(Wiring.RunUntil(() => SceneManager.GetSceneByName("OverworldView").isLoaded));
     Assert.Equal("GO_TO_CHARACTER_CONFIRMATION", Flow.LastUsedActionKey);
     Assert.Equal(new[] { "OPENED", "YONA", "STOP" }, m_Heard);
@@ -102,14 +102,14 @@ public class MapTests : GameTest
 
     Object.FindObjectOfType<ChooseYourPonyToggle>().OnButtonFire();
     Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 120));
-    Vector3 play = ((UIButton)Flow.CurrentView.Get("m_PlayButton")).transform.position;
+    UIButton play = (UIButton)Flow.CurrentView.Get("m_PlayButton");
     Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));
     Assert.True(Wiring.RunUntil(() => Top == "SETTINGS" && !Flow.IsBusy));
     Wiring.Tap(play);
     Frames(5);
     Assert.Equal("SETTINGS", Top);
     Assert.Equal("GO_TO_SETTINGS", Flow.LastUsedActionKey);
-    Wiring.Tap(Flow.CurrentView.transform.Find("Close").position);
+    Wiring.Tap(Flow.CurrentView.transform.Find("Close"));
     Assert.True(Wiring.RunUntil(() => Top == "MAIN_MENU" && !Flow.IsBusy));
   }
 
@@ -224,6 +224,29 @@ public class MapTests : GameTest
     Assert.Equal(-half, view.position.x, 3);
   }
 
+  [Fact] // F3, F12: with the map scrolled by a finger, a finger on the top bar's back button fires it, and one on a popup's close closes it
+  public void Fingers_reach_the_interface_over_a_scrolled_map()
+  {
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
+    new GameObject("AppLauncher").AddComponent<AppLauncher>();
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && Object.FindObjectOfType<MainMenuMapContext>().Get("m_CurrentState") is MainMenuMapEndState));
+    foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
+    {
+      Input.GiveTouch(new Touch { phase = phase, position = new Vector2(phase == TouchPhase.Began ? 900 : 300, 960) });
+      EngineLoop.RunFrame();
+    }
+    Assert.Equal(600f, CameraManager.Instance.MainCamera.transform.position.x, 3);
+
+    bool fired = false;
+    TopHUDController.Instance.BackButtonFiredResponse += () => fired = true;
+    Wiring.Tap((UIButton)TopHUDController.Instance.Get("m_BackButton"));
+    Assert.True(fired);
+    Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));
+    Assert.True(Wiring.RunUntil(() => Top == "SETTINGS" && !Flow.IsBusy));
+    Wiring.Tap(Flow.CurrentView.transform.Find("Close"));
+    Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
+  }
+
   [Fact] // F16: a saved game's first start on the map asks about the progress found, showing the avatar; Yes keeps it and closes for good
   public void Detected_progression_popup_shows_the_avatar_and_yes_keeps_the_progress()
   {
@@ -299,10 +322,11 @@ public class MapTests : GameTest
     if (scene.name == "PopupView") Button<TwoSpriteUIButton>(view, "Close", new Vector3(400, 700, 0)).Set("m_UseAction", true).Set("m_ActionKey", "CLOSE");
   }
 
-  /// <summary>A button with its collider, 200 units square, at that place in the view.</summary>
+  /// <summary>A button of the interface (on the UI layer) with its collider, 200 units square, at that place in the view.</summary>
   static T Button<T>(GameObject view, string name, Vector3 place) where T : Component
   {
     GameObject button = Child(view, name);
+    button.layer = LayerMask.NameToLayer("UI");
     button.transform.localPosition = place;
     button.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
     return button.AddComponent<T>();
@@ -336,7 +360,9 @@ public class MapTests : GameTest
   internal static void WireMap(GameObject view)
   {
     GameObject map = Child(view, "Map");
-    MapCameraScrollController controller = map.AddComponent<MapCameraScrollController>().Set("m_MapCollider", map.AddComponent<MeshRenderer>());
+    MeshRenderer area = map.AddComponent<MeshRenderer>();
+    area.bounds = new Bounds(Vector3.zero, new Vector3(3840f, 1920f, 0f));
+    MapCameraScrollController controller = map.AddComponent<MapCameraScrollController>().Set("m_MapCollider", area);
     GameObject states = Child(view, "States");
     MainMenuMapContext context = states.AddComponent<MainMenuMapContext>().Set("m_StartStateId", "SHOW_DETECTED_PROGRESSION_STATE");
     AddState<MainMenuMapShowDetectedProgressionPopupState>(states, "SHOW_DETECTED_PROGRESSION_STATE", "SHOW_DAILY_REWARD_STATE");

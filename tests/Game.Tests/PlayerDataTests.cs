@@ -71,7 +71,7 @@ public class PlayerDataTests : GameTest
     Assert.Equal(5, Gems);
     Assert.True(SaveManager.Instance.HasSeenQuestsCollectFtux);
 
-    Wiring.Tap(TopHUDController.Instance.BackButtonPosition);
+    Wiring.Tap((UIButton)TopHUDController.Instance.Get("m_BackButton"));
     Assert.Equal("GO_TO_MAP", Flow.LastUsedActionKey);
   }
 
@@ -128,7 +128,7 @@ public class PlayerDataTests : GameTest
     Application.logMessageReceived += onLog;
     foreach (EventQuestsPanel panel in Object.FindObjectsOfType<EventQuestsPanel>())
     {
-      Wiring.Tap(panel.CollectButton.transform.position);
+      Wiring.Tap(panel.CollectButton);
       Assert.True(Wiring.RunUntil(() => TouchManager.Instance.IsHandlingTouches, 600));
     }
     Application.logMessageReceived -= onLog;

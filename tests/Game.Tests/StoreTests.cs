@@ -59,7 +59,7 @@ public class StoreTests : GameTest
   static void AnswerDialog(bool confirm)
   {
     DialogPromptView dialog = Assert.IsType<DialogPromptView>(Flow.CurrentView);
-    Wiring.Tap(((GameObject)dialog.Get(confirm ? "m_ConfirmButton" : "m_CancelButton")).transform.position);
+    Wiring.Tap(((GameObject)dialog.Get(confirm ? "m_ConfirmButton" : "m_CancelButton")).transform);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Top != "DIALOG_PROMPT"));
   }
 

@@ -49,10 +49,10 @@ public static class Wiring
     return condition();
   }
 
-  /// <summary>A finger on the screen point of a world position, as the main camera sees it: it begins in one frame and ends in the next.</summary>
-  public static void Tap(Vector3 world)
+  /// <summary>A finger on the screen point of an object, as the camera that shows it sees it: it begins in one frame and ends in the next.</summary>
+  public static void Tap(Component shown)
   {
-    Vector2 point = CameraManager.Instance.MainCamera.WorldToScreenPoint(world);
+    Vector2 point = UIButton.ShowingCamera(shown).WorldToScreenPoint(shown.transform.position);
     Input.GiveTouch(new Touch { phase = TouchPhase.Began, position = point });
     EngineLoop.RunFrame();
     Input.GiveTouch(new Touch { phase = TouchPhase.Ended, position = point });
