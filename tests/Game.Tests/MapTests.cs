@@ -224,7 +224,8 @@ public class MapTests : GameTest
     Assert.Equal(-half, view.position.x, 3);
   }
 
-  [Fact] // F3, F12: with the map scrolled by a finger, a finger on the top bar's back button fires it, and one on a popup's close closes it
+  [Fact] // F3, F12: with the map scrolled by a finger, a finger on the top bar's back button fires it (and leaves the map where it
+  // was), and one on a popup's close closes it
   public void Fingers_reach_the_interface_over_a_scrolled_map()
   {
     SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
@@ -235,7 +236,8 @@ public class MapTests : GameTest
       Input.GiveTouch(new Touch { phase = phase, position = new Vector2(phase == TouchPhase.Began ? 900 : 300, 960) });
       EngineLoop.RunFrame();
     }
-    Assert.Equal(600f, CameraManager.Instance.MainCamera.transform.position.x, 3);
+    Vector3 scrolled = CameraManager.Instance.MainCamera.transform.position;
+    Assert.Equal(600f, scrolled.x, 3);
 
     bool fired = false;
     TopHUDController.Instance.BackButtonFiredResponse += () => fired = true;
@@ -245,6 +247,7 @@ public class MapTests : GameTest
     Assert.True(Wiring.RunUntil(() => Top == "SETTINGS" && !Flow.IsBusy));
     Wiring.Tap(Flow.CurrentView.transform.Find("Close"));
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && !Flow.IsBusy));
+    Assert.Equal(scrolled, CameraManager.Instance.MainCamera.transform.position);
   }
 
   [Fact] // F16: a saved game's first start on the map asks about the progress found, showing the avatar; Yes keeps it and closes for good
