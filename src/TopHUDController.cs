@@ -165,9 +165,6 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     }
 
     /// <summary>
-    /// Puts the bar back in front of the views after a popup came or went; here nothing is drawn, so the order stays.
-    /// </summary>
-    /// <summary>
     /// The device's back button acts as the top bar's back button again (a tutorial or popup may have
     /// taken it).
     /// </summary>
@@ -176,6 +173,10 @@ public class TopHUDController : SingletonComponent<TopHUDController>
         FlowManager.Instance.OnBackButtonPressed = OnBackButtonFired;
     }
 
+    /// <summary>
+    /// Puts the bar back in front of the views after a popup came or went; it stands in front of the views, the popups
+    /// and their overlay (its prefab's z, -20), so the order stays.
+    /// </summary>
     public void RefreshDepth()
     {
     }

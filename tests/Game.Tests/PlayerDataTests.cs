@@ -20,8 +20,9 @@ public class PlayerDataTests : GameTest
   public PlayerDataTests()
   {
     SceneManager.sceneLoaded += PlayerDataScenes.Wire;
-    // As AppLauncher: the top bar; the flow starts on a plain view.
+    // As AppLauncher: the top bar and the popups' overlay; the flow starts on a plain view.
     Object.Instantiate(Resources.Load<GameObject>("Prefabs/HUD/TopHUD"));
+    Flow.OverlayPrefab = Resources.Load<GameObject>("Prefabs/Flow/Overlay");
     Flow.Launch("XML/Flow", "DETECTED_PROGRESSION_POPUP", false);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView != null));
   }
@@ -286,7 +287,8 @@ public class PlayerDataTests : GameTest
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && SaveManager.Instance.HasSeenPostGrindFTUX && TouchManager.Instance.IsHandlingTouches));
   }
 
-  [Fact] // P12: the top bar's avatar button opens the rank card at the avatar's rank; pressed again, the card slides its panel away and closes
+  [Fact] // P12: the top bar's avatar button opens the rank card at the avatar's rank; a finger on it again (the bar stands in front of the
+  // popup's overlay), the card slides its panel away and closes
   public void Rank_card_opens_from_the_avatar_button_and_closes_from_it()
   {
     UIButton avatar = TopHUDController.Instance.transform.Find("AvatarButton").GetComponent<UIButton>();
@@ -297,7 +299,7 @@ public class PlayerDataTests : GameTest
     Assert.Equal("RANK_1", ((LocalizedText)card.Get("m_RankTitle")).Get("m_Key"));
     Assert.Equal(5, ((AvatarProgressBar)card.Get("m_ProgressBar")).MaxValue);
 
-    avatar.OnButtonFire();
+    Wiring.Tap(avatar);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !(Flow.CurrentView is ProgressionCardPopupView)));
     avatar.OnButtonFire();
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is ProgressionCardPopupView));
