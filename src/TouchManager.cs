@@ -7,6 +7,7 @@ using UnityEngine;
 /// IsHandlingTouches is false, touches are ignored. A touch's beginning is offered to the handlers
 /// nearest the camera first (their touchable's z); each that takes it (OnTouchBegan answers true) is
 /// told its moves and end, and one that takes it and swallows touches keeps it from those behind.
+/// While the FTUX narrator panel shows and swallows touches, it takes each touch before any handler.
 /// Cancelled touches are told to no handler until they end. While some handlers are allowed (a
 /// tutorial's), only they are told. A handler whose touchable is destroyed is told no more; one
 /// registered while a touch is told (a view opened by a tap) is told from the next touch on.
@@ -112,11 +113,15 @@ public class TouchManager : SingletonComponent<TouchManager>
 
   /// <summary>
   /// The handlers that take a touch's beginning, offered it nearest the camera first until one that
-  /// swallows touches takes it.
+  /// swallows touches takes it; none while the FTUX panel swallows it.
   /// </summary>
   private List<TouchHandler> Take(TouchEvent evt)
   {
     List<TouchHandler> takers = new List<TouchHandler>();
+    if (!SingletonComponent<VisualFtuxManager>.IsInstanceNull && VisualFtuxManager.Instance.IsSwallowingTouches)
+    {
+      return takers;
+    }
     foreach (TouchHandler handler in m_Handlers.OrderBy(Depth).ToArray())
     {
       if (IsAllowed(handler) && handler.Touchable.OnTouchBegan(evt))

@@ -33,6 +33,11 @@ public class VisualFtuxManager : SingletonComponent<VisualFtuxManager>
     /// </summary>
     private Action<VoiceoverResource> m_OnLineDone;
 
+    /// <summary>
+    /// Whether the panel shows and takes every touch, keeping it from everything under it.
+    /// </summary>
+    public bool IsSwallowingTouches { get { return m_IsSwallowingTouches && m_Panel.gameObject.activeSelf; } }
+
     protected override void Initialize()
     {
         base.Initialize();

@@ -231,11 +231,7 @@ public class MapTests : GameTest
     SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
     new GameObject("AppLauncher").AddComponent<AppLauncher>();
     Assert.True(Wiring.RunUntil(() => Top == MapView.NAME && Object.FindObjectOfType<MainMenuMapContext>().Get("m_CurrentState") is MainMenuMapEndState));
-    foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
-    {
-      Input.GiveTouch(new Touch { phase = phase, position = new Vector2(phase == TouchPhase.Began ? 900 : 300, 960) });
-      EngineLoop.RunFrame();
-    }
+    Wiring.Drag(900, 300);
     Vector3 scrolled = CameraManager.Instance.MainCamera.transform.position;
     Assert.Equal(600f, scrolled.x, 3);
 
@@ -303,7 +299,7 @@ public class MapTests : GameTest
   }
 
   /// <summary>A map 3840 units wide and 1920 high (the camera's view is 1920 high) with its camera.</summary>
-  static MapCameraScrollController Map()
+  internal static MapCameraScrollController Map()
   {
     MeshRenderer map = new GameObject("Map").AddComponent<MeshRenderer>();
     map.bounds = new Bounds(Vector3.zero, new Vector3(3840f, 1920f, 0f));

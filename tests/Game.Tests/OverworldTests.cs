@@ -303,9 +303,10 @@ public class OverworldTests : GameTest
   }
 
   [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel (the prep's
-  // voice-over handler plays its line), then once the line ends a second letting only the button's touches through; the button's
-  // tap ends it and opens the revive popup in tutorial mode, which pauses the game and gives its gems to the top bar under its
-  // own panel; once they tally, a circle on its button, whose tap revives the pony, the popup's panel gone
+  // voice-over handler plays its line; a finger dragged on the map meanwhile moves nothing), then once the line ends a second letting
+  // only the button's touches through; a finger on the button ends it and opens the revive popup in tutorial mode, which pauses the
+  // game and gives its gems to the top bar under its own panel; once they tally, a circle on its button, whose tap revives the pony,
+  // the popup's panel gone
   public void A_fainted_pony_starts_the_revive_tutorial_which_opens_the_revive_popup()
   {
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
@@ -315,16 +316,21 @@ public class OverworldTests : GameTest
     GameObject panel = VisualFtuxManager.Instance.GetComponentInChildren<VisualFtuxPanel>(true).gameObject;
     DisplayPony pony = PlayerDataScenes.CollectionPony();
     pony.ReviveButton.Initialize(PocketPonyProgressionManager.Instance.GetPonyProgression(ePocketPonyId.SCOOTALOO));
+    GemUIButton gems = pony.ReviveButton.GetComponentInChildren<GemUIButton>();
+    gems.gameObject.AddComponent<BoxCollider2D>();
+    MapTests.Map();
 
     GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, this, pony);
     Assert.False(TouchManager.Instance.IsHandlingTouches);
     Assert.True(Wiring.RunUntil(() => panel.activeSelf, 60));
     Assert.True(TouchManager.Instance.IsHandlingTouches);
+    Wiring.Drag(900, 300);
+    Assert.Equal(0f, CameraManager.Instance.MainCamera.transform.position.x);
     Assert.True(SingletonComponent<VoiceoverManager>.Instance.IsPlaying);
     Assert.True(Wiring.RunUntil(() => ((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches")).Count == 1, 120));
     Assert.False(SingletonComponent<VoiceoverManager>.Instance.IsPlaying);
 
-    pony.ReviveButton.GetComponentInChildren<GemUIButton>().OnButtonFire();
+    Wiring.Tap(gems);
     Assert.Empty((List<TouchHandler>)TouchManager.Instance.Get("m_AllowableTouches"));
     Assert.True(Wiring.RunUntil(() => Flow.LastUsedActionKey == "GO_TO_REVIVE_CONFIRMATION_POPUP", 60));
     ReviveConfirmationPopupView popup = Top<ReviveConfirmationPopupView>();

@@ -59,6 +59,16 @@ public static class Wiring
     EngineLoop.RunFrame();
   }
 
+  /// <summary>A finger dragged halfway up the screen from one x to another: it begins, moves and ends in three frames.</summary>
+  public static void Drag(float from, float to)
+  {
+    foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
+    {
+      Input.GiveTouch(new Touch { phase = phase, position = new Vector2(phase == TouchPhase.Began ? from : to, Screen.height / 2f) });
+      EngineLoop.RunFrame();
+    }
+  }
+
   /// <summary>Each unset serialized field of the component holding a scene part (a component or an object) gets an object of
   /// its own under it, as a scene gives each part; so do the parts' own fields, to the depth given.</summary>
   public static void Fill(Component component, int depth = 2)
