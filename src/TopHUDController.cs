@@ -13,6 +13,11 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     private const string OPEN_SADDLEBAG_STORE = "OPEN_SADDLEBAG_STORE";
     private const string GO_TO_PROGRESSION_CARD_POPUP = "GO_TO_PROGRESSION_CARD_POPUP";
 
+    /// <summary>
+    /// How far up the bar slides to leave the screen: the height the GUI camera shows.
+    /// </summary>
+    private const float HIDDEN_OFFSET = 1920f;
+
     #endregion
 
     #region Unity Members
@@ -57,6 +62,8 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     private string m_BackButtonAction = string.Empty;
 
     private bool m_IsQuestNotificationShown;
+
+    private bool m_IsHidden;
 
     #endregion
 
@@ -120,11 +127,17 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     #region Public Methods
 
     /// <summary>
-    /// Brings the bar on screen with its back button in the given state and running backAction; onShown
-    /// is called once it is there (at once: the bar does not slide here, whether inState asks it or not).
+    /// Brings the bar back to its place on screen with its back button in the given state and running backAction;
+    /// onShown is called once it is there (at once: the bar does not slide here, whether inState asks it or not).
     /// </summary>
     public void Show(bool inState, TopHUDBackButton.eState eState, string backAction = "", Action onShown = null)
     {
+        if (m_IsHidden)
+        {
+            transform.localPosition -= new Vector3(0f, HIDDEN_OFFSET, 0f);
+            m_IsHidden = false;
+        }
+
         RefreshBackButtonAction(backAction);
 
         if (onShown != null)
@@ -134,10 +147,16 @@ public class TopHUDController : SingletonComponent<TopHUDController>
     }
 
     /// <summary>
-    /// Takes the bar off screen; it is drawn nowhere here, so only its slide (a scene animation) would differ.
+    /// Takes the bar off screen, up past the top, where no finger reaches its buttons (at once, whether inState asks
+    /// its slide or not); its counters go on counting there.
     /// </summary>
     public void Hide(bool inState)
     {
+        if (!m_IsHidden)
+        {
+            transform.localPosition += new Vector3(0f, HIDDEN_OFFSET, 0f);
+            m_IsHidden = true;
+        }
     }
 
     /// <summary>

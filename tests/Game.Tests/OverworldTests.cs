@@ -153,6 +153,24 @@ public class OverworldTests : GameTest
     SceneManager.sceneLoaded -= BoxScenes.Wire;
   }
 
+  [Fact] // F13: the overworld keeps the top bar off the screen through the first hallway's tutorial: a finger where its gem tally
+  // shows opens nothing during Twilight's welcome; once the overworld shows the bar again, the same finger opens the store
+  public void The_top_bar_hidden_in_the_tutorial_answers_no_finger_until_shown()
+  {
+    UIButton gems = TopHUDController.Instance.transform.Find("GemCounter/Tally").GetComponent<UIButton>();
+    Vector2 tally = UIButton.ShowingCamera(gems).WorldToScreenPoint(gems.transform.position);
+    SaveManager.Instance.Hallway1FTUX = true;
+    Open<CharacterDialogView>("GO_TO_CHARACTER_CONFIRMATION");
+    Wiring.Tap(tally);
+    Assert.False(Settled(() => Flow.LastUsedActionKey == "OPEN_SADDLEBAG_STORE", 30));
+
+    SaveManager.Instance.Hallway1FTUX = false;
+    Assert.True(Flow.TriggerAction("GO_TO_OVERWORLD"));
+    Top<OverworldView>();
+    Wiring.Tap(tally);
+    Assert.Equal("OPEN_SADDLEBAG_STORE", Flow.LastUsedActionKey);
+  }
+
   [Fact] // F13: the location's tutorial characters are there only during its tutorial (no icons then); after it, with no pony to
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()

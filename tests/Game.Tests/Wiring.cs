@@ -50,9 +50,11 @@ public static class Wiring
   }
 
   /// <summary>A finger on the screen point of an object, as the camera that shows it sees it: it begins in one frame and ends in the next.</summary>
-  public static void Tap(Component shown)
+  public static void Tap(Component shown) { Tap(UIButton.ShowingCamera(shown).WorldToScreenPoint(shown.transform.position)); }
+
+  /// <summary>A finger on a screen point: it begins in one frame and ends in the next.</summary>
+  public static void Tap(Vector2 point)
   {
-    Vector2 point = UIButton.ShowingCamera(shown).WorldToScreenPoint(shown.transform.position);
     Input.GiveTouch(new Touch { phase = TouchPhase.Began, position = point });
     EngineLoop.RunFrame();
     Input.GiveTouch(new Touch { phase = TouchPhase.Ended, position = point });
