@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PocketPonies.Challenge;
 using PocketPonies.Challenge.Payoff;
+using PocketPonies.MysteryBoxes.Probabilities;
 using PocketPonies.CharacterDialog;
 using PocketPonies.Overworld;
 using PocketPonies.Utilities;
@@ -150,6 +151,20 @@ public class OverworldTests : GameTest
     PocketPonies.ChallengePrep.ChallengePrepView prep = Top<PocketPonies.ChallengePrep.ChallengePrepView>();
     Assert.Contains(prep.ItemControllers.PonyScrollItemController.ItemContainersParent.GetComponentsInChildren<PocketPonies.ChallengePrep.DisplayPonyPrep>(),
       pony => pony.PonyId == ePocketPonyId.FLUTTERSHY && pony.IsUnlocked);
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+  }
+
+  [Fact] // F13, E9: Twilight's welcome replayed before the first box opened (the player quit) asks the box's ranking draw once
+  public void A_welcome_replayed_before_the_first_box_asks_one_ranking_draw()
+  {
+    SceneManager.sceneLoaded += BoxScenes.Wire;
+    SaveManager.Instance.Hallway1FTUX = true;
+    ReadLines(Open<CharacterDialogView>("GO_TO_CHARACTER_CONFIRMATION").GetComponentInChildren<CharacterDialogContext>());
+    Assert.True(Settled(() => Flow.CurrentView is MysteryBoxSequenceView));
+    ReadLines(OpenDialog().GetComponentInChildren<CharacterDialogContext>());
+    Assert.Equal(1, MysteryBoxProbabilityManager.Instance.Get("m_RankingRewards"));
+    BoxTests.OpenBox();
+    Assert.False(MysteryBoxProbabilityManager.Instance.IsNextRewardRanking);
     SceneManager.sceneLoaded -= BoxScenes.Wire;
   }
 

@@ -65,7 +65,10 @@ namespace PocketPonies.CharacterDialog
       {
         if (MysteryBoxProbabilityManager.Instance.MysteryBoxAttemptCount == 0)
         {
-          MysteryBoxProbabilityManager.Instance.SetNextRewardAsRanking();
+          if (!MysteryBoxProbabilityManager.Instance.IsNextRewardRanking)
+          {
+            MysteryBoxProbabilityManager.Instance.SetNextRewardAsRanking();
+          }
           FlowConstants.TriggerMysteryBoxSequence(new Dictionary<string, object> { { "PonyId", MysteryBoxProbabilityManager.Instance.GetNextReward(eMysteryBoxType.COMMON).PonyId } });
           return;
         }

@@ -91,6 +91,11 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
         /// </summary>
         public bool IsCollectionInFTUX { get { return m_RewardCounter <= FTUX_REWARD_COUNTER; } }
 
+        /// <summary>
+        /// Whether a ranking reward is pending, to be drawn by the next box opened.
+        /// </summary>
+        public bool IsNextRewardRanking { get { return m_RankingRewards > 0; } }
+
         // Ranking rewards are called internally, or in the data server after configs have been requested
         public void SetNextRewardAsRanking() { ++m_RankingRewards; SaveProgression(); }
 
