@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's touch input: each frame the device touches go to the registered handlers; while
-/// IsHandlingTouches is false, touches are ignored. A touch's beginning is offered to the handlers
+/// IsHandlingTouches is false, touches are ignored, but for the allowed handlers if any. A touch's beginning is offered to the handlers
 /// nearest the camera first (their touchable's z); each that takes it (OnTouchBegan answers true) is
 /// told its moves and end, and one that takes it and swallows touches keeps it from those behind.
 /// While the FTUX narrator panel shows and swallows touches, it takes each touch before any handler.
@@ -27,7 +27,7 @@ public class TouchManager : SingletonComponent<TouchManager>
   }
 
   /// <summary>
-  /// From now on only the allowed handlers are told of touches.
+  /// From now on only the allowed handlers are told of touches, even while touches are off.
   /// </summary>
   public void AddToAllowableTouches(TouchHandler handler)
   {
@@ -60,7 +60,7 @@ public class TouchManager : SingletonComponent<TouchManager>
 
   private void Update()
   {
-    if (!IsHandlingTouches)
+    if (!IsHandlingTouches && m_AllowableTouches.Count == 0)
     {
       return;
     }

@@ -124,6 +124,7 @@ static class PlayerDataScenes
     stats.AddTo("m_StatDisplays", Wiring.Make(typeof(Stats), "StatDisplay", "Stat", ePocketPonyStats.QUALITY_HP, "Bar", health, "UnlockLevel", 1));
     PowerLevelController power = Child<PowerLevelController>(page.transform, "PowerLevel");
     power.AddTo("m_PowerLevelButtons", Child<UIButton>(power.transform, "Button"));
+    power.GetComponentInChildren<UIButton>(true).gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200f, 100f);
     Wiring.Fill(power);
     GameObject special = Child<Transform>(page.transform, "Special").gameObject;
     object description = Wiring.Make(typeof(StatPage), "sSpecialAttackDesc", "Background", Child<AlriLix>(special.transform, "Background"),

@@ -263,8 +263,9 @@ public class PlayerDataTests : GameTest
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.LastUsedActionKey == "GO_TO_UPSELL_POPUP"));
   }
 
-  [Fact] // P11: the power level tutorial holds the button under a circle hint, then its press opens the level-up confirmation
-  // (forced, whatever the gems) and the tutorial ends when the stats page has the focus back
+  [Fact] // P11: the power level tutorial holds the button under a circle hint, then a finger on it (touches off but for it: one on
+  // the top bar's back answers nothing) opens the level-up confirmation (forced, whatever the gems) and the tutorial ends when
+  // the stats page has the focus back
   public void Power_level_tutorial_forces_the_level_up_confirmation_once_its_hint_is_done()
   {
     eSaddlebagDiorama.Initialize();
@@ -277,7 +278,9 @@ public class PlayerDataTests : GameTest
     Assert.False((bool)button.Get("m_IsEnabled"));
     Assert.True(Wiring.RunUntil(() => (bool)button.Get("m_IsEnabled"), 120));
 
-    button.OnButtonFire();
+    Wiring.Tap(TopHUDController.Instance.transform.Find("BackButton"));
+    Assert.Equal("GO_TO_PONY_STATS", Flow.LastUsedActionKey);
+    Wiring.Tap(button);
     Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView.Key == "LEVEL_UP_CONFIRMATION"));
     Dictionary<string, object> asked = (Dictionary<string, object>)Flow.CurrentView.Get("m_Parameters");
     Assert.Equal(new object[] { ePocketPonyId.FLUTTERSHY, true }, new[] { asked["PonyToLevel"], asked["ForcePowerLevel"] });
