@@ -195,6 +195,25 @@ public class DioramaTests : GameTest
     Assert.False(SaveManager.Instance.HasSeenDioramaChestFTUX);
   }
 
+  [Fact] // E8, F12: with the map dragged 600 and the ponies tab opened from it, a finger on a diorama's chest where the GUI shows it opens the chest popup
+  public void Diorama_chest_answers_a_finger_over_a_dragged_map()
+  {
+    SceneManager.sceneLoaded += OverworldScenes.Wire;
+    SceneManager.sceneLoaded += BoxScenes.Wire;
+    SaveManager.Instance.Save("Avatar_CurrentCharacter", "YONA");
+    Launch();
+    Assert.True(Wiring.RunUntil(() => Flow.CurrentView is MapView && !Flow.IsBusy));
+    Wiring.Drag(900, 300);
+    Assert.Equal(600f, CameraManager.Instance.MainCamera.transform.position.x, 3);
+    Assert.True(Flow.TriggerAction("OPEN_SADDLEBAG_PONIES", new Dictionary<string, object> { { SaddlebagPoniesTabView.PONY_DIORAMA_INDEX_KEY, 1 } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is SaddlebagPoniesTabView));
+    ScrollItemController dioramas = Flow.CurrentView.Get<SaddlebagPonyItemManager>("m_SaddlebagPonyItemManager").Get<ScrollItemController>("ast");
+    Wiring.Tap(CameraManager.Instance.GUICamera.WorldToScreenPoint(((PonyScrollDataItem)dioramas.GetSelectedComponent()).ChestTransform.position));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && Flow.CurrentView is DioramaChestPopupView));
+    SceneManager.sceneLoaded -= BoxScenes.Wire;
+    SceneManager.sceneLoaded -= OverworldScenes.Wire;
+  }
+
   [Fact] // CP18: a new pony shows with its plate and XP bar, the reveal ending once both are done; a duplicate's ends with its plate (its duplicate step is the sequence's)
   public void Pony_reveal_waits_for_plate_and_xp_bar_unless_duplicate()
   {
