@@ -305,6 +305,24 @@ public class PrepTests : GameTest
     Assert.Null(ChallengePrepView.SaveState);
   }
 
+  [Theory] // CP5, CP7: the device back does what the prep sets: nothing in the tutorial challenge's prep (Rarity's), which stays
+  // on top; on the boost panel it brings the panel back to the ponies, the slots emptied
+  [InlineData("RARITY")]
+  [InlineData("TWILIGHT_SPARKLE")]
+  public void Device_back_stays_in_the_tutorial_prep_and_brings_the_boost_panel_back_to_the_ponies(string npc)
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    ChallengePrepView view = Open(ChallengeDefinition.CreateChallenge(eLocationId.HALLWAY_1, npc,
+      MissionDataManager.Instance.GetMissionData("MISSION_1"), new List<string>(), new List<string>()));
+    if (!view.IsFTUX) FillTeam(view, TEAM);
+    Input.Press(KeyCode.Escape);
+    Frames(1);
+    Assert.Equal("GO_TO_CHALLENGE_PREP", Flow.LastUsedActionKey);
+    Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
+    Assert.Same(view, Flow.CurrentView);
+  }
+
   [Fact] // CP8: idle on the pony panel, a drag hint shows a pony on screen that fits going onto the first open slot, stopped by a
   // touch on the shelf; idle on the boost panel, a boost goes onto a pony without one, then the next idle time ripples Next
   public void Idle_hints_show_the_next_move()
