@@ -323,6 +323,24 @@ public class PrepTests : GameTest
     Assert.Same(view, Flow.CurrentView);
   }
 
+  [Fact] // CP5, CP7: back from the boost panel by a finger on the top bar's Back, the ponies take a finger again: one dragged
+  // by a finger from the shelf lands on a slot
+  public void After_back_from_the_boosts_a_pony_dragged_by_a_finger_lands_on_a_slot()
+  {
+    SaveManager.Instance.ChallengePrepBoostFTUX = false;
+    Unlock(TEAM);
+    ChallengePrepView view = Open();
+    FillTeam(view, TEAM);
+    Wiring.Tap((UIButton)TopHUDController.Instance.Get("m_BackButton"));
+    Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
+    foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
+    {
+      Input.GiveTouch(new Touch { phase = phase, position = OnScreen(phase == TouchPhase.Began ? ShelfPony(view, ePocketPonyId.FLUTTERSHY).transform.position : Slot(0)) });
+      Frames(1);
+    }
+    Assert.Equal(new[] { "NONE", "FLUTTERSHY", "NONE" }, view.ItemControllers.SelectedPonies);
+  }
+
   [Fact] // CP8: idle on the pony panel, a drag hint shows a pony on screen that fits going onto the first open slot, stopped by a
   // touch on the shelf; idle on the boost panel, a boost goes onto a pony without one, then the next idle time ripples Next
   public void Idle_hints_show_the_next_move()

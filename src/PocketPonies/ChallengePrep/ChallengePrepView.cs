@@ -793,6 +793,7 @@ namespace PocketPonies.ChallengePrep
 				// Allows OnFinishedPonySelection to run again after the player comes back to pony
 				// selection.
 				m_IsPonySelectionDone = false;
+				SingletonComponent<TouchManager>.Instance.IsHandlingTouches = true;
 			}
 		}
 
