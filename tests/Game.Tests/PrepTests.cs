@@ -333,11 +333,7 @@ public class PrepTests : GameTest
     FillTeam(view, TEAM);
     Wiring.Tap((UIButton)TopHUDController.Instance.Get("m_BackButton"));
     Assert.True(Wiring.RunUntil(() => view.SelectedPonyCount == 0, 90));
-    foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
-    {
-      Input.GiveTouch(new Touch { phase = phase, position = OnScreen(phase == TouchPhase.Began ? ShelfPony(view, ePocketPonyId.FLUTTERSHY).transform.position : Slot(0)) });
-      Frames(1);
-    }
+    Wiring.Drag(OnScreen(ShelfPony(view, ePocketPonyId.FLUTTERSHY).transform.position), OnScreen(Slot(0)));
     Assert.Equal(new[] { "NONE", "FLUTTERSHY", "NONE" }, view.ItemControllers.SelectedPonies);
   }
 

@@ -62,11 +62,14 @@ public static class Wiring
   }
 
   /// <summary>A finger dragged halfway up the screen from one x to another: it begins, moves and ends in three frames.</summary>
-  public static void Drag(float from, float to)
+  public static void Drag(float from, float to) { Drag(new Vector2(from, Screen.height / 2f), new Vector2(to, Screen.height / 2f)); }
+
+  /// <summary>A finger dragged from one screen point to another: it begins, moves and ends in three frames.</summary>
+  public static void Drag(Vector2 from, Vector2 to)
   {
     foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
     {
-      Input.GiveTouch(new Touch { phase = phase, position = new Vector2(phase == TouchPhase.Began ? from : to, Screen.height / 2f) });
+      Input.GiveTouch(new Touch { phase = phase, position = phase == TouchPhase.Began ? from : to });
       EngineLoop.RunFrame();
     }
   }
