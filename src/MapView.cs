@@ -4,6 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The map's view: on open it initializes the map's arrival context with the map camera and runs its
 /// states (popups, tours, reveals, ads) through to the end state; focus returns reach the current state.
+/// It shows the top bar as it opens and gets the focus back, its Home button running no action here (the map is
+/// where Home leads).
 /// </summary>
 public class MapView : View
 {
@@ -25,6 +27,7 @@ public class MapView : View
   protected override void OnViewOpened()
   {
     base.OnViewOpened();
+    TopHUDController.Instance.Show(false, TopHUDBackButton.eState.Home);
     m_MapContext.StartFlow(OnMapFlowDone);
   }
 
@@ -37,6 +40,7 @@ public class MapView : View
   public override void GainFocus(Dictionary<string, object> parameters)
   {
     base.GainFocus(parameters);
+    TopHUDController.Instance.Show(false, TopHUDBackButton.eState.Home);
     m_MapContext.GainFocus(parameters);
   }
 

@@ -186,6 +186,20 @@ public class OverworldTests : GameTest
     Assert.Equal("OPEN_SADDLEBAG_STORE", Flow.LastUsedActionKey);
   }
 
+  [Fact] // F13, F12: the first hallway's tutorial (the bar hidden by the overworld) left by the device back reaches the map with the
+  // bar on the screen: a finger on its gem tally opens the store
+  public void The_map_shows_the_bar_the_tutorials_overworld_hid()
+  {
+    UIButton gems = TopHUDController.Instance.transform.Find("GemCounter/Tally").GetComponent<UIButton>();
+    Vector2 tally = UIButton.ShowingCamera(gems).WorldToScreenPoint(gems.transform.position);
+    SaveManager.Instance.Hallway1FTUX = true;
+    Open<OverworldView>("GO_TO_OVERWORLD");
+    Input.Press(KeyCode.Escape);
+    Top<MapView>();
+    Wiring.Tap(tally);
+    Assert.Equal("OPEN_SADDLEBAG_STORE", Flow.LastUsedActionKey);
+  }
+
   [Fact] // F13: the location's tutorial characters are there only during its tutorial (no icons then); after it, with no pony to
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()
