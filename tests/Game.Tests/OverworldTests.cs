@@ -200,6 +200,23 @@ public class OverworldTests : GameTest
     Assert.Equal("OPEN_SADDLEBAG_STORE", Flow.LastUsedActionKey);
   }
 
+  [Fact] // F15: at the grinding tutorial's last step, the location entered from the map, once the reminder is done a finger on the
+  // bar's avatar opens the rank card
+  public void The_grinding_tutorials_reminder_shows_the_bar_when_done()
+  {
+    UIButton avatar = (UIButton)TopHUDController.Instance.Get("m_AvatarButton");
+    Vector2 point = UIButton.ShowingCamera(avatar).WorldToScreenPoint(avatar.transform.position);
+    PastTutorialDialogs();
+    SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_FINAL_VO);
+    Flow.Launch("XML/Flow", MapView.NAME, false);
+    Top<MapView>();
+    Assert.True(Flow.TriggerAction("GO_TO_OVERWORLD"));
+    Top<OverworldView>();
+    Assert.True(Wiring.RunUntil(() => SaveManager.Instance.GrindingFTUXCount == (int)SaveManager.eGrindingFTUXSteps.COMPLETE));
+    Wiring.Tap(point);
+    Assert.Equal("GO_TO_PROGRESSION_CARD_POPUP", Flow.LastUsedActionKey);
+  }
+
   [Fact] // F13: the location's tutorial characters are there only during its tutorial (no icons then); after it, with no pony to
   // play the next mission's character's missions, the grinding tutorial moves to its locked mission step
   public void Tutorial_characters_and_icons_follow_the_progression()

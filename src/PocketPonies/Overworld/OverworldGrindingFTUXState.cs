@@ -4,7 +4,8 @@ namespace PocketPonies.Overworld
 {
     /// <summary>
     /// The overworld's steps of the grinding tutorial: the replay icon (with the icon to show) and the final
-    /// reminder; the dialog plays the others.
+    /// reminder; the dialog plays the others. When its step is done it shows the top bar, which the overworld keeps
+    /// hidden while this state plays.
     /// </summary>
     public class OverworldGrindingFTUXState : OverworldFlowState
     {
@@ -17,7 +18,11 @@ namespace PocketPonies.Overworld
 
             if (!m_IsDone)
             {
-                m_GrindingFTUXController.StartFTUX(Vector3.zero, OverworldFlowContext.ReplayHint, delegate { m_IsDone = true; });
+                m_GrindingFTUXController.StartFTUX(Vector3.zero, OverworldFlowContext.ReplayHint, delegate
+                {
+                    m_IsDone = true;
+                    TopHUDController.Instance.Show(false, TopHUDBackButton.eState.Home, FlowConstants.FLOW_ACTION_GO_TO_MAP);
+                });
             }
         }
 
