@@ -172,8 +172,7 @@ public class OverworldTests : GameTest
   // shows opens nothing during Twilight's welcome; once the overworld shows the bar again, the same finger opens the store
   public void The_top_bar_hidden_in_the_tutorial_answers_no_finger_until_shown()
   {
-    UIButton gems = TopHUDController.Instance.transform.Find("GemCounter/Tally").GetComponent<UIButton>();
-    Vector2 tally = UIButton.ShowingCamera(gems).WorldToScreenPoint(gems.transform.position);
+    Vector2 tally = Wiring.ScreenPoint(TopHUDController.Instance.transform.Find("GemCounter/Tally"));
     SaveManager.Instance.Hallway1FTUX = true;
     Open<CharacterDialogView>("GO_TO_CHARACTER_CONFIRMATION");
     Wiring.Tap(tally);
@@ -190,8 +189,7 @@ public class OverworldTests : GameTest
   // bar on the screen: a finger on its gem tally opens the store
   public void The_map_shows_the_bar_the_tutorials_overworld_hid()
   {
-    UIButton gems = TopHUDController.Instance.transform.Find("GemCounter/Tally").GetComponent<UIButton>();
-    Vector2 tally = UIButton.ShowingCamera(gems).WorldToScreenPoint(gems.transform.position);
+    Vector2 tally = Wiring.ScreenPoint(TopHUDController.Instance.transform.Find("GemCounter/Tally"));
     SaveManager.Instance.Hallway1FTUX = true;
     Open<OverworldView>("GO_TO_OVERWORLD");
     Input.Press(KeyCode.Escape);
@@ -204,8 +202,7 @@ public class OverworldTests : GameTest
   // bar's avatar opens the rank card
   public void The_grinding_tutorials_reminder_shows_the_bar_when_done()
   {
-    UIButton avatar = (UIButton)TopHUDController.Instance.Get("m_AvatarButton");
-    Vector2 point = UIButton.ShowingCamera(avatar).WorldToScreenPoint(avatar.transform.position);
+    Vector2 point = Wiring.ScreenPoint((UIButton)TopHUDController.Instance.Get("m_AvatarButton"));
     PastTutorialDialogs();
     SaveManager.Instance.SetGrindingFTUXStep(SaveManager.eGrindingFTUXSteps.PLAY_FINAL_VO);
     Flow.Launch("XML/Flow", MapView.NAME, false);

@@ -50,7 +50,10 @@ public static class Wiring
   }
 
   /// <summary>A finger on the screen point of an object, as the camera that shows it sees it: it begins in one frame and ends in the next.</summary>
-  public static void Tap(Component shown) { Tap(UIButton.ShowingCamera(shown).WorldToScreenPoint(shown.transform.position)); }
+  public static void Tap(Component shown) { Tap(ScreenPoint(shown)); }
+
+  /// <summary>The screen point of an object, as the camera that shows it sees it now.</summary>
+  public static Vector2 ScreenPoint(Component shown) { return UIButton.ShowingCamera(shown).WorldToScreenPoint(shown.transform.position); }
 
   /// <summary>A finger on a screen point: it begins in one frame and ends in the next.</summary>
   public static void Tap(Vector2 point)
