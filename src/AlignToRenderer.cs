@@ -85,11 +85,11 @@ public class AlignToRenderer : MonoBehaviour
             }
 
             // Example: lossy scale grown from 1 to 2 doubles the hard offset; a zero initial scale
-            // component divides by zero.
+            // component applies the offset in full on that axis.
             Vector3 scale = transform.lossyScale;
-            scale.x /= m_InitialScale.x;
-            scale.y /= m_InitialScale.y;
-            scale.z /= m_InitialScale.z;
+            scale.x = m_InitialScale.x != 0f ? scale.x / m_InitialScale.x : 1f;
+            scale.y = m_InitialScale.y != 0f ? scale.y / m_InitialScale.y : 1f;
+            scale.z = m_InitialScale.z != 0f ? scale.z / m_InitialScale.z : 1f;
 
             transform.position = m_Position + Vector3.Scale(m_HardOffset, scale);
         }
