@@ -281,8 +281,8 @@ public class BannerUpsellVisuals : MonoBehaviour
 
         m_LeftPack.parent = m_LeftPackAnchor;
         m_RightPack.parent = m_RightPackAnchor;
-        m_LeftPack.position = Vector3.zero;
-        m_RightPack.position = Vector3.zero;
+        m_LeftPack.localPosition = Vector3.zero;
+        m_RightPack.localPosition = Vector3.zero;
 
         // This multiplies the current scale rather than setting it, so each setup shrinks the pack
         // again. For example, 1 becomes 0.95, then 0.9025.
