@@ -335,6 +335,7 @@ public class CircleTransitionManager : SingletonComponent<CircleTransitionManage
             }
 
             m_CurrentFadeTime = 0.0f;
+            m_TotalFadeTime = parameters.TotalFadeTime;
             m_ContinueTransition = parameters.Continue;
 
             m_TransitionOrigin = parameters.Origin;
@@ -474,6 +475,12 @@ public class CircleTransitionManager : SingletonComponent<CircleTransitionManage
         }
         else
         {
+            // apply the final values before finishing the fade
+            if (m_CurrentFadeTime > 0.0f)
+            {
+                UpdateRatios();
+            }
+
             // we're done with the fade, reset everything
             OnFadeDone();
         }
