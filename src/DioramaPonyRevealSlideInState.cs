@@ -445,7 +445,7 @@ public class DioramaPonyRevealSlideInState : DioramaPonyRevealState
             m_TempPositions.z = m_TempZ;
 
             // Update position
-            m_LastDiorama.transform.position = m_TempPositions;
+            m_LastDiorama.transform.localPosition = m_TempPositions;
         }
     }
 }
