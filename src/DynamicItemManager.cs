@@ -207,7 +207,7 @@ public class DynamicItemManager : ItemManager
       {
         // Trims from the front until there is room for one new entry at the back; near the end of
         // the list it keeps trimming so the window does not run past the last entry.
-        while (m_ScrollData.ComponentList.Count >= (m_MaxLoadedItems) || m_CurrentItemIndex > ListCount - m_maxLoadedItemsOnEitherSide)
+        while (m_ScrollData.ComponentList.Count >= (m_MaxLoadedItems) || (m_CurrentItemIndex > ListCount - m_maxLoadedItemsOnEitherSide && m_ScrollData.ComponentList.Count > m_maxLoadedItemsOnEitherSide + ListCount - m_CurrentItemIndex))
         {
           RemoveItem(0);
         }
@@ -229,7 +229,7 @@ public class DynamicItemManager : ItemManager
       {
         // Mirror of the forward case: trims from the back and keeps trimming while the centred
         // entry is within one side-width of the start.
-        while (m_ScrollData.ComponentList.Count >= (m_MaxLoadedItems) || m_CurrentItemIndex < m_maxLoadedItemsOnEitherSide)
+        while (m_ScrollData.ComponentList.Count >= (m_MaxLoadedItems) || (m_CurrentItemIndex < m_maxLoadedItemsOnEitherSide && m_ScrollData.ComponentList.Count > m_CurrentItemIndex + m_maxLoadedItemsOnEitherSide + 1))
         {
           RemoveItem(m_ScrollData.ComponentList.Count - 1);
         }
