@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security;
 using UnityEngine;
@@ -333,19 +334,19 @@ public class FlowManager : Subject
 
       // Depths
       if ( !string.IsNullOrEmpty( flowXML.Attribute( "loadingDepth" ) ) )
-        m_LoadingDepth = float.Parse( flowXML.Attribute( "loadingDepth" ) );
+        m_LoadingDepth = float.Parse( flowXML.Attribute( "loadingDepth" ), CultureInfo.InvariantCulture );
 
       if ( !string.IsNullOrEmpty( flowXML.Attribute( "popupDepth" ) ) )
-        m_PopupDepth = float.Parse( flowXML.Attribute( "popupDepth" ) );
+        m_PopupDepth = float.Parse( flowXML.Attribute( "popupDepth" ), CultureInfo.InvariantCulture );
 
       if ( !string.IsNullOrEmpty( flowXML.Attribute( "popupDepthOffset" ) ) )
-        m_PopupDepthOffset = float.Parse( flowXML.Attribute( "popupDepthOffset" ) );
+        m_PopupDepthOffset = float.Parse( flowXML.Attribute( "popupDepthOffset" ), CultureInfo.InvariantCulture );
 
       if ( !string.IsNullOrEmpty( flowXML.Attribute( "overlayDepth" ) ) )
-        m_OverlayDepth = float.Parse( flowXML.Attribute( "overlayDepth" ) );
+        m_OverlayDepth = float.Parse( flowXML.Attribute( "overlayDepth" ), CultureInfo.InvariantCulture );
 
       if ( !string.IsNullOrEmpty( flowXML.Attribute( "overlayOffset" ) ) )
-        m_OverlayOffset = float.Parse( flowXML.Attribute( "overlayOffset" ) );
+        m_OverlayOffset = float.Parse( flowXML.Attribute( "overlayOffset" ), CultureInfo.InvariantCulture );
 
       // Actions
       var _actions = flowXML.GetElementsByTagName( "action" );
@@ -525,6 +526,7 @@ public class FlowManager : Subject
 
       if ( m_Views.ContainsKey( m_InitialViewKey ) )
       {
+        m_CurrentOnViewDisplayedDelegate = null;
         StartCoroutine( DisplayView( actionNode, null, null, LoadSceneMode.Additive ) );
       }
     }
@@ -558,6 +560,7 @@ public class FlowManager : Subject
 
     if ( m_Views.ContainsKey( initialViewKey ) )
     {
+      m_CurrentOnViewDisplayedDelegate = null;
       StartCoroutine( DisplayView( actionNode, null, null, LoadSceneMode.Additive ) );
     }
   }
@@ -645,6 +648,7 @@ public class FlowManager : Subject
     {
       // m_CurrentLoadSceneMode holds whatever mode the last triggered action used, Additive by
       // default.
+      m_CurrentOnViewDisplayedDelegate = this.OnFinishLaunching;
       StartCoroutine( DisplayView( actionNode, null, this.OnFinishLaunching, this.m_CurrentLoadSceneMode ) );
     }
   }
@@ -1368,7 +1372,7 @@ public class FlowManager : Subject
     }
     else if ( _type == "float" )
     {
-      newValue = float.Parse( parameter.Text );
+      newValue = float.Parse( parameter.Text, CultureInfo.InvariantCulture );
     }
     else if ( _type == "int" )
     {
