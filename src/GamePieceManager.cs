@@ -127,8 +127,7 @@ public class GamePieceManager : Singleton<GamePieceManager>
     {
         if (request != null && !request.DidError && !string.IsNullOrEmpty(request.Data))
         {
-            // Replaces m_Pieces but does not rebuild m_EnemyIds, so the enemy set still reflects
-            // the first load.
+            // Replaces m_Pieces and rebuilds m_EnemyIds from the new data.
             LoadFromJsonString(request.Data);
         }
     }
@@ -194,6 +193,15 @@ public class GamePieceManager : Singleton<GamePieceManager>
 	        jsonFile.ParseFromString(jsonString);
 
 	        m_Pieces = LoadFromJsonFile(jsonFile);
+
+	        m_EnemyIds.Clear();
+	        foreach (string gamePieceId in m_Pieces.Keys)
+	        {
+	            if (m_Pieces[gamePieceId] is EnemyData)
+	            {
+	                m_EnemyIds.Add(gamePieceId);
+	            }
+	        }
 	    }
 	}
 }
