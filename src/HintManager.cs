@@ -248,8 +248,9 @@ public class HintManager : SingletonComponent<HintManager>
     /// is closed (in the case where a second circle will be shown)</param>
     public void PlayCircleHint(string ID, Vector3 originPosition, float targetRadius, float delayTime, Vector3 secondOriginPos = default(Vector3), float secondtargetRad = 0.0f, float secondDelayTime = 0.0f, System.Action onHintDone = null, float transitionTime = 1.0f, string layer = GUI_LAYER, System.Action onFirstCircleClosed = null)
     {
-        // Unlike the other Play methods this one does not store onHintDone; the hint gets the
-        // shared OnHintDone, so a callback stored earlier runs when it ends.
+        // Like the other Play methods this one stores onHintDone; the hint gets the shared
+        // OnHintDone, which runs it when the hint ends.
+        m_OnHintDone = onHintDone;
         CircleHint hint = GetHint(typeof(CircleHint)) as CircleHint;
         if (null != hint)
         {
