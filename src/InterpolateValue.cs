@@ -297,7 +297,8 @@ public class InterpolateValue
 
         // The ratio is clamped so that a value outside the range from start to target cannot place
         // the time before the start or past the end.
-        m_CurrentEaseTime = Mathf.Clamp01(GetRatio(m_EaseType, currentValue, m_ValueModifier, m_StartValue)) * m_InterpolationDuration;
+        float ratio = GetRatio(m_EaseType, currentValue, m_ValueModifier, m_StartValue);
+        m_CurrentEaseTime = (float.IsNaN(ratio) ? 0 : Mathf.Clamp01(ratio)) * m_InterpolationDuration;
     }
 
     public void StopInterpolation()
