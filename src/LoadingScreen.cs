@@ -107,8 +107,9 @@ public class LoadingScreen : MonoBehaviour
         this.m_IsBusy = false;
         if (this.m_ShowDelegate != null)
         {
-            this.m_ShowDelegate();
+            Action show = this.m_ShowDelegate;
             this.m_ShowDelegate = null;
+            show();
         }
     }
 
@@ -118,8 +119,9 @@ public class LoadingScreen : MonoBehaviour
         {
             // The hide callback runs while the object is still active and before a possible
             // destroy, and IsBusy stays true during it.
-            this.m_HideDelegate();
+            Action hide = this.m_HideDelegate;
             this.m_HideDelegate = null;
+            hide();
         }
 
         this.m_IsBusy = false;
