@@ -97,6 +97,7 @@ public class MaskedShineEffect : RenderTextureMask
                 if (m_IsOneShot == true)
                 {
                     m_CanPlay = false;
+                    m_HasSparklePlayed = false;
                 }
                 else
                 {
