@@ -222,7 +222,7 @@ public class MysteryBoxRarityPlate : MonoBehaviour
         m_RarityPlateBounce.transform.position = m_PlateStartPosition;
         m_PlateRenderer.material.SetTextureOffset(SHADER_PROPERTY_SHINE_TEXTURE, SHINE_OFFSET_START);
 
-        // m_IsGlowing is not cleared here, so a call during a glow lets the glow carry on.
+        // m_IsGlowing is cleared below, so a call during a glow stops the glow.
         m_GlowColor.a = 0f;
         m_GlowAsset.material.color = m_GlowColor;
 
@@ -235,6 +235,7 @@ public class MysteryBoxRarityPlate : MonoBehaviour
         // Anim params.
         m_IsMoving = false;
         m_IsShining = false;
+        m_IsGlowing = false;
     }
 
     /// <summary>
