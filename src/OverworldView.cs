@@ -233,7 +233,10 @@ public class OverworldView : SavedView
         }
 
         // Activate things in this scene
-        m_Location.LocationInfo.BackgroundController.StartPlaying();
+        if (m_Location.LocationInfo.BackgroundController != null)
+        {
+            m_Location.LocationInfo.BackgroundController.StartPlaying();
+        }
     }
 
     public override void GainFocus(Dictionary<string, object> parameters)
@@ -736,8 +739,8 @@ public class OverworldView : SavedView
     }
 
     /// <summary>
-    /// Called on both open and focus gain, so OnMoreAppsFinished may gain StopPlayer more than
-    /// once. OnViewClosed removes only one of those subscriptions.
+    /// Called on both open and focus gain. StopPlayer is removed before it is added, so
+    /// OnMoreAppsFinished holds it at most once and OnViewClosed removes it.
     /// </summary>
     private void ShowMoreApps()
     {
@@ -746,6 +749,7 @@ public class OverworldView : SavedView
             MoreAppsManager.Instance.ShowMoreAppsButton("InGame", "Prefabs/MoreApps/MoreAppsButtonInGame", transform);
 
             MoreAppsButton button = GetComponentInChildren<MoreAppsButton>();
+            MoreAppsManager.Instance.OnMoreAppsFinished -= StopPlayer;
             MoreAppsManager.Instance.OnMoreAppsFinished += StopPlayer;
             
             if (button != null)
