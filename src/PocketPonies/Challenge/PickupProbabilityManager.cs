@@ -136,9 +136,10 @@ namespace PocketPonies.Challenge
         {
             if (request != null && !request.DidError && !string.IsNullOrEmpty(request.Data))
             {
-                // After a server reply the list is replaced and SetupProbabilities is not run
-                // again here, so the new entries keep their default ranges.
+                // After a server reply the list is replaced and SetupProbabilities is run
+                // again here, so the new entries get their ranges.
                 LoadFromJsonString(request.Data);
+                SetupProbabilities();
             }
         }
 
