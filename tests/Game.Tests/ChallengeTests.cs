@@ -302,6 +302,25 @@ public class ChallengeTests : GameTest
     Assert.Equal(1, used);
   }
 
+  [Fact] // C11: a pony with no special, called for backup in place of one with a special, leaves no special to fire
+  public void A_backup_with_no_special_leaves_none_to_fire()
+  {
+    GameBoard board = Open("SCOOTALOO");
+    PonyController pony = board.PonyControllers[0];
+    pony.Damage(eElementId.POWER, 99);
+    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "FAINTED_PONY", "SCOOTALOO" }, { "SWAP_PONY", "PRINCESS_CELESTIA" } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+
+    int used = 0;
+    GameEvents.Register(GameEvent.OnSpecialAbilityUsed, (GameEvents.Handler)((sender, args) => used++));
+    Assert.False(pony.SpecialButton.gameObject.activeSelf);
+    pony.SpecialButton.SetFillRatio(1f);
+    pony.SpecialButton.OnButtonFire();
+    Assert.Equal(0, used);
+  }
+
   [Fact] // C11: a kept battle comes back when the challenge loads again (ponies' health, pieces where and as damaged as they were; kept in a player's turn, it goes on with the next wave); going to the payoff drops it
   public void A_kept_battle_comes_back_when_the_challenge_loads_again_and_the_payoff_drops_it()
   {

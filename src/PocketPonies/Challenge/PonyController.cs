@@ -843,6 +843,7 @@ namespace PocketPonies.Challenge
         private void InitializeSpecialAbility(GameBoardInfo gameBoardInfo, string missionId)
         {
             m_SpecialAbilityData = Singleton<SpecialAbilityDataManager>.Instance.GetPonySpecialAbility(PonyId);
+            m_SpecialAbility = null;
             if(m_SpecialAbilityData != null && m_SpecialAbilityData.Action != null)
             {
                 SpecialAbilityContext prefab = Resources.Load<SpecialAbilityContext>(string.Format(SPECIAL_ABILITY_RESOURCE_PATH, m_SpecialAbilityData.Action.ActionId));
