@@ -193,9 +193,11 @@ namespace PocketPonies.Challenge
                 transform.up = m_CurrentDirection;
                 MoveProjectile(m_CurrentDirection, 1.0f - m_Fraction);
 
-                // Swaps list references, so m_TempColliders is the same list until it is cleared
-                // on the next hit.
+                // Swaps list references, so the older list is reused as m_TempColliders and
+                // cleared on the next hit.
+                List<Collider2D> swapColliders = m_PreviousColliders;
                 m_PreviousColliders = m_TempColliders;
+                m_TempColliders = swapColliders;
             }
             else
             {
