@@ -145,8 +145,9 @@ namespace PocketPonies.CharacterDialog
       {
         int lastAvailableMission = m_MissionScrollData.GetLastAvailableMission();
 
-        // A negative index means no mission is available; the hint then keeps its last position.
-        if (lastAvailableMission >= 0)
+        // While a bubble is open, or no mission is available (a negative index), the hint keeps its
+        // last position.
+        if (lastAvailableMission >= 0 && m_BubbleController.GetCurrentDialogueBubble() == null)
         {
           m_HintPosition = m_MissionScrollData.MissionItems[lastAvailableMission].Panel.PlayButtonPosition;
         }
