@@ -150,6 +150,7 @@ namespace PocketPonies.CharacterDialog
       // Jumps to the last bubble so HideBubbles also moves every earlier bubble; the last one
       // itself is not hidden.
       m_CurrentBubbleIndex = m_DialogBubbles.Count - 1;
+      FlowManager.Instance.OnBackButtonPressed = m_PreviousBackButtonAction;
       FinalMoveUp();
     }
 
