@@ -363,6 +363,21 @@ public class OverworldTests : GameTest
     Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
   }
 
+  [Fact] // F14: a payoff's dialog whose mission reward was already handed in shows no item and still goes on to the rank up payoff
+  public void A_payoffs_dialog_with_its_quest_item_already_handed_in_still_goes_on()
+  {
+    PastTutorialDialogs();
+    MissionDataManager.Instance.GetMissionData("MISSION_2").Set("m_MissionReward", "APPLE_BASKET");
+    AvatarProgression.Instance.CompleteQuest(eQuestItem.APPLE_BASKET);
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_1").IsCompleted = true;
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_2").IsCompleted = true;
+    MissionProgressionManager.Instance.GetMissionProgression("MISSION_2").IsNewlyCompleted = true;
+    PayoffWrapper.Instance.OnMissionCompleted("MISSION_2", true, new List<PonySlot>(), eOverworldNPCId.TWILIGHT_SPARKLE);
+    ReadLines(OpenDialog().GetComponentInChildren<CharacterDialogContext>());
+    Top<RankUpPayoffView>();
+    Assert.Equal("GO_TO_RANK_UP_PAYOFF", Flow.LastUsedActionKey);
+  }
+
   [Fact] // F15: a fainted pony on screen starts the revive tutorial: a circle on its revive button, the narrator's panel (the prep's
   // voice-over handler plays its line; a finger dragged on the map meanwhile moves nothing), then once the line ends a second letting
   // only the button's touches through; a finger on the button ends it and opens the revive popup in tutorial mode, which pauses the

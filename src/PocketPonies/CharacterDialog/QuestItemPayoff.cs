@@ -71,6 +71,7 @@ namespace PocketPonies.CharacterDialog
 			{
 				// With no asset the sequence ends at once, still hiding the bag and invoking the
 				// callback.
+				m_OnRevealDone = onRevealDone;
 				OnDone();
 			}
 		}
