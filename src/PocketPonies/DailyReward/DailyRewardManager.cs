@@ -134,16 +134,27 @@ namespace PocketPonies.DailyReward
             var lastClaimTimeString = SaveManager.Instance.Load(SAVE_KEY_LAST_REWARD_TIME, string.Empty);
             if (string.IsNullOrEmpty(lastClaimTimeString) == false)
             {
-                DailyCooldownTimer.Instance.LastClaimTime = DateTime.Parse(lastClaimTimeString);
+                DateTime lastClaimTime;
+                if (DateTime.TryParse(lastClaimTimeString, out lastClaimTime))
+                {
+                    DailyCooldownTimer.Instance.LastClaimTime = lastClaimTime;
+                }
             }
 
             m_CalenderDataProgress.m_CalenderIndex = (uint)SaveManager.Instance.Load(SAVE_KEY_CURRENT_CALENDAR_INDEX, 0);
+            if (m_CalenderDataProgress.m_CalenderIndex >= m_CalenderData.Count)
+            {
+                m_CalenderDataProgress.m_CalenderIndex = 0;
+            }
 
             var progressDataString = SaveManager.Instance.Load(SAVE_KEY_CALENDER_PROGRESS_DATA, string.Empty);
-            if (string.IsNullOrEmpty(progressDataString) == false)
+            if (m_CalenderData.Count == 0)
             {
-                // The saved index is used here before the range check further down. A stale index
-                // therefore reaches m_CalenderData first.
+                m_CalenderDataProgress.ResetRewardProgress(0);
+            }
+            else if (string.IsNullOrEmpty(progressDataString) == false)
+            {
+                // The saved index is range checked above, so it is valid for m_CalenderData here.
                 m_CalenderDataProgress.Deserialize(progressDataString, (uint)m_CalenderData[(int)m_CalenderDataProgress.m_CalenderIndex].RewardDatas.Count);
             }
             else
