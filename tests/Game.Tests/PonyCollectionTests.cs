@@ -138,6 +138,16 @@ public class PonyCollectionTests : GameTest
     Assert.True(Boxes.IsCollectionInFTUX); // one saved attempt: still in FTUX
   }
 
+  [Fact] // E3: a box type of one pony gives it again, the last pony skipped only where another is left
+  public void OnePonyBoxGivesItsPonyAgain()
+  {
+    Launch();
+    LeaveFtux();
+    Draw(eMysteryBoxType.LEGENDARY);
+    Boxes.OnRewardGiven(eMysteryBoxType.LEGENDARY);
+    Assert.Equal("RARITY", Draw(eMysteryBoxType.LEGENDARY));
+  }
+
   [Fact] // E3: a ranking reward follows the rank's rule: the exact pony, else its elements among unowned ponies
   public void RankingRewardFollowsTheRanksRule()
   {

@@ -121,7 +121,7 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
 
             // The ranking path uses the rule for the current rank; without a rule for that rank it
             // falls to the shared draw below, skipping the purchase path.
-            if (m_RankingRewards > 0 && m_Attempts.ContainsKey(AvatarProgression.Instance.CurrentRank.RankNumber)) {
+            if (m_RankingRewards > 0 && m_Attempts != null && m_Attempts.ContainsKey(AvatarProgression.Instance.CurrentRank.RankNumber)) {
                 List<PocketPonyData> filteredRewards = new List<PocketPonyData>(availableRewards);
                 m_Attempts[AvatarProgression.Instance.CurrentRank.RankNumber].FilterAvailablePonies(ref filteredRewards);
                 if (filteredRewards.Count > 0) {
@@ -153,7 +153,7 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
 
             // Prevent Duplicates even after purchasing/restoring
             for (int i = availableRewards.Count - 1; i >= 0; --i) {
-                if (availableRewards[i].PonyId == m_LastPonyIdUnboxed) {
+                if (availableRewards.Count > 1 && availableRewards[i].PonyId == m_LastPonyIdUnboxed) {
                     // The shared list is copied before removal so the manager's pony list is not
                     // changed.
                     availableRewards = new List<PocketPonyData>(availableRewards);
@@ -162,8 +162,7 @@ namespace PocketPonies.MysteryBoxes.Probabilities {
                 }
             }
 
-            // Throws if the box type has no ponies, and also if the only pony was removed as the
-            // last one unboxed.
+            // Throws if the box type has no ponies.
             PocketPonyData ponyData = availableRewards[UnityEngine.Random.Range(0, availableRewards.Count)];
             m_LastPonyIdUnboxed = ponyData.PonyId;
             return ponyData;
