@@ -214,21 +214,24 @@ namespace PocketPonies.Overworld
             HintIcon icon = null;
             // The loop breaks right after removing, so changing m_AllHints while enumerating it
             // does not throw. The icon is re-added to m_AllHints by the Initialize*Icon call
-            // below. It is not removed from m_Hints, so a re-initialized following icon can end up
-            // listed twice in m_Hints.
+            // below. It is also removed from m_Hints and the zone lists, so that call decides
+            // afresh whether it follows.
             foreach(HintIcon hint in m_AllHints)
             {
                 if(hint.Entity == entity)
                 {
                     m_AllHints.Remove(hint);
+                    m_Hints.Remove(hint);
+                    m_LeftHints.Remove(hint);
+                    m_RightHints.Remove(hint);
+                    m_CenterHints.Remove(hint);
                     icon = hint;
                     break;
                 }
             }
             
             // Reusing the existing icon avoids creating a second icon object for the same entity.
-            // Entities that are neither a challenge nor a door leave the icon removed from
-            // m_AllHints.
+            // An icon that is not re-added to m_AllHints is destroyed.
             if(icon != null)
             {
                 if(entity is ChallengeEntity)
@@ -238,6 +241,11 @@ namespace PocketPonies.Overworld
                 else if(entity is DoorEntity)
                 {
                     InitializeDoorIcon(firstDataInPath, entity as DoorEntity, data, icon);
+                }
+
+                if(!m_AllHints.Contains(icon))
+                {
+                    Destroy(icon.gameObject);
                 }
             }
             else
@@ -541,10 +549,10 @@ namespace PocketPonies.Overworld
                             {
                                 
                                 // This checks that the path's first step got a following icon,
-                                // then returns the first following icon in the list.
+                                // then returns that icon.
                                 if(GetDataFromEntityBase(hint.Entity) == highestXPPath[0])
                                 {
-                                    replayHint = OffscreenNavigationHints[0];
+                                    replayHint = hint;
                                     
                                     break;
                                 }
@@ -853,7 +861,7 @@ namespace PocketPonies.Overworld
             
             // The stack starts half the total height above the anchor. For example, two icons 1
             // unit tall give a start 1 unit above the anchor.
-            m_IconStartYPos = anchor.position.y + m_TotalIconHeight / 2f;
+            m_IconStartYPos = m_TotalIconHeight / 2f;
             
             for(int i = 0; i < hints.Count; ++i)
             {
