@@ -162,7 +162,7 @@ namespace PocketPonies.QuestSystem
 			for (int i = 0; i < m_RewardLinks.Count; i++) {
 				RewardLink candidateLink = m_RewardLinks[i];
 				
-				if (candidateLink.RewardCurrencyName == m_Quest.RewardType.Name) {
+				if (m_Quest.RewardType != null && candidateLink.RewardCurrencyName == m_Quest.RewardType.Name) {
 					rewardLink = m_RewardLinks[i];
 					break;
 				}
