@@ -91,8 +91,14 @@ public class PocketPonyDataManager : Singleton<PocketPonyDataManager>
         m_ABGroup = ConfigurationManager.Instance.GetStringValue(CONFIGURATION_MANAGER_AB_TEST_KEY, "A");
         m_RequiresMysteryBoxPurchase = ConfigurationManager.Instance.GetBoolValue(CONFIG_KEY_PURCHASE_OPTION, DEFAULT_PURCHASING);
         // Cleared so LoadAllPonies rebuilds from the group the remote config just delivered.
+        Dictionary<ePocketPonyId, PocketPonyData> previousData = m_PoniesData;
         m_PoniesData = null;
         LoadAllPonies();
+        // Keep the previous data until a server reply replaces it.
+        if (m_PoniesData == null)
+        {
+            m_PoniesData = previousData;
+        }
     }
 
     private void LoadAllPonies()
