@@ -391,10 +391,6 @@ public class PocketPonyLevellingManager : Singleton<PocketPonyLevellingManager> 
         if (levelUpList.Count == 0) {
             //if the json config somehow parses to nothing then add a default level 1 for logic to handle smoothly
             levelUpList.Add(new PocketPonyLevelProgression());
-        } else if (levelUpList[0].RequiredTotalXP != 0) {
-            // Adds a zero-XP row in front when the first row needs XP, so any XP reaches at least
-            // a base row.
-            levelUpList.Insert(0, new PocketPonyLevelProgression());
         }
         levelUpList.Sort(PocketPonyLevelProgression.CompareLevels);
         return levelUpList;
