@@ -471,9 +471,9 @@ public class QuestPanel : MonoBehaviour
 
             m_BoostRewardTimer.m_OnUpdate = OnBoostRewardTimerUpdate;
             m_BoostRewardTimer.m_OnDone = OnBoostRewardTimerDone;
-            // Total duration is scale time plus move time; with the stay time included, the flight
-            // is cut short when the timer ends.
-            m_BoostRewardTimer.Start(m_MoveTime + m_ScaleTime);
+            // Total duration is scale time plus stay time plus move time, so the flight runs its
+            // full length before the timer ends.
+            m_BoostRewardTimer.Start(m_MoveTime + m_ScaleTime + m_StayTime);
         }
     }
 
@@ -511,9 +511,9 @@ public class QuestPanel : MonoBehaviour
         else if (m_BoostRewardTimer.TimeSpent >= m_ScaleTime + m_StayTime)
         {
             m_RewardSprite.transform.localScale = Vector3.Lerp(m_Scale, Vector3.zero, (m_BoostRewardTimer.TimeSpent - m_ScaleTime - m_StayTime) / m_MoveTime);
-            // The position fraction leaves out the stay time, so the sprite starts mid-flight
-            // after the hold.
-            m_RewardSprite.transform.position = Vector3.Lerp(m_StartPosition, TopHUDController.Instance.AvatarButtonPosition, (m_BoostRewardTimer.TimeSpent - m_ScaleTime) / m_MoveTime);
+            // The position fraction matches the shrink fraction, so the flight starts after the
+            // hold.
+            m_RewardSprite.transform.position = Vector3.Lerp(m_StartPosition, TopHUDController.Instance.AvatarButtonPosition, (m_BoostRewardTimer.TimeSpent - m_ScaleTime - m_StayTime) / m_MoveTime);
         }
     }
 
