@@ -251,9 +251,11 @@ public class ReviveConfirmationPopupView : PopupView
   {
     SingletonComponent<TouchManager>.Instance.IsHandlingTouches = false;
     // The timeline (whose callback event grants the currency) plays only for costs above 4.
-    // Smaller costs get gems straight away, even when the revive currency is bits.
+    // Smaller costs get the revive currency straight away.
     if (this.m_ReviveCost > 4)
       this.m_FtuxTimeline.Play(new Action(this.OnFtuxTimelineDone));
+    else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
+      this.GiveBits();
     else
       this.GiveGems();
   }

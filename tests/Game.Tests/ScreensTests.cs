@@ -170,9 +170,9 @@ public class ScreensTests : GameTest
     Assert.False(PauseManager.Instance.IsPaused);
   }
 
-  [Fact] // C14: in the tutorial the popup gives a small revive cost in gems, even for a bits revive; short of gems its button goes to
+  [Fact] // C14: in the tutorial the popup gives a small revive cost in the revive's currency (bits for a bits revive); short of gems its button goes to
   // the gem upsell and revives nothing
-  public void The_popup_tutorial_gives_gems_for_a_small_cost_and_short_of_funds_it_redirects()
+  public void The_popup_tutorial_gives_its_currency_for_a_small_cost_and_short_of_funds_it_redirects()
   {
     Flow.Launch("XML/Flow", "DIALOG_PROMPT", false);
     Assert.True(Settled());
@@ -180,8 +180,8 @@ public class ScreensTests : GameTest
     Dictionary<string, object> popup = new Dictionary<string, object> { { "PonyId", ePocketPonyId.SCOOTALOO }, { "ReviveCurrency", typeof(BitCurrency) }, { "ReviveCost", 3 }, { "IsFTUX", true } };
     Flow.TriggerAction("GO_TO_REVIVE_CONFIRMATION_POPUP", popup);
     Assert.True(Settled(() => Flow.CurrentView is ReviveConfirmationPopupView)); // the narrator's panel starts the tutorial at once here
-    Assert.Equal(0, (int)TopHUDController.Instance.BitUIController.Get("m_TargetCurrency"));
-    Assert.Equal(3, (int)TopHUDController.Instance.GemUIController.Get("m_TargetCurrency"));
+    Assert.Equal(3, (int)TopHUDController.Instance.BitUIController.Get("m_TargetCurrency"));
+    Assert.Equal(0, (int)TopHUDController.Instance.GemUIController.Get("m_TargetCurrency"));
     Flow.TriggerAction("CLOSE");
     Assert.True(Settled(() => !(Flow.CurrentView is ReviveConfirmationPopupView)));
 
