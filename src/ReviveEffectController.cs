@@ -191,7 +191,10 @@ public class ReviveEffectController : MonoBehaviour
             m_TimelineStarter.ForceStop();
         }
 
+        Action<ePocketPonyId> onReviveComplete = m_OnReviveComplete;
+        m_OnReviveComplete = null;
         HideEffect();
+        m_OnReviveComplete = onReviveComplete;
 
         m_Progression = progression;
         // A pony that is not fatigued starts as if already revived, so Refresh will hide the
@@ -231,6 +234,7 @@ public class ReviveEffectController : MonoBehaviour
         if (IsFatigued)
         {
             enabled = true;
+            m_IsPlayingReviveAnimation = false;
 
             ShowEffect();
         }
