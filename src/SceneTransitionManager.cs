@@ -167,10 +167,12 @@ public class SceneTransitionManager : SingletonComponent<SceneTransitionManager>
                 }
                 break;
             case eTransition.WIPE:
+                immediate = false;
                 this.m_IsInTransition = true;
                 m_ScreenWipe.WipeTransition(ScreenWipe.eWipeTransitionState.Show, SCREEN_WIPE_TIME, onDone);
                 break;
             case eTransition.FADE:
+                immediate = false;
                 this.m_IsInTransition = true;
                 this.m_OnFadeComplete = onDone;
                 StartCoroutine(FadeUtilities.FadeRenderer(this.m_FadeToColorQuad, 0f, m_TimeForFade, OnFadeComplete));
@@ -407,9 +409,9 @@ public class SceneTransitionManager : SingletonComponent<SceneTransitionManager>
 
     private void OnDoorHiddenTransitionComplete()
     {
-        // Only OnPonyMoveEnd is unsubscribed; the OnMidDoorTransition subscription stays on the
-        // player.
+        // Both OnPonyMoveEnd and OnMidDoorTransition subscriptions are removed from the player.
         this.m_Player.OnPonyMoveEnd -= OnDoorHiddenTransitionComplete;
+        this.m_Player.OnMidDoorTransition -= OnDoorHiddenTransitionComplete;
 
         DoorCircleTransition(this.m_CircleOrigin, this.m_DoorTranstionCallback);
     }
