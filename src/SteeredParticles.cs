@@ -131,8 +131,7 @@ public class SteeredParticles : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            // Indexes the per-particle arrays sized by Emit's count, so the live count must not go
-            // beyond that emission count.
+            // Indexes the per-particle arrays, which Emit sizes to the particle buffer's capacity.
             if (m_Particles[i].remainingLifetime < m_Particles[i].startLifetime * m_SteerDelayRatio)
             {
                 // The initial velocity is captured once, when steering begins; a zero vector is
@@ -198,14 +197,14 @@ public class SteeredParticles : MonoBehaviour
 
     /// <summary>
     /// Resets the steering state for a new emission; the per-particle arrays are resized to
-    /// emissionCount.
+    /// the particle buffer's capacity.
     /// </summary>
     public void Emit(Vector3 emissionPosition, int emissionCount = 1, bool useCycles = false)
     {
         m_SteerDelayRatio = Mathf.Clamp01(ABSORB_RATIO);
 
-        m_ParticleLerpRatio = new float[emissionCount];
-        m_InitialParticleVelocities = new Vector2[emissionCount];
+        m_ParticleLerpRatio = new float[Mathf.Max(emissionCount, m_Particles.Length)];
+        m_InitialParticleVelocities = new Vector2[Mathf.Max(emissionCount, m_Particles.Length)];
         m_ParticleSystem.transform.position = emissionPosition;
         if(useCycles)
         {
@@ -221,6 +220,7 @@ public class SteeredParticles : MonoBehaviour
         }
         m_IsDoneStearing = false;
         m_IsDoneAbsorbing = false;
+        m_HasStartedEmission = false;
         if (m_DeactivateOnComplete)
         {
             // A deactivated object is enabled again so that Update can drive the new emission.

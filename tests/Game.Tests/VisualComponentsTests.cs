@@ -176,6 +176,20 @@ public class VisualComponentsTests : GameTest
     Frames(10);
     Assert.Equal(new[] { "first", "one", "one", "one", "all" }, calls);
     Assert.False(steered.IsPlayingEffect);
+
+    // a second emission while the first's particles still fly steers them all with no error
+    List<string> errors = new List<string>();
+    Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+    Application.logMessageReceived += onLog;
+    calls.Clear();
+    steered.Emit(Vector3.zero, 3);
+    Frames(5);
+    steered.Emit(Vector3.zero, 1);
+    Frames(40);
+    Application.logMessageReceived -= onLog;
+    Assert.Empty(errors);
+    Assert.Equal("all", calls[calls.Count - 1]);
+    Assert.False(steered.IsPlayingEffect);
   }
 
   [Fact]
