@@ -50,10 +50,10 @@ namespace TelraTia.AssetDownloader.FileIO
             byte[] result = null;
 
             AndroidJavaObject jo = PluginClass.CallStatic<AndroidJavaObject>(Functions.LOAD_FILE_BYTES, path);
-            System.IntPtr ptr = jo.GetRawObject();
+            System.IntPtr ptr = jo != null ? jo.GetRawObject() : System.IntPtr.Zero;
 
             // A zero raw pointer means the plugin returned no array, and null is returned.
-            if(ptr.ToInt32() != 0)
+            if(ptr != System.IntPtr.Zero)
             {
                 result = AndroidJNIHelper.ConvertFromJNIArray<byte[]>(ptr);
             }
