@@ -10,7 +10,7 @@ namespace TelraTia.AssetDownloader.Requests
         private const int MIN_TEXTURE_HEIGHT = 1;
         private const int MIN_TEXTURE_WIDTH = 1;
 
-        private static readonly byte[] JPG_FILE_SIGNATURE = { 0xFF, 0xD8, 0xFF, 0xE0 };
+        private static readonly byte[] JPG_FILE_SIGNATURE = { 0xFF, 0xD8, 0xFF };
         private static readonly byte[] PNG_FILE_SIGNATURE = { 0x89, 0x50, 0x4E, 0x47 };
 
         private Texture2D m_LoadedTexture;
