@@ -67,6 +67,22 @@ public class PelviMexTests : GameTest
   }
 
   [Fact]
+  public void QueuedClipCutsInOnTheIdleButWaitsForARunningClip()
+  {
+    PelviMex pelviMex = Pony(new GameObject("Recorder").AddComponent<Recorder>());
+    Frames(40);
+    pelviMex.Play("Jump", new Hashtable { { PelviMex.eAnimationParameters.QUEUE, true } });
+    Frames(2);
+    Assert.True(pelviMex.IsPlaying("Jump"));
+    Frames(5);
+    pelviMex.Play("Wave", new Hashtable { { PelviMex.eAnimationParameters.QUEUE, true } });
+    Frames(2);
+    Assert.True(pelviMex.IsPlaying("Jump"));
+    Frames(15);
+    Assert.True(pelviMex.IsPlaying("Wave"));
+  }
+
+  [Fact]
   public void RuntimeClipPlaysInACustomSlotAtItsSpeedAndHoldsWhilePaused()
   {
     Recorder recorder = new GameObject("Recorder").AddComponent<Recorder>();

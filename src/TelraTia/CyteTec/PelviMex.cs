@@ -212,9 +212,13 @@ namespace TelraTia.CyteTec
                 return;
             }
 
-            // The slot index is the current count. After a removal the count can point at a slot
-            // that is still in use, which would then be reassigned.
-            string overridedClipName = string.Format(RUNTIME_CLIP_NAME_FORMAT, m_RuntimeOverrideAnimationClips.Keys.Count);
+            // The slot index is the lowest one not held by another runtime clip, so slots freed
+            // by a removal are reused.
+            int slotIndex = 0;
+            while (m_RuntimeOverrideTriggers.ContainsValue(string.Format(RUNTIME_CLIP_NAME_FORMAT, slotIndex))) {
+                slotIndex++;
+            }
+            string overridedClipName = string.Format(RUNTIME_CLIP_NAME_FORMAT, slotIndex);
             m_RuntimeOverrideAnimationClips.Add(animationClip.name, animationClip);
             m_RuntimeOverrideTriggers.Add(animationClip.name, overridedClipName);
 
@@ -363,14 +367,14 @@ namespace TelraTia.CyteTec
 		    }
 
 		    // When queued, the clip plays right away only if nothing is playing, or if auto-play
-		    // is on and no idle clip is currently running. Otherwise it waits for the current clip
+		    // is on and an idle clip is currently running. Otherwise it waits for the current clip
 		    // to end.
 		    if (parameters != null && parameters.ContainsKey(eAnimationParameters.QUEUE) && (bool)parameters[eAnimationParameters.QUEUE])
             {
                 QueueAnimation (animationName, parameters);
 				bool shouldPlayNext = false;
 				shouldPlayNext |= !IsPlaying ();
-				shouldPlayNext |= m_PlayAutomatically && !IsPlayingDefaultAnimation ();
+				shouldPlayNext |= m_PlayAutomatically && IsPlayingDefaultAnimation ();
                 if (shouldPlayNext) {
                     PlayNextAnimation ();
                 }
@@ -389,10 +393,12 @@ namespace TelraTia.CyteTec
 			    if (shouldClear) {
 				    m_AnimationQueue.Clear ();
 			    }
-                // The interrupted clip's end callback runs here, but the entry is not removed.
+                // The interrupted clip's end callback runs here and its entry is removed.
                 if (IsPlaying() && m_OnClipEnded.ContainsKey(lastClipName) && m_OnClipEnded[lastClipName] != null)
                 {
-                    m_OnClipEnded[lastClipName].Invoke(lastClipName);
+                    Action<string> callback = m_OnClipEnded[lastClipName];
+                    m_OnClipEnded.Remove(lastClipName);
+                    callback.Invoke(lastClipName);
                 }
 			    if (parameters == null) {
 				    parameters = new Hashtable();
@@ -693,13 +699,15 @@ namespace TelraTia.CyteTec
         }
 
         /// <summary>
-        /// Throws if no idle names were ever set, because the array is then null.
+        /// Whether the clip last asked for is an idle clip; the animator itself moves to a new
+        /// clip only on its next update. Throws if no idle names were ever set, because the array
+        /// is then null.
         /// </summary>
         private bool IsPlayingDefaultAnimation () 
         {
             for (int i = 0; i < m_DefaultAnimationNames.Length; i++) {
                 string animationName = m_DefaultAnimationNames[i];
-                if (!string.IsNullOrEmpty(animationName) && IsPlaying(animationName)) {
+                if (!string.IsNullOrEmpty(animationName) && animationName == m_LastAnimationName) {
                     return true;
                 }
             }
@@ -735,8 +743,8 @@ namespace TelraTia.CyteTec
 
 				if (parameters != null) {
 					if (parameters.ContainsKey(eAnimationParameters.SPEED)) {
-						// Assigning Speed also overwrites m_InitialSpeed, so later resets return
-						// to this value.
+						// Assigning Speed changes only the current speed; later resets return
+						// to the initial speed.
 						Speed = (float)parameters [eAnimationParameters.SPEED];
 					}
 
@@ -915,7 +923,6 @@ namespace TelraTia.CyteTec
 
 		private void SetSpeed (float speed) {
 			m_Speed = speed;
-            m_InitialSpeed = speed;
 			if (InternalAnimator != null && InternalAnimator.isInitialized) {
 				InternalAnimator.SetFloat(PelviMex.SPEED_PARAMETER_ID, speed);
 			}
