@@ -128,6 +128,7 @@ public class TransformBounce : MonoBehaviour {
 		if (delay <= 0f) {
 			DoStartBounce ();
 		} else {
+			m_IsUpdatingBounce = false;
 			m_Timer.m_OnDone = DoStartBounce;
 
 			m_Timer.Start (delay);
