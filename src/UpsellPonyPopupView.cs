@@ -54,12 +54,12 @@ public class UpsellPonyPopupView : View
         m_PreviousViewWasFailPayoff = FlowManager.Instance.LastActiveViewKey == "FAILED_PAYOFF";
         m_PreviousViewWasOverworld = FlowManager.Instance.LastActiveViewKey == "OVERWORLD";
 
-        // When resuming, the opening animation starts here, and StartOpeningSequence then goes
-        // straight to the base sequence, so the animation plays only once.
+        // When resuming, the opening animation starts here with no completion, and
+        // StartOpeningSequence runs the base sequence once the screen shows, so each runs once.
         m_IsResuming = parameters.ContainsKey(PARAM_RESUME);
         if (m_IsResuming)
         {
-            StartOpeningAnimation();
+            m_OpeningAnimation.StartAnimation(null);
         }
     }
 
