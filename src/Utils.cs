@@ -614,8 +614,8 @@ public sealed class Utils
     {
         string[] assetsList = null;
         AndroidJavaObject returnObj = UtilsJavaClass.CallStatic<AndroidJavaObject>("getAssetList", path);
-        // Checks for a null Java array. ToInt32 assumes the pointer fits in 32 bits.
-        if (returnObj.GetRawObject().ToInt32() != 0)
+        // Checks for a null Java array.
+        if (returnObj != null && returnObj.GetRawObject() != IntPtr.Zero)
         {
             assetsList = AndroidJNIHelper.ConvertFromJNIArray<string[]>(returnObj.GetRawObject());
             returnObj.Dispose();
