@@ -117,6 +117,7 @@ public class BouncyScale : MonoBehaviour
             return;
         }
 
+        m_IsUpdatingBounce = false;
         m_Timer.m_OnDone = DoStartBounce;
         m_Timer.Start(delay);
     }
