@@ -318,8 +318,13 @@ public class PocketPonyLevellingManager : Singleton<PocketPonyLevellingManager> 
         m_ABGroup = ConfigurationManager.Instance.GetStringValue(CONFIGURATION_MANAGER_AB_TEST_KEY, "A");
         // Cleared so that LoadAllLevelStats will parse the file again instead of keeping the old
         // table.
+        List<PocketPonyLevelProgression> previousLevelling = m_OrderedLevelling;
         m_OrderedLevelling = null;
         LoadAllLevelStats();
+        // Keep the previous table until a server reply replaces it.
+        if (m_OrderedLevelling == null) {
+            m_OrderedLevelling = previousLevelling;
+        }
     }
 
     #endregion
