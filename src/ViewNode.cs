@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -28,7 +29,7 @@ public class ViewNode
         float offset;
         // A missing or unparsable overlayOffset falls back to 1, so XML-built views never have a
         // null offset; only the code constructor can leave it null.
-        this.OverlayOffset = float.TryParse(offsetAttr, out offset) ? offset : (float?)OVERLAY_OFFSET;
+        this.OverlayOffset = float.TryParse(offsetAttr, NumberStyles.Float, CultureInfo.InvariantCulture, out offset) ? offset : (float?)OVERLAY_OFFSET;
 
         if (view.Attribute("contextName") != null)
         {
