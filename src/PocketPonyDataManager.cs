@@ -396,7 +396,7 @@ public class PocketPonyDataManager : Singleton<PocketPonyDataManager>
                 {
                     string strippedPonyIdString = ePocketPonyId.StrippedPonyId(ponyId);
                     // Assign data to the existing data of the counterpart
-                    // Note : (Issue 100) Crash when querying ponies that are out of bound of the logical range
+                    // Note : Crash when querying ponies that are out of bound of the logical range
                     PocketPonyData template = ponyDataDictionary.ContainsKey((ePocketPonyId)strippedPonyIdString) ? ponyDataDictionary[(ePocketPonyId)strippedPonyIdString] : null;
                         
                     ponyDataDictionary.Add(ponyId, new PocketPonyData(ponyId, template));

@@ -10,9 +10,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// CP15-CP18: the diorama reveal, completion and tutorial contexts and the mystery box pony reveal. The ponies
-/// screen and the mystery box sequence that run them are not in yet (issue 19): each context is run here through
-/// its own Initialize and start, on parts laid out as the scene has them (DioramaScenes), under frames.
+/// CP15-CP18: the diorama reveal, completion and tutorial contexts and the mystery box pony reveal: each context is
+/// run here through its own Initialize and start, on parts laid out as the scene has them (DioramaScenes), under
+/// frames.
 /// </summary>
 public class DioramaTests : GameTest
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 03: the animation and layout components on their GameObjects (fields set as a scene would,
+/// The animation and layout components on their GameObjects (fields set as a scene would,
 /// frames pumped), and the pure utilities.
 /// </summary>
 public class VisualComponentsTests : GameTest
