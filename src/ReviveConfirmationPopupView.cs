@@ -72,8 +72,8 @@ public class ReviveConfirmationPopupView : PopupView
     base.OnDestroy();
     for (int index = 0; index < this.m_MaterialInstances.Count; ++index)
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.m_MaterialInstances[index]);
-      this.m_MaterialInstances[index] = (Material) null;
+      UnityEngine.Object.Destroy(this.m_MaterialInstances[index]);
+      this.m_MaterialInstances[index] = null;
     }
     this.m_MaterialInstances.Clear();
   }
@@ -88,9 +88,9 @@ public class ReviveConfirmationPopupView : PopupView
       this.m_ReviveCurrency = (Type) parameters[PARAM_REVIVE_CURRENCY];
     // Only the button for the requested currency stays visible. If the currency parameter is
     // absent, m_ActiveButton stays null and the button subscription further down throws.
-    if ((object) this.m_ReviveCurrency != null)
+    if (this.m_ReviveCurrency != null)
     {
-      if ((object) this.m_ReviveCurrency == (object) typeof (GemCurrency))
+      if (this.m_ReviveCurrency == typeof (GemCurrency))
       {
         this.m_BitButton.gameObject.SetActive(false);
         // The timeline's callback event grants the same currency the revive will spend, so the
@@ -99,7 +99,7 @@ public class ReviveConfirmationPopupView : PopupView
         this.m_ActiveButton = this.m_GemButton;
         this.m_BitAsset.SetActive(false);
       }
-      else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
+      else if (this.m_ReviveCurrency == typeof (BitCurrency))
       {
         this.m_GemButton.gameObject.SetActive(false);
         this.m_CallbackEvent.OnEventTriggered += new Action(this.GiveBits);
@@ -108,7 +108,7 @@ public class ReviveConfirmationPopupView : PopupView
       }
       if (parameters.ContainsKey(PARAMETER_REVIVE_COST))
         this.m_ReviveCost = (int) parameters[PARAMETER_REVIVE_COST];
-      if ((UnityEngine.Object) this.m_ActiveButton != (UnityEngine.Object) null)
+      if (this.m_ActiveButton != null)
       {
         if (!this.m_ActiveButton.gameObject.activeSelf)
           this.m_ActiveButton.gameObject.SetActive(true);
@@ -129,7 +129,7 @@ public class ReviveConfirmationPopupView : PopupView
     // The previous back handler is saved here and restored on close. In FTUX back stays null, so
     // the player cannot dismiss the walkthrough.
     this.m_PreviousBackAction = FlowManager.Instance.OnBackButtonPressed;
-    FlowManager.Instance.OnBackButtonPressed = (FlowManager.BackButtonPressed) null;
+    FlowManager.Instance.OnBackButtonPressed = null;
     if (this.m_IsFtux)
     {
       // FTUX blocks all touches and the HUD, and dims the close button to the overlay alpha,
@@ -168,7 +168,7 @@ public class ReviveConfirmationPopupView : PopupView
     base.OnPopupViewOpened();
     if (!this.m_IsFtux)
       return;
-    SingletonComponent<VisualFtuxManager>.Instance.Show(this.m_FtuxPanelType, "FTUX_FAINTED_FREE_GEMS", VisualFtuxManager.ePanelPosition.TOP, (Action) null, new Action(this.StartFtuxTimeline), (Action) null, GameEvent.OnFaintFtuxGemsGiven, (object) this, VisualFtuxPanel.ePanelNarrator.TWILIGHT);
+    SingletonComponent<VisualFtuxManager>.Instance.Show(this.m_FtuxPanelType, "FTUX_FAINTED_FREE_GEMS", VisualFtuxManager.ePanelPosition.TOP, null, new Action(this.StartFtuxTimeline), null, GameEvent.OnFaintFtuxGemsGiven, this, VisualFtuxPanel.ePanelNarrator.TWILIGHT);
   }
 
   protected override void OnPopupViewClosed()
@@ -184,30 +184,30 @@ public class ReviveConfirmationPopupView : PopupView
     Color color = this.m_BlackOverlay.material.color;
     color.a = 0.0f;
     this.m_BlackOverlay.material.color = color;
-    Material instance1 = (Material) null;
-    Material instance2 = (Material) null;
-    TorriDex animationData = (TorriDex) null;
+    Material baseMaterial = null;
+    Material rainbowMaterial = null;
+    TorriDex animationData = null;
     if (ponyData != null)
     {
-      if ((UnityEngine.Object) instance1 == (UnityEngine.Object) null)
-        instance1 = ColourRamping.CreateMaterial(this.m_PonySprite.BaseSprite.MeshRenderer.sharedMaterial, this.m_BaseTexture, ColourRamping.eRampingShader.REGULAR);
+      if (baseMaterial == null)
+        baseMaterial = ColourRamping.CreateMaterial(this.m_PonySprite.BaseSprite.MeshRenderer.sharedMaterial, this.m_BaseTexture, ColourRamping.eRampingShader.REGULAR);
       // The base sprite gets a fresh ramp material per popup so element colours don't leak to
       // other renderers sharing the original.
-      this.m_PonySprite.BaseSprite.MeshRenderer.sharedMaterial = instance1;
+      this.m_PonySprite.BaseSprite.MeshRenderer.sharedMaterial = baseMaterial;
       eElementId.SetMultiRampColor(ponyData.Element, this.m_PonySprite.BaseSprite);
       ePocketPonyId ponyId = ponyData.PonyId;
-      animationData = Resources.Load<TorriDex>(string.Format("SpriteAtlases/Scenes/MysteryBoxSequence/PocketPonies/{0}_Atlas/{0}_AtlasData", (object) ePocketPonyId.StrippedPonyId(ponyId)));
-      if ((UnityEngine.Object) animationData != (UnityEngine.Object) null)
+      animationData = Resources.Load<TorriDex>(string.Format("SpriteAtlases/Scenes/MysteryBoxSequence/PocketPonies/{0}_Atlas/{0}_AtlasData", ePocketPonyId.StrippedPonyId(ponyId)));
+      if (animationData != null)
         this.m_PonySprite.PonySprite.SwitchCollectionAndSprite(animationData);
-      if ((UnityEngine.Object) this.m_RainbowTemplate != (UnityEngine.Object) null && ponyData.Rarity == ePocketPonyRarity.RAINBOW)
+      if (this.m_RainbowTemplate != null && ponyData.Rarity == ePocketPonyRarity.RAINBOW)
       {
         // Rainbow material instances are tracked in m_MaterialInstances so OnDestroy can destroy
         // them.
-        PocketPony.ApplyRainbowShader(ponyId, this.m_PonySprite.PonySprite.MeshRenderer, this.m_RainbowTemplate, ref instance2);
-        if ((UnityEngine.Object) instance2 != (UnityEngine.Object) null)
+        PocketPony.ApplyRainbowShader(ponyId, this.m_PonySprite.PonySprite.MeshRenderer, this.m_RainbowTemplate, ref rainbowMaterial);
+        if (rainbowMaterial != null)
         {
-          this.m_MaterialInstances.Add(instance2);
-          instance2 = (Material) null;
+          this.m_MaterialInstances.Add(rainbowMaterial);
+          rainbowMaterial = null;
         }
       }
     }
@@ -232,9 +232,9 @@ public class ReviveConfirmationPopupView : PopupView
     ReviveEffectController.IsPaused = false;
     // Any completed revive counts as finishing the faint FTUX, even one outside FTUX.
     SaveManager.Instance.HasCompletedFaintFtux = true;
-    if ((object) this.m_ReviveCurrency == (object) typeof (GemCurrency))
+    if (this.m_ReviveCurrency == typeof (GemCurrency))
       SingletonComponent<TopHUDController>.Instance.GemUIController.SpendCurrency("Revive", this.m_ReviveCost, 1, !this.m_IsFtux);
-    else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
+    else if (this.m_ReviveCurrency == typeof (BitCurrency))
       SingletonComponent<TopHUDController>.Instance.BitUIController.SpendCurrency("Revive", this.m_ReviveCost, 1, !this.m_IsFtux);
     Singleton<PocketPonyProgressionManager>.Instance.GetPonyProgression(this.m_PonyId).ResetFatigue();
     // The pony id is passed on close so the view underneath can tell a revive happened.
@@ -242,9 +242,9 @@ public class ReviveConfirmationPopupView : PopupView
     {
       {
         PARAMETER_PONY_TO_REVIVE,
-        (object) this.m_PonyId
+        this.m_PonyId
       }
-    }, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
+    }, null, LoadSceneMode.Additive);
   }
 
   private void StartFtuxTimeline()
@@ -254,7 +254,7 @@ public class ReviveConfirmationPopupView : PopupView
     // Smaller costs get the revive currency straight away.
     if (this.m_ReviveCost > 4)
       this.m_FtuxTimeline.Play(new Action(this.OnFtuxTimelineDone));
-    else if ((object) this.m_ReviveCurrency == (object) typeof (BitCurrency))
+    else if (this.m_ReviveCurrency == typeof (BitCurrency))
       this.GiveBits();
     else
       this.GiveGems();
@@ -285,7 +285,7 @@ public class ReviveConfirmationPopupView : PopupView
     // Both controllers are unsubscribed because either one may have been the source of the grant.
     SingletonComponent<TopHUDController>.Instance.GemUIController.OnTallyComplete -= new Action(this.OnCurrencyGiven);
     SingletonComponent<TopHUDController>.Instance.BitUIController.OnTallyComplete -= new Action(this.OnCurrencyGiven);
-    SingletonComponent<HintManager>.Instance.PlayRippleHint("RevivePopupHint", this.m_ActiveButton.transform.position, 0, 0.0f, (Action) null, "GUI", 0.0f);
+    SingletonComponent<HintManager>.Instance.PlayRippleHint("RevivePopupHint", this.m_ActiveButton.transform.position, 0, 0.0f, null, "GUI", 0.0f);
   }
 
   private void OnCircleInDone()
@@ -296,7 +296,7 @@ public class ReviveConfirmationPopupView : PopupView
 
   private void CloseView()
   {
-    FlowManager.Instance.TriggerAction("CLOSE", (Dictionary<string, object>) null, (FlowManager.OnViewDisplayed) null, LoadSceneMode.Additive);
+    FlowManager.Instance.TriggerAction("CLOSE", null, null, LoadSceneMode.Additive);
   }
 
   [Serializable]
