@@ -60,8 +60,8 @@ public class PonyStatsView : View
 
   protected override void StartOpeningSequence()
   {
-    SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, "OPEN_SADDLEBAG_PONIES", (System.Action) null);
-    SingletonComponent<BottomHUDController>.Instance.Hide(false, (System.Action) null);
+    SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, "OPEN_SADDLEBAG_PONIES", null);
+    SingletonComponent<BottomHUDController>.Instance.Hide(false, null);
     base.StartOpeningSequence();
   }
 
@@ -76,8 +76,8 @@ public class PonyStatsView : View
   public override void CloseView(Dictionary<string, object> parameters)
   {
     // The centred pony is handed back so the previous view can focus on the last pony viewed.
-    parameters.Add("LAST_VIEWED_PONY_ID_KEY", (object) this.m_ScrollItemController.CentredPonyId);
-    if ((Object) this.m_LastPlayingMusic == (Object) null)
+    parameters.Add("LAST_VIEWED_PONY_ID_KEY", this.m_ScrollItemController.CentredPonyId);
+    if (this.m_LastPlayingMusic == null)
       AudioManager.Instance.StopMusic(false);
     base.CloseView(parameters);
   }
@@ -85,7 +85,7 @@ public class PonyStatsView : View
   public override void GainFocus(Dictionary<string, object> parameters)
   {
     base.GainFocus(parameters);
-    SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, "OPEN_SADDLEBAG_PONIES", (System.Action) null);
+    SingletonComponent<TopHUDController>.Instance.Show(false, TopHUDBackButton.eState.Back, "OPEN_SADDLEBAG_PONIES", null);
     if (!string.IsNullOrEmpty(this.m_FTUXStateId))
       this.m_FTUXContext.GainFocus(parameters);
     this.Refresh();
@@ -93,7 +93,7 @@ public class PonyStatsView : View
     // happened.
     if (FlowManager.Instance.LastActiveViewKey == "REVIVE_CONFIRMATION_POPUP" && this.m_Parameters.ContainsKey("PonyId"))
       Telemetry.Pony_Stats_Pony_Revived();
-    if (!((Object) this.m_LastPlayingMusic != (Object) null))
+    if (!(this.m_LastPlayingMusic != null))
       return;
     AudioManager.Instance.SyncMusicTrackToUIMusic(this.m_LastPlayingMusic, true);
     AudioManager.Instance.SetMusicAsLooping(true);
@@ -107,13 +107,13 @@ public class PonyStatsView : View
       return;
     StatPage centredStatPage = this.m_ScrollItemController.CentredStatPage;
     Telemetry.Pony_Stats_Selected(EnumExtensions.EnumToAssetName(centredStatPage.PonyId.Value));
-    if ((Object) centredStatPage != (Object) null && centredStatPage.Progression != null && StoreUtilities.IsPonyUnlocked(centredStatPage.PonyId))
+    if (centredStatPage != null && centredStatPage.Progression != null && StoreUtilities.IsPonyUnlocked(centredStatPage.PonyId))
     {
       centredStatPage.Progression.HasBeenSelected = true;
       // Landing on a fatigued, unlocked pony before the faint FTUX is done fires the event that
       // starts that walkthrough.
       if (!SaveManager.Instance.HasCompletedFaintFtux && centredStatPage.Progression.IsFatigued)
-        GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, (object) this, (object) centredStatPage);
+        GameEvents.Fire(GameEvent.OnFaintedPonyOnScreen, this, centredStatPage);
     }
     this.DebugUpdateButtonText();
   }
@@ -127,9 +127,9 @@ public class PonyStatsView : View
     for (int index = 0; index < eSaddlebagDiorama.DioramaOrderList.Count; ++index)
     {
       eSaddlebagDiorama key = (eSaddlebagDiorama) eSaddlebagDiorama.DioramaOrderList[index];
-      if (eSaddlebagDiorama.DIORAMA_CONTENT.ContainsKey((object) key))
+      if (eSaddlebagDiorama.DIORAMA_CONTENT.ContainsKey(key))
       {
-        List<ePocketPonyId> dioramaContent = (List<ePocketPonyId>) eSaddlebagDiorama.DIORAMA_CONTENT[(object) (eSaddlebagDiorama) eSaddlebagDiorama.DioramaOrderList[index]];
+        List<ePocketPonyId> dioramaContent = (List<ePocketPonyId>) eSaddlebagDiorama.DIORAMA_CONTENT[(eSaddlebagDiorama) eSaddlebagDiorama.DioramaOrderList[index]];
         for (int i = 0; i < dioramaContent.Count; ++i)
         {
           if (isRainbow && ePocketPonyId.ALL_RAINBOW.Contains(dioramaContent[i]) || !isRainbow && ePocketPonyId.ALL_CLASSIC.Contains(dioramaContent[i]))
@@ -166,7 +166,7 @@ public class PonyStatsView : View
       return;
     LocalizationManager.Instance.InitWithSavedLanguage();
     if (DataServerClient.IsInstanceNull)
-      DataServerClient.Instance.Initialize("MyLittlePonyPocketPonies1.5.1", LocalizationManager.Instance.Language, (DataServerClient.DataServerCallback) null, DataServerClient.eDataServerCallbackMode.Single);
+      DataServerClient.Instance.Initialize("MyLittlePonyPocketPonies1.5.1", LocalizationManager.Instance.Language, null, DataServerClient.eDataServerCallbackMode.Single);
     if (ConfigurationManager.IsInstanceNull)
       ConfigurationManager.Instance.Initialize();
     StoreUtilities.InitializePonyLockState();
@@ -175,7 +175,7 @@ public class PonyStatsView : View
     Dictionary<string, object> dictionary = new Dictionary<string, object>();
     if (this.m_SelectedPonyId != (string) ePocketPonyId.NONE)
     {
-      dictionary.Add("PonyID", (object) this.m_SelectedPonyId);
+      dictionary.Add("PonyID", this.m_SelectedPonyId);
       // The mode follows the debug pony, so a rainbow pony isn't filtered out of the ordered list.
       isRainbow = ePocketPonyId.ALL_RAINBOW.Contains((ePocketPonyId) this.m_SelectedPonyId);
     }
