@@ -273,17 +273,24 @@ public class ChallengeTests : GameTest
     Assert.Equal(1f, ((Renderer[])specials.Get("m_RainbowOverlays"))[0].material.color.a);
   }
 
+  /// <summary>The board's first pony (SCOOTALOO) faints, and back from the call for backup the given pony takes its place.</summary>
+  static PonyController SwapInBackup(GameBoard board, string backup)
+  {
+    PonyController pony = board.PonyControllers[0];
+    pony.Damage(eElementId.POWER, 99);
+    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
+    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "FAINTED_PONY", "SCOOTALOO" }, { "SWAP_PONY", backup } }));
+    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+    return pony;
+  }
+
   [Fact] // C11: back from a call for backup, the new pony takes the fainted one's slot, the battle is kept and the wave rewinds; the new pony's special fires once
   public void Back_from_a_backup_the_new_pony_takes_the_slot_the_battle_is_kept_and_the_wave_rewinds()
   {
     GameBoard board = Open("SCOOTALOO", "FLUTTERSHY");
     TurnContext turns = board.TurnContext;
-    PonyController pony = board.PonyControllers[0];
-    pony.Damage(eElementId.POWER, 99);
-    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
-    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "FAINTED_PONY", "SCOOTALOO" }, { "SWAP_PONY", "PINKIE_PIE" } }));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+    PonyController pony = SwapInBackup(board, "PINKIE_PIE");
 
     Assert.Equal("PINKIE_PIE", (string)pony.PonyId);
     Assert.Equal(new[] { "SCOOTALOO", "PINKIE_PIE" }, ChallengeBaseView.SaveState.Ponies[0].PonySlot.PonyIds);
@@ -305,13 +312,7 @@ public class ChallengeTests : GameTest
   [Fact] // C11: a pony with no special, called for backup in place of one with a special, leaves no special to fire
   public void A_backup_with_no_special_leaves_none_to_fire()
   {
-    GameBoard board = Open("SCOOTALOO");
-    PonyController pony = board.PonyControllers[0];
-    pony.Damage(eElementId.POWER, 99);
-    Assert.True(Flow.TriggerAction("GO_TO_DIALOG_PROMPT"));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && board.IsPaused));
-    Assert.True(Flow.TriggerAction("CLOSE", new Dictionary<string, object> { { "FAINTED_PONY", "SCOOTALOO" }, { "SWAP_PONY", "PRINCESS_CELESTIA" } }));
-    Assert.True(Wiring.RunUntil(() => !Flow.IsBusy && !board.IsPaused));
+    PonyController pony = SwapInBackup(Open("SCOOTALOO"), "PRINCESS_CELESTIA");
 
     int used = 0;
     GameEvents.Register(GameEvent.OnSpecialAbilityUsed, (GameEvents.Handler)((sender, args) => used++));
