@@ -59,6 +59,8 @@ public class ChallengeDataTests : GameTest
       + ",{\"GamePieceType\":\"NoSuchPiece\",\"Id\":\"Ghost\"}]}");
     Application.logMessageReceived -= onLog;
     Assert.Equal(new[] { "Shooter", "WallBrown" }, new SortedSet<string>(pieces.GamePieceIds));
+    Assert.True(pieces.IsGamePieceEnemy("WallBrown")); // the enemy set follows the reply
+    Assert.False(pieces.IsGamePieceEnemy("Parasprite"));
     Assert.Null(pieces.GetGamePieceData("WallBrown").FrontLine);
     Assert.Equal(new[] { "NoSuchAction is not a valid class type!" }, errors);
     EnemyData reloaded = (EnemyData)pieces.GetGamePieceData("Shooter");
