@@ -409,6 +409,8 @@ public class DiscordPayoffView : View
             RenderTexture renderedTexture = m_RewardRenderTexture[i];
 
             CameraUtilities.TakeScreenshot(m_ScreenshotCamera, m_RewardBouncyScales[i].transform, m_CollectedRewardRenderers[i], ref renderedTexture, "DiscordPayoffReward", SCREENSHOT_LAYER);
+            // Kept in the list, so OnDestroy releases the texture the screenshot made.
+            m_RewardRenderTexture[i] = renderedTexture;
 
             m_CollectedRewardRenderers[i].material.SetColor("_LerpColor", COLLECTED_REWARD_OVERLAY_COLOR);
             m_CollectedRewardRenderers[i].material.SetFloat("_LerpRatio", COLLECTED_REWARD_COLOR_LERP_RATIO);

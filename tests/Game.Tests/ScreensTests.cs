@@ -315,7 +315,8 @@ public class ScreensTests : GameTest
     public void Kill(Object killer) { }
   }
 
-  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff (its intro skipped) fills the meter over them, tallies each, then Next goes to the overworld
+  [Fact] // C16: a Discord challenge's end counts the play and pays the tiers its kills reached; its payoff (its intro skipped) fills the meter over them, tallies each, then Next goes to the overworld,
+  // the rewards' screenshots released with the view
   public void A_Discord_challenges_end_pays_its_tiers_through_the_meter_then_the_overworld()
   {
     GameBoard board = Open(true, "SCOOTALOO");
@@ -334,8 +335,12 @@ public class ScreensTests : GameTest
     Assert.Equal(0.6f, (float)Flow.CurrentView.Get("m_ProgressBar").Get("m_Ratio"), 3);
     Assert.Equal(new[] { true, true, false }, ((List<Renderer>)Flow.CurrentView.Get("m_CollectedRewardRenderers")).Select(r => r.gameObject.activeSelf));
     Assert.Equal("0", TopHUDController.Instance.transform.Find("DiscordTimer/EnemyCount").GetComponent<TextMesh>().text);
+    List<RenderTexture> shots = ((List<Renderer>)Flow.CurrentView.Get("m_CollectedRewardRenderers")).Select(r => (RenderTexture)r.material.mainTexture).ToList();
+    Assert.All(shots, shot => Assert.True(shot.IsCreated()));
     next.OnButtonFire();
     Assert.Equal("GO_TO_OVERWORLD", Flow.LastUsedActionKey);
+    Assert.True(Settled(() => Object.FindObjectOfType<DiscordPayoffView>() == null));
+    Assert.All(shots, shot => Assert.False(shot.IsCreated()));
   }
 
   [Fact] // C16: each tier pays once over the plays; a later play shows the tiers earned before as collected (the next one not); the meter stands in its tier's segment

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera (Unity engine), written from the game's calls: holds the settings the game sets and
-// maps points between world, viewport and screen (orthographic or perspective); Render draws nothing.
+// maps points between world, viewport and screen (orthographic or perspective); Render draws nothing (it creates its target texture).
 using System.Linq;
 
 namespace UnityEngine
@@ -25,7 +25,7 @@ namespace UnityEngine
     /// <summary>Width over height of what it draws to, until set.</summary>
     public float aspect { get { return m_Aspect ?? (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
 
-    public void Render() { }
+    public void Render() { if (targetTexture != null) targetTexture.Create(); } // rendering into a texture creates it, as in Unity
 
     /// <summary>Half the height of the view at a distance in front of the camera.</summary>
     float HalfHeight(float distance) { return orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
