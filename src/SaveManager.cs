@@ -205,11 +205,15 @@ public class SaveManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Clears the static reference so the Instance getter builds a fresh manager on next access.
+    /// Clears the static reference, when it is this manager and not a destroyed duplicate, so the
+    /// Instance getter builds a fresh manager on next access.
     /// </summary>
     void OnDestroy ( )
     {
-        m_Instance = null;
+        if ( m_Instance == this )
+        {
+            m_Instance = null;
+        }
         m_CloudKeys.Clear();
         m_CloudKeys = null;
         m_SecureKeys.Clear();
@@ -503,12 +507,15 @@ public class SaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only enqueues. The write happens later on the main thread in WaitForSaves. Values that are
-    /// not int, float, bool or string are dequeued and dropped.
+    /// Only enqueues, under the queue's lock. The write happens later on the main thread in
+    /// WaitForSaves. Values that are not int, float, bool or string are dequeued and dropped.
     /// </summary>
     public void SaveThreadSafe(string key, object val)
     {
-        m_SaveQueue.Enqueue (new KeyValuePair<string, object>(key, val));
+        lock (m_SaveQueue)
+        {
+            m_SaveQueue.Enqueue (new KeyValuePair<string, object>(key, val));
+        }
     }
     
     public bool Load ( string key, bool defaultValue )
@@ -684,7 +691,11 @@ public class SaveManager : MonoBehaviour
     {
         if (m_SaveQueue.Count > 0)
         {
-            var sToWrite = m_SaveQueue.Dequeue();
+            KeyValuePair<string, object> sToWrite;
+            lock (m_SaveQueue)
+            {
+                sToWrite = m_SaveQueue.Dequeue();
+            }
             // An entry with a null key and a null value equals the default pair and is skipped.
             if (!sToWrite.Equals(new KeyValuePair<string,object>()))
             {

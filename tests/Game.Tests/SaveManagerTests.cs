@@ -29,6 +29,16 @@ public class SaveManagerTests : GameTest
     Assert.False(AppLauncher.IsNewGame);
   }
 
+  [Fact] // S2: a second manager (a scene's copy) removes itself and leaves the first the manager, which the cloud listener still finds
+  public void DuplicateManagerLeavesTheFirst()
+  {
+    SaveManager save = SaveManager.Instance;
+    new GameObject("SceneCopy").AddComponent<SaveManager>();
+    Frames(1);
+    Assert.False(SaveManager.IsInstanceNull);
+    Assert.Same(save, SaveManager.Instance);
+  }
+
   [Fact] // S1: plain keys in PlayerPrefs (typed), secure keys in the signed file, across a restart
   public void PlainAndSecureKeysRoundTrip()
   {
