@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -194,6 +195,22 @@ public class ManifestTests : GameTest
     Assert.True(Synchronized());
     Assert.True(ManifestManager.LocalManifest["Data/b.json"].Exists);
     Assert.False(ManifestManager.LocalManifest["Data/c.json"].Exists);
+  }
+
+  [Fact]
+  public void A2_files_the_local_manifest_lacks_are_fetched_and_each_file_start_names_its_request()
+  {
+    m_Server.ServeWithManifest(("Data/a.json", "a"), ("Data/b.json", "b"));
+    Launch();
+    Assert.True(Synchronized());
+    List<AssetDownloadRequest> started = new List<AssetDownloadRequest>();
+
+    ManifestManager.UpdateFiles(new[] { "Data/a.json", "Data/b.json" }, started.Add);
+
+    Assert.True(Synchronized());
+    Assert.Equal(new[] { "Data/a.json", "Data/b.json" }, started.Select(r => r.RelativePath));
+    Assert.Equal("b", File.ReadAllText(Disk("Data/b.json")));
+    Assert.True(ManifestManager.LocalManifest["Data/b.json"].Exists);
   }
 
   [Fact]

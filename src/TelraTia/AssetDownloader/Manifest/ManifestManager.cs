@@ -539,9 +539,12 @@ namespace TelraTia.AssetDownloader.Manifest
 		{
 			foreach (var file in filesToDownload)
 			{
-				// Throws if a path is missing from the local manifest, because the indexer returns
-				// null for unknown paths.
-				m_LocalManifest[file].Downloading = true;
+				// A path missing from the local manifest (the indexer returns null) is fetched all
+				// the same; the finished download adds its entry.
+				if (m_LocalManifest[file] != null)
+				{
+					m_LocalManifest[file].Downloading = true;
+				}
 			}
 
 			if (filesToDownload.Count > 0)

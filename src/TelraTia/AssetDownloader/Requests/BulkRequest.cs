@@ -59,15 +59,15 @@ namespace TelraTia.AssetDownloader.Requests
 		{
 			get { return m_ActiveRequest; }
 
-			// Listeners fire only when the reference changes, so getting the same child twice in a
-			// row raises no start event.
+			// Listeners fire only when the reference changes to a child, so getting the same child
+			// twice in a row, or none (a path the downloader does not track yet), raises no start event.
 			private set
 			{
 				if (!ReferenceEquals(m_ActiveRequest, value))
 				{
 					m_ActiveRequest = value;
 
-					if (m_FileStartDownload != null)
+					if (m_FileStartDownload != null && m_ActiveRequest != null)
 					{
 						m_FileStartDownload(m_ActiveRequest as AssetDownloadRequest);
 					}
