@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -96,13 +97,43 @@ public class AssetDownloaderTests : GameTest
     Assert.Equal(new byte[] { 1, 2 }, Files.PersistentAssets.ReadAllBytes("Data/missing.json"));
 
     m_Server.Stop();
-    // With no answer the response code is 0 and progress never reaches 1: the request times out.
+    // With no answer the response code is 0 and progress never reaches 1: the request times out, each time it is sent.
     AssetDownloadRequest request = AssetDownloadRequest.CreateRequest("Data/there.json");
     request.TimeoutDuration = 1;
+    for (int attempt = 0; attempt < 3; attempt++)
+    {
+      request.StartDownload();
+      RunUntil(() => !request.keepWaiting);
+      Assert.Equal(eFailReason.TIME_OUT, request.FailReason);
+    }
+    Assert.False(Files.PersistentAssets.Exists("Data/there.json"));
+    // Sent again once the server answers, the request has its whole time again.
+    m_Served["Data/there.json"] = new byte[] { 3 };
+    m_Server.Start();
     request.StartDownload();
     RunUntil(() => !request.keepWaiting);
-    Assert.Equal(eFailReason.TIME_OUT, request.FailReason);
-    Assert.False(Files.PersistentAssets.Exists("Data/there.json"));
+    Assert.True(request.IsComplete);
+  }
+
+  [Fact]
+  public void A3_an_aborted_download_fails_as_cancelled_and_whoever_waits_on_it_goes_on()
+  {
+    ServeWithManifest("Data/ponies.json", new byte[] { 1 });
+    AssetDownloadRequest request = AssetDownloadRequest.CreateRequest("Data/ponies.json").StartDownload();
+    bool waited = false;
+    AssetDownloader.Instance.StartCoroutine(WaitFor(request, () => waited = true));
+
+    AssetDownloader.Instance.AbortAllRequests(false);
+
+    RunUntil(() => waited);
+    Assert.True(waited);
+    Assert.Equal(eFailReason.CANCELLED, request.FailReason);
+  }
+
+  static IEnumerator WaitFor(AssetDownloadRequest request, Action then)
+  {
+    yield return request;
+    then();
   }
 
   [Fact]

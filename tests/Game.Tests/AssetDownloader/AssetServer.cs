@@ -88,6 +88,9 @@ public sealed class AssetServer : IDisposable
 
   public void Stop() { m_Listener.Stop(); }
 
+  /// <summary>Answers again after Stop.</summary>
+  public void Start() { m_Listener.Start(); m_Listener.BeginGetContext(Serve, null); }
+
   public void Dispose()
   {
     m_Listener.Stop();

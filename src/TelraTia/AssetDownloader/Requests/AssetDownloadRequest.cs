@@ -159,10 +159,10 @@ namespace TelraTia.AssetDownloader.Requests
 
         /// <summary>
         /// Unity keeps a coroutine that yields this object suspended while this is true. A request
-        /// that has never started therefore blocks its caller until Send begins and then finishes
-        /// or fails.
+        /// that has never started therefore blocks its caller until Send begins and then finishes,
+        /// fails or is aborted.
         /// </summary>
-        public sealed override bool keepWaiting => !m_HasStarted || m_IsDownloading;
+        public sealed override bool keepWaiting => (!m_HasStarted && !m_IsCancelled) || m_IsDownloading;
 
         #endregion Properties (Override)
 
@@ -398,10 +398,9 @@ namespace TelraTia.AssetDownloader.Requests
 
         private IEnumerator CheckForFreeSpace()
         {
-            // If the Content-Length header is missing or cannot be parsed, the size stays at
-            // int.MaxValue, which makes the free-space check fail on almost any device, so the
-            // request reports DISK_FULL.
-            var fileSize = int.MaxValue;
+            // If the Content-Length header is missing or cannot be parsed, the size stays at 0:
+            // a size the server does not give is not held against the device's free space.
+            var fileSize = 0;
             yield return RequestContentLength((success, size) => {if (success) { fileSize = size; }});
             double fileSizeInMB = Utils.ConvertBytesToMegabytes(fileSize);
 
@@ -542,9 +541,8 @@ namespace TelraTia.AssetDownloader.Requests
                         bool isTimeoutExceeded = Time.time - m_LastProgressUpdateTime > m_TimeoutDuration;
                         if (m_DownloadHandler != null && m_DownloadHandler.EstimatedSpeed < POOR_CONNECTIVITY_THRESHOLD_KBPS)
                         {
-                            // This counter is only reset when the request is constructed, not in
-                            // ResetState, so time spent slow in an earlier Send still counts
-                            // toward the timeout when the same object is sent again.
+                            // ResetState clears this counter, so time spent slow in an earlier
+                            // Send does not count toward the timeout when the object is sent again.
                             m_TimeElapsedUnderPoorConnection += Time.deltaTime;
                         }
 
@@ -617,6 +615,7 @@ namespace TelraTia.AssetDownloader.Requests
             m_HashMatchesServer = false;
             m_HasSufficientFreeSpace = false;
             m_FailReason = eFailReason.NONE;
+            m_TimeElapsedUnderPoorConnection = 0;
         }
 
         protected virtual string GetRemoteUri()
