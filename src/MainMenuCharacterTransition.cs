@@ -162,9 +162,10 @@ public class MainMenuCharacterTransition : MonoBehaviour
         if (m_SwitchCharacter != null)
         {
             m_SwitchCharacter();
-            // The animator is updated only when an off-screen callback was given.
-            m_CharacterController.UpdateCharacter(m_Character.Id, m_Character.CharacterAnimation);
         }
+
+        // The controller takes the new character's id and animation, with or without an off-screen callback.
+        m_CharacterController.UpdateCharacter(m_Character.Id, m_Character.CharacterAnimation);
 
         m_CharacterController.UpdateFacingDirection(false);
 
