@@ -17,7 +17,7 @@ namespace PocketPonies.QuestSystem
         private const string SAVE_KEY_REWARD_ID             = "RewardPonyId";
         private const string SAVE_KEY_PREFIX                = "EVENT_";
         private const string HASH_KEY_REQUIREMENT           = "Requirement{0}";
-        private const string SAVE_KEY_QUEST_REQUIREMENTS_FORMAT = "EVENT_QUEST_{0}_REQUIREMENTS";
+        private const string SAVE_KEY_QUEST_REQUIREMENTS_FORMAT = "EVENT_QUEST_{0}_{1}_REQUIREMENTS";
 
         protected ePocketPonyId m_PonyReward;
         protected List<Quest> m_QuestRequirements = new List<Quest>();
@@ -151,9 +151,9 @@ namespace PocketPonies.QuestSystem
             Hashtable requirementData;
             for (int i = 0; i < m_QuestRequirements.Count; ++i)
             {
-                // Each requirement is saved under its own key built from its index; a missing
-                // entry loads as an empty string.
-                jsonLoad = SaveManager.Instance.Load(string.Format(SAVE_KEY_QUEST_REQUIREMENTS_FORMAT, i), "");
+                // Each requirement is saved under its own key built from its quest's id and its
+                // index; a missing entry loads as an empty string.
+                jsonLoad = SaveManager.Instance.Load(string.Format(SAVE_KEY_QUEST_REQUIREMENTS_FORMAT, m_Id, i), "");
                 requirementData = SolnoLin.jsonDecode(jsonLoad) as Hashtable;
                 // When the decode does not give a hashtable, LoadRequirements receives null.
                 m_QuestRequirements[i].LoadRequirements(requirementData);
